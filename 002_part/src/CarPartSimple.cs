@@ -1,0 +1,6 @@
+/// <summary>
+/// Concrete part with no behaviour beyond CarPartBase.
+/// </summary>
+public class CarPartSimple : CarPartBase
+{
+}

@@ -1,0 +1,33 @@
+using System;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+/// <summary>
+/// Localized invite button that opens the Facebook mobile app invite for the manager's invite link.
+/// </summary>
+public class FbInvitePanel : MonoBehaviour
+{
+	private void Awake()
+	{
+		this.textInvite.text = LocalizationManager.Instance.Get("btn.invite");
+		this.textDescription.text = LocalizationManager.Instance.Get("fb.inviteDescription");
+		this.buttonInvite.onClick.AddListener(new UnityAction(this.OnButtonInviteClicked));
+	}
+
+	private void OnButtonInviteClicked()
+	{
+		// new Uri throws if AppInviteLink is null or is not a valid absolute URI.
+		FB.Mobile.AppInvite(new Uri(FacebookManager.Instance.AppInviteLink), null, null);
+	}
+
+	[SerializeField]
+	private TextV2 textInvite;
+
+	[SerializeField]
+	private TextV2 textDescription;
+
+	[SerializeField]
+	private Button buttonInvite;
+}

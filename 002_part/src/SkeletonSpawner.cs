@@ -1,0 +1,69 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+public class SkeletonSpawner : MonoBehaviour
+{
+    private float delayBetweenSpawn;
+    private CreatureTemplate.CreatureType creature;
+
+    private bool parseSuccess;
+
+    public void Init(string info)
+    {
+        Parse(info);
+        if (parseSuccess)
+        {
+            StartCoroutine(CoMain());
+        }
+    }
+
+    /// <summary>
+    /// Expects exactly "&lt;creature&gt; &lt;delay seconds&gt;". Any other input throws, so CoMain
+    /// starts only after a full parse.
+    /// </summary>
+    private void Parse(string info)
+    {
+        parseSuccess = false;
+
+        var split = info.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (split.Length != 2)
+        {
+            throw new InvalidOperationException("Incorrect length of spawner info from config: " + info);
+        }
+
+        var token0 = split[0];
+        var token1 = split[1];
+
+        if (!CreatureTemplate.ParseUnit(token0, out creature))
+        {
+            var message = string.Format("Can not parse {0} as creature", token0);
+            throw new InvalidOperationException(message);
+        }
+
+        // float.TryParse without a culture argument follows the current culture's decimal
+        // separator.
+        if (!float.TryParse(token1, out delayBetweenSpawn))
+        {
+            var message = string.Format("Failed to parse {0} as spawner delay time. Info: {1}", token1, info);
+            throw new InvalidOperationException(message);
+        }
+
+        parseSuccess = true;
+    }
+
+    IEnumerator CoMain()
+    {
+        while (true)
+        {
+            // The first spawn happens one full delay after Init. The loop runs for the life of the
+            // object, spawning on the road through the zombie spawner.
+            float endTime = Time.fixedTime + delayBetweenSpawn;
+            while (Time.fixedTime < endTime)
+            {
+                yield return WaitFor.FixedUpdate;
+            }
+            GameController.Instance.ZombieSpawner.SpawnFromRoad(creature);
+        }
+    }
+}

@@ -68,6 +68,13 @@ namespace Billing
 	    public event PromoIAPReceivedCallbackIos PromoIAPReceivedIos = (s) => { };
 
 	    static StoreIOS instance;
+	    // Kept here, because native code calls them long after the constructor hands them over.
+	    static readonly ProductInfoReceivedCallbackNative onProductInfoReceived = OnProductInfoReceived;
+	    static readonly BeforeItemPurchasedCallbackIos onBeforeItemPurchased = OnBeforeItemPurchased;
+	    static readonly ItemPurchasedCallbackNative onItemPurchased = OnItemPurchased;
+	    static readonly PaymentFailedCallbackNative onPaymentFailed = OnPaymentFailed;
+	    static readonly RestorePurchasesFinishedCallback onRestorePurchasesFinished = OnRestorePurchasesFinished;
+	    static readonly PromoIAPReceivedCallbackNative onPromoIAPReceived = OnPromoIAPReceived;
 	    private Action<Action> beginInvokeOnMainThread;
 
         private Dictionary<string, ProductInfo> productInfos = new Dictionary<string, ProductInfo>();
@@ -79,7 +86,7 @@ namespace Billing
 		{
 			instance = this;
 			this.beginInvokeOnMainThread = beginInvokeOnMainThread;
-			IOSAppStoreBillingInit(OnProductInfoReceived, OnBeforeItemPurchased, OnItemPurchased, OnPaymentFailed, OnRestorePurchasesFinished, OnPromoIAPReceived);
+			IOSAppStoreBillingInit(onProductInfoReceived, onBeforeItemPurchased, onItemPurchased, onPaymentFailed, onRestorePurchasesFinished, onPromoIAPReceived);
 		}
 
 		[DllImport("__Internal")]

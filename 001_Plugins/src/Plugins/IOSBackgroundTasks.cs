@@ -13,6 +13,8 @@ namespace Plugins
 		public delegate void BackgroundTaskExpiringCallback(uint taskId);
 
 		private static IOSBackgroundTasks instance;
+		// Kept here, because native code calls it when a task expires.
+		private static readonly BackgroundTaskExpiringCallback onBackgroundTaskExpiring = OnBackgroundTaskExpiring;
 		private Dictionary<uint, BackgroundTaskExpiringCallback> backgroundTaskExpirationCallbacks = new Dictionary<uint, BackgroundTaskExpiringCallback>();
 
 		public IOSBackgroundTasks ()
@@ -60,7 +62,7 @@ namespace Plugins
 			Log("IOSBackgroundTasks.BeginBackgroundTask begin");
 			// If expiry fires before the Add below, the handler is not found and the event is only
 			// logged. Add throws if native returns an id that is still registered.
-			uint taskId = IOSBeginBackgroundTask(OnBackgroundTaskExpiring);
+			uint taskId = IOSBeginBackgroundTask(onBackgroundTaskExpiring);
 			lock (backgroundTaskExpirationCallbacks) {
 				backgroundTaskExpirationCallbacks.Add(taskId, cb);
 			}

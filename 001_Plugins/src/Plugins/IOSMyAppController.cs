@@ -34,6 +34,13 @@ namespace Plugins
 		public event Action ApplicationOpenedFromDA = () => { };
 
 		static IOSMyAppController instance;
+		// Kept here, because native code calls them long after the constructor hands them over.
+		static readonly UserNotificationSettingsCallback onUserNotificationSettingsChanged = OnUserNotificationSettingsChanged;
+		static readonly ApplicationDidReceiveLocalNotificationCallbackNative onApplicationDidReceiveLocalNotification = OnApplicationDidReceiveLocalNotification;
+		static readonly ApplicationDidEnterBackgroundCallback onApplicationDidEnterBackground = OnApplicationDidEnterBackground;
+		static readonly ApplicationDidBecomeActiveCallback onApplicationDidBecomeActive = OnApplicationDidBecomeActive;
+		static readonly ApplicationWillTerminateCallback onApplicationWillTerminate = OnApplicationWillTerminate;
+		static readonly ApplicationOpenUrlCallback onApplicationOpenURL = OnApplicationOpenURLCallback;
 		private Action<Action> beginInvokeOnMainThread;
 		/// <summary>
 		/// Captured in the constructor, so the open-URL thread check compares against whichever
@@ -46,6 +53,12 @@ namespace Plugins
             instance = this;
 			mainThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
             this.beginInvokeOnMainThread = beginInvokeOnMainThread;
+			IOSSetUserNotificationSettingsCallback(onUserNotificationSettingsChanged);
+			IOSSetApplicationDidReceiveLocalNotificationCallback(onApplicationDidReceiveLocalNotification);
+			IOSSetApplicationDidEnterBackgroundCallback(onApplicationDidEnterBackground);
+			IOSSetApplicationDidBecomeActiveCallback(onApplicationDidBecomeActive);
+			IOSSetApplicationWillTerminateCallback(onApplicationWillTerminate);
+			IOSSetApplicationOpenURLCallback(onApplicationOpenURL);
 		}
 
 		#region ios_api

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using Plugins;
+using SaveGame;
+using UnityEngine;
+
+/// <summary>
+/// The persistent object of the game: it starts the game's services once, runs what other threads
+/// hand to the main thread, and tells the game about frames, pauses and quitting.
+/// </summary>
+public class Game : MonoBehaviour
+{
+    private readonly Queue<Action> mainThreadActions = new Queue<Action>();
+
+    public event Action Updated = delegate { };
+    public event Action ApplicationPaused = delegate { };
+    public event Action ApplicationResumed = delegate { };
+    public event Action ApplicationQuitting = delegate { };
+
+    public static Game Instance { get; private set; }
+
+    /// <summary>
+    /// A release build.
+    /// </summary>
+    public static bool IsProduction
+    {
+        get { return !Debug.isDebugBuild; }
+    }
+
+    public bool IsPaused { get; private set; }
+
+    public IOSMyAppController IOSMyAppController { get; private set; }
+
+    public IOSBackgroundTasks IOSBackgroundTasks { get; private set; }
+
+    private void Awake()
+    {
+        // The boot scene can be loaded again; only the first Game lives on.
+        if (Instance != null)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        Instance = this;
+        DontDestroyOnLoad(gameObject);
+
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            IOSMyAppController = new IOSMyAppController(BeginInvokeOnMainThread);
+            IOSBackgroundTasks = new IOSBackgroundTasks();
+        }
+
+        SaveGameService.Instance.Register(Settings.Instance);
+        SaveGameService.Instance.Register(PVPServerPasswordHandler.Instance);
+        Settings.Instance.Init();
+        PVPServerPasswordHandler.Instance.Init();
+    }
+
+    /// <summary>
+    /// Runs the action on the main thread in the next frame; callable from any thread.
+    /// </summary>
+    public void BeginInvokeOnMainThread(Action action)
+    {
+        lock (mainThreadActions)
+        {
+            mainThreadActions.Enqueue(action);
+        }
+    }
+
+    private void Update()
+    {
+        while (true)
+        {
+            Action action;
+            lock (mainThreadActions)
+            {
+                if (mainThreadActions.Count == 0)
+                {
+                    break;
+                }
+                action = mainThreadActions.Dequeue();
+            }
+            action();
+        }
+        Updated();
+    }
+
+    private void OnApplicationPause(bool paused)
+    {
+        IsPaused = paused;
+        if (paused)
+        {
+            ApplicationPaused();
+        }
+        else
+        {
+            ApplicationResumed();
+        }
+    }
+
+    private void OnApplicationQuit()
+    {
+        ApplicationQuitting();
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using UnityEngine;
+
+namespace Leaderboards
+{
+    /// <summary>
+    /// The platform's game service: Google Play Games on Android, Game Center elsewhere.
+    /// </summary>
+    public class LeaderboardService
+    {
+        private static LeaderboardService instance;
+
+        public event Action AuthenticationChanged = delegate { };
+
+        private LeaderboardService()
+        {
+            Leaderboard = Utils.Platform.IsAndroid ? (ILeaderboard)new GooglePlayGames() : new GameCenterStub();
+        }
+
+        public static LeaderboardService Instance
+        {
+            get { return instance ?? (instance = new LeaderboardService()); }
+        }
+
+        public ILeaderboard Leaderboard { get; private set; }
+
+        public bool IsAuthenticated
+        {
+            get { return Leaderboard.IsAuthenticated; }
+        }
+
+        public string PlayerId
+        {
+            get { return Leaderboard.LocalPlayerId; }
+        }
+
+        public void AuthenticateWithUI(Action onComplete)
+        {
+            Leaderboard.Authenticate(success =>
+            {
+                Debug.Log("LeaderboardService.AuthenticateWithUI: " + success);
+                AuthenticationChanged();
+                onComplete();
+            });
+        }
+    }
+}

@@ -1,0 +1,50 @@
+// Stand-in for UnityEngine.Application: platform values come from StandInSettings.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
+		LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20
+	}
+
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Korean = 23, Portuguese = 28, Russian = 30, Spanish = 34, ChineseSimplified = 40, Unknown = 42 }
+
+	public static class Application
+	{
+		public static RuntimePlatform platform { get { return StandInSettings.Platform; } }
+
+		public static bool isEditor { get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor; } }
+
+		public static bool isMobilePlatform { get { return platform == RuntimePlatform.IPhonePlayer || platform == RuntimePlatform.Android; } }
+
+		public static string version { get { return StandInSettings.Version; } }
+
+		public static SystemLanguage systemLanguage { get { return StandInSettings.Language; } }
+
+		public static NetworkReachability internetReachability { get { return StandInSettings.Reachability; } }
+
+		public static string persistentDataPath
+		{
+			get
+			{
+				Directory.CreateDirectory(StandInSettings.DataPath);
+				return StandInSettings.DataPath;
+			}
+		}
+
+		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
+
+		public static int targetFrameRate { get; set; }
+
+		public static bool runInBackground { get; set; }
+
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
+
+		public static void Quit() { Debug.Log("Application.Quit"); PlayerLoop.QuitRequested = true; }
+	}
+}

@@ -49,7 +49,7 @@ public class PluginsTests
 	}
 
 	[Fact]
-	public void OpenUrlIsAcceptedOnlyFromDeadAhead()
+	public void OpenUrlIsAcceptedOnlyFromThePartnerApp()
 	{
 		var controller = new IOSMyAppController(mainThread.Add);
 		var openedFromDA = 0;

@@ -27,6 +27,27 @@ public class Game : MonoBehaviour
         get { return !Debug.isDebugBuild; }
     }
 
+    /// <summary>
+    /// A build installed from the store.
+    /// </summary>
+    public static bool IsAppStore
+    {
+        get { return Application.installMode == ApplicationInstallMode.Store; }
+    }
+
+    /// <summary>
+    /// The version as the config files name it: its first two numbers ("1.4" of "1.4.2").
+    /// </summary>
+    public static string ApplicationVersionShort
+    {
+        get { return string.Join(".", Application.version.Split('.'), 0, Math.Min(2, Application.version.Split('.').Length)); }
+    }
+
+    public static string ApplicationVersionLong
+    {
+        get { return Application.version; }
+    }
+
     public bool IsPaused { get; private set; }
 
     public IOSMyAppController IOSMyAppController { get; private set; }

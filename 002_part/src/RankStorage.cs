@@ -1,20 +1,42 @@
+using System;
 using System.Collections.Generic;
 
 /// <summary>
 /// The player's rank: levels by accumulated xp.
 /// </summary>
-public class RankStorage
+public class RankStorage : CommonReader
 {
-    private static RankStorage instance;
+    private static readonly RankStorage instance = new RankStorage();
 
     /// <summary>
     /// The xp needed for each level after the first, one entry a level (from the config).
     /// </summary>
     private readonly List<int> levelsXp = new List<int>();
 
+    private RankStorage() : base("rank_")
+    {
+    }
+
     public static RankStorage Instance
     {
-        get { return instance ?? (instance = new RankStorage()); }
+        get { return instance; }
+    }
+
+    public override void ClearLoadedItems()
+    {
+        levelsXp.Clear();
+    }
+
+    /// <summary>
+    /// rank_levelsXp: the xp each level needs, separated by spaces.
+    /// </summary>
+    public override bool LoadItems(Dictionary<string, object> dict)
+    {
+        foreach (var xp in ((string)GetPrefixedValue(dict, "levelsXp", string.Empty, required: true)).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            levelsXp.Add(Convert.ToInt32(xp));
+        }
+        return true;
     }
 
     /// <summary>

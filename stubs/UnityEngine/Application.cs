@@ -14,8 +14,12 @@ namespace UnityEngine
 
 	public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Korean = 23, Portuguese = 28, Russian = 30, Spanish = 34, ChineseSimplified = 40, Unknown = 42 }
 
+	public enum ApplicationInstallMode { Unknown, Store, DeveloperBuild, Adhoc, Enterprise, Editor }
+
 	public static class Application
 	{
+		public static ApplicationInstallMode installMode { get { return StandInSettings.InstallMode; } }
+
 		public static RuntimePlatform platform { get { return StandInSettings.Platform; } }
 
 		public static bool isEditor { get { return platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor; } }
@@ -36,6 +40,8 @@ namespace UnityEngine
 				return StandInSettings.DataPath;
 			}
 		}
+
+		public static string streamingAssetsPath { get { return Resources.Folder; } }
 
 		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
 

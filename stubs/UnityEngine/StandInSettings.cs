@@ -18,6 +18,9 @@ namespace UnityEngine
 		/// <summary>UNITY_DEVELOPMENT_BUILD: "false" makes a release build (Debug.isDebugBuild false).</summary>
 		public static bool DevelopmentBuild = Environment.GetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD") != "false";
 
+		/// <summary>UNITY_INSTALL_MODE: how the app was installed (Store for a store build); DeveloperBuild when unset.</summary>
+		public static ApplicationInstallMode InstallMode = ReadEnum("UNITY_INSTALL_MODE", ApplicationInstallMode.DeveloperBuild);
+
 		public static SystemLanguage Language = ReadEnum("UNITY_LANGUAGE", SystemLanguage.English);
 
 		public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;

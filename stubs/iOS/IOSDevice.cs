@@ -33,6 +33,15 @@ public static class IOSDevice
 	[DllImport("__Internal")] static extern int IOSDeviceBillingPricesAsked([MarshalAs(UnmanagedType.LPUTF8Str)] string productId);
 	[DllImport("__Internal")] static extern IntPtr IOSDeviceBillingFinalizedTransaction([MarshalAs(UnmanagedType.LPUTF8Str)] string productId);
 
+	[DllImport("__Internal")] static extern IntPtr IOSDeviceAlertMessage();
+	[DllImport("__Internal")] static extern bool IOSDeviceTapAlertButton(bool positive);
+
+	/// <summary>The message of the native alert on screen, or null.</summary>
+	public static string AlertMessage() { return Marshal.PtrToStringUTF8(IOSDeviceAlertMessage()); }
+
+	/// <summary>The user taps a button of the alert on screen; false when none is shown.</summary>
+	public static bool TapAlertButton(bool positive) { return IOSDeviceTapAlertButton(positive); }
+
 	public static void EnterBackground() { IOSDeviceEnterBackground(); }
 
 	public static void BecomeActive() { IOSDeviceBecomeActive(); }

@@ -294,3 +294,52 @@ EXPORT const char *IOSDeviceBillingFinalizedTransaction(const char *productId)
 	pthread_mutex_unlock(&lock);
 	return transactionId;
 }
+
+/* ---- alerts (NativeAlert): shown one after another; the device's user answers the oldest ---- */
+
+typedef void (*alert_callback)(int positive);
+
+struct alert {
+	char *message;
+	alert_callback cb;
+	struct alert *next;
+};
+
+static struct alert *alerts;
+
+EXPORT void IOSNativeAlertShow(const char *message, const char *positiveTitle, const char *negativeTitle, alert_callback cb)
+{
+	struct alert *a = calloc(1, sizeof *a), **end = &alerts;
+	a->message = copy_string(message);
+	a->cb = cb;
+	pthread_mutex_lock(&lock);
+	while (*end) {
+		end = &(*end)->next;
+	}
+	*end = a;
+	pthread_mutex_unlock(&lock);
+}
+
+/* The message of the alert on screen, or NULL; owned here. */
+EXPORT const char *IOSDeviceAlertMessage(void)
+{
+	return alerts ? alerts->message : NULL;
+}
+
+/* Taps a button of the alert on screen; 0 when none is shown. */
+EXPORT int IOSDeviceTapAlertButton(int positive)
+{
+	pthread_mutex_lock(&lock);
+	struct alert *a = alerts;
+	if (a) {
+		alerts = a->next;
+	}
+	pthread_mutex_unlock(&lock);
+	if (!a) {
+		return 0;
+	}
+	a->cb(positive);
+	free(a->message);
+	free(a);
+	return 1;
+}

@@ -15,7 +15,7 @@ static class NewStart
 		dataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
 		StandInSettings.DataPath = dataFolder;
 		Directory.CreateDirectory(dataFolder);
-		foreach (var type in new[] { typeof(SaveGame.SaveGameService), typeof(Leaderboards.LeaderboardService), typeof(LocalizationManager), typeof(RankStorage) })
+		foreach (var type in new[] { typeof(SaveGame.SaveGameService), typeof(Leaderboards.LeaderboardService), typeof(LocalizationManager) })
 		{
 			type.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		}

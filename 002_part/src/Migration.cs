@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// Notes which version of the game ran before this one, before the save is loaded.
+/// </summary>
+public class Migration
+{
+    private const string LastVersionKey = "Migration.LastVersion";
+
+    private static readonly Migration instance = new Migration();
+
+    public static Migration Instance
+    {
+        get { return instance; }
+    }
+
+    public void ReadData()
+    {
+        var previousVersion = PlayerPrefs.GetString(LastVersionKey, string.Empty);
+        if (previousVersion != Game.ApplicationVersionLong)
+        {
+            Debug.Log("Migration from version '" + previousVersion + "' to " + Game.ApplicationVersionLong);
+            PlayerPrefs.SetString(LastVersionKey, Game.ApplicationVersionLong);
+        }
+    }
+}

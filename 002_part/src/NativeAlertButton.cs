@@ -1,0 +1,5 @@
+public enum NativeAlertButton
+{
+    Positive,
+    Negative
+}

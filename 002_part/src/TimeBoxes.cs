@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+
+public class TimeBoxes : CommonReader
+{
+    private static readonly TimeBoxes instance = new TimeBoxes();
+
+    private TimeBoxes() : base("timeBox_")
+    {
+    }
+
+    public static TimeBoxes Instance
+    {
+        get { return instance; }
+    }
+
+    public override void ClearLoadedItems()
+    {
+    }
+
+    public override bool LoadItems(Dictionary<string, object> dict)
+    {
+        return true;
+    }
+}

@@ -26,7 +26,7 @@ namespace UnityEngine
 			clone.name = go.name + "(Clone)";
 			foreach (var pair in map.ToArray())
 			{
-				if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
+				if (pair.Key is Component && pair.Key.GetType() != typeof(Transform)) CopyFields(pair.Key, pair.Value, map);
 			}
 			if (parent != null) clone.transform.SetParent(parent, worldPositionStays);
 			if (clone.activeInHierarchy) clone.transform.HierarchyActiveChanged(true);
@@ -39,6 +39,7 @@ namespace UnityEngine
 			map[original] = clone;
 			clone.SetActive(original.activeSelf);
 			var t = original.transform;
+			if (t.GetType() != typeof(Transform)) clone.AddComponentInternal(t.GetType());
 			map[t] = clone.transform;
 			clone.transform.localPosition = t.localPosition;
 			clone.transform.localRotation = t.localRotation;

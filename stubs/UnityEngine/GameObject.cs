@@ -67,9 +67,12 @@ namespace UnityEngine
 
 		internal Component AddComponentInternal(Type type)
 		{
+			// A RectTransform replaces the Transform, and the UI components bring one, as in Unity.
+			if (components.Count > 0 && typeof(Transform).IsAssignableFrom(type)) return RectTransform.ReplaceTransform(this, type);
 			var component = (Component)Activator.CreateInstance(type, true);
 			component.gameObjectValue = this;
 			components.Add(component);
+			if (RectTransform.IsRequiredBy(type)) RectTransform.ReplaceTransform(this, typeof(RectTransform));
 			return component;
 		}
 

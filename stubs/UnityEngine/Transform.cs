@@ -11,7 +11,7 @@ namespace UnityEngine
 		internal readonly List<Transform> children = new List<Transform>();
 		Transform parentValue;
 
-		public Vector3 localPosition { get; set; }
+		public virtual Vector3 localPosition { get; set; }
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
 
@@ -115,6 +115,9 @@ namespace UnityEngine
 		}
 
 		public void Translate(Vector3 translation) { position += translation; }
+
+		/// <summary>A world point in this transform's space (its position and scale; rotation is not applied).</summary>
+		public Vector3 InverseTransformPoint(Vector3 position) { return Vector3.Scale(Inverse(lossyScale), position - this.position); }
 
 		internal void Collect<T>(List<T> found, bool includeInactive)
 		{

@@ -73,8 +73,10 @@ public class Game : MonoBehaviour
 
         SaveGameService.Instance.Register(Settings.Instance);
         SaveGameService.Instance.Register(PVPServerPasswordHandler.Instance);
+        SaveGameService.Instance.Register(MissionsStorage.Instance);
         Settings.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();
+        MissionsStorage.Instance.Init();
     }
 
     /// <summary>

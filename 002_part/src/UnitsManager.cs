@@ -1,8 +1,14 @@
+using System;
 using System.Collections.Generic;
 
 public class UnitsManager : CommonReader
 {
     private static readonly UnitsManager instance = new UnitsManager();
+
+    /// <summary>
+    /// The units that always reach the bus, so a mission with them earns its stars by any bus hp left.
+    /// </summary>
+    private readonly List<CreatureTemplate.CreatureType> guaranteedBusDamageUnits = new List<CreatureTemplate.CreatureType>();
 
     private UnitsManager() : base("unit_")
     {
@@ -13,12 +19,38 @@ public class UnitsManager : CommonReader
         get { return instance; }
     }
 
-    public override void ClearLoadedItems()
+    public static bool IsBandit(CreatureTemplate.CreatureType unit)
     {
+        return unit > CreatureTemplate.CreatureType.BanditsBegin && unit < CreatureTemplate.CreatureType.BanditsEnd;
     }
 
+    public static bool IsBoss(CreatureTemplate.CreatureType unit)
+    {
+        return unit == CreatureTemplate.CreatureType.z_boss;
+    }
+
+    public static bool IsUnitMakeGuaranteedBusDamage(CreatureTemplate.CreatureType unit)
+    {
+        return Instance.guaranteedBusDamageUnits.Contains(unit);
+    }
+
+    public override void ClearLoadedItems()
+    {
+        guaranteedBusDamageUnits.Clear();
+    }
+
+    /// <summary>
+    /// unit_guaranteedBusDamage: unit ids separated by spaces.
+    /// </summary>
     public override bool LoadItems(Dictionary<string, object> dict)
     {
+        string units = (string)GetPrefixedValue(dict, "guaranteedBusDamage", string.Empty, required: false);
+        foreach (string name in units.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            CreatureTemplate.CreatureType unit;
+            CreatureTemplate.ParseUnit(name, out unit);
+            guaranteedBusDamageUnits.Add(unit);
+        }
         return true;
     }
 }

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 
+/// <summary>
+/// The config's single game parameters (param_*).
+/// </summary>
 public class WebConfigParams : CommonReader
 {
     private static readonly WebConfigParams instance = new WebConfigParams();
@@ -13,12 +16,18 @@ public class WebConfigParams : CommonReader
         get { return instance; }
     }
 
+    /// <summary>
+    /// Ids of the boss missions, separated by spaces.
+    /// </summary>
+    public string BossMissions { get; private set; }
+
     public override void ClearLoadedItems()
     {
     }
 
     public override bool LoadItems(Dictionary<string, object> dict)
     {
+        BossMissions = (string)GetPrefixedValue(dict, "bossMissions", string.Empty, required: true);
         return true;
     }
 }

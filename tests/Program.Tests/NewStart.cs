@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -26,14 +29,57 @@ static class NewStart
 		}
 		var passwordHandler = typeof(PVPServerPasswordHandler).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
 		passwordHandler.SetValue(null, Activator.CreateInstance(typeof(PVPServerPasswordHandler), true));
+		var missions = typeof(MissionsStorage).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
+		missions.SetValue(null, Activator.CreateInstance(typeof(MissionsStorage), true));
 		return dataFolder;
 	}
 
-	/// <summary>The boot scene's part that exists so far: the persistent Game object.</summary>
+	/// <summary>The boot scene's part that exists so far: the bundled config applied, then the persistent Game object.</summary>
 	public static Game StartGame()
 	{
+		ApplyConfig(Config());
 		var game = new GameObject("Game").AddComponent<Game>();
 		PlayerLoop.RunFrame(1f / 30f);
 		return game;
+	}
+
+	/// <summary>
+	/// The bundled config (the fragments in Resources/config-parts) as WebConfigLoader hands it to
+	/// the readers: one flat dictionary, integers as long, objects as Dictionary, arrays as List.
+	/// </summary>
+	public static Dictionary<string, object> Config()
+	{
+		var config = new Dictionary<string, object>();
+		foreach (var file in Directory.GetFiles(Path.Combine(Resources.Folder, "config-parts"), "*.json"))
+		{
+			foreach (var property in JObject.Parse(File.ReadAllText(file)).Properties())
+			{
+				config[property.Name] = Flat(property.Value);
+			}
+		}
+		return config;
+	}
+
+	static object Flat(JToken token)
+	{
+		if (token is JObject o) return o.Properties().ToDictionary(p => p.Name, p => Flat(p.Value));
+		if (token is JArray a) return a.Select(Flat).ToList();
+		return ((JValue)token).Value;
+	}
+
+	/// <summary>
+	/// The config readers built so far read the config as WebConfigLoader.ApplyRetrievedConfig has
+	/// them do it; a rejected key throws.
+	/// </summary>
+	public static void ApplyConfig(Dictionary<string, object> config)
+	{
+		var readers = new CommonReader[] { MissionsStorage.Instance, UnitsManager.Instance, BattleParams.Instance, WebConfigParams.Instance, ItemStorage.Instance, SetManager.Instance, TilesStorage.Instance };
+		foreach (var reader in readers) reader.ClearLoadedItems();
+		var byKey = readers.Where(r => !r.LoadItems(config)).ToList();
+		foreach (var item in config)
+		{
+			var reader = byKey.Find(r => item.Key.StartsWith(r.ItemPrefix, StringComparison.OrdinalIgnoreCase));
+			if (reader != null && !reader.LoadItem(item.Key, item.Value)) throw new InvalidOperationException("config rejected at " + item.Key);
+		}
 	}
 }

@@ -1,0 +1,4 @@
+public enum Achievement
+{
+    Win3Stars
+}

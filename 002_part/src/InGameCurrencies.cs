@@ -1,0 +1,5 @@
+public enum InGameCurrencies
+{
+    None = 0,
+    Coins
+}

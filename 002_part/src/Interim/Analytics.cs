@@ -1,0 +1,21 @@
+/// <summary>
+/// Interim: stands in for the first-commit Analytics.cs, which stays out of the build until its
+/// services (Kinesis Firehose, AppsFlyer, Facebook) are in. Delete this file when Analytics.cs builds.
+/// </summary>
+public class Analytics
+{
+    private static Analytics instance = new Analytics();
+
+    public static Analytics Instance
+    {
+        get { return instance; }
+    }
+
+    /// <summary>
+    /// Analytics.cs sends the event only for a mission whose stats it collects (CurrentMissionStats);
+    /// nothing in the build starts collecting them yet, so nothing is sent.
+    /// </summary>
+    public void EndEventLevelAchieved(MissionsStorage.MissionResult result, int humanBaseHP)
+    {
+    }
+}

@@ -73,6 +73,9 @@ public class Game : MonoBehaviour
 
         SaveGameService.Instance.Register(Settings.Instance);
         SaveGameService.Instance.Register(PVPServerPasswordHandler.Instance);
+        SaveGameService.Instance.Register(SyncManager.Instance);
+        SaveGameService.Instance.Register(RankStorage.Instance);
+        SaveGameService.Instance.Register(ItemStorage.Instance);
         Settings.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();
     }

@@ -1,8 +1,17 @@
 using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using SaveGame;
 
-public class ItemStorage : CommonReader
+/// <summary>
+/// The items of the config and the player's inventory of them.
+/// </summary>
+public class ItemStorage : CommonReader, ISaveable
 {
     private static readonly ItemStorage instance = new ItemStorage();
+
+    private readonly Dictionary<string, CollectableItem> items = new Dictionary<string, CollectableItem>();
+    private SortedDictionary<string, int> inventory = new SortedDictionary<string, int>();
 
     private ItemStorage() : base("item_")
     {
@@ -13,12 +22,66 @@ public class ItemStorage : CommonReader
         get { return instance; }
     }
 
+    /// <summary>
+    /// The owned items, one entry an item.
+    /// </summary>
+    public IEnumerable<InventoryItem> AvailableInventory
+    {
+        get { return inventory.Where(p => p.Value > 0).Select(p => new InventoryItem(items[p.Key])); }
+    }
+
     public override void ClearLoadedItems()
+    {
+        items.Clear();
+    }
+
+    /// <summary>
+    /// item_&lt;id&gt;: {"BuyPrice": n}. Read here rather than key by key, so that the readers after
+    /// this one find the items when they parse rewards.
+    /// </summary>
+    public override bool LoadItems(Dictionary<string, object> dict)
+    {
+        foreach (var pair in dict.Where(p => p.Key.StartsWith(ItemPrefix)))
+        {
+            var id = pair.Key.Substring(ItemPrefix.Length);
+            var data = (Dictionary<string, object>)pair.Value;
+            items.Add(id, new CollectableItem(id, System.Convert.ToInt32(data["BuyPrice"])));
+        }
+        return true;
+    }
+
+    public CollectableItem GetAbstractItem(string id)
+    {
+        return items[id];
+    }
+
+    /// <summary>
+    /// Any item of the config but the excluded ones (exclude may be null).
+    /// </summary>
+    public CollectableItem GetRandomItem(ICollection<CollectableItem> exclude, DropManager.RandomSeed seed)
+    {
+        var candidates = items.Values.Where(i => exclude == null || !exclude.Contains(i)).ToList();
+        return candidates[DropManager.Instance.RandomInt(0, candidates.Count, seed)];
+    }
+
+    public void AddItem(string id, int count)
+    {
+        int amount;
+        inventory.TryGetValue(id, out amount);
+        inventory[id] = amount + count;
+    }
+
+    void ISaveable.CleanupBeforeOnLoad()
     {
     }
 
-    public override bool LoadItems(Dictionary<string, object> dict)
+    void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
     {
-        return true;
+        inventory = loaderServer.LoadItem("ItemStorage.Inventory", new JObject()).ToObject<SortedDictionary<string, int>>();
+    }
+
+    void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
+    {
+        saverServer.SaveItem("ItemStorage.Inventory", JObject.FromObject(inventory));
     }
 }

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
+using SaveGame;
 
 /// <summary>
 /// The player's rank: levels by accumulated xp.
 /// </summary>
-public class RankStorage : CommonReader
+public class RankStorage : CommonReader, ISaveable
 {
     private static readonly RankStorage instance = new RankStorage();
 
@@ -20,6 +21,22 @@ public class RankStorage : CommonReader
     public static RankStorage Instance
     {
         get { return instance; }
+    }
+
+    public int XP { get; private set; }
+
+    /// <summary>
+    /// The level (from 1) that the player's xp reaches.
+    /// </summary>
+    public int PlayerLevel
+    {
+        get
+        {
+            float percent;
+            int level;
+            GetPlayerXpInfo(XP, out percent, out level);
+            return level;
+        }
     }
 
     public override void ClearLoadedItems()
@@ -57,5 +74,19 @@ public class RankStorage : CommonReader
             level++;
         }
         percent = 1f;
+    }
+
+    void ISaveable.CleanupBeforeOnLoad()
+    {
+    }
+
+    void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
+    {
+        XP = loaderServer.LoadItem("RankStorage.xp", 0);
+    }
+
+    void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
+    {
+        saverServer.SaveItem("RankStorage.xp", XP);
     }
 }

@@ -1,0 +1,9 @@
+/// <summary>
+/// The currencies a reward can hold; a reward string names them in lower case ("coins 100").
+/// </summary>
+public enum InGameCurrencies
+{
+    NOT_SET,
+    Coins,
+    Prem
+}

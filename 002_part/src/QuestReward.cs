@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+/// <summary>
+/// What the player gets: currencies, items and random items. Its string form (Parse,
+/// QuestRewardSaveToString) lists entries separated by commas: "coins 100", "prem 5",
+/// "item &lt;id&gt; &lt;count&gt;" and "random item &lt;count&gt;" (items picked when the reward is resolved).
+/// </summary>
+public class QuestReward
+{
+    public QuestReward()
+    {
+        Currencies = new InGameCurrenciesList();
+        Items = new Dictionary<CollectableItem, int>();
+        RandomItems = new List<RandomElement>();
+    }
+
+    public InGameCurrenciesList Currencies { get; private set; }
+
+    /// <summary>
+    /// Item to count.
+    /// </summary>
+    public Dictionary<CollectableItem, int> Items { get; private set; }
+
+    /// <summary>
+    /// Each item as often as its count.
+    /// </summary>
+    public IEnumerable<CollectableItem> ItemsList
+    {
+        get { return Items.SelectMany(p => Enumerable.Repeat(p.Key, p.Value)); }
+    }
+
+    public List<RandomElement> RandomItems { get; private set; }
+
+    /// <summary>
+    /// source names where the text comes from in the error a bad entry throws.
+    /// </summary>
+    public static QuestReward Parse(string text, string source = null)
+    {
+        var reward = new QuestReward();
+        foreach (var entry in text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            var words = entry.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            try
+            {
+                switch (words[0])
+                {
+                    case "item":
+                        reward.AddItem(ItemStorage.Instance.GetAbstractItem(words[1]), int.Parse(words[2]));
+                        break;
+                    case "random":
+                        reward.RandomItems.Add(new RandomElement
+                        {
+                            ItemCategory = (RandomElement.Category)Enum.Parse(typeof(RandomElement.Category), words[1], true),
+                            Count = int.Parse(words[2])
+                        });
+                        break;
+                    default:
+                        var currency = (InGameCurrencies)Enum.Parse(typeof(InGameCurrencies), words[0], true);
+                        reward.Currencies[currency] += int.Parse(words[1]);
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                throw new FormatException("QuestReward.Parse: bad entry '" + entry + "' in " + (source ?? "'" + text + "'"), e);
+            }
+        }
+        return reward;
+    }
+
+    public static QuestReward operator +(QuestReward a, QuestReward b)
+    {
+        var sum = new QuestReward();
+        foreach (var reward in new[] { a, b })
+        {
+            foreach (var currency in reward.Currencies)
+            {
+                sum.Currencies[currency.Key] += currency.Value;
+            }
+            foreach (var item in reward.Items)
+            {
+                sum.AddItem(item.Key, item.Value);
+            }
+            sum.RandomItems.AddRange(reward.RandomItems);
+        }
+        return sum;
+    }
+
+    public void AddItem(CollectableItem item, int count)
+    {
+        int amount;
+        Items.TryGetValue(item, out amount);
+        Items[item] = amount + count;
+    }
+
+    /// <summary>
+    /// Count items of a category, picked when the reward is resolved.
+    /// </summary>
+    public class RandomElement
+    {
+        public enum Category
+        {
+            Item
+        }
+
+        public int Count { get; set; }
+
+        public Category ItemCategory { get; set; }
+    }
+}

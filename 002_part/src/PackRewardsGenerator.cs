@@ -13,7 +13,15 @@ public class PackRewardsGenerator : PossibleRewards.IGenerator
         for (var i = 0; i < count; i++)
         {
             var roll = DropManager.Instance.RandomInt(0, totalWeight, seed);
-            result.Add(data.First(d => (roll -= d.Weight) < 0));
+            foreach (var row in data)
+            {
+                roll -= row.Weight;
+                if (roll < 0)
+                {
+                    result.Add(row);
+                    break;
+                }
+            }
         }
         return result;
     }

@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
 
+/// <summary>
+/// The running discount. No discount runs yet: discounts come with the offers.
+/// </summary>
 public class DiscountsManager : CommonReader
 {
     private static readonly DiscountsManager instance = new DiscountsManager();
@@ -13,6 +17,13 @@ public class DiscountsManager : CommonReader
         get { return instance; }
     }
 
+    public Discount CurrentDiscount { get; private set; }
+
+    public TimeSpan DiscountTimeleft
+    {
+        get { return CurrentDiscount.EndDate - ConfigAndDateLoader.Instance.NTPBasedDate; }
+    }
+
     public override void ClearLoadedItems()
     {
     }
@@ -20,5 +31,20 @@ public class DiscountsManager : CommonReader
     public override bool LoadItems(Dictionary<string, object> dict)
     {
         return true;
+    }
+
+    public void RemoveCurrentDiscount()
+    {
+        CurrentDiscount = null;
+    }
+
+    public class Discount
+    {
+        /// <summary>
+        /// What is offered, e.g. a DiscountShopBundle.
+        /// </summary>
+        public object Element { get; private set; }
+
+        public DateTime EndDate { get; private set; }
     }
 }

@@ -16,6 +16,9 @@ public class Game : MonoBehaviour
     public event Action ApplicationPaused = delegate { };
     public event Action ApplicationResumed = delegate { };
     public event Action ApplicationQuitting = delegate { };
+    public event Action<SceneController> SceneControllerChanged = delegate { };
+
+    private SceneController sceneController;
 
     public static Game Instance { get; private set; }
 
@@ -54,6 +57,19 @@ public class Game : MonoBehaviour
 
     public IOSBackgroundTasks IOSBackgroundTasks { get; private set; }
 
+    /// <summary>
+    /// The loaded scene's controller.
+    /// </summary>
+    public SceneController SceneController
+    {
+        get { return sceneController; }
+        set
+        {
+            sceneController = value;
+            SceneControllerChanged(value);
+        }
+    }
+
     private void Awake()
     {
         // The boot scene can be loaded again; only the first Game lives on.
@@ -77,9 +93,16 @@ public class Game : MonoBehaviour
         SaveGameService.Instance.Register(SyncManager.Instance);
         SaveGameService.Instance.Register(RankStorage.Instance);
         SaveGameService.Instance.Register(ItemStorage.Instance);
+        SaveGameService.Instance.Register(MoneyManager.Instance);
+        SaveGameService.Instance.Register(UnitsManager.Instance);
+        SaveGameService.Instance.Register(Shop.Instance);
+        SaveGameService.Instance.Register(SellerManager.Instance);
         Settings.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();
         MissionsStorage.Instance.Init();
+        // Before any config is applied: their readers fill the reward tables made here.
+        Shop.Instance.Init();
+        SellerManager.Instance.Init();
     }
 
     /// <summary>

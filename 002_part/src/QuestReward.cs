@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 
 /// <summary>
-/// What the player gets: currencies, items and random items. Its string form (Parse,
-/// QuestRewardSaveToString) lists entries separated by commas: "coins 100", "prem 5",
-/// "item &lt;id&gt; &lt;count&gt;" and "random item &lt;count&gt;" (items picked when the reward is resolved).
+/// What the player gets: currencies, items, random items and unopened packs. Its string form
+/// (Parse, QuestRewardSaveToString) lists entries separated by commas: "coins 100", "prem 5",
+/// "item &lt;id&gt; &lt;count&gt;", "random item &lt;count&gt;" (items picked when the reward is resolved)
+/// and "pack &lt;box&gt; &lt;count&gt;" ("pack legbox 1").
 /// </summary>
 public class QuestReward
 {
@@ -14,6 +15,7 @@ public class QuestReward
         Currencies = new InGameCurrenciesList();
         Items = new Dictionary<CollectableItem, int>();
         RandomItems = new List<RandomElement>();
+        Packs = new SortedDictionary<Shop.Box, int>();
     }
 
     public InGameCurrenciesList Currencies { get; private set; }
@@ -32,6 +34,16 @@ public class QuestReward
     }
 
     public List<RandomElement> RandomItems { get; private set; }
+
+    /// <summary>
+    /// Box to count of unopened packs.
+    /// </summary>
+    public SortedDictionary<Shop.Box, int> Packs { get; set; }
+
+    public bool IsEmpty
+    {
+        get { return !Currencies.Any() && Items.Count == 0 && RandomItems.Count == 0 && Packs.Count == 0; }
+    }
 
     /// <summary>
     /// source names where the text comes from in the error a bad entry throws.
@@ -55,6 +67,9 @@ public class QuestReward
                             ItemCategory = (RandomElement.Category)Enum.Parse(typeof(RandomElement.Category), words[1], true),
                             Count = int.Parse(words[2])
                         });
+                        break;
+                    case "pack":
+                        reward.AddPacks((Shop.Box)Enum.Parse(typeof(Shop.Box), words[1], true), int.Parse(words[2]));
                         break;
                     default:
                         var currency = (InGameCurrencies)Enum.Parse(typeof(InGameCurrencies), words[0], true);
@@ -84,8 +99,34 @@ public class QuestReward
                 sum.AddItem(item.Key, item.Value);
             }
             sum.RandomItems.AddRange(reward.RandomItems);
+            foreach (var pack in reward.Packs)
+            {
+                sum.AddPacks(pack.Key, pack.Value);
+            }
         }
         return sum;
+    }
+
+    /// <summary>
+    /// Hands the reward to the player: currencies, items (random ones picked with randomSeed) and
+    /// packs. open and showEffect only choose how the menus show it.
+    /// </summary>
+    public void Give(bool open, bool showEffect = false, DropManager.RandomSeed randomSeed = DropManager.RandomSeed.Common)
+    {
+        var resolved = new PossibleRewards.SimpleResolver()
+            .Resolve(new List<PossibleRewards.ConfigData> { new PossibleRewards.ConfigData(this, 1) }, randomSeed)[0];
+        foreach (var currency in resolved.Currencies)
+        {
+            MoneyManager.Instance.AddCurrency(currency.Key, currency.Value);
+        }
+        foreach (var item in resolved.Items)
+        {
+            ItemStorage.Instance.AddItem(item.Key.Id, item.Value);
+        }
+        foreach (var pack in resolved.Packs)
+        {
+            Shop.Instance.AddUnopenedPack(pack.Key, pack.Value);
+        }
     }
 
     public void AddItem(CollectableItem item, int count)
@@ -93,6 +134,13 @@ public class QuestReward
         int amount;
         Items.TryGetValue(item, out amount);
         Items[item] = amount + count;
+    }
+
+    private void AddPacks(Shop.Box box, int count)
+    {
+        int packs;
+        Packs.TryGetValue(box, out packs);
+        Packs[box] = packs + count;
     }
 
     /// <summary>

@@ -20,6 +20,10 @@ public static class QuestRewardSaveToString
         {
             entries.Add("random " + element.ItemCategory.ToString().ToLowerInvariant() + " " + element.Count);
         }
+        foreach (var pack in reward.Packs)
+        {
+            entries.Add("pack " + pack.Key.ToString().ToLowerInvariant() + " " + pack.Value);
+        }
         return string.Join(", ", entries);
     }
 }

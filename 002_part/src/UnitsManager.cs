@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using SaveGame;
 
-public class UnitsManager : CommonReader
+public class UnitsManager : CommonReader, ISaveable
 {
     private static readonly UnitsManager instance = new UnitsManager();
 
@@ -9,6 +11,11 @@ public class UnitsManager : CommonReader
     /// The units that always reach the bus, so a mission with them earns its stars by any bus hp left.
     /// </summary>
     private readonly List<CreatureTemplate.CreatureType> guaranteedBusDamageUnits = new List<CreatureTemplate.CreatureType>();
+
+    /// <summary>
+    /// The units the player has; saved as "UnitsManager.ClaimedUnits", ids separated by spaces.
+    /// </summary>
+    private readonly HashSet<CreatureTemplate.CreatureType> claimedUnits = new HashSet<CreatureTemplate.CreatureType>();
 
     private UnitsManager() : base("unit_")
     {
@@ -52,5 +59,40 @@ public class UnitsManager : CommonReader
             guaranteedBusDamageUnits.Add(unit);
         }
         return true;
+    }
+
+    public UnitUnlockInfo GetUnitUnlockInfo(CreatureTemplate.CreatureType unit)
+    {
+        return new UnitUnlockInfo(!claimedUnits.Contains(unit));
+    }
+
+    void ISaveable.CleanupBeforeOnLoad()
+    {
+        claimedUnits.Clear();
+    }
+
+    void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
+    {
+        foreach (var name in loaderServer.LoadItem("UnitsManager.ClaimedUnits", string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            CreatureTemplate.CreatureType unit;
+            CreatureTemplate.ParseUnit(name, out unit);
+            claimedUnits.Add(unit);
+        }
+    }
+
+    void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
+    {
+        saverServer.SaveItem("UnitsManager.ClaimedUnits", string.Join(" ", claimedUnits.Select(u => u.ToString()).ToArray()));
+    }
+
+    public class UnitUnlockInfo
+    {
+        public UnitUnlockInfo(bool isLocked)
+        {
+            IsLocked = isLocked;
+        }
+
+        public bool IsLocked { get; private set; }
     }
 }

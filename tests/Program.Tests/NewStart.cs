@@ -31,15 +31,25 @@ static class NewStart
 		passwordHandler.SetValue(null, Activator.CreateInstance(typeof(PVPServerPasswordHandler), true));
 		var missions = typeof(MissionsStorage).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
 		missions.SetValue(null, Activator.CreateInstance(typeof(MissionsStorage), true));
+		foreach (var type in new[] { typeof(Shop), typeof(SellerManager), typeof(ConfigAndDateLoader) })
+		{
+			type.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Activator.CreateInstance(type, true));
+		}
 		return dataFolder;
 	}
 
-	/// <summary>The boot scene's part that exists so far: the bundled config applied, then the persistent Game object.</summary>
-	public static Game StartGame()
+	/// <summary>
+	/// The boot scene's part that exists so far: the persistent Game object, and the config and
+	/// server date as ConfigAndDateLoader's loading leaves them before the save loads (serverDate,
+	/// or now).
+	/// </summary>
+	public static Game StartGame(DateTime? serverDate = null)
 	{
 		ApplyConfig(Config());
 		var game = new GameObject("Game").AddComponent<Game>();
 		PlayerLoop.RunFrame(1f / 30f);
+		typeof(ConfigAndDateLoader).GetProperty("IsConfigLoaded").SetValue(ConfigAndDateLoader.Instance, true);
+		typeof(ConfigAndDateLoader).GetProperty("NTPBasedDate").SetValue(ConfigAndDateLoader.Instance, serverDate ?? DateTime.UtcNow);
 		return game;
 	}
 

@@ -18,4 +18,15 @@ public class Analytics
     public void EndEventLevelAchieved(MissionsStorage.MissionResult result, int humanBaseHP)
     {
     }
+
+    /// <summary>
+    /// Analytics.cs logs these to its services, which aren't in the build yet.
+    /// </summary>
+    public void LogRewardReceived(string source, QuestReward reward)
+    {
+    }
+
+    public void LogBoughtShopBundle(Shop.ShopBundleType shopBundle, ProductId productId, string shopProductId)
+    {
+    }
 }

@@ -34,7 +34,10 @@ namespace SaveGame
                 value = defaultValue;
                 return false;
             }
-            value = token.ToObject<T>();
+            // A date saved as DateTime.ToBinary reads back as that date.
+            value = typeof(T) == typeof(System.DateTime) && token.Type == JTokenType.Integer
+                ? (T)(object)System.DateTime.FromBinary((long)token)
+                : token.ToObject<T>();
             return true;
         }
     }

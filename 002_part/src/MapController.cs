@@ -1,0 +1,6 @@
+/// <summary>
+/// The map scene's controller.
+/// </summary>
+public class MapController : SceneController
+{
+}

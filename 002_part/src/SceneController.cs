@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of the controller of each scene; the loaded scene's controller is Game's SceneController.
+/// </summary>
+public class SceneController : MonoBehaviour
+{
+    protected virtual void Awake()
+    {
+        Game.Instance.SceneController = this;
+    }
+}

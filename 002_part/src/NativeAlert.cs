@@ -28,7 +28,7 @@ public class NativeAlert
     /// <summary>
     /// A null positive title shows "OK"; a null negative title shows no second button.
     /// </summary>
-    public void Show(string message, NativeAlertCallback callback, string positiveTitle, string negativeTitle, bool isCancelable)
+    public void Show(string message, NativeAlertCallback callback = null, string positiveTitle = null, string negativeTitle = null, bool isCancelable = true)
     {
         Debug.Log("NativeAlert.Show: " + message);
         callbacks.Enqueue(callback);

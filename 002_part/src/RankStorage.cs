@@ -13,6 +13,11 @@ public class RankStorage : CommonReader
     /// </summary>
     private readonly List<int> levelsXp = new List<int>();
 
+    /// <summary>
+    /// The player's xp.
+    /// </summary>
+    private int xp;
+
     private RankStorage() : base("rank_")
     {
     }
@@ -37,6 +42,20 @@ public class RankStorage : CommonReader
             levelsXp.Add(Convert.ToInt32(xp));
         }
         return true;
+    }
+
+    /// <summary>
+    /// The level (from 1) that the player's xp reaches.
+    /// </summary>
+    public int PlayerLevel
+    {
+        get
+        {
+            float percent;
+            int level;
+            GetPlayerXpInfo(xp, out percent, out level);
+            return level;
+        }
     }
 
     /// <summary>

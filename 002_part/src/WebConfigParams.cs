@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 public class WebConfigParams : CommonReader
@@ -13,12 +14,25 @@ public class WebConfigParams : CommonReader
         get { return instance; }
     }
 
+    /// <summary>
+    /// param_weeklyEventsUnlockStars: the stars that open the weekly event.
+    /// </summary>
+    public int WeeklyEventsUnlockStars { get; private set; }
+
+    /// <summary>
+    /// param_weeklyEventsTopRequestCooldown, in seconds: how long the event's top list is not asked
+    /// for again.
+    /// </summary>
+    public TimeSpan WeeklyEventsTopRequestCooldown { get; private set; }
+
     public override void ClearLoadedItems()
     {
     }
 
     public override bool LoadItems(Dictionary<string, object> dict)
     {
+        WeeklyEventsUnlockStars = GetPrefixedIntValue(dict, "weeklyEventsUnlockStars", 0, true);
+        WeeklyEventsTopRequestCooldown = TimeSpan.FromSeconds(GetPrefixedIntValue(dict, "weeklyEventsTopRequestCooldown", 0, true));
         return true;
     }
 }

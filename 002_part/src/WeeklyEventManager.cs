@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using FacebookManager;
 using Leaderboards;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -661,7 +662,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 	{
 		// Works on a deep copy so the logged objects stay unmasked. Matching keys at any depth are
 		// masked.
-		var copy = json.DeepClone();
+		var copy = (JContainer)json.DeepClone();
 		foreach (var property in copy.Descendants().OfType<JProperty>().Where(p => SecretKeys.Contains(p.Name)).ToList())
 		{
 			property.Value = "***";
@@ -837,7 +838,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 
 		if (LeaderboardService.Instance.IsGooglePlayGames)
 		{
-			(LeaderboardService.Instance.Leaderboard as GooglePlayGames).GetIdToken(token =>
+			(LeaderboardService.Instance.Leaderboard as Leaderboards.GooglePlayGames).GetIdToken(token =>
 			{
 				// The Google path has no signature data. Its token is read from IdToken when the
 				// request is built.
@@ -884,7 +885,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 				Ts = Utils.Platform.IsAndroid ? (ulong?)null : timestamp,
 				Bid = Utils.Platform.IsAndroid ? null : Bid,
 				FbAccessToken = string.IsNullOrEmpty(FacebookManager.FbLogin.AccessToken) ? null : FacebookManager.FbLogin.AccessToken,
-				GoogleIdToken = Utils.Platform.IsAndroid ? (leaderboard as GooglePlayGames).IdToken : null
+				GoogleIdToken = Utils.Platform.IsAndroid ? (leaderboard as Leaderboards.GooglePlayGames).IdToken : null
 			},
 			Data = new Data
 			{
@@ -902,7 +903,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 		RememberedTotal = Me.Total ?? 0;
 		if (LeaderboardService.Instance.IsGooglePlayGames)
 		{
-			startLocalPlayerGoogleIdToken = (leaderboard as GooglePlayGames).IdToken;
+			startLocalPlayerGoogleIdToken = (leaderboard as Leaderboards.GooglePlayGames).IdToken;
 		}
 
 		Action<JObject> successCallback = jObject =>
@@ -959,7 +960,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 		{
 			if (LeaderboardService.Instance.IsGooglePlayGames)
 			{
-				(LeaderboardService.Instance.Leaderboard as GooglePlayGames).GetIdToken(token =>
+				(LeaderboardService.Instance.Leaderboard as Leaderboards.GooglePlayGames).GetIdToken(token =>
 				{
 					// Same Google-path handling as the battle start.
 					OnRewardVerificationSignatureGenerated(!string.IsNullOrEmpty(token), null, null, null, 0);
@@ -1001,7 +1002,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 				Slt = Utils.Platform.IsAndroid ? null : saltBase64,
 				Ts = Utils.Platform.IsAndroid ? (ulong?)null : timestamp,
 				Bid = Utils.Platform.IsAndroid ? null : Bid,
-				GoogleIdToken = Utils.Platform.IsAndroid ? (leaderboard as GooglePlayGames).IdToken : null
+				GoogleIdToken = Utils.Platform.IsAndroid ? (leaderboard as Leaderboards.GooglePlayGames).IdToken : null
 			},
 			Data = new Data
 			{
@@ -1054,7 +1055,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 			Data = new Data
 			{
 				Id = Utils.Platform.IsAndroid ? null : LeaderboardService.Instance.Leaderboard.LocalPlayerId,
-				GoogleIdToken = Utils.Platform.IsAndroid && LeaderboardService.Instance.IsAuthenticated ? (LeaderboardService.Instance.Leaderboard as GooglePlayGames).IdToken : null,
+				GoogleIdToken = Utils.Platform.IsAndroid && LeaderboardService.Instance.IsAuthenticated ? (LeaderboardService.Instance.Leaderboard as Leaderboards.GooglePlayGames).IdToken : null,
 			}
 		};
 
@@ -1164,7 +1165,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 			Data = new Data
 			{
 				Id = Utils.Platform.IsAndroid ? null : LeaderboardService.Instance.Leaderboard.LocalPlayerId,
-				GoogleIdToken = Utils.Platform.IsAndroid && LeaderboardService.Instance.IsAuthenticated ? (LeaderboardService.Instance.Leaderboard as GooglePlayGames).IdToken : null,
+				GoogleIdToken = Utils.Platform.IsAndroid && LeaderboardService.Instance.IsAuthenticated ? (LeaderboardService.Instance.Leaderboard as Leaderboards.GooglePlayGames).IdToken : null,
 			}
 		};
 

@@ -29,6 +29,16 @@ namespace Leaderboards
             get { return Leaderboard.IsAuthenticated; }
         }
 
+        public bool IsGooglePlayGames
+        {
+            get { return Leaderboard is GooglePlayGames; }
+        }
+
+        public bool IsGameCenter
+        {
+            get { return Leaderboard is IGameCenter; }
+        }
+
         public string PlayerId
         {
             get { return Leaderboard.LocalPlayerId; }

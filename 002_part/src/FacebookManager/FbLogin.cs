@@ -1,0 +1,25 @@
+namespace FacebookManager
+{
+    /// <summary>
+    /// The player's Facebook sign-in. Nobody signs in here: the state stays Uninitialized and the
+    /// user's fields stay null.
+    /// </summary>
+    public static class FbLogin
+    {
+        public enum LoginState
+        {
+            Uninitialized,
+            LoggedIn
+        }
+
+        public static LoginState State { get; private set; }
+
+        public static string AccessToken { get; private set; }
+
+        public static string UserId { get; private set; }
+
+        public static string UserName { get; private set; }
+
+        public static string UserPictureUrl { get; private set; }
+    }
+}

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 /// <summary>
@@ -21,6 +22,17 @@ public class WebConfigParams : CommonReader
     /// </summary>
     public string BossMissions { get; private set; }
 
+    /// <summary>
+    /// param_weeklyEventsUnlockStars: the stars that open the weekly event.
+    /// </summary>
+    public int WeeklyEventsUnlockStars { get; private set; }
+
+    /// <summary>
+    /// param_weeklyEventsTopRequestCooldown, in seconds: how long the event's top list is not asked
+    /// for again.
+    /// </summary>
+    public TimeSpan WeeklyEventsTopRequestCooldown { get; private set; }
+
     public override void ClearLoadedItems()
     {
     }
@@ -28,6 +40,8 @@ public class WebConfigParams : CommonReader
     public override bool LoadItems(Dictionary<string, object> dict)
     {
         BossMissions = (string)GetPrefixedValue(dict, "bossMissions", string.Empty, required: true);
+        WeeklyEventsUnlockStars = GetPrefixedIntValue(dict, "weeklyEventsUnlockStars", 0, true);
+        WeeklyEventsTopRequestCooldown = TimeSpan.FromSeconds(GetPrefixedIntValue(dict, "weeklyEventsTopRequestCooldown", 0, true));
         return true;
     }
 }

@@ -13,6 +13,18 @@ public class BattleItemUpgradeManager : CommonReader
         get { return instance; }
     }
 
+    private readonly Dictionary<CreatureTemplate.CreatureType, int> levels = new Dictionary<CreatureTemplate.CreatureType, int>();
+
+    /// <summary>
+    /// The battle item's upgrade level; 0 for an item not upgraded.
+    /// </summary>
+    public int GetCurrentLevel(CreatureTemplate.CreatureType item)
+    {
+        int level;
+        levels.TryGetValue(item, out level);
+        return level;
+    }
+
     public override void ClearLoadedItems()
     {
     }

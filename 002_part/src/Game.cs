@@ -97,12 +97,24 @@ public class Game : MonoBehaviour
         SaveGameService.Instance.Register(UnitsManager.Instance);
         SaveGameService.Instance.Register(Shop.Instance);
         SaveGameService.Instance.Register(SellerManager.Instance);
+        SaveGameService.Instance.Register(PVPScheduler.Instance);
+        SaveGameService.Instance.Register(WeeklyEventManager.Instance);
         Settings.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();
         MissionsStorage.Instance.Init();
+        PVPScheduler.Instance.Init();
+        WeeklyEventManager.Instance.Init();
         // Before any config is applied: their readers fill the reward tables made here.
         Shop.Instance.Init();
         SellerManager.Instance.Init();
+    }
+
+    /// <summary>
+    /// The boot: the config and the server date load, then the save.
+    /// </summary>
+    private void Start()
+    {
+        ConfigAndDateLoader.Instance.BeginLoading(null, null);
     }
 
     /// <summary>

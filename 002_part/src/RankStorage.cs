@@ -14,11 +14,6 @@ public class RankStorage : CommonReader, ISaveable
     /// </summary>
     private readonly List<int> levelsXp = new List<int>();
 
-    /// <summary>
-    /// The player's xp.
-    /// </summary>
-    private int xp;
-
     private RankStorage() : base("rank_")
     {
     }
@@ -59,20 +54,6 @@ public class RankStorage : CommonReader, ISaveable
             levelsXp.Add(Convert.ToInt32(xp));
         }
         return true;
-    }
-
-    /// <summary>
-    /// The level (from 1) that the player's xp reaches.
-    /// </summary>
-    public int PlayerLevel
-    {
-        get
-        {
-            float percent;
-            int level;
-            GetPlayerXpInfo(xp, out percent, out level);
-            return level;
-        }
     }
 
     /// <summary>

@@ -13,6 +13,26 @@ public class UnitUpgradeManager : CommonReader
         get { return instance; }
     }
 
+    /// <summary>
+    /// A unit's upgrades.
+    /// </summary>
+    public class UnitUpgradeRecord
+    {
+        public int CurrentRank { get; set; }
+    }
+
+    private readonly Dictionary<CreatureTemplate.CreatureType, UnitUpgradeRecord> records = new Dictionary<CreatureTemplate.CreatureType, UnitUpgradeRecord>();
+
+    /// <summary>
+    /// The unit's upgrade record; null for a unit that has none.
+    /// </summary>
+    public UnitUpgradeRecord GetRecord(CreatureTemplate.CreatureType unit)
+    {
+        UnitUpgradeRecord record;
+        records.TryGetValue(unit, out record);
+        return record;
+    }
+
     public override void ClearLoadedItems()
     {
     }

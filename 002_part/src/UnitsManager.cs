@@ -17,6 +17,8 @@ public class UnitsManager : CommonReader, ISaveable
     /// </summary>
     private readonly HashSet<CreatureTemplate.CreatureType> claimedUnits = new HashSet<CreatureTemplate.CreatureType>();
 
+    private readonly List<CreatureTemplate.CreatureType> unitsSelectedForBattle = new List<CreatureTemplate.CreatureType>();
+
     private UnitsManager() : base("unit_")
     {
     }
@@ -24,6 +26,24 @@ public class UnitsManager : CommonReader, ISaveable
     public static UnitsManager Instance
     {
         get { return instance; }
+    }
+
+    /// <summary>
+    /// The player's battle deck.
+    /// </summary>
+    public IEnumerable<CreatureTemplate.CreatureType> UnitsSelectedForBattle
+    {
+        get { return unitsSelectedForBattle; }
+    }
+
+    public static bool IsHumanPerson(CreatureTemplate.CreatureType unit)
+    {
+        return unit > CreatureTemplate.CreatureType.HumanPeopleBegin && unit < CreatureTemplate.CreatureType.HumanPeopleEnd;
+    }
+
+    public static bool IsHumanItem(CreatureTemplate.CreatureType unit)
+    {
+        return unit > CreatureTemplate.CreatureType.HumanItemsBegin && unit < CreatureTemplate.CreatureType.HumanItemsEnd;
     }
 
     public static bool IsBandit(CreatureTemplate.CreatureType unit)

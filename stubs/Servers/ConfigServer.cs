@@ -16,8 +16,8 @@ namespace Servers
 		/// <summary>Content by request path, e.g. "/dat".</summary>
 		public readonly ConcurrentDictionary<string, byte[]> Files = new ConcurrentDictionary<string, byte[]>();
 
-		/// <summary>The server's clock: UTC now moved by DateOffset.</summary>
-		public TimeSpan DateOffset;
+		/// <summary>The server's date (UTC); the clock's when null.</summary>
+		public DateTime? Date;
 
 		public ConfigServer()
 		{
@@ -54,7 +54,7 @@ namespace Servers
 					return;
 				}
 				var response = context.Response;
-				response.AddHeader("Date", (DateTime.UtcNow + DateOffset).ToString("r"));
+				response.AddHeader("Date", (Date ?? DateTime.UtcNow).ToString("r"));
 				byte[] content;
 				if (Files.TryGetValue(context.Request.Url.AbsolutePath, out content))
 				{

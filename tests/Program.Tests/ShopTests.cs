@@ -153,12 +153,12 @@ public class ShopTests
 	public void SellerStaysLockedBelowItsStars()
 	{
 		var folder = NewStart.Run();
-		File.WriteAllText(Path.Combine(folder, "SaveServer.json"), "{\"Missions.Stars.1\": 3, \"Missions.Stars.2\": 2}");
+		File.WriteAllText(Path.Combine(folder, "SaveServer.json"), "{\"Missions.IsUnlocked_lst\": \"1,2\", \"Missions.Stars.1\": 3, \"Missions.Stars.2\": 2}");
 		StartWithConfig(new DateTime(2026, 3, 10), folder);
 		Assert.False(SellerManager.Instance.IsSellerUnlocked);
 		Assert.False(SellerManager.Instance.PlayerCanBuyCurrencyFromSeller(InGameCurrencies.Prem));
 
-		File.WriteAllText(Path.Combine(folder, "SaveServer.json"), "{\"Missions.Stars.1\": 3, \"Missions.Stars.2\": 3}");
+		File.WriteAllText(Path.Combine(folder, "SaveServer.json"), "{\"Missions.IsUnlocked_lst\": \"1,2\", \"Missions.Stars.1\": 3, \"Missions.Stars.2\": 3}");
 		StartWithConfig(new DateTime(2026, 3, 10), folder);
 		Assert.True(SellerManager.Instance.IsSellerUnlocked);
 		Assert.True(SellerManager.Instance.PlayerCanBuyCurrencyFromSeller(InGameCurrencies.Prem));
@@ -326,29 +326,9 @@ public class ShopTests
 		return !SellerManager.Instance.IsSellsLimitReached(0);
 	}
 
-	/// <summary>
-	/// This helper's config fragment as WebConfigLoader hands it on: integers as long, objects as
-	/// dictionaries, arrays as lists.
-	/// </summary>
 	internal static Dictionary<string, object> Config()
 	{
-		var path = Path.Combine(AppContext.BaseDirectory, "Resources", "config-parts", "b.json");
-		return (Dictionary<string, object>)Flat(JObject.Parse(File.ReadAllText(path)));
-	}
-
-	private static object Flat(JToken token)
-	{
-		switch (token.Type)
-		{
-			case JTokenType.Object:
-				return ((JObject)token).Properties().ToDictionary(p => p.Name, p => Flat(p.Value));
-			case JTokenType.Array:
-				return token.Select(Flat).ToList();
-			case JTokenType.Integer:
-				return token.Value<long>();
-			default:
-				return ((JValue)token).Value;
-		}
+		return NewStart.Config();
 	}
 
 	/// <summary>

@@ -1,8 +1,12 @@
-// The start: does the engine's part and no more. It builds the boot scene (the game's persistent
-// Game object), runs frames, and raises the device's events for the plug-ins; the game's own code
-// does the rest.
+// The start: does the engine's part and no more. It starts the config server and date source
+// stand-in, builds the boot scene (the game's persistent Game object, which boots the game) and
+// runs frames; it raises the device's events for the plug-ins and answers the device's alerts.
+//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME]
+//   offline: the config server is down; nodate: the date source is down too.
 using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using SaveGame;
 using UnityEngine;
 
@@ -12,26 +16,79 @@ namespace Host
 	{
 		public static int Main(string[] args)
 		{
-			new GameObject("Game").AddComponent<Game>();
-			PlayerLoop.RunFrames(1);
-
-			Console.WriteLine("== plug-ins ==");
-			PluginsDemo.Run();
-
-			Console.WriteLine("== save ==");
-			Console.WriteLine("data folder: " + Application.persistentDataPath);
-			Console.WriteLine("save loaded: " + SaveGameService.Instance.LoadUserData());
-			Console.WriteLine("player name: " + Settings.Instance.PlayerName);
-			Console.WriteLine("debug simulation: " + Settings.Instance.LocalSave.DebugSimulation + ", sound: " + Settings.Instance.LocalSave.IsSoundOn);
-			var name = args.FirstOrDefault(a => a.StartsWith("name="));
-			if (name != null)
+			using (var server = new Servers.ConfigServer())
 			{
-				Settings.Instance.PlayerNameChanged += n => Console.WriteLine("player name changed to " + n);
-				Settings.Instance.PlayerName = name.Substring("name=".Length);
-				SaveGameService.Instance.SaveUserData("host");
+				server.Files["/dat"] = File.ReadAllBytes(Path.Combine(Resources.Folder, "primarydata.json"));
+				server.MapHosts("testcfg.configserver.example", "config.configserver.example", "time.configserver.example");
+				if (args.Contains("offline") || args.Contains("nodate"))
+				{
+					// Nothing listens on port 9 of this machine.
+					StandInSettings.Hosts["testcfg.configserver.example"] = "127.0.0.1:9";
+					StandInSettings.Hosts["config.configserver.example"] = "127.0.0.1:9";
+				}
+				if (args.Contains("nodate"))
+				{
+					StandInSettings.Hosts["time.configserver.example"] = "127.0.0.1:9";
+				}
+				Boot();
+				if (!ConfigAndDateLoader.Instance.IsConfigLoaded || !SaveGameService.Instance.IsLoaded)
+				{
+					return 1;
+				}
+
+				Console.WriteLine("== plug-ins ==");
+				PluginsDemo.Run();
+
+				Console.WriteLine("== save ==");
+				Console.WriteLine("data folder: " + Application.persistentDataPath);
+				Console.WriteLine("player name: " + Settings.Instance.PlayerName);
+				Console.WriteLine("debug simulation: " + Settings.Instance.LocalSave.DebugSimulation + ", sound: " + Settings.Instance.LocalSave.IsSoundOn);
+				var name = args.FirstOrDefault(a => a.StartsWith("name="));
+				if (name != null)
+				{
+					Settings.Instance.PlayerNameChanged += n => Console.WriteLine("player name changed to " + n);
+					Settings.Instance.PlayerName = name.Substring("name=".Length);
+					SaveGameService.Instance.SaveUserData("host");
+				}
+				PlayerLoop.SendApplicationQuit();
 			}
-			PlayerLoop.SendApplicationQuit();
 			return 0;
+		}
+
+		/// <summary>
+		/// The boot scene: the Game object boots the game; frames run until the loading ends. The
+		/// device's user taps OK on an alert.
+		/// </summary>
+		static void Boot()
+		{
+			Console.WriteLine("== boot ==");
+			var loaded = false;
+			ConfigAndDateLoader.Instance.Loaded += () => loaded = true;
+			new GameObject("Game").AddComponent<Game>();
+			for (var frame = 0; frame < 3000 && !loaded && ConfigAndDateLoader.Instance.AllLoadStatus != ConfigAndDateLoader.LoadOperation.Failed; frame++)
+			{
+				PlayerLoop.RunFrame(1f / 30f);
+				if (IOSDevice.AlertMessage() != null)
+				{
+					Console.WriteLine("alert: " + IOSDevice.AlertMessage() + " (OK tapped)");
+					IOSDevice.TapAlertButton(true);
+				}
+				Thread.Sleep(5);
+			}
+			var loader = ConfigAndDateLoader.Instance;
+			Console.WriteLine("config loaded: " + loader.IsConfigLoaded + ", date: " + loader.DateLoadStatus + ", Loaded raised: " + loaded);
+			if (!loaded)
+			{
+				return;
+			}
+			Console.WriteLine("server date: " + loader.NTPBasedDate.ToString("u"));
+			foreach (var mission in MissionsStorage.Instance.Missions.Values)
+			{
+				Console.WriteLine("mission " + mission.Id + ": complexity " + mission.MissionComplexity + ", coins " + mission.FirstCoins + "/" + mission.NextCoins + ", xp " + mission.FirstXP + "/" + mission.NextXP + ", items " + mission.RewardItems);
+			}
+			Console.WriteLine("battle deck: " + string.Join(" ", UnitsManager.Instance.UnitsSelectedForBattle));
+			Console.WriteLine("weekly event: " + WeeklyEventManager.Instance.EventData.EventState + " (event " + WeeklyEventManager.Instance.EventData.CurrentEventId + ")");
+			Console.WriteLine("seller: unlocked " + SellerManager.Instance.IsSellerUnlocked);
 		}
 	}
 }

@@ -1,5 +1,5 @@
 using System;
-using PlayGamesPlatform = global::GooglePlayGames.PlayGamesPlatform;
+using PlayGamesPlatform = PlayGames.PlayGamesPlatform;
 
 namespace Leaderboards
 {

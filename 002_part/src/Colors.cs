@@ -1,7 +1,22 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class Colors
 {
+    public static readonly Color GrayOutlineText = new Color32(70, 70, 70, 128);
+
+    public static readonly Color DarkOutlineText = new Color32(20, 20, 20, 160);
+
+    /// <summary>
+    /// A mission's complexity (1 to 3 in the config) to its label's color.
+    /// </summary>
+    public static readonly Dictionary<int, Color> MissionComplexitiesColors = new Dictionary<int, Color>
+    {
+        { 1, new Color32(120, 200, 60, 255) },
+        { 2, new Color32(255, 170, 0, 255) },
+        { 3, new Color32(230, 50, 40, 255) },
+    };
+
     /// <summary>
     /// "r g b a", each from 0 to 1.
     /// </summary>

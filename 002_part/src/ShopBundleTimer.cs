@@ -11,8 +11,8 @@ public class ShopBundleTimer : MonoBehaviour
 {
 	private void OnEnable()
 	{
-		this.updateCoroutine = base.StartCoroutine(this.UpdateTimer());
 		this.timerText = LocalizationManager.Instance.Get("gui.menu.shop.content.timerText") + " ";
+		this.updateCoroutine = base.StartCoroutine(this.UpdateTimer());
 		Shop.Instance.ShopBundleBought += this.OnShopBundleBought;
 	}
 

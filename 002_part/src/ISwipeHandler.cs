@@ -1,0 +1,6 @@
+/// <summary>
+/// What a content hands its swipes to.
+/// </summary>
+public interface ISwipeHandler
+{
+}

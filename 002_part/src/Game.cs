@@ -51,6 +51,14 @@ public class Game : MonoBehaviour
         get { return Application.version; }
     }
 
+    /// <summary>
+    /// The time now, in ticks, for the logs.
+    /// </summary>
+    public static long Ticks
+    {
+        get { return DateTime.Now.Ticks; }
+    }
+
     public bool IsPaused { get; private set; }
 
     public IOSMyAppController IOSMyAppController { get; private set; }

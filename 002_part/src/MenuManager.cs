@@ -433,9 +433,9 @@ public class MenuManager : MonoBehaviour
 
             bool willRestore = false;
             bool shouldShowFade = false;
-            // Only a Common close restores saved menus; HideTopMenu and HideMenus close with
+            // Only a Default close restores saved menus; HideTopMenu and HideMenus close with
             // BlockRestoringMenus, so menus they close never bring others back.
-            if (reason == CommonMenu.CloseOptions.Common && savedMenuStates.ContainsKey(type))
+            if (reason == CommonMenu.CloseOptions.Default && savedMenuStates.ContainsKey(type))
             {
                 var priority = GetCommonMenuPriority(type);
 

@@ -5,6 +5,14 @@ using UnityEngine;
 /// </summary>
 public class SceneController : MonoBehaviour
 {
+    [SerializeField]
+    private InputModule inputModule;
+
+    public InputModule InputModule
+    {
+        get { return inputModule; }
+    }
+
     protected virtual void Awake()
     {
         Game.Instance.SceneController = this;

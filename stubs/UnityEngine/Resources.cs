@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Resources: reads the files shipped with the main code from the
-// Resources folder beside the assemblies; text and data files load as TextAsset.
+// Resources folder beside the assemblies; text and data files load as TextAsset. Assets that no
+// file can hold (prefabs, ScriptableObjects) are put at their path by the host or a test.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -14,8 +16,15 @@ namespace UnityEngine
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
+		static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+
+		/// <summary>Stand-in only: the asset that Load gives for the path, as the project's Resources folder would hold it.</summary>
+		public static void Add(string path, Object asset) { assets[path] = asset; }
+
 		public static Object Load(string path, Type type)
 		{
+			Object asset;
+			if (assets.TryGetValue(path, out asset)) return type.IsInstanceOfType(asset) ? asset : null;
 			var directory = Path.GetDirectoryName(Path.Combine(Folder, path));
 			if (!Directory.Exists(directory)) return null;
 			var file = Directory.GetFiles(directory, Path.GetFileName(path) + ".*").FirstOrDefault();

@@ -2,6 +2,6 @@
 /// Interim: stands in for the first-commit AssistantPackShopMenu.cs, which stays out of the build
 /// until the shop's screens are in. Delete this file when AssistantPackShopMenu.cs builds.
 /// </summary>
-public class AssistantPackShopMenu : CommonMenu
+public class AssistantPackShopMenu : WindowMenu
 {
 }

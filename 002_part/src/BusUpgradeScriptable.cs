@@ -1,0 +1,6 @@
+/// <summary>
+/// The "busupgrade" bundle's asset: the BusUpgradeMenu prefab.
+/// </summary>
+public class BusUpgradeScriptable : CommonBundleScriptableMenu
+{
+}

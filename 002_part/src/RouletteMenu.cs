@@ -1,0 +1,6 @@
+/// <summary>
+/// The roulette; its prefab comes in the "roulette" bundle (RouletteScriptable).
+/// </summary>
+public class RouletteMenu : WindowMenu
+{
+}

@@ -1,0 +1,32 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Plays the game's sounds through the sound components of the loaded scene (SoundsCommon, ...).
+/// </summary>
+public class SoundManager
+{
+    private static readonly SoundManager instance = new SoundManager();
+
+    public static SoundManager Instance
+    {
+        get { return instance; }
+    }
+
+    /// <summary>
+    /// Calls play with the scene's T; nothing plays when the scene has none.
+    /// </summary>
+    public void TryPlayOn<T>(Action<T> play) where T : MonoBehaviour
+    {
+        var sounds = UnityEngine.Object.FindObjectOfType<T>();
+        if (sounds != null)
+        {
+            play(sounds);
+        }
+    }
+
+    public void PlaySound(AudioSource source, AudioClip clip)
+    {
+        source.PlayOneShot(clip);
+    }
+}

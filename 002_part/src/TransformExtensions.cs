@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public static class TransformExtensions
+{
+    public static void SetLocalX(this Transform transform, float x)
+    {
+        var position = transform.localPosition;
+        position.x = x;
+        transform.localPosition = position;
+    }
+
+    public static void SetLocalY(this Transform transform, float y)
+    {
+        var position = transform.localPosition;
+        position.y = y;
+        transform.localPosition = position;
+    }
+}

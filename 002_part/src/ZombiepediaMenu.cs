@@ -1,0 +1,6 @@
+/// <summary>
+/// The zombiepedia; its prefab comes in the "zombiepedia" bundle (ZombiepediaScriptable).
+/// </summary>
+public class ZombiepediaMenu : WindowMenu
+{
+}

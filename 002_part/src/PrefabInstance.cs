@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Places a copy of its prefab under itself the first time the instance is asked for.
+/// Places a prefab in a scene or in another prefab: the instance is made under this object the
+/// first time it is asked for, and the same one is handed out after that.
 /// </summary>
 public class PrefabInstance : MonoBehaviour
 {
@@ -16,6 +17,7 @@ public class PrefabInstance : MonoBehaviour
         {
             instance = Instantiate(prefab, transform, false);
         }
+
         return instance.GetComponent<T>();
     }
 }

@@ -2,24 +2,23 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Plays the game's sounds on the sources the sound components own. A scene's sound components
-/// (SoundsCommon, SoundsMap, ...) are reached through TryPlayOn.
+/// Plays the game's sounds through the sound components of the loaded scene (SoundsCommon, ...).
 /// </summary>
-public class SoundManager : MonoBehaviour
+public class SoundManager
 {
-    public static SoundManager Instance { get; private set; }
+    private static readonly SoundManager instance = new SoundManager();
 
-    private void Awake()
+    public static SoundManager Instance
     {
-        Instance = this;
+        get { return instance; }
     }
 
     /// <summary>
-    /// Runs play on the loaded sound component of that type; nothing when there is none.
+    /// Calls play with the scene's T; nothing plays when the scene has none.
     /// </summary>
     public void TryPlayOn<T>(Action<T> play) where T : MonoBehaviour
     {
-        T sounds = FindObjectOfType<T>();
+        var sounds = UnityEngine.Object.FindObjectOfType<T>();
         if (sounds != null)
         {
             play(sounds);

@@ -1,7 +1,7 @@
 using UnityEngine.UI;
 
 /// <summary>
-/// The game's UI text.
+/// The game's text component.
 /// </summary>
 public class TextV2 : Text
 {

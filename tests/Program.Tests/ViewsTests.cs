@@ -41,7 +41,6 @@ public class ViewsTests
 	{
 		NewStart.Run();
 		var common = AddInactive<SoundsCommon>("Sounds");
-		common.gameObject.AddComponent<SoundManager>();
 		var sources = new Dictionary<string, AudioSource>();
 		foreach (var name in new[] { "sourceLoot", "sourceShowMenu", "sourceGuiAddit", "sourceRewardCounting", "sourceTest" })
 		{

@@ -1,14 +1,20 @@
 // The start: does the engine's part and no more. It starts the config server and date source
 // stand-in, builds the boot scene (the game's persistent Game object, which boots the game) and
 // runs frames; it raises the device's events for the plug-ins and answers the device's alerts.
-//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME]
-//   offline: the config server is down; nodate: the date source is down too.
+// Then it loads the map scene through the game's scene switching, taps through the menus the map
+// presents and prints what happens.
+//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played]
+//   offline: the config server is down; nodate: the date source is down too; played: the first
+//   set's missions are won (as the battles, which come later, would record them) before the map.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using SaveGame;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -50,9 +56,58 @@ namespace Host
 					Settings.Instance.PlayerName = name.Substring("name=".Length);
 					SaveGameService.Instance.SaveUserData("host");
 				}
+				if (args.Contains("played"))
+				{
+					foreach (var id in TilesStorage.Instance.GetMissions(SetManager.Instance.ActiveSet))
+					{
+						MissionsStorage.Instance.AddMissionWin(id, MissionsStorage.MaxStars, 100);
+						Console.WriteLine("mission " + id + " won with " + MissionsStorage.MaxStars + " stars");
+					}
+				}
+				Map();
 				PlayerLoop.SendApplicationQuit();
 			}
 			return 0;
+		}
+
+		/// <summary>
+		/// The boot scene's next scene, the map, loaded through the game's scene switching. The
+		/// player taps the button of each menu the map presents. The battle scene's objects come with
+		/// the battle; its builder only reports that it was asked for.
+		/// </summary>
+		static void Map()
+		{
+			Console.WriteLine("== map ==");
+			MapScene.Register();
+			var battleLoaded = false;
+			SceneManager.RegisterBuilder("Battle", () =>
+			{
+				battleLoaded = true;
+				Console.WriteLine("battle scene loaded (its objects come with the battle)");
+			});
+			Console.WriteLine("privacy: " + PrivacyManager.Instance.PrivacyState);
+			PrivacyManager.Instance.Accepted += () => Console.WriteLine("privacy accepted");
+			SceneSwitcher.Instance.LoadScene(MapScene.Name, () =>
+			{
+				var music = UnityEngine.Object.FindObjectOfType<AudioSource>();
+				Console.WriteLine("map scene loaded; music: " + music.clip.name + (music.isPlaying ? " playing" : " not playing"));
+				MenuManager.Instance.AllMenusClosed += () => Console.WriteLine("all menus closed");
+			}, false);
+			var shown = new HashSet<CommonMenu>();
+			for (var frame = 0; frame < 900 && !battleLoaded; frame++)
+			{
+				PlayerLoop.RunFrame(1f / 30f);
+				foreach (var menu in UnityEngine.Object.FindObjectsOfType<CommonMenu>().Where(m => m.IsShowing && shown.Add(m)))
+				{
+					Console.WriteLine("menu presented: " + menu.GetType().Name + " (button tapped)");
+					menu.GetComponentInChildren<Button>().onClick.Invoke();
+				}
+				if (MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished && MenuManager.Instance.GetComponentsInChildren<CommonMenu>().All(m => !m.IsShowing))
+				{
+					Console.WriteLine("map shown: set " + SetManager.Instance.ActiveSet + ", " + MissionsStorage.Instance.GetEarnedStars(SetManager.Instance.ActiveSet) + " of " + MissionsStorage.Instance.GetMaxStars(SetManager.Instance.ActiveSet) + " stars");
+					break;
+				}
+			}
 		}
 
 		/// <summary>

@@ -33,6 +33,17 @@ public class DiscountsManager : CommonReader
         return true;
     }
 
+    /// <summary>
+    /// Ends the running discount once its time is up.
+    /// </summary>
+    public void ProcessDiscounts()
+    {
+        if (CurrentDiscount != null && DiscountTimeleft <= TimeSpan.Zero)
+        {
+            RemoveCurrentDiscount();
+        }
+    }
+
     public void RemoveCurrentDiscount()
     {
         CurrentDiscount = null;

@@ -99,6 +99,7 @@ public class Game : MonoBehaviour
         SaveGameService.Instance.Register(SellerManager.Instance);
         SaveGameService.Instance.Register(PVPScheduler.Instance);
         SaveGameService.Instance.Register(WeeklyEventManager.Instance);
+        SaveGameService.Instance.Register(SetManager.Instance);
         Settings.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();
         MissionsStorage.Instance.Init();

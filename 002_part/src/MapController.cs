@@ -1,6 +1,95 @@
+using UnityEngine;
+
 /// <summary>
 /// The map scene's controller.
 /// </summary>
 public class MapController : SceneController
 {
+    /// <summary>
+    /// Set by the first map scene of the app's run.
+    /// </summary>
+    private static bool wasStarted;
+
+    [SerializeField]
+    private Camera blackCamera;
+
+    [SerializeField]
+    private Camera mainCamera;
+
+    [SerializeField]
+    private Canvas canvasHUD;
+
+    [SerializeField]
+    private Transform mapGUI;
+
+    [SerializeField]
+    private MapViewer mapViewer;
+
+    [SerializeField]
+    private MapPresenter presenter;
+
+    public static MapController Instance { get; private set; }
+
+    /// <summary>
+    /// The first map of the app's run, the one shown after the boot.
+    /// </summary>
+    public bool IsFirstStart { get; private set; }
+
+    /// <summary>
+    /// Covers the screen while the map is not ready.
+    /// </summary>
+    public Camera BlackCamera
+    {
+        get { return blackCamera; }
+    }
+
+    public Camera MainCamera
+    {
+        get { return mainCamera; }
+    }
+
+    public Canvas CanvasHUD
+    {
+        get { return canvasHUD; }
+    }
+
+    /// <summary>
+    /// The parent of the map's tile views.
+    /// </summary>
+    public Transform MapGUI
+    {
+        get { return mapGUI; }
+    }
+
+    public MapViewer MapViewer
+    {
+        get { return mapViewer; }
+    }
+
+    public MapPresenter Presenter
+    {
+        get { return presenter; }
+    }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        Instance = this;
+        IsFirstStart = !wasStarted;
+        wasStarted = true;
+    }
+
+    private void OnDestroy()
+    {
+        Instance = null;
+    }
+
+    /// <summary>
+    /// Leaves the map for the mission's battle.
+    /// </summary>
+    public void LoadBattle(MissionInfo mission)
+    {
+        Debug.Log("MapController.LoadBattle: mission " + mission.Id);
+        SceneSwitcher.Instance.LoadScene("Battle", null, false);
+    }
 }

@@ -14,6 +14,15 @@ public class Migration
         get { return instance; }
     }
 
+    /// <summary>
+    /// Packs bought in a version before the packs changed, which the player gets back, and whether
+    /// the player had paid for any: set when such a save is migrated, which no version of the save
+    /// in this build needs.
+    /// </summary>
+    public int PacksToRefund { get; private set; }
+
+    public bool IsPayingUser { get; private set; }
+
     public void ReadData()
     {
         var previousVersion = PlayerPrefs.GetString(LastVersionKey, string.Empty);

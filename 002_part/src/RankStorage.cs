@@ -14,9 +14,19 @@ public class RankStorage : CommonReader, ISaveable
     /// </summary>
     private readonly List<int> levelsXp = new List<int>();
 
+    /// <summary>
+    /// The last level whose rank menu the player has seen; 1 on a new save.
+    /// </summary>
+    private int rewardedLevel = 1;
+
     private RankStorage() : base("rank_")
     {
     }
+
+    /// <summary>
+    /// Raised when xp brings the player to a new level.
+    /// </summary>
+    public event Action LevelGained = delegate { };
 
     public static RankStorage Instance
     {
@@ -37,6 +47,23 @@ public class RankStorage : CommonReader, ISaveable
             GetPlayerXpInfo(XP, out percent, out level);
             return level;
         }
+    }
+
+    /// <summary>
+    /// A level was reached whose rank menu the player hasn't seen yet.
+    /// </summary>
+    public bool NeedTakeReward
+    {
+        get { return rewardedLevel < PlayerLevel; }
+    }
+
+    /// <summary>
+    /// The player has seen the rank menu of the next level reached.
+    /// </summary>
+    public void TakeReward()
+    {
+        rewardedLevel++;
+        SaveGameService.Instance.SaveUserData("Rank reward taken");
     }
 
     public override void ClearLoadedItems()
@@ -83,10 +110,12 @@ public class RankStorage : CommonReader, ISaveable
     void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
     {
         XP = loaderServer.LoadItem("RankStorage.xp", 0);
+        rewardedLevel = loaderServer.LoadItem("RankStorage.rewardedLevel", 1);
     }
 
     void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
     {
         saverServer.SaveItem("RankStorage.xp", XP);
+        saverServer.SaveItem("RankStorage.rewardedLevel", rewardedLevel);
     }
 }

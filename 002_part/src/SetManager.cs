@@ -1,11 +1,19 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using SaveGame;
 
 /// <summary>
 /// The map's sets of missions.
 /// </summary>
-public class SetManager : CommonReader
+public class SetManager : CommonReader, ISaveable
 {
     private static readonly SetManager instance = new SetManager();
+
+    /// <summary>
+    /// The sets whose completed menu the player has seen.
+    /// </summary>
+    private readonly List<int> setCompletedMenuShowed = new List<int>();
 
     private SetManager() : base("set_")
     {
@@ -35,5 +43,43 @@ public class SetManager : CommonReader
     {
         VisibleSetCount = GetPrefixedIntValue(dict, "visibleCount", 0, required: true);
         return true;
+    }
+
+    /// <summary>
+    /// Every mission of the set has all its stars.
+    /// </summary>
+    public bool IsSetHaveMaxEarnedStars(int set)
+    {
+        return MissionsStorage.Instance.GetEarnedStars(set) == MissionsStorage.Instance.GetMaxStars(set);
+    }
+
+    public bool WasSetCompletedMenuShowed(int set)
+    {
+        return setCompletedMenuShowed.Contains(set);
+    }
+
+    public void OnSetCompletedMenuShowed(int set)
+    {
+        setCompletedMenuShowed.Add(set);
+        SaveGameService.Instance.SaveUserData("Set completed menu showed");
+    }
+
+    void ISaveable.CleanupBeforeOnLoad()
+    {
+        setCompletedMenuShowed.Clear();
+    }
+
+    /// <summary>
+    /// SetManager.setCompletedMenuShowed: the sets' numbers separated by spaces.
+    /// </summary>
+    void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
+    {
+        setCompletedMenuShowed.AddRange(loaderServer.LoadItem("SetManager.setCompletedMenuShowed", string.Empty)
+            .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse));
+    }
+
+    void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
+    {
+        saverServer.SaveItem("SetManager.setCompletedMenuShowed", string.Join(" ", setCompletedMenuShowed));
     }
 }

@@ -1,4 +1,5 @@
 using SaveGame;
+using UnityEngine;
 
 /// <summary>
 /// The save's sync. So far: which save format the loaded save was written in.
@@ -18,6 +19,22 @@ public class SyncManager : ISaveable
     }
 
     public int LoadedSaveGameVersion { get; private set; }
+
+    /// <summary>
+    /// Whether a sync may write what it merged into the local save; the map allows it once its
+    /// first menus are done.
+    /// </summary>
+    public bool IsAllowedToWriteLocalOnSync { get; set; }
+
+    public bool DidFullSyncAtLeastOnce { get; private set; }
+
+    /// <summary>
+    /// The save syncs through Cognito, which comes with the sync; until then nothing is sent.
+    /// </summary>
+    public void Synchronize(bool full = false)
+    {
+        Debug.Log("SyncManager.Synchronize, full: " + full);
+    }
 
     void ISaveable.CleanupBeforeOnLoad()
     {

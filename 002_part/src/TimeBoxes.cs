@@ -13,6 +13,14 @@ public class TimeBoxes : CommonReader
         get { return instance; }
     }
 
+    /// <summary>
+    /// The time boxes come with their issue; until then the feature is off.
+    /// </summary>
+    public bool IsFeatureAvailable
+    {
+        get { return false; }
+    }
+
     public override void ClearLoadedItems()
     {
     }

@@ -4,6 +4,6 @@ using UnityEngine;
 /// The weekly event's menu. WeeklyEventManager only looks it up among the menus; its screen comes
 /// with the UI.
 /// </summary>
-public class WeeklyEventMenu : MonoBehaviour
+public class WeeklyEventMenu : CommonMenu
 {
 }

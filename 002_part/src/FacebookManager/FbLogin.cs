@@ -1,3 +1,5 @@
+using System;
+
 namespace FacebookManager
 {
     /// <summary>
@@ -21,5 +23,13 @@ namespace FacebookManager
         public static string UserName { get; private set; }
 
         public static string UserPictureUrl { get; private set; }
+
+        /// <summary>
+        /// Answers whether a signed-in player's token lets the save sync.
+        /// </summary>
+        public static void CheckFBAccessTokenValidity(Action<bool> callback)
+        {
+            callback(State == LoginState.LoggedIn && !string.IsNullOrEmpty(AccessToken));
+        }
     }
 }

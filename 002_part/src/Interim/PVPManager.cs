@@ -11,5 +11,25 @@ public class PVPManager
         get { return instance; }
     }
 
+    public enum PVPAvailability
+    {
+        Unavailable = 0,
+        NeedCollectUnits = 1,
+        FightAvailable = 2
+    }
+
     public bool NeedSendDeck { get; set; }
+
+    /// <summary>
+    /// PVP comes with PVPManager.cs; until then it is unavailable and its menu never needs showing.
+    /// </summary>
+    public bool NeedShowPVPAvailableMenu
+    {
+        get { return false; }
+    }
+
+    public PVPAvailability PVPAvailabilityState
+    {
+        get { return PVPAvailability.Unavailable; }
+    }
 }

@@ -39,6 +39,15 @@ namespace Leaderboards
             get { return Leaderboard is IGameCenter; }
         }
 
+        /// <summary>
+        /// Game Center can show its login to a player who is not signed in (Google Play Games signs in
+        /// without it).
+        /// </summary>
+        public bool GameCenterHasLoginView
+        {
+            get { return IsGameCenter; }
+        }
+
         public string PlayerId
         {
             get { return Leaderboard.LocalPlayerId; }

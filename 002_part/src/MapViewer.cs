@@ -1,0 +1,30 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// The map's view of the sets' tiles. The tiles' views and their animations come with the map's
+/// tiles; until then there is nothing to animate and each animation ends at once.
+/// </summary>
+public class MapViewer : MonoBehaviour
+{
+    public bool IsAnimatingReward { get; private set; }
+
+    public IEnumerator CoAnimateCompletedMission()
+    {
+        yield break;
+    }
+
+    public IEnumerator CoAnimateCompleteEventBattle()
+    {
+        yield break;
+    }
+
+    public IEnumerator CoAnimateLastOpenedTile()
+    {
+        yield break;
+    }
+
+    public void GiveExpFromOpenedTiles()
+    {
+    }
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Asks the player to accept the privacy terms.
+/// </summary>
+public class PrivacyAcceptMenu : CommonMenu
+{
+    public enum Mode
+    {
+        CloseMenuOnAccept
+    }
+
+    [SerializeField]
+    private Button acceptButton;
+
+    private Mode mode;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        acceptButton.onClick.AddListener(OnAcceptClicked);
+    }
+
+    public void Init(Mode mode)
+    {
+        this.mode = mode;
+    }
+
+    public override void Hide()
+    {
+        base.Hide();
+        gameObject.SetActive(false);
+        RaiseHideFinished();
+    }
+
+    private void OnAcceptClicked()
+    {
+        PrivacyManager.Instance.Accept();
+        if (mode == Mode.CloseMenuOnAccept)
+        {
+            RaiseMenuClosed();
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The player reached a new rank; closing it takes the rank's reward.
+/// </summary>
+public class RankGainedMenu : CommonMenu
+{
+    [SerializeField]
+    private Button closeButton;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        closeButton.onClick.AddListener(OnCloseClicked);
+    }
+
+    public override void Hide()
+    {
+        base.Hide();
+        gameObject.SetActive(false);
+        RaiseHideFinished();
+    }
+
+    private void OnCloseClicked()
+    {
+        RankStorage.Instance.TakeReward();
+        RaiseMenuClosed();
+    }
+}

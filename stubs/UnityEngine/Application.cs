@@ -18,6 +18,13 @@ namespace UnityEngine
 
 	public static class Application
 	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		/// <summary>Raised for every message Debug logs.</summary>
+		public static event LogCallback logMessageReceived = delegate { };
+
+		internal static void RaiseLogMessageReceived(string condition, string stackTrace, LogType type) { logMessageReceived(condition, stackTrace, type); }
+
 		public static ApplicationInstallMode installMode { get { return StandInSettings.InstallMode; } }
 
 		public static RuntimePlatform platform { get { return StandInSettings.Platform; } }
@@ -53,4 +60,6 @@ namespace UnityEngine
 
 		public static void Quit() { Debug.Log("Application.Quit"); PlayerLoop.QuitRequested = true; }
 	}
+
+	public enum LogType { Error, Assert, Warning, Log, Exception }
 }

@@ -32,11 +32,12 @@ static class NewStart
 		Directory.CreateDirectory(dataFolder);
 		Server.Files["/dat"] = File.ReadAllBytes(BundledConfigPath);
 		Server.Date = null;
-		foreach (var type in new[] { typeof(SaveGame.SaveGameService), typeof(Leaderboards.LeaderboardService), typeof(LocalizationManager) })
+		foreach (var type in new[] { typeof(SaveGame.SaveGameService), typeof(Leaderboards.LeaderboardService), typeof(LocalizationManager), typeof(Billing.StoreService) })
 		{
 			type.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		}
 		typeof(Game).GetProperty("Instance").SetValue(null, null);
+		typeof(MapController).GetField("wasStarted", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		foreach (var name in new[] { "localSave", "playerName" })
 		{
 			typeof(Settings).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Settings.Instance, null);

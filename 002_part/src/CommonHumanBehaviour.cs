@@ -726,7 +726,7 @@ using UnityEngine;
 
             // Fear is shown only during the Battle state. In any other state it is stopped, even
             // while the debuff holds.
-            if (debuffApplied && GameController.Instance.BattleState == BattleState.Battle)
+            if (debuffApplied && GameController.Instance.BattleState == GameController.BattleStateEnum.Battle)
             {
                 BattleUnit.StartMoraleIndication(FearAndRageAnimation.AnimationType.Fear);
             }

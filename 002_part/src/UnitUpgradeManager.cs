@@ -13,12 +13,87 @@ public class UnitUpgradeManager : CommonReader
         get { return instance; }
     }
 
+    public enum UpgradeType
+    {
+        None = 0,
+        Health,
+        Melee,
+        Ranged,
+        Speed,
+        Fortune
+    }
+
     /// <summary>
-    /// A unit's upgrades.
+    /// A unit's upgrades: each rank gained adds its values to the totals.
     /// </summary>
     public class UnitUpgradeRecord
     {
+        private readonly BonusTotal total = new BonusTotal();
+
         public int CurrentRank { get; set; }
+
+        public void GainNextRank(BonusTotal rank)
+        {
+            foreach (var pair in rank.Values)
+            {
+                total.SetValue(pair.Key, total.GetValue(pair.Key) + pair.Value);
+            }
+            CurrentRank++;
+        }
+
+        public int GetTotalUpgrade(UpgradeType type)
+        {
+            return total.GetValue(type);
+        }
+    }
+
+    /// <summary>
+    /// Upgrade values by type; a type not set is 0.
+    /// </summary>
+    public class BonusTotal
+    {
+        private readonly Dictionary<UpgradeType, int> values = new Dictionary<UpgradeType, int>();
+
+        public IEnumerable<KeyValuePair<UpgradeType, int>> Values
+        {
+            get { return values; }
+        }
+
+        public void SetValue(UpgradeType type, int value)
+        {
+            values[type] = value;
+        }
+
+        public int GetValue(UpgradeType type)
+        {
+            int value;
+            values.TryGetValue(type, out value);
+            return value;
+        }
+    }
+
+    /// <summary>
+    /// What a unit's upgrades add to its stats in battle. Fortune is half crit chance (in tenths)
+    /// and half agility, so a fortune point adds a point of agility and a tenth of crit chance.
+    /// </summary>
+    public class BonusBattle
+    {
+        public int Health { get; set; }
+        public int MeleeDamage { get; set; }
+        public float MeleeDamageCritChance { get; set; }
+        public int RangedDamage { get; set; }
+        public int MoveSpeedVisual { get; set; }
+        public int Agility { get; set; }
+
+        public void SetFromUpgradeRecord(UnitUpgradeRecord record)
+        {
+            Health = record.GetTotalUpgrade(UpgradeType.Health);
+            MeleeDamage = record.GetTotalUpgrade(UpgradeType.Melee);
+            RangedDamage = record.GetTotalUpgrade(UpgradeType.Ranged);
+            MoveSpeedVisual = record.GetTotalUpgrade(UpgradeType.Speed);
+            Agility = record.GetTotalUpgrade(UpgradeType.Fortune);
+            MeleeDamageCritChance = record.GetTotalUpgrade(UpgradeType.Fortune) * 0.1f;
+        }
     }
 
     private readonly Dictionary<CreatureTemplate.CreatureType, UnitUpgradeRecord> records = new Dictionary<CreatureTemplate.CreatureType, UnitUpgradeRecord>();
@@ -31,6 +106,20 @@ public class UnitUpgradeManager : CommonReader
         UnitUpgradeRecord record;
         records.TryGetValue(unit, out record);
         return record;
+    }
+
+    /// <summary>
+    /// The unit's upgrades as battle bonuses; none for a unit without a record.
+    /// </summary>
+    public BonusBattle GetBonusBattle(CreatureTemplate.CreatureType unit)
+    {
+        var bonus = new BonusBattle();
+        UnitUpgradeRecord record = GetRecord(unit);
+        if (record != null)
+        {
+            bonus.SetFromUpgradeRecord(record);
+        }
+        return bonus;
     }
 
     public override void ClearLoadedItems()

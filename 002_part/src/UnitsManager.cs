@@ -19,6 +19,13 @@ public class UnitsManager : CommonReader, ISaveable
 
     private readonly List<CreatureTemplate.CreatureType> unitsSelectedForBattle = new List<CreatureTemplate.CreatureType>();
 
+    /// <summary>
+    /// The unit templates of the config, one "unit_&lt;type&gt;" entry each.
+    /// </summary>
+    private readonly Dictionary<CreatureTemplate.CreatureType, CreatureTemplate> creatures = new Dictionary<CreatureTemplate.CreatureType, CreatureTemplate>();
+
+    private readonly Dictionary<CreatureTemplate.CreatureType, CreatureTemplate.CreatureGender> genders = new Dictionary<CreatureTemplate.CreatureType, CreatureTemplate.CreatureGender>();
+
     private UnitsManager() : base("unit_")
     {
     }
@@ -51,6 +58,40 @@ public class UnitsManager : CommonReader, ISaveable
         return unit > CreatureTemplate.CreatureType.BanditsBegin && unit < CreatureTemplate.CreatureType.BanditsEnd;
     }
 
+    public static bool IsZombie(CreatureTemplate.CreatureType unit)
+    {
+        return unit > CreatureTemplate.CreatureType.ZombiesBegin && unit < CreatureTemplate.CreatureType.ZombiesEnd;
+    }
+
+    public static bool IsBase(CreatureTemplate.CreatureType unit)
+    {
+        return unit == CreatureTemplate.CreatureType.h_base || unit == CreatureTemplate.CreatureType.z_base;
+    }
+
+    /// <summary>
+    /// A unit whose config gives no gender is Male.
+    /// </summary>
+    public static CreatureTemplate.CreatureGender GetGender(CreatureTemplate.CreatureType unit)
+    {
+        CreatureTemplate.CreatureGender gender;
+        return Instance.genders.TryGetValue(unit, out gender) ? gender : CreatureTemplate.CreatureGender.Male;
+    }
+
+    /// <summary>
+    /// The unit's template; null for a unit the config has none of.
+    /// </summary>
+    public CreatureTemplate GetCreature(CreatureTemplate.CreatureType unit)
+    {
+        CreatureTemplate creature;
+        creatures.TryGetValue(unit, out creature);
+        return creature;
+    }
+
+    public CreatureTemplate.CostInfo GetUnitCost(CreatureTemplate.CreatureType unit)
+    {
+        return GetCreature(unit).Cost;
+    }
+
     public static bool IsBoss(CreatureTemplate.CreatureType unit)
     {
         return unit == CreatureTemplate.CreatureType.z_boss;
@@ -64,6 +105,8 @@ public class UnitsManager : CommonReader, ISaveable
     public override void ClearLoadedItems()
     {
         guaranteedBusDamageUnits.Clear();
+        creatures.Clear();
+        genders.Clear();
     }
 
     /// <summary>
@@ -78,7 +121,89 @@ public class UnitsManager : CommonReader, ISaveable
             CreatureTemplate.ParseUnit(name, out unit);
             guaranteedBusDamageUnits.Add(unit);
         }
+        foreach (var pair in dict)
+        {
+            var data = pair.Value as Dictionary<string, object>;
+            CreatureTemplate.CreatureType unit;
+            if (data == null || !pair.Key.StartsWith(ItemPrefix) || !CreatureTemplate.ParseUnit(pair.Key.Substring(ItemPrefix.Length), out unit, false))
+            {
+                continue;
+            }
+            creatures[unit] = ReadCreature(unit, data);
+            object gender;
+            if (data.TryGetValue("gender", out gender))
+            {
+                genders[unit] = (CreatureTemplate.CreatureGender)Enum.Parse(typeof(CreatureTemplate.CreatureGender), (string)gender);
+            }
+        }
         return true;
+    }
+
+    /// <summary>
+    /// unit_&lt;type&gt;: hp, shield, damage (melee), crit, water or rage (the cost; a unit the
+    /// enemy sends has none), cooldown (seconds), speed, agility, aggression, noise, resist and
+    /// antiResist (damage type to fraction), and for a gunner weapon (a Weapon.WeaponType),
+    /// weaponDamage, weaponCrit, range, clip (rounds), reload (seconds).
+    /// </summary>
+    private static CreatureTemplate ReadCreature(CreatureTemplate.CreatureType unit, Dictionary<string, object> data)
+    {
+        var creature = new CreatureTemplate();
+        creature.UnitId = unit;
+        creature.MaxHP = ReadInt(data, "hp");
+        creature.MaxShield = ReadInt(data, "shield");
+        creature.MeleeDamage.TryLoadConfigDamage(data, "damage");
+        creature.MeleeDamage.LoadConfigCrit(ReadFloat(data, "crit"));
+        int water = ReadInt(data, "water");
+        int rage = ReadInt(data, "rage");
+        if (water != 0 || rage != 0)
+        {
+            creature.Cost = new CreatureTemplate.CostInfo(water, rage);
+        }
+        creature.Cooldown = TimeSpan.FromSeconds(ReadFloat(data, "cooldown"));
+        creature.MoveSpeedVisual = ReadInt(data, "speed");
+        creature.Agility = ReadInt(data, "agility");
+        creature.Aggression = ReadInt(data, "aggression");
+        creature.Noise = ReadInt(data, "noise");
+        ReadResists(data, "resist", creature.DamageResist.SetResist);
+        ReadResists(data, "antiResist", creature.DamageResist.SetAntiResist);
+
+        object weaponName;
+        if (data.TryGetValue("weapon", out weaponName))
+        {
+            var weapon = new Weapon();
+            weapon.Name = (string)weaponName;
+            weapon.Damage.TryLoadConfigDamage(data, "weaponDamage");
+            weapon.Damage.LoadConfigCrit(ReadFloat(data, "weaponCrit"));
+            weapon.RangeRadius = ReadFloat(data, "range");
+            weapon.Cage = new AmmoCage(ReadInt(data, "clip")) { ReloadTime = ReadFloat(data, "reload") };
+            creature.Weapon = weapon;
+        }
+        return creature;
+    }
+
+    private static int ReadInt(Dictionary<string, object> data, string key)
+    {
+        object value;
+        return data.TryGetValue(key, out value) ? Convert.ToInt32(value) : 0;
+    }
+
+    private static float ReadFloat(Dictionary<string, object> data, string key)
+    {
+        object value;
+        return data.TryGetValue(key, out value) ? Convert.ToSingle(value) : 0f;
+    }
+
+    private static void ReadResists(Dictionary<string, object> data, string key, Action<DamageType, float> set)
+    {
+        object value;
+        if (!data.TryGetValue(key, out value))
+        {
+            return;
+        }
+        foreach (var resist in (Dictionary<string, object>)value)
+        {
+            set((DamageType)Enum.Parse(typeof(DamageType), resist.Key), Convert.ToSingle(resist.Value));
+        }
     }
 
     public UnitUnlockInfo GetUnitUnlockInfo(CreatureTemplate.CreatureType unit)

@@ -12,6 +12,8 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
+		/// <summary>Fixed updates run once a frame here, so the fixed time is the frame time.</summary>
+		public static float fixedTime { get { return time; } }
 		public static float smoothDeltaTime { get { return deltaTime; } }
 	}
 }

@@ -5,11 +5,13 @@ using UnityEngine;
 
 /// <summary>
 /// Interim: stands in for the first-commit Spawner.cs, which stays out of the build until the battle
-/// units it spawns are written. Only its deck parsing, as that file has it. Delete this file when
-/// Spawner.cs builds.
+/// units it spawns are written. Only its deck parsing, the x its shooter covers and SpawnInfo, as that
+/// file has them. Delete this file when Spawner.cs builds.
 /// </summary>
 public abstract class Spawner : MonoBehaviour
 {
+    public abstract float XPosUnderShooterFire { get; }
+
 	/// <summary>
 	/// Tokens are "&lt;card&gt;[-count]", split on spaces and '\r' only. "zombie-3 5" gives three
 	/// zombie cards, then a 5-second delay. A missing count means 1, and a count of 0 adds nothing.
@@ -57,4 +59,29 @@ public abstract class Spawner : MonoBehaviour
 		}
 	}
 
+    public class SpawnInfo
+    {
+        public UnitTeam Team { get; set; }
+
+        public BattleUnit BattleUnit { get; set; }
+
+        public CreatureTemplate.CreatureType RealType { get; set; }
+
+        public CommonUnitBehaviour.ResurrectType ResurrectType { get; set; }
+
+        public CreatureTemplate.CreatureType VisualType { get; set; }
+
+        public UnitRandomizer.Bonus Bonus { get; set; }
+
+        public int SpawnLookDirectionX { get; set; }
+
+        public int ResurrectCounter { get; set; }
+
+        public bool FromStartWave { get; set; }
+
+        public bool FromFinalWave { get; set; }
+
+        public bool FindsTargetsEverywhere { get; set; }
+
+    }
 }

@@ -1,0 +1,7 @@
+public enum AttackOption
+{
+    Critical,
+    DenySpawnDamageEffect,
+    PlaySound,
+    DamagePastShield
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// The animation states of the units' animators, by name hash.
+/// </summary>
+public static class ClipData
+{
+    public static readonly int HashSpawn = Animator.StringToHash("spawn");
+    public static readonly int HashIdle = Animator.StringToHash("idle");
+    public static readonly int HashMove = Animator.StringToHash("move");
+    public static readonly int HashMelee = Animator.StringToHash("melee");
+    public static readonly int HashMeleeCritical = Animator.StringToHash("meleeCritical");
+    public static readonly int HashMeleeLoopStart = Animator.StringToHash("meleeLoopStart");
+    public static readonly int HashMeleeLoop = Animator.StringToHash("meleeLoop");
+    public static readonly int HashFire = Animator.StringToHash("fire");
+    public static readonly int HashFireNear = Animator.StringToHash("fireNear");
+    public static readonly int HashReload = Animator.StringToHash("reload");
+    public static readonly int HashDeath = Animator.StringToHash("death");
+    public static readonly int HashUnderBusDeath = Animator.StringToHash("underBusDeath");
+    public static readonly int HashSpecial = Animator.StringToHash("special");
+}

@@ -1,0 +1,9 @@
+public enum DamageType
+{
+    None = 0,
+    Melee,
+    Range,
+    Fire,
+    Poison,
+    Explosion
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The burning zones of the battle field that units walk around.
+/// </summary>
+public class FireZonesTracker
+{
+}

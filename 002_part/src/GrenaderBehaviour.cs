@@ -1,0 +1,6 @@
+/// <summary>
+/// A gunner; fights as HumanRangeBehaviour.
+/// </summary>
+public class GrenaderBehaviour : HumanRangeBehaviour
+{
+}

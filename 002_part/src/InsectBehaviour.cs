@@ -1,0 +1,6 @@
+/// <summary>
+/// Fights as a zombie.
+/// </summary>
+public class InsectBehaviour : ZombieBehaviour
+{
+}

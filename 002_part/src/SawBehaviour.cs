@@ -1,0 +1,6 @@
+/// <summary>
+/// Fights as a melee human.
+/// </summary>
+public class SawBehaviour : HumanBehaviour
+{
+}

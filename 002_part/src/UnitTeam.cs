@@ -1,0 +1,7 @@
+public enum UnitTeam
+{
+    None = 0,
+    Left,
+    Right,
+    Neutral
+}

@@ -1,0 +1,8 @@
+public enum UnitType
+{
+    None = 0,
+    Human,
+    Zombie,
+    Bandit,
+    Base
+}

@@ -99,6 +99,7 @@ public class BattleUnitsTests
 		// More shots than the pistol's clip: the policeman reloaded.
 		Assert.True(all.Count(h => h == 7 || h == 14) > policeman.Creature.Weapon.Cage.Size);
 		Assert.False(farmer.IsDead && policeman.IsDead);
+		Assert.Empty(PlayerLoop.LoggedExceptions);
 	}
 
 	[Fact]
@@ -115,6 +116,7 @@ public class BattleUnitsTests
 		Assert.Equal(0, farmer.Creature.HealthPoints.Current);
 		Assert.DoesNotContain((ICommonBehaviour)farmer, GameController.Instance.UnitRegister.Units);
 		Assert.False(farmer.Attacked(zombies[0], 10, DamageType.Melee, -1, new AttackOptions()));
+		Assert.Empty(PlayerLoop.LoggedExceptions);
 	}
 
 	[Fact]

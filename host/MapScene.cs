@@ -46,6 +46,24 @@ namespace Host
 			var currencyBar = Child("CurrencyBar", prefabs).AddComponent<CurrencyBar>();
 			Set(currencyBar, "textAmount", Child("Amount", currencyBar.gameObject).AddComponent<TextV2>());
 
+			// The sound components, each clip a blank placeholder named after its field.
+			var sounds = Root("Sounds");
+			var soundsCommon = sounds.AddComponent<SoundsCommon>();
+			foreach (var sourceField in new[] { "sourceLoot", "sourceShowMenu", "sourceGuiAddit", "sourceRewardCounting", "sourceTest" })
+			{
+				Set(soundsCommon, sourceField, sounds.AddComponent<AudioSource>());
+			}
+			foreach (var component in new Component[] { soundsCommon, sounds.AddComponent<SoundsMap>() })
+			{
+				foreach (var field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+				{
+					if (field.FieldType == typeof(AudioClip))
+					{
+						field.SetValue(component, AudioClip.Create(field.Name, 44100, 1, 44100, false));
+					}
+				}
+			}
+
 			var controllerObject = Root("MapController");
 			var controller = controllerObject.AddComponent<MapController>();
 			Set(controller, "inputModule", controllerObject.AddComponent<InputModule>());
@@ -109,7 +127,7 @@ namespace Host
 			Set(loader, "loadingMapEffect", Child("LoadingMapEffect", prefabs).AddComponent<LoadingMapEffect>());
 
 			// The scene's objects wake up in the scene's order.
-			foreach (var root in new[] { audio, controllerObject, mapObject, menuManagerObject, loaderObject })
+			foreach (var root in new[] { audio, sounds, controllerObject, mapObject, menuManagerObject, loaderObject })
 			{
 				root.SetActive(true);
 			}

@@ -104,6 +104,10 @@ namespace Host
 				}
 				if (MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished && MenuManager.Instance.GetComponentsInChildren<CommonMenu>().All(m => !m.IsShowing))
 				{
+					Console.WriteLine("coins bar: " + UnityEngine.Object.FindObjectOfType<CurrencyBar>().GetComponentInChildren<TextV2>().text);
+					SoundManager.Instance.TryPlayOn<SoundsMap>(m => m.GainRankOrUnit());
+					var common = UnityEngine.Object.FindObjectOfType<SoundsCommon>();
+					Console.WriteLine("sounds played: " + string.Join(", ", common.GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name)));
 					Console.WriteLine("map shown: set " + SetManager.Instance.ActiveSet + ", " + MissionsStorage.Instance.GetEarnedStars(SetManager.Instance.ActiveSet) + " of " + MissionsStorage.Instance.GetMaxStars(SetManager.Instance.ActiveSet) + " stars");
 					break;
 				}

@@ -134,6 +134,9 @@ namespace UnityEngine
 			LoggedExceptions.Clear();
 			QuitRequested = false;
 			Time.timeScale = 1f;
+			Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
+			Time.frameCount = 0;
+			sceneLoadTime = 0f;
 			SceneManagement.SceneManager.Reset();
 		}
 	}

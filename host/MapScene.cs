@@ -110,6 +110,7 @@ namespace Host
 				Menu<TeamMenu>(prefabs, "closeButton"),
 				Menu<PVPMenu>(prefabs, null),
 				Menu<WeeklyEventMenu>(prefabs, null),
+				CloudMenus.ConflictSave(prefabs),
 			});
 
 			var questPanels = Child("QuestPanels", prefabs).AddComponent<RectTransform>();

@@ -664,7 +664,7 @@ public class AWSCognito : System.IDisposable, SaveGame.ISaveable
         if (!context.DidRetry && e.Exception is Amazon.Runtime.AmazonServiceException)
         {
             var awsException = (Amazon.Runtime.AmazonServiceException)e.Exception;
-            if ("ResourceNotFoundException:".Equals(awsException.ErrorCode, StringComparison.Ordinal))
+            if ("ResourceNotFoundException".Equals(awsException.ErrorCode, StringComparison.Ordinal))
             {
                 UnityEngine.Debug.Log("OnSyncFailure, clearing credentials and retrying");
 

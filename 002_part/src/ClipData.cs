@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The animation states of the units' animators, by name hash.
+/// The animation states of the units' and the sync indicator's animators, by name hash.
 /// </summary>
 public static class ClipData
 {
@@ -18,4 +18,8 @@ public static class ClipData
     public static readonly int HashDeath = Animator.StringToHash("death");
     public static readonly int HashUnderBusDeath = Animator.StringToHash("underBusDeath");
     public static readonly int HashSpecial = Animator.StringToHash("special");
+    public static readonly int HashWhite = Animator.StringToHash("white");
+    public static readonly int HashGreen = Animator.StringToHash("green");
+    public static readonly int HashOk = Animator.StringToHash("ok");
+    public static readonly int HashFailed = Animator.StringToHash("failed");
 }

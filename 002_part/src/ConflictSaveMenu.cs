@@ -1,5 +1,5 @@
 using System;
-using AWSCognito;
+using static AWSCognito;
 using UnityEngine;
 using UnityEngine.UI;
 

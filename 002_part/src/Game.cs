@@ -95,10 +95,12 @@ public class Game : MonoBehaviour
             IOSBackgroundTasks = new IOSBackgroundTasks();
         }
 
+        Amazon.UnityInitializer.AttachToGameObject(gameObject);
         SaveGameService.Instance.Register(Settings.Instance);
         SaveGameService.Instance.Register(PVPServerPasswordHandler.Instance);
         SaveGameService.Instance.Register(MissionsStorage.Instance);
         SaveGameService.Instance.Register(SyncManager.Instance);
+        SaveGameService.Instance.Register(AWSCognito.Instance);
         SaveGameService.Instance.Register(RankStorage.Instance);
         SaveGameService.Instance.Register(ItemStorage.Instance);
         SaveGameService.Instance.Register(MoneyManager.Instance);
@@ -109,6 +111,7 @@ public class Game : MonoBehaviour
         SaveGameService.Instance.Register(WeeklyEventManager.Instance);
         SaveGameService.Instance.Register(SetManager.Instance);
         Settings.Instance.Init();
+        SyncManager.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();
         MissionsStorage.Instance.Init();
         PVPScheduler.Instance.Init();

@@ -81,7 +81,7 @@ public class MenuTests
 		go.SetActive(false);
 		menus = go.AddComponent<MenuManager>();
 		Set(menus, "canvases", canvases);
-		Set(menus, "menuPrefabs", new List<CommonMenu> { Prefab<QuitConfirmMenu>(), Prefab<InAppUIBlocker>(), Prefab<ConflictSaveMenu>(), Prefab<PauseMenu>() });
+		Set(menus, "menuPrefabs", new List<CommonMenu> { Prefab<QuitConfirmMenu>(), Prefab<InAppUIBlocker>(), Host.CloudMenus.ConflictSave(prefabs), Prefab<PauseMenu>() });
 		Set(menus, "prefabInstanceCoinsBar", Holder(hud, bar.gameObject));
 		Set(menus, "prefabInstancePremBar", Holder(hud, bar.gameObject));
 		Set(menus, "staminaBar", Child(hud, "FuelBar", typeof(FuelBar)).GetComponent<FuelBar>());

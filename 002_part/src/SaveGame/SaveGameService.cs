@@ -46,6 +46,11 @@ namespace SaveGame
 
         public bool IsLoaded { get; private set; }
 
+        /// <summary>
+        /// The server save as last loaded or written: what the cloud sync carries.
+        /// </summary>
+        public JObject ServerJson { get; private set; }
+
         public void Register(ISaveable saveable)
         {
             saveables.Add(saveable);
@@ -66,6 +71,7 @@ namespace SaveGame
             }
 
             LocalLoader = SaveGameJsonLoader.FromJsonObject(local);
+            ServerJson = server;
             var serverLoader = SaveGameJsonLoader.FromJsonObject(server);
             foreach (var saveable in saveables)
             {
@@ -102,6 +108,7 @@ namespace SaveGame
 
             Write(LocalFileName, saverLocal.Json);
             Write(ServerFileName, saverServer.Json);
+            ServerJson = saverServer.Json;
             LocalLoader = SaveGameJsonLoader.FromJsonObject(saverLocal.Json);
             Debug.Log("SaveGameService.SaveUserData: " + reason);
         }
@@ -120,6 +127,15 @@ namespace SaveGame
                 PlayerPrefs.Save();
             }
             LoadUserData();
+        }
+
+        /// <summary>
+        /// Takes a server save from elsewhere (the cloud sync) and loads it with the local one.
+        /// </summary>
+        public bool ApplyServerSave(JObject server)
+        {
+            Write(ServerFileName, server);
+            return LoadUserData();
         }
 
         private static string PathOf(string fileName)

@@ -1,0 +1,91 @@
+// The map scene's cloud and social menus (conflicting saves, fuel requests, cross promo), as their
+// prefabs would be: every serialized reference is a child with that component (a button with its
+// label, a placeholder sprite), and the prefab instances name their prefabs.
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static class CloudMenus
+	{
+		public static ConflictSaveMenu ConflictSave(GameObject holder)
+		{
+			var menu = Build<ConflictSaveMenu>(holder);
+			var saveView = Build<SaveView>(holder);
+			SetPrefab(menu, "saveLocalInstance", saveView.gameObject);
+			SetPrefab(menu, "saveRemoteInstance", saveView.gameObject);
+			return menu;
+		}
+
+		/// <summary>
+		/// An inactive object with T, its serialized references filled.
+		/// </summary>
+		static T Build<T>(GameObject holder) where T : Component
+		{
+			var go = new GameObject(typeof(T).Name);
+			go.SetActive(false);
+			go.transform.SetParent(holder.transform, false);
+			var component = go.AddComponent<T>();
+			Fill(component);
+			return component;
+		}
+
+		static void Fill(Component component)
+		{
+			for (var type = component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+			{
+				foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (field.GetCustomAttribute<SerializeField>() == null || field.GetValue(component) != null)
+					{
+						continue;
+					}
+					if (field.FieldType == typeof(Sprite))
+					{
+						field.SetValue(component, Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero));
+					}
+					else if (typeof(Component).IsAssignableFrom(field.FieldType))
+					{
+						var child = new GameObject(field.Name);
+						child.transform.SetParent(component.transform, false);
+						var value = child.AddComponent(field.FieldType);
+						field.SetValue(component, value);
+						if (value is Button)
+						{
+							Child<TextV2>("Label", child);
+						}
+						Fill(value);
+					}
+				}
+			}
+		}
+
+		static T Child<T>(string name, GameObject parent) where T : Component
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go.AddComponent<T>();
+		}
+
+		static object Get(object target, string field)
+		{
+			for (var type = target.GetType(); type != null; type = type.BaseType)
+			{
+				var f = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null)
+				{
+					return f.GetValue(target);
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		static void SetPrefab(Component menu, string field, GameObject prefab)
+		{
+			var instance = (PrefabInstance)Get(menu, field);
+			typeof(PrefabInstance).GetField("prefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(instance, prefab);
+		}
+	}
+}

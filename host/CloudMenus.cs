@@ -20,12 +20,13 @@ namespace Host
 		}
 
 		/// <summary>
-		/// An inactive object with T, its serialized references filled.
+		/// An object with T under the (inactive) holder, its serialized references filled; a menu
+		/// starts hidden.
 		/// </summary>
 		static T Build<T>(GameObject holder) where T : Component
 		{
 			var go = new GameObject(typeof(T).Name);
-			go.SetActive(false);
+			go.SetActive(!typeof(CommonMenu).IsAssignableFrom(typeof(T)));
 			go.transform.SetParent(holder.transform, false);
 			var component = go.AddComponent<T>();
 			Fill(component);

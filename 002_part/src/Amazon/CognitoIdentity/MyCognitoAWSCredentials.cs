@@ -72,6 +72,18 @@ namespace Amazon.CognitoIdentity
         }
 
         /// <summary>
+        /// The cached id, else the one the service gives for the logins.
+        /// </summary>
+        public string GetIdentityId()
+        {
+            if (string.IsNullOrEmpty(identityId))
+            {
+                UpdateIdentity(RefreshIdentity());
+            }
+            return identityId;
+        }
+
+        /// <summary>
         /// Answers in a later frame on the main thread, with the cached id or the one the service
         /// gives for the logins.
         /// </summary>
@@ -82,10 +94,7 @@ namespace Amazon.CognitoIdentity
                 Exception exception = null;
                 try
                 {
-                    if (string.IsNullOrEmpty(identityId))
-                    {
-                        UpdateIdentity(RefreshIdentity());
-                    }
+                    GetIdentityId();
                 }
                 catch (Exception e)
                 {

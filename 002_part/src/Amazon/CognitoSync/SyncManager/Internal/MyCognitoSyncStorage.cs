@@ -17,12 +17,12 @@ namespace Amazon.CognitoSync.SyncManager.Internal
 
         public DatasetUpdates ListUpdates(string datasetName, long lastSyncCount)
         {
-            return Servers.CognitoService.ListRecords(credentials.GetCachedIdentityId(), datasetName, lastSyncCount);
+            return Servers.CognitoService.ListRecords(credentials.GetIdentityId(), datasetName, lastSyncCount);
         }
 
         public List<Record> PutRecords(string datasetName, List<Record> records)
         {
-            return Servers.CognitoService.UpdateRecords(credentials.GetCachedIdentityId(), datasetName, records, credentials.GetCachedIdentityId());
+            return Servers.CognitoService.UpdateRecords(credentials.GetIdentityId(), datasetName, records, credentials.GetIdentityId());
         }
     }
 }

@@ -19,6 +19,11 @@ namespace Host
 			return menu;
 		}
 
+		public static CrossPromoMenu CrossPromo(GameObject holder)
+		{
+			return Build<CrossPromoMenu>(holder);
+		}
+
 		/// <summary>
 		/// An object with T under the (inactive) holder, its serialized references filled; a menu
 		/// starts hidden.

@@ -111,6 +111,7 @@ namespace Host
 				Menu<PVPMenu>(prefabs, null),
 				Menu<WeeklyEventMenu>(prefabs, null),
 				CloudMenus.ConflictSave(prefabs),
+				CloudMenus.CrossPromo(prefabs),
 			});
 
 			var questPanels = Child("QuestPanels", prefabs).AddComponent<RectTransform>();

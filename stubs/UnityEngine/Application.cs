@@ -56,7 +56,12 @@ namespace UnityEngine
 
 		public static bool runInBackground { get; set; }
 
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
+		/// <summary>
+		/// The URLs the game opened, in order (the device would open them in its browser or store).
+		/// </summary>
+		public static readonly System.Collections.Generic.List<string> OpenedURLs = new System.Collections.Generic.List<string>();
+
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); OpenedURLs.Add(url); }
 
 		public static void Quit() { Debug.Log("Application.Quit"); PlayerLoop.QuitRequested = true; }
 	}

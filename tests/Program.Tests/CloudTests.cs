@@ -29,6 +29,21 @@ public class CloudTests
 		return folder;
 	}
 
+	/// <summary>
+	/// A played save with privacy accepted: the map shows without asking for a battle.
+	/// </summary>
+	internal static void ShowMap(int coins, Action beforeMap = null)
+	{
+		Boot(coins);
+		(beforeMap ?? delegate { })();
+		PrivacyManager.Instance.Accept();
+		MissionsStorage.Instance.AddMissionWin(1, MissionsStorage.MaxStars, 100);
+		Host.MapScene.Register();
+		SceneManager.RegisterBuilder("Battle", () => { });
+		SceneSwitcher.Instance.LoadScene("Map", null, false);
+		Assert.True(PlayerLoop.RunUntil(() => MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished, 6000));
+	}
+
 	static void SignInGameCenter()
 	{
 		Leaderboards.LeaderboardService.Instance.AuthenticateWithUI(() => { });
@@ -84,13 +99,7 @@ public class CloudTests
 	[Fact]
 	public void J3_AConflictLetsThePlayerKeepEitherSaveOrNeither()
 	{
-		Boot(100);
-		PrivacyManager.Instance.Accept();
-		MissionsStorage.Instance.AddMissionWin(1, MissionsStorage.MaxStars, 100);
-		Host.MapScene.Register();
-		SceneManager.RegisterBuilder("Battle", () => { });
-		SceneSwitcher.Instance.LoadScene("Map", null, false);
-		Assert.True(PlayerLoop.RunUntil(() => MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished));
+		ShowMap(100);
 		SignInGameCenter();
 		Synchronize();
 

@@ -29,4 +29,12 @@ public class Analytics
     public void LogBoughtShopBundle(Shop.ShopBundleType shopBundle, ProductId productId, string shopProductId)
     {
     }
+
+    public void LogEventCrossPromoShowed(CrossPromoQuest.PromoType promoType)
+    {
+    }
+
+    public void LogEventOpenCrossPromoLink(CrossPromoQuest.PromoType promoType)
+    {
+    }
 }

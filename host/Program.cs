@@ -3,7 +3,7 @@
 // runs frames; it raises the device's events for the plug-ins and answers the device's alerts.
 // Then it loads the map scene through the game's scene switching, taps through the menus the map
 // presents and prints what happens.
-//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played]
+//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played] [-- cloud]
 //   offline: the config server is down; nodate: the date source is down too; played: the first
 //   set's missions are won (as the battles, which come later, would record them) before the map.
 using System;
@@ -63,6 +63,10 @@ namespace Host
 						MissionsStorage.Instance.AddMissionWin(id, MissionsStorage.MaxStars, 100);
 						Console.WriteLine("mission " + id + " won with " + MissionsStorage.MaxStars + " stars");
 					}
+				}
+				if (args.Contains("cloud"))
+				{
+					CloudDemo.Run();
 				}
 				Map();
 				PlayerLoop.SendApplicationQuit();

@@ -6,9 +6,15 @@ using UnityEngine;
 public class BattleEffects : MonoBehaviour
 {
     [SerializeField] private FxBalloon fxBalloon;
+    [SerializeField] private FxBulletHit fxBulletHit;
 
     public FxBalloon FxBalloon
     {
         get { return fxBalloon; }
+    }
+
+    public FxBulletHit FxBulletHit
+    {
+        get { return fxBulletHit; }
     }
 }

@@ -43,6 +43,32 @@ public class BattleUnit : MonoBehaviour
     }
 
     /// <summary>
+    /// Dresses the body as the unit: false when the config has no such unit to show.
+    /// </summary>
+    public bool Init(CreatureTemplate.CreatureType visualType, Color overrideColor)
+    {
+        if (UnitsManager.Instance.GetCreature(UnitsManager.GetRealType(visualType)) == null)
+        {
+            return false;
+        }
+        name = visualType.ToString();
+        var sprite = animator.GetComponent<SpriteRenderer>();
+        if (sprite != null)
+        {
+            sprite.color = overrideColor;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// The body shows once its behaviour is on it.
+    /// </summary>
+    public void BehaviourAdded()
+    {
+        gameObject.SetActive(true);
+    }
+
+    /// <summary>
     /// The clip when the animator has it, else 0.
     /// </summary>
     public int GetClip(int hash)

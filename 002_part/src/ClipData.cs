@@ -18,4 +18,11 @@ public static class ClipData
     public static readonly int HashDeath = Animator.StringToHash("death");
     public static readonly int HashUnderBusDeath = Animator.StringToHash("underBusDeath");
     public static readonly int HashSpecial = Animator.StringToHash("special");
+    public static readonly int HashAppearDefault = Animator.StringToHash("appearDefault");
+    public static readonly int HashAppearMinigun = Animator.StringToHash("appearMinigun");
+    public static readonly int HashDisappearDefault = Animator.StringToHash("disappearDefault");
+    public static readonly int HashDisappearMinigun = Animator.StringToHash("disappearMinigun");
+    public static readonly int HashFireManual = Animator.StringToHash("fireManual");
+    public static readonly int HashFireDefault = Animator.StringToHash("fireDefault");
+    public static readonly int HashFireMinigun = Animator.StringToHash("fireMinigun");
 }

@@ -8,6 +8,11 @@ public static class Colors
     public static readonly Color DarkOutlineText = new Color32(20, 20, 20, 160);
 
     /// <summary>
+    /// A unit's sprite as drawn, not tinted.
+    /// </summary>
+    public static readonly Color DefaultUnitColor = Color.white;
+
+    /// <summary>
     /// A mission's complexity (1 to 3 in the config) to its label's color.
     /// </summary>
     public static readonly Dictionary<int, Color> MissionComplexitiesColors = new Dictionary<int, Color>

@@ -261,4 +261,11 @@ public abstract class CommonUnitBehaviour : CommonBehaviour
     protected virtual void OnMoralDebuffApplied(bool debuffApplied)
     {
     }
+
+    /// <summary>
+    /// Editor-only drawing of the unit's zones; nothing outside the editor.
+    /// </summary>
+    protected virtual void OnDrawGizmos()
+    {
+    }
 }

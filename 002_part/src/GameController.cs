@@ -1,11 +1,30 @@
+using System;
 using UnityEngine;
 
 /// <summary>
-/// The battle scene's controller: the two sides (the player's is the left team) and their bases.
+/// The battle scene's controller: it sets the two sides up for the mission (the player's is the
+/// left team: the bus, its door spawner, Bill and the resources; the enemy's the right team: the
+/// waves and their base) and decides the outcome from the bases' health.
 /// </summary>
 public class GameController : MonoBehaviour
 {
     [SerializeField] private BattleEffects battleEffects;
+    [SerializeField] private CameraController cameraController;
+    [SerializeField] private Transform effectsParent;
+    [SerializeField] private BattleBus battleBus;
+    [SerializeField] private WaterManager waterManager;
+    [SerializeField] private HumanSpawner humanSpawner;
+    [SerializeField] private ZombieSpawner zombieSpawner;
+    [SerializeField] private BaseBehaviour humanBase;
+    [SerializeField] private BaseBehaviour zombieBase;
+    [SerializeField] private BattleUnit billUnit;
+    [SerializeField] private SkeletonSpawner skeletonSpawner;
+    [SerializeField] private UnitButton unitButtonPrefab;
+    [SerializeField] private Transform unitButtonsParent;
+    [SerializeField] private AoeStorage_Templates aoeTemplates;
+    [SerializeField] private Generator generatorPrefab;
+    [SerializeField] private Turret turretPrefab;
+    [SerializeField] private HolderActionDrops holderActionDrops;
 
     /// <summary>
     /// What the battle is played for, set before the battle scene loads.
@@ -14,15 +33,63 @@ public class GameController : MonoBehaviour
 
     public static GameController Instance { get; private set; }
 
+    public event Action BattleEnded = delegate { };
+
     public Team LeftTeam { get; private set; }
     public Team RightTeam { get; private set; }
     public BattleStateEnum BattleState { get; set; }
     public UnitRegister UnitRegister { get; private set; }
     public FireZonesTracker FireZonesTracker { get; private set; }
+    public CooldownManager CooldownManager { get; private set; }
 
     public BattleEffects BattleEffects
     {
         get { return battleEffects; }
+    }
+
+    public CameraController CameraController
+    {
+        get { return cameraController; }
+    }
+
+    public Transform EffectsParent
+    {
+        get { return effectsParent; }
+    }
+
+    public ZombieSpawner ZombieSpawner
+    {
+        get { return zombieSpawner; }
+    }
+
+    public BaseBehaviour HumanBase
+    {
+        get { return humanBase; }
+    }
+
+    public BaseBehaviour ZombieBase
+    {
+        get { return zombieBase; }
+    }
+
+    public AoeStorage_Templates AoeTemplates
+    {
+        get { return aoeTemplates; }
+    }
+
+    public Generator GeneratorPrefab
+    {
+        get { return generatorPrefab; }
+    }
+
+    public Turret TurretPrefab
+    {
+        get { return turretPrefab; }
+    }
+
+    public HolderActionDrops HolderActionDrops
+    {
+        get { return holderActionDrops; }
     }
 
     public enum Mode
@@ -36,16 +103,85 @@ public class GameController : MonoBehaviour
     {
         None = 0,
         Battle,
-        LeftTeamWon
+        LeftTeamWon,
+        RightTeamWon
     }
 
     private void Awake()
     {
         Instance = this;
-        LeftTeam = new Team();
-        RightTeam = new Team();
         UnitRegister = new UnitRegister();
         FireZonesTracker = new FireZonesTracker();
+        LeftTeam = new Team { Base = humanBase, Spawner = humanSpawner, BattleBus = battleBus, WaterManager = waterManager };
+        RightTeam = new Team { Base = zombieBase, Spawner = zombieSpawner };
+    }
+
+    /// <summary>
+    /// Sets the mission's battle up and starts it.
+    /// </summary>
+    private void Start()
+    {
+        MissionInfo mission = Settings.Mission;
+        Debug.Log("Battle: mission " + mission.Id);
+
+        humanBase.Init(UnitTeam.Left, BusManager.Instance.GetFeatureValue(BusManager.Feature.Health, BusManager.FeatureSource.BusLevel, BusManager.FeatureLevel.Current));
+        zombieBase.Init(UnitTeam.Right, (int)mission.HP);
+
+        BattleParams battleParams = BattleParams.Instance;
+        waterManager.Init(battleParams.WaterGainSpeedPer10Seconds, battleParams.StartingManaResource, battleParams.StartingRageResource);
+        CooldownManager = new CooldownManager(UnitsManager.Instance.UnitsSelectedForBattle, battleParams.StartingCooldownSkipSeconds);
+
+        humanSpawner.InitHumanSpawner(UnitTeam.Left, battleBus, waterManager);
+        humanSpawner.Activate();
+
+        billUnit.gameObject.AddComponent<BillBehaviour>().InitBill(UnitTeam.Left, CreatureTemplate.CreatureType.h_bill, billUnit, battleBus, waterManager);
+
+        foreach (var unit in UnitsManager.Instance.UnitsSelectedForBattle)
+        {
+            UnitButton button = Instantiate(unitButtonPrefab, unitButtonsParent, false);
+            button.Init(unit, UnitButton.ButtonType.Battle, UnitButton.BackgroundType.Light, null, true);
+        }
+
+        zombieSpawner.InitZombieSpawner(UnitTeam.Right, zombieSpawner.transform, false);
+        zombieSpawner.InitMissionWaves(mission);
+        zombieSpawner.SpawnStartWave(mission.ZombieStartWave);
+        zombieSpawner.BeginSpawn();
+
+        if (!string.IsNullOrEmpty(mission.SpawnUnderTheRoad))
+        {
+            skeletonSpawner.Init(mission.SpawnUnderTheRoad);
+        }
+
+        BattleState = BattleStateEnum.Battle;
+    }
+
+    /// <summary>
+    /// The side whose base falls loses.
+    /// </summary>
+    private void Update()
+    {
+        if (BattleState != BattleStateEnum.Battle)
+        {
+            return;
+        }
+        if (humanBase.IsDead)
+        {
+            EndBattle(BattleStateEnum.RightTeamWon);
+        }
+        else if (zombieBase.IsDead)
+        {
+            EndBattle(BattleStateEnum.LeftTeamWon);
+        }
+    }
+
+    private void EndBattle(BattleStateEnum result)
+    {
+        BattleState = result;
+        humanSpawner.Stop();
+        zombieSpawner.Stop();
+        waterManager.enabled = false;
+        Debug.Log("Battle ended: " + result);
+        BattleEnded();
     }
 
     private void OnDestroy()
@@ -60,6 +196,7 @@ public class GameController : MonoBehaviour
 
     public class BattleSettings
     {
+        public MissionInfo Mission { get; set; }
         public Mode Mode { get; set; }
         public PVPBattleSettings PVPSettings { get; set; }
     }
@@ -69,13 +206,9 @@ public class GameController : MonoBehaviour
         /// <summary>
         /// The unit the side defends; the battle ends when its health is gone.
         /// </summary>
-        public TeamBase Base { get; set; }
+        public BaseBehaviour Base { get; set; }
         public Spawner Spawner { get; set; }
         public BattleBus BattleBus { get; set; }
-    }
-
-    public class TeamBase
-    {
-        public HealthPoints HealthPoints { get; set; }
+        public WaterManager WaterManager { get; set; }
     }
 }

@@ -90,6 +90,7 @@ public class MapController : SceneController
     public void LoadBattle(MissionInfo mission)
     {
         Debug.Log("MapController.LoadBattle: mission " + mission.Id);
+        GameController.Settings = new GameController.BattleSettings { Mission = mission, Mode = GameController.Mode.Campaign };
         SceneSwitcher.Instance.LoadScene("Battle", null, false);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -7,6 +8,8 @@ using UnityEngine;
 public class SoundManager
 {
     private static readonly SoundManager instance = new SoundManager();
+
+    private readonly Dictionary<AudioSource, Func<bool, bool>> battleAudioCheckers = new Dictionary<AudioSource, Func<bool, bool>>();
 
     public static SoundManager Instance
     {
@@ -51,5 +54,13 @@ public class SoundManager
     public void StopPlaying(AudioSource source)
     {
         source.Stop();
+    }
+
+    /// <summary>
+    /// The check tells, given whether the game is paused, if the battle source may play.
+    /// </summary>
+    public void AddBattleAudioChecker(AudioSource source, Func<bool, bool> check)
+    {
+        battleAudioCheckers[source] = check;
     }
 }

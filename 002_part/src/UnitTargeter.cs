@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -9,6 +10,7 @@ public class UnitTargeter
 {
     private const float DefaultMeleeZoneX = 25f;
     private const float DefaultMeleeZoneZ = 10f;
+    private const float TapRadiusUnit = 20f;
 
     private readonly CommonUnitBehaviour unit;
     private IEnumerable<ICommonBehaviour> targets = Enumerable.Empty<ICommonBehaviour>();
@@ -63,6 +65,34 @@ public class UnitTargeter
     public ICommonBehaviour FindTargetInRadius(float radius)
     {
         return Nearest(targets.Where(t => !t.IsDead && Vector2.Distance(unit.XZ, t.XZ) <= radius));
+    }
+
+    /// <summary>
+    /// A distant shooter's target: the nearest one ahead that the filter lets through.
+    /// </summary>
+    public ICommonBehaviour FindBestDistTargetForHumanAttacker(Func<ICommonBehaviour, bool> filter)
+    {
+        return Nearest(targets.Where(t => !t.IsDead && IsAhead(t) && filter(t)));
+    }
+
+    /// <summary>
+    /// The target the player tapped: the one nearest the tapped point, within the tap radius (the
+    /// config's billManualShootTapRadius, in unit widths) of it.
+    /// </summary>
+    public ICommonBehaviour FindTargetForManualBillShoot(Func<ICommonBehaviour, bool> filter, Vector2 worldXZ)
+    {
+        float radius = BattleParams.Instance.BillManualShootTapRadius * TapRadiusUnit;
+        return targets.Where(t => !t.IsDead && filter(t) && Vector2.Distance(t.XZ, worldXZ) <= radius)
+            .OrderBy(t => Vector2.Distance(t.XZ, worldXZ)).FirstOrDefault();
+    }
+
+    /// <summary>
+    /// Any enemy unit ahead, not a base, picked at random.
+    /// </summary>
+    public ICommonBehaviour GetRandomTargetForLeftTeamBillMinigun()
+    {
+        var candidates = targets.Where(t => !t.IsDead && t.Type != UnitType.Base && IsAhead(t)).ToList();
+        return candidates.Count == 0 ? null : candidates[UnityEngine.Random.Range(0, candidates.Count)];
     }
 
     public bool IsTargetInMeleeZone(ICommonBehaviour target, float extraX)

@@ -92,6 +92,28 @@ public class UnitsManager : CommonReader, ISaveable
         return GetCreature(unit).Cost;
     }
 
+    /// <summary>
+    /// A unit drawn in a holiday or second look fights as the unit it dresses up; any other unit
+    /// is its own type.
+    /// </summary>
+    public static CreatureTemplate.CreatureType GetRealType(CreatureTemplate.CreatureType visualType)
+    {
+        CreatureTemplate.CreatureType realType;
+        return VisualTypes.TryGetValue(visualType, out realType) ? realType : visualType;
+    }
+
+    private static readonly Dictionary<CreatureTemplate.CreatureType, CreatureTemplate.CreatureType> VisualTypes = new Dictionary<CreatureTemplate.CreatureType, CreatureTemplate.CreatureType>
+    {
+        { CreatureTemplate.CreatureType.z_xmasNaked, CreatureTemplate.CreatureType.z_naked },
+        { CreatureTemplate.CreatureType.z_xmasNakedRun, CreatureTemplate.CreatureType.z_nakedRun },
+        { CreatureTemplate.CreatureType.z_xmasCop, CreatureTemplate.CreatureType.z_cop },
+        { CreatureTemplate.CreatureType.z_xmasGirl, CreatureTemplate.CreatureType.z_girl },
+        { CreatureTemplate.CreatureType.z_pumpkinNaked, CreatureTemplate.CreatureType.z_naked },
+        { CreatureTemplate.CreatureType.z_pumpkinNakedRun, CreatureTemplate.CreatureType.z_nakedRun },
+        { CreatureTemplate.CreatureType.h_glenn2, CreatureTemplate.CreatureType.h_glenn },
+        { CreatureTemplate.CreatureType.h_heavyGuard2, CreatureTemplate.CreatureType.h_heavyGuard },
+    };
+
     public static bool IsBoss(CreatureTemplate.CreatureType unit)
     {
         return unit == CreatureTemplate.CreatureType.z_boss;

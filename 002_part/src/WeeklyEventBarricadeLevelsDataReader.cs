@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 public class WeeklyEventBarricadeLevelsDataReader : CommonReader
 {
@@ -15,10 +16,21 @@ public class WeeklyEventBarricadeLevelsDataReader : CommonReader
 
     public override void ClearLoadedItems()
     {
+        WeeklyEventManager.BarricadeLevels.Waves.Clear();
     }
 
+    /// <summary>
+    /// barricadeLevel_&lt;n&gt;: the level's wave (a deck string), in the order of n.
+    /// </summary>
     public override bool LoadItems(Dictionary<string, object> dict)
     {
+        int level;
+        var levels = dict.Where(p => p.Key.StartsWith(ItemPrefix) && int.TryParse(p.Key.Substring(ItemPrefix.Length), out level))
+            .OrderBy(p => int.Parse(p.Key.Substring(ItemPrefix.Length)));
+        foreach (var pair in levels)
+        {
+            WeeklyEventManager.BarricadeLevels.Waves.Add((string)pair.Value);
+        }
         return true;
     }
 }

@@ -38,7 +38,8 @@ public class BattleUnitsTests
 		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
 		UnityEngine.Random.InitState(7);
 		GameController.Settings = new GameController.BattleSettings { Mode = GameController.Mode.Campaign };
-		new GameObject("GameController", typeof(GameController));
+		// The controller holds the battle's register; no mission is fought.
+		new GameObject("GameController", typeof(GameController)).GetComponent<GameController>().enabled = false;
 	}
 
 	/// <summary>

@@ -17,7 +17,12 @@ public class MissionsTests
 
 	static void StartBattle()
 	{
-		new GameObject("Battle").AddComponent<GameController>().LeftTeam.Base = new GameController.TeamBase { HealthPoints = new HealthPoints(100, 0) };
+		// The controller holds the battle's register and teams; no mission is fought.
+		var controller = new GameObject("Battle").AddComponent<GameController>();
+		controller.enabled = false;
+		var playerBase = new GameObject("Base").AddComponent<BaseBehaviour>();
+		playerBase.Init(UnitTeam.Left, 100);
+		controller.LeftTeam.Base = playerBase;
 	}
 
 	[Fact]

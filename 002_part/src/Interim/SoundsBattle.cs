@@ -27,4 +27,12 @@ public class SoundsBattle : MonoBehaviour
     public void RangeHit(ICommonBehaviour dealer)
     {
     }
+
+    public void PlayBusDoors(AudioSource source, bool areDoorsOpen)
+    {
+    }
+
+    public void PlayMinigun(AudioSource source)
+    {
+    }
 }

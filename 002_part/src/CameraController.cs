@@ -1,0 +1,35 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// The battle camera: it shakes on shots.
+/// </summary>
+public class CameraController : MonoBehaviour
+{
+    private const float BulletShotDuration = 0.1f;
+    private const float BulletShotStrength = 2f;
+
+    private Coroutine shaking;
+
+    public void ShakeOnBulletShot()
+    {
+        if (shaking != null)
+        {
+            return;
+        }
+        shaking = StartCoroutine(CoShake(BulletShotDuration, BulletShotStrength));
+    }
+
+    private IEnumerator CoShake(float duration, float strength)
+    {
+        Vector3 origin = transform.localPosition;
+        float end = Time.time + duration;
+        while (Time.time < end)
+        {
+            transform.localPosition = origin + (Vector3)(Random.insideUnitCircle * strength);
+            yield return null;
+        }
+        transform.localPosition = origin;
+        shaking = null;
+    }
+}

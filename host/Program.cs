@@ -64,7 +64,11 @@ namespace Host
 						Console.WriteLine("mission " + id + " won with " + MissionsStorage.MaxStars + " stars");
 					}
 				}
-				Map();
+				if (Map())
+				{
+					var battle = args.FirstOrDefault(a => a.StartsWith("battle="));
+					Battle(battle == null || battle != "battle=loss");
+				}
 				PlayerLoop.SendApplicationQuit();
 			}
 			return 0;
@@ -75,16 +79,13 @@ namespace Host
 		/// player taps the button of each menu the map presents. The battle scene's objects come with
 		/// the battle; its builder only reports that it was asked for.
 		/// </summary>
-		static void Map()
+		static bool Map()
 		{
 			Console.WriteLine("== map ==");
 			MapScene.Register();
+			BattleScene.Register();
 			var battleLoaded = false;
-			SceneManager.RegisterBuilder("Battle", () =>
-			{
-				battleLoaded = true;
-				Console.WriteLine("battle scene loaded (its objects come with the battle)");
-			});
+			SceneManager.sceneLoaded += (scene, mode) => battleLoaded |= scene.name == BattleScene.Name;
 			Console.WriteLine("privacy: " + PrivacyManager.Instance.PrivacyState);
 			PrivacyManager.Instance.Accepted += () => Console.WriteLine("privacy accepted");
 			SceneSwitcher.Instance.LoadScene(MapScene.Name, () =>
@@ -112,6 +113,64 @@ namespace Host
 					break;
 				}
 			}
+			return battleLoaded;
+		}
+
+		/// <summary>
+		/// The battle the map asked for, played to its end. To win, the player taps the unit buttons
+		/// whenever a unit can be paid, and taps the enemy for Bill's shots; to lose, taps nothing.
+		/// </summary>
+		static void Battle(bool sendUnits)
+		{
+			Console.WriteLine("== battle ==");
+			var controller = GameController.Instance;
+			var ended = false;
+			controller.BattleEnded += () =>
+			{
+				ended = true;
+				Console.WriteLine("BattleEnded: " + controller.BattleState + " at " + Time.time.ToString("0.0") + " s; player's base " + controller.HumanBase.HealthPoints.Current + " hp, enemy's base " + controller.ZombieBase.HealthPoints.Current + " hp");
+			};
+			var seen = new HashSet<ICommonBehaviour>();
+			var water = controller.LeftTeam.WaterManager;
+			var rage = -1;
+			for (var frame = 0; frame < 30 * 600 && !ended; frame++)
+			{
+				PlayerLoop.RunFrame(1f / 30f);
+				if (frame == 0)
+				{
+					Console.WriteLine("mission " + GameController.Settings.Mission.Id + " (" + GameController.Settings.Mode + "): " + controller.BattleState + "; waves: start '" + GameController.Settings.Mission.ZombieStartWave + "', main '" + GameController.Settings.Mission.ZombieMainWave + "', final '" + GameController.Settings.Mission.ZombieFinalWave + "'");
+					Console.WriteLine("unit buttons: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<UnitButton>().Select(b => b.CreatureType + " " + UnitsManager.Instance.GetUnitCost(b.CreatureType).Amount)));
+				}
+				foreach (var unit in controller.UnitRegister.Units.Where(seen.Add).OfType<CommonUnitBehaviour>())
+				{
+					Console.WriteLine(Time.time.ToString("0.0") + " s: " + unit.name + " (" + unit.Team + ") out at x " + unit.XYZ.x.ToString("0"));
+					unit.Died += u => Console.WriteLine(Time.time.ToString("0.0") + " s: " + u.name + " died");
+				}
+				if (sendUnits)
+				{
+					foreach (var button in UnityEngine.Object.FindObjectsOfType<UnitButton>())
+					{
+						var before = water.Water.Resource;
+						button.GetComponent<Button>().onClick.Invoke();
+						if (water.Water.Resource < before)
+						{
+							Console.WriteLine(Time.time.ToString("0.0") + " s: " + button.CreatureType + " sent, courage " + before + " -> " + water.Water.Resource);
+						}
+					}
+					// The player taps the enemy nearest the bus for Bill while there is Rage for a shot.
+					var enemy = controller.UnitRegister.Units.Where(u => u.Team == UnitTeam.Right && u.Type != UnitType.Base && !u.IsDead).OrderBy(u => u.XYZ.x).FirstOrDefault();
+					if (enemy != null && water.Rage.Resource >= UnitsManager.Instance.GetUnitCost(CreatureTemplate.CreatureType.h_bill).Rage)
+					{
+						UnityEngine.Object.FindObjectOfType<BillBehaviour>().DoManualShoot(enemy.XYZ);
+					}
+				}
+				if (water.Rage.Resource != rage)
+				{
+					Console.WriteLine(Time.time.ToString("0.0") + " s: rage " + water.Rage.Resource);
+					rage = water.Rage.Resource;
+				}
+			}
+			Console.WriteLine("battle state: " + controller.BattleState);
 		}
 
 		/// <summary>

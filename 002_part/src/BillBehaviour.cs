@@ -188,6 +188,7 @@ public class BillBehaviour : HumanRangeBehaviour
         {
             new StateDefinition((int)AnimState.Hidden, this.UpdateState_Hidden),
             new StateDefinition((int)AnimState.AppearingDefault, this.UpdateState_AppearingDefault),
+            new StateDefinition((int)AnimState.IdleAndFireDefault, this.UpdateState_IdleAndFireDefault),
             new StateDefinition((int)AnimState.IdleAndFireAuto, this.UpdateState_IdleAndFireAuto),
             new StateDefinition((int)AnimState.HidingDefault, this.UpdateState_HidingDefault),
             new StateDefinition((int)AnimState.AppearingMinigun, this.UpdateState_AppearingMinigun),
@@ -324,6 +325,12 @@ public class BillBehaviour : HumanRangeBehaviour
             if (this.isMinigunRequested || this.isBattleEnded)
             {
                 break;
+            }
+            // A tap, while there is Rage for it, turns him to manual fire.
+            if (this.currentUserCommand.Command == UserCommand.CommandEnum.TapShoot && this.HasResourcesForManualShoot())
+            {
+                this.nextState = AnimState.IdleAndFireDefault;
+                yield break;
             }
 
             ICommonBehaviour distTarget = GetDistantTarget();

@@ -17,7 +17,13 @@ public class UnitsManager : CommonReader, ISaveable
     /// </summary>
     private readonly HashSet<CreatureTemplate.CreatureType> claimedUnits = new HashSet<CreatureTemplate.CreatureType>();
 
+    /// <summary>
+    /// The player's battle deck; saved as "UnitsManager.UnitsSelectedForBattle", ids separated by
+    /// spaces. A save without one starts with the config's unit_startDeck.
+    /// </summary>
     private readonly List<CreatureTemplate.CreatureType> unitsSelectedForBattle = new List<CreatureTemplate.CreatureType>();
+
+    private string startDeck = string.Empty;
 
     /// <summary>
     /// The unit templates of the config, one "unit_&lt;type&gt;" entry each.
@@ -136,6 +142,7 @@ public class UnitsManager : CommonReader, ISaveable
     /// </summary>
     public override bool LoadItems(Dictionary<string, object> dict)
     {
+        startDeck = (string)GetPrefixedValue(dict, "startDeck", string.Empty, required: false);
         string units = (string)GetPrefixedValue(dict, "guaranteedBusDamage", string.Empty, required: false);
         foreach (string name in units.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
         {
@@ -236,6 +243,7 @@ public class UnitsManager : CommonReader, ISaveable
     void ISaveable.CleanupBeforeOnLoad()
     {
         claimedUnits.Clear();
+        unitsSelectedForBattle.Clear();
     }
 
     void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
@@ -246,11 +254,18 @@ public class UnitsManager : CommonReader, ISaveable
             CreatureTemplate.ParseUnit(name, out unit);
             claimedUnits.Add(unit);
         }
+        foreach (var name in loaderServer.LoadItem("UnitsManager.UnitsSelectedForBattle", startDeck).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            CreatureTemplate.CreatureType unit;
+            CreatureTemplate.ParseUnit(name, out unit);
+            unitsSelectedForBattle.Add(unit);
+        }
     }
 
     void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
     {
         saverServer.SaveItem("UnitsManager.ClaimedUnits", string.Join(" ", claimedUnits.Select(u => u.ToString()).ToArray()));
+        saverServer.SaveItem("UnitsManager.UnitsSelectedForBattle", string.Join(" ", unitsSelectedForBattle.Select(u => u.ToString()).ToArray()));
     }
 
     public class UnitUnlockInfo

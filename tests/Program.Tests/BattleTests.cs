@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The battle: the mission's battle scene as the host builds it, units sent from the bus for their
+/// cost, the waves, Bill's shots on taps, the end when a base falls; then the rules they rest on.
+/// </summary>
+public class BattleTests
+{
+	/// <summary>
+	/// Boots the game and loads the battle scene for the config's mission, as the map does.
+	/// </summary>
+	static GameController StartBattle(int missionId = 1)
+	{
+		NewStart.Run();
+		NewStart.StartGame();
+		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
+		UnityEngine.Random.InitState(7);
+		Host.BattleScene.Register();
+		GameController.Settings = new GameController.BattleSettings { Mission = MissionsStorage.Instance.GetMission(missionId), Mode = GameController.Mode.Campaign };
+		SceneManager.LoadScene(Host.BattleScene.Name);
+		PlayerLoop.RunFrames(1);
+		Assert.Equal(GameController.BattleStateEnum.Battle, GameController.Instance.BattleState);
+		return GameController.Instance;
+	}
+
+	static UnitButton Button(CreatureTemplate.CreatureType unit)
+	{
+		return UnityEngine.Object.FindObjectsOfType<UnitButton>().Single(b => b.CreatureType == unit);
+	}
+
+	static void Tap(UnitButton button)
+	{
+		button.GetComponent<Button>().onClick.Invoke();
+	}
+
+	static List<CommonUnitBehaviour> Units(GameController controller, UnitTeam team)
+	{
+		return controller.UnitRegister.Units.OfType<CommonUnitBehaviour>().Where(u => u.Team == team && !(u is BillBehaviour)).ToList();
+	}
+
+	[Fact]
+	public void J5_UnitsSentFromTheBusWinTheBattleAgainstTheWaves()
+	{
+		var controller = StartBattle();
+		var water = controller.LeftTeam.WaterManager;
+		var ended = new List<GameController.BattleStateEnum>();
+		controller.BattleEnded += () => ended.Add(controller.BattleState);
+		var spawned = new HashSet<CommonUnitBehaviour>();
+		// The start wave stands on the road at once.
+		Assert.Equal(3, Units(controller, UnitTeam.Right).Count(u => u.CreatureType == CreatureTemplate.CreatureType.z_naked));
+
+		// Courage grows a point a second; the farmer costs 10 when he is queued.
+		Assert.True(PlayerLoop.RunUntil(() => water.Water.Resource >= 10, 600));
+		Tap(Button(CreatureTemplate.CreatureType.h_farmer));
+		Assert.Equal(0, water.Water.Resource);
+		Assert.Empty(Units(controller, UnitTeam.Left));
+		// He comes out at the next door event, by the door (x 60).
+		Assert.True(PlayerLoop.RunUntil(() => Units(controller, UnitTeam.Left).Count == 1, 60));
+		var farmer = Units(controller, UnitTeam.Left)[0];
+		Assert.InRange(farmer.XYZ.x, 47f, 77f);
+
+		// Bill shoots a tapped enemy while there is Rage: each shot costs his 10.
+		water.Rage.Resource = 20;
+		var bill = UnityEngine.Object.FindObjectOfType<BillBehaviour>();
+		Assert.True(PlayerLoop.RunUntil(() =>
+		{
+			var enemy = Units(controller, UnitTeam.Right).OrderBy(u => u.XYZ.x).FirstOrDefault();
+			if (enemy != null) bill.DoManualShoot(enemy.XYZ);
+			return water.Rage.Resource == 0;
+		}, 3000));
+		Assert.True(bill.DidFire);
+
+		// The player sends a farmer whenever he can; the waves come until the final one, then the
+		// enemy's base falls.
+		Assert.True(PlayerLoop.RunUntil(() =>
+		{
+			Tap(Button(CreatureTemplate.CreatureType.h_farmer));
+			foreach (var unit in Units(controller, UnitTeam.Right)) spawned.Add(unit);
+			return ended.Count > 0;
+		}, 30 * 600));
+		Assert.Equal(new[] { GameController.BattleStateEnum.LeftTeamWon }, ended);
+		Assert.True(controller.ZombieBase.IsDead);
+		Assert.False(controller.HumanBase.IsDead);
+		Assert.Contains(spawned, u => u.CreatureType == CreatureTemplate.CreatureType.z_nakedRun);
+		Assert.True(controller.ZombieSpawner.IsStopped);
+		Assert.Empty(PlayerLoop.LoggedExceptions);
+	}
+
+	[Fact]
+	public void WithoutUnitsTheWavesDestroyTheBus()
+	{
+		var controller = StartBattle();
+		var ended = 0;
+		controller.BattleEnded += () => ended++;
+		Assert.True(PlayerLoop.RunUntil(() => ended > 0, 30 * 600));
+		Assert.Equal(1, ended);
+		Assert.Equal(GameController.BattleStateEnum.RightTeamWon, controller.BattleState);
+		Assert.Equal(0, controller.HumanBase.HealthPoints.Current);
+		// After the end the spawners send nobody.
+		int count = Units(controller, UnitTeam.Right).Count;
+		PlayerLoop.RunFrames(30 * 20);
+		Assert.True(Units(controller, UnitTeam.Right).Count <= count);
+		Assert.Empty(PlayerLoop.LoggedExceptions);
+	}
+
+	[Fact]
+	public void BattleDeckMenuShowsTheDecksHumanUnitsWithTheirLevels()
+	{
+		NewStart.Run();
+		NewStart.StartGame();
+		var holder = new GameObject("Prefabs");
+		holder.SetActive(false);
+		var unitButton = new GameObject("UnitButton", typeof(RectTransform), typeof(Button), typeof(UnitButton));
+		unitButton.transform.SetParent(holder.transform, false);
+		Set(unitButton.GetComponent<UnitButton>(), "background", Child(unitButton, "Background").AddComponent<Image>());
+		Set(unitButton.GetComponent<UnitButton>(), "costText", Child(unitButton, "Cost").AddComponent<TextV2>());
+		var deckUnit = new GameObject("DeckUnit", typeof(RectTransform));
+		deckUnit.transform.SetParent(holder.transform, false);
+		var deckUnitView = deckUnit.AddComponent<BattleDeckMenuUnit>();
+		Set(deckUnitView, "levelText", Child(deckUnit, "Level").AddComponent<TextV2>());
+		var instance = Child(deckUnit, "UnitButton").AddComponent<PrefabInstance>();
+		Set(instance, "prefab", unitButton);
+		Set(deckUnitView, "prefabInstanceUnitButton", instance);
+
+		var menuObject = new GameObject("BattleDeckMenu", typeof(RectTransform));
+		menuObject.SetActive(false);
+		var menu = menuObject.AddComponent<BattleDeckMenu>();
+		Set(menu, "unitButtonPrefab", deckUnitView);
+		Set(menu, "battleDeckGroup", Child(menuObject, "Deck").AddComponent<HorizontalLayoutGroup>());
+		var content = Child(menuObject, "Content");
+		content.AddComponent<RectTransform>();
+		Set(menu, "mainContent", content.AddComponent<HorizontalLayoutGroup>());
+		var corners = Child(menuObject, "Arrow");
+		corners.AddComponent<RectTransform>();
+		Set(menu, "corners", corners.AddComponent<Corners>());
+		Set(menu, "canvasGroup", menuObject.AddComponent<CanvasGroup>());
+		Set(menu, "closeButton", Child(menuObject, "Close").AddComponent<Button>());
+		menuObject.SetActive(true);
+
+		// Entry 0 is skipped; then (type, level) pairs: a zombie's slot stays hidden.
+		menu.Init(new[] { 0, (int)CreatureTemplate.CreatureType.h_farmer, 3, (int)CreatureTemplate.CreatureType.z_naked, 1, (int)CreatureTemplate.CreatureType.h_policeman, 5 }, Vector3.zero);
+		var units = menu.GetComponentsInChildren<BattleDeckMenuUnit>(true);
+		Assert.Equal(6, units.Length);
+		Assert.Equal(new[] { true, false, true, false, false, false }, units.Select(u => u.gameObject.activeSelf));
+		Assert.Equal(CreatureTemplate.CreatureType.h_farmer, units[0].GetComponentInChildren<UnitButton>().CreatureType);
+		Assert.Equal("Lvl 3", units[0].GetComponentsInChildren<TextV2>(true).First(t => t.name == "Level").text);
+		Assert.Equal(CreatureTemplate.CreatureType.h_policeman, units[2].GetComponentInChildren<UnitButton>().CreatureType);
+		Assert.Equal("Lvl 5", units[2].GetComponentsInChildren<TextV2>(true).First(t => t.name == "Level").text);
+		// Only a view: its unit button can't be tapped.
+		Assert.False(units[0].GetComponentInChildren<Button>().enabled);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		var type = target.GetType();
+		while (type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic) == null) type = type.BaseType;
+		type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+}

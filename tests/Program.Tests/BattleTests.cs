@@ -16,14 +16,16 @@ public class BattleTests
 	/// <summary>
 	/// Boots the game and loads the battle scene for the config's mission, as the map does.
 	/// </summary>
-	static GameController StartBattle(int missionId = 1)
+	static GameController StartBattle(Action<MissionInfo> prepare = null)
 	{
 		NewStart.Run();
 		NewStart.StartGame();
 		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
 		UnityEngine.Random.InitState(7);
 		Host.BattleScene.Register();
-		GameController.Settings = new GameController.BattleSettings { Mission = MissionsStorage.Instance.GetMission(missionId), Mode = GameController.Mode.Campaign };
+		var mission = MissionsStorage.Instance.GetMission(1);
+		if (prepare != null) prepare(mission);
+		GameController.Settings = new GameController.BattleSettings { Mission = mission, Mode = GameController.Mode.Campaign };
 		SceneManager.LoadScene(Host.BattleScene.Name);
 		PlayerLoop.RunFrames(1);
 		Assert.Equal(GameController.BattleStateEnum.Battle, GameController.Instance.BattleState);
@@ -108,6 +110,121 @@ public class BattleTests
 		PlayerLoop.RunFrames(30 * 20);
 		Assert.True(Units(controller, UnitTeam.Right).Count <= count);
 		Assert.Empty(PlayerLoop.LoggedExceptions);
+	}
+
+	[Fact]
+	public void AUnitIsPaidWhenQueuedAndLeavesOnlyThroughAnOpenDoor()
+	{
+		var controller = StartBattle();
+		var water = controller.LeftTeam.WaterManager;
+		// Without the courage for it, a tap sends nobody and spends nothing.
+		Assert.Equal(0, water.Water.Resource);
+		Tap(Button(CreatureTemplate.CreatureType.h_farmer));
+		PlayerLoop.RunFrames(60);
+		Assert.Empty(Units(controller, UnitTeam.Left));
+
+		// A locked door keeps the paid unit queued; opened, it lets him out. (The policeman's 5 s
+		// cooldown runs from the battle's start.)
+		PlayerLoop.RunFrames(30 * 5);
+		water.Water.Resource = 30;
+		HumanSpawner.Instance.LockDoorNow();
+		Tap(Button(CreatureTemplate.CreatureType.h_policeman));
+		Assert.Equal(10, water.Water.Resource);
+		PlayerLoop.RunFrames(90);
+		Assert.Empty(Units(controller, UnitTeam.Left));
+		HumanSpawner.Instance.Activate();
+		Assert.True(PlayerLoop.RunUntil(() => Units(controller, UnitTeam.Left).Count == 1, 90));
+		Assert.Equal(CreatureTemplate.CreatureType.h_policeman, Units(controller, UnitTeam.Left)[0].CreatureType);
+
+		// The farmer's cooldown holds the next tap back even with courage for it.
+		water.Water.Resource = 30;
+		Tap(Button(CreatureTemplate.CreatureType.h_farmer));
+		Tap(Button(CreatureTemplate.CreatureType.h_farmer));
+		Assert.Equal(20, water.Water.Resource);
+		Assert.True(PlayerLoop.RunUntil(() => Units(controller, UnitTeam.Left).Count == 2, 90));
+		// Stopping the spawner drops the units still queued.
+		HumanSpawner.Instance.LockDoorNow();
+		water.Water.Resource = 30;
+		HumanSpawner.Instance.SpawnFromDoorAndPay(CreatureTemplate.CreatureType.h_policeman);
+		HumanSpawner.Instance.Stop();
+		HumanSpawner.Instance.Activate();
+		PlayerLoop.RunFrames(90);
+		Assert.Equal(2, Units(controller, UnitTeam.Left).Count);
+	}
+
+	[Fact]
+	public void TheMainWaveLoopsUntilTheMissionTimeThenTheFinalWaveComesOnce()
+	{
+		var controller = StartBattle(mission =>
+		{
+			mission.ZombieStartWave = string.Empty;
+			mission.ZombieMainWave = "z_naked 5 z_nakedRun 5";
+			mission.MissionTimeSeconds = 12;
+			mission.ZombieFinalWave = "3 z_naked-2";
+		});
+		Assert.Equal(15, controller.ZombieSpawner.SecondsFromStartToFinalWave);
+		float start = Time.time;
+		var spawns = new List<string>();
+		var seen = new HashSet<CommonUnitBehaviour>();
+		PlayerLoop.RunUntil(() =>
+		{
+			foreach (var unit in Units(controller, UnitTeam.Right).Where(seen.Add))
+			{
+				spawns.Add(unit.CreatureType + "@" + Mathf.RoundToInt(Time.time - start));
+			}
+			return Time.time - start > 30f;
+		}, 30 * 40);
+		// Each delay ends where the last one did; the final wave cuts the main one at 12 s.
+		Assert.Equal(new[] { "z_naked@0", "z_nakedRun@5", "z_naked@10", "z_naked@15", "z_naked@15" }, spawns);
+		Assert.True(controller.ZombieSpawner.IsStopped);
+	}
+
+	[Fact]
+	public void BillShootsOnTapsOnlyWithRageAndNotAfterTheEnd()
+	{
+		var controller = StartBattle();
+		var water = controller.LeftTeam.WaterManager;
+		var bill = UnityEngine.Object.FindObjectOfType<BillBehaviour>();
+		var enemy = Units(controller, UnitTeam.Right)[0];
+		// 5 Rage is short of a shot's 10: taps do nothing.
+		water.Rage.Resource = 5;
+		PlayerLoop.RunUntil(() => { bill.DoManualShoot(enemy.XYZ); return false; }, 30 * 10);
+		Assert.Equal(5, water.Rage.Resource);
+
+		water.Rage.Resource = 15;
+		Assert.True(PlayerLoop.RunUntil(() => { bill.DoManualShoot(enemy.XYZ); return water.Rage.Resource == 5; }, 30 * 10));
+
+		// After the battle's end taps are ignored.
+		water.Rage.Resource = 30;
+		controller.ZombieBase.Attacked(null, 1000, DamageType.Range, 1, new AttackOptions());
+		PlayerLoop.RunFrames(1);
+		Assert.Equal(GameController.BattleStateEnum.LeftTeamWon, controller.BattleState);
+		PlayerLoop.RunUntil(() => { if (enemy != null && !enemy.IsDead) bill.DoManualShoot(enemy.XYZ); return false; }, 30 * 5);
+		Assert.Equal(30, water.Rage.Resource);
+	}
+
+	[Fact]
+	public void UnitsRiseFromTheRoadOnTheSkeletonSpawnersTimer()
+	{
+		var controller = StartBattle(mission =>
+		{
+			mission.ZombieStartWave = string.Empty;
+			mission.ZombieMainWave = "100";
+			mission.SpawnUnderTheRoad = "z_nakedRun 4";
+		});
+		float start = Time.time;
+		Assert.True(PlayerLoop.RunUntil(() => Units(controller, UnitTeam.Right).Count == 2, 30 * 10));
+		Assert.InRange(Time.time - start, 7.9f, 8.2f);
+		Assert.All(Units(controller, UnitTeam.Right), u =>
+		{
+			Assert.Equal(CreatureTemplate.CreatureType.z_nakedRun, u.CreatureType);
+			Assert.InRange(u.XYZ.x, 156f, 500f);
+		});
+
+		var spawner = new GameObject("Skeletons").AddComponent<SkeletonSpawner>();
+		Assert.Throws<InvalidOperationException>(() => spawner.Init("z_nakedRun"));
+		Assert.Throws<InvalidOperationException>(() => spawner.Init("nobody 4"));
+		Assert.Throws<InvalidOperationException>(() => spawner.Init("z_nakedRun soon"));
 	}
 
 	[Fact]

@@ -228,6 +228,57 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void BanditsLeaveTheTruckOnlyAfterActivateSpawnerEachWave()
+	{
+		var controller = StartBattle(mission =>
+		{
+			mission.ZombieStartWave = string.Empty;
+			mission.ZombieMainWave = "100";
+		});
+		var root = new GameObject("Bandits");
+		root.SetActive(false);
+		var truck = Child(root, "Truck").AddComponent<BanditTruckController>();
+		truck.transform.position = new Vector3(450f, 0f, 70f);
+		var door = Child(truck.gameObject, "Door");
+		Set(truck, "doorAnimator", door.AddComponent<Animator>());
+		Set(truck, "door", door.transform);
+		foreach (var layer in new[] { "noJumpLayer", "backLayer", "middleLayer", "frontLayer", "layersHolder" })
+		{
+			Set(truck, layer, Child(truck.gameObject, layer).transform);
+		}
+		var prefab = typeof(Spawner).GetField("battleUnitPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(HumanSpawner.Instance);
+		var truckSpawner = Child(root, "TruckSpawner").AddComponent<BanditTruckSpawner>();
+		Set(truckSpawner, "battleUnitPrefab", prefab);
+		Set(truckSpawner, "doorAudioSource", truckSpawner.gameObject.AddComponent<AudioSource>());
+		var bandits = Child(root, "BanditSpawner").AddComponent<BanditSpawner>();
+		Set(bandits, "truckSpawner", truckSpawner);
+		Set(bandits, "battleUnitPrefab", prefab);
+		root.SetActive(true);
+		bandits.InitWithDeckString("b_naked 2");
+		bandits.InitBanditSpawner(UnitTeam.Right, truck);
+
+		var seen = new HashSet<CommonUnitBehaviour>();
+		Func<int> count = () =>
+		{
+			foreach (var unit in Units(controller, UnitTeam.Right).Where(u => u.CreatureType == CreatureTemplate.CreatureType.b_naked)) seen.Add(unit);
+			return seen.Count;
+		};
+		PlayerLoop.RunUntil(() => count() > 0, 30 * 5);
+		Assert.Equal(0, count());
+		bandits.ActivateSpawner();
+		Assert.True(PlayerLoop.RunUntil(() => count() == 1, 30 * 3));
+		// Out of the truck's door.
+		Assert.InRange(seen.Single().XYZ.x, 449f, 451f);
+		// The wave's restart freezes the spawner and locks the door again.
+		PlayerLoop.RunUntil(() => count() > 1, 30 * 6);
+		Assert.Equal(1, count());
+		Assert.False(truckSpawner.DoorActive);
+		bandits.ActivateSpawner();
+		Assert.True(PlayerLoop.RunUntil(() => count() == 2, 30 * 3));
+		Assert.Empty(PlayerLoop.LoggedExceptions);
+	}
+
+	[Fact]
 	public void BattleDeckMenuShowsTheDecksHumanUnitsWithTheirLevels()
 	{
 		NewStart.Run();

@@ -22,4 +22,11 @@ public static class ClipData
     public static readonly int HashGreen = Animator.StringToHash("green");
     public static readonly int HashOk = Animator.StringToHash("ok");
     public static readonly int HashFailed = Animator.StringToHash("failed");
+    public static readonly int HashAppearDefault = Animator.StringToHash("appearDefault");
+    public static readonly int HashAppearMinigun = Animator.StringToHash("appearMinigun");
+    public static readonly int HashDisappearDefault = Animator.StringToHash("disappearDefault");
+    public static readonly int HashDisappearMinigun = Animator.StringToHash("disappearMinigun");
+    public static readonly int HashFireManual = Animator.StringToHash("fireManual");
+    public static readonly int HashFireDefault = Animator.StringToHash("fireDefault");
+    public static readonly int HashFireMinigun = Animator.StringToHash("fireMinigun");
 }

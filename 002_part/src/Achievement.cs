@@ -1,4 +1,5 @@
 public enum Achievement
 {
-    Win3Stars
+    Win3Stars,
+    OpenMilitaryPack
 }

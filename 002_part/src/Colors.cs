@@ -7,6 +7,19 @@ public static class Colors
 
     public static readonly Color DarkOutlineText = new Color32(20, 20, 20, 160);
 
+    public static readonly Color TransparantWhite = new Color(1f, 1f, 1f, 0f);
+
+    /// <summary>
+    /// A price the player can't pay.
+    /// </summary>
+    public static readonly Color MoneyTextInsufficient = new Color32(230, 40, 40, 255);
+
+    public static readonly Dictionary<InGameCurrencies, Color> InGameCurrenciesColors = new Dictionary<InGameCurrencies, Color>
+    {
+        { InGameCurrencies.Coins, new Color32(255, 220, 60, 255) },
+        { InGameCurrencies.Prem, new Color32(90, 220, 255, 255) },
+    };
+
     /// <summary>
     /// A mission's complexity (1 to 3 in the config) to its label's color.
     /// </summary>

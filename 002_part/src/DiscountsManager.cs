@@ -4,8 +4,9 @@ using System.Globalization;
 using System.Linq;
 
 /// <summary>
-/// The config's discounts, one a key: discount_&lt;name&gt; = {"bundle": a Shop.ShopBundleType,
-/// "percent": the percent off, "start" and "end": "yyyy-MM-dd HH:mm:ss"}. ProcessDiscounts makes the
+/// The config's discounts, one a key: discount_&lt;name&gt; = {"bundle": a Shop.ShopBundleType, or
+/// "unit": a unit's type for its coin cost; "percent": the percent off, "start" and "end":
+/// "yyyy-MM-dd HH:mm:ss"}. ProcessDiscounts makes the
 /// one running at the server date the current one.
 /// </summary>
 public class DiscountsManager : CommonReader
@@ -17,6 +18,8 @@ public class DiscountsManager : CommonReader
     private DiscountsManager() : base("discount_")
     {
     }
+
+    public event Action DiscountChanged = delegate { };
 
     public static DiscountsManager Instance
     {
@@ -58,8 +61,16 @@ public class DiscountsManager : CommonReader
     public override bool LoadItem(string unparsedKey, object value)
     {
         var item = (Dictionary<string, object>)value;
-        var bundle = (Shop.ShopBundleType)Enum.Parse(typeof(Shop.ShopBundleType), (string)item["bundle"]);
-        discounts.Add(new Discount(new DiscountShopBundle(bundle), Convert.ToInt32(item["percent"]), ParseDate(item["start"]), ParseDate(item["end"])));
+        object element;
+        if (item.ContainsKey("unit"))
+        {
+            element = new DiscountCoinsUnit(CreatureTemplate.ParseUnit((string)item["unit"]));
+        }
+        else
+        {
+            element = new DiscountShopBundle((Shop.ShopBundleType)Enum.Parse(typeof(Shop.ShopBundleType), (string)item["bundle"]));
+        }
+        discounts.Add(new Discount(element, Convert.ToInt32(item["percent"]), ParseDate(item["start"]), ParseDate(item["end"])));
         return true;
     }
 
@@ -70,11 +81,13 @@ public class DiscountsManager : CommonReader
     {
         var now = ConfigAndDateLoader.Instance.NTPBasedDate;
         CurrentDiscount = discounts.FirstOrDefault(d => d.StartDate <= now && now < d.EndDate);
+        DiscountChanged();
     }
 
     public void RemoveCurrentDiscount()
     {
         CurrentDiscount = null;
+        DiscountChanged();
     }
 
     private static DateTime ParseDate(object value)

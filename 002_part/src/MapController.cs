@@ -28,6 +28,9 @@ public class MapController : SceneController
     [SerializeField]
     private MapPresenter presenter;
 
+    [SerializeField]
+    private BalloonMsgManager balloonMsgManager;
+
     public static MapController Instance { get; private set; }
 
     /// <summary>
@@ -71,6 +74,11 @@ public class MapController : SceneController
         get { return presenter; }
     }
 
+    public BalloonMsgManager BalloonMsgManager
+    {
+        get { return balloonMsgManager; }
+    }
+
     protected override void Awake()
     {
         base.Awake();
@@ -82,6 +90,14 @@ public class MapController : SceneController
     private void OnDestroy()
     {
         Instance = null;
+    }
+
+    /// <summary>
+    /// A fullscreen menu turns the map's camera off while it shows.
+    /// </summary>
+    public void ToggleMainCamera(bool on)
+    {
+        mainCamera.enabled = on;
     }
 
     /// <summary>

@@ -15,7 +15,8 @@ public class PossibleRewards
         SimpleList,
 
         /// <summary>
-        /// An array of rows {"Reward": reward string, "Weight": n}.
+        /// An array of rows {"Reward": reward string, "Weight": n}, a row optionally
+        /// "Guaranteed": true.
         /// </summary>
         RewardWeightColumns
     }
@@ -48,6 +49,11 @@ public class PossibleRewards
         get { return data.Count; }
     }
 
+    public List<ConfigData> Data
+    {
+        get { return data; }
+    }
+
     public void Init(LoadMode mode)
     {
         loadMode = mode;
@@ -77,7 +83,9 @@ public class PossibleRewards
             else
             {
                 var columns = (Dictionary<string, object>)row;
-                data.Add(new ConfigData(QuestReward.Parse((string)columns["Reward"], key), Convert.ToInt32(columns["Weight"])));
+                object guaranteed;
+                columns.TryGetValue("Guaranteed", out guaranteed);
+                data.Add(new ConfigData(QuestReward.Parse((string)columns["Reward"], key), Convert.ToInt32(columns["Weight"]), guaranteed != null && (bool)guaranteed));
             }
         }
     }
@@ -94,15 +102,21 @@ public class PossibleRewards
 
     public class ConfigData
     {
-        public ConfigData(QuestReward reward, int weight)
+        public ConfigData(QuestReward reward, int weight, bool guaranteed = false)
         {
             Reward = reward;
             Weight = weight;
+            Guaranteed = guaranteed;
         }
 
         public QuestReward Reward { get; private set; }
 
         public int Weight { get; private set; }
+
+        /// <summary>
+        /// The row comes in every draw, taking one of its places.
+        /// </summary>
+        public bool Guaranteed { get; private set; }
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 /// <summary>
-/// The products sold for money.
+/// The products sold for money; the store knows each by its name. A shop bundle's product is
+/// "ShopBundle_" and the bundle's type.
 /// </summary>
 public enum ProductId
 {
@@ -9,5 +10,18 @@ public enum ProductId
     SupplyPack,
     LegendaryBoxes1,
     LegendaryBoxes2,
-    LegendaryBoxes3
+    LegendaryBoxes3,
+    ShopBundle_Starter,
+    ShopBundle_Swat,
+    ShopBundle_Circus,
+    ShopBundle_CoinsBundle1,
+    ShopBundle_CoinsBundle2,
+    ShopBundle_CoinsBundle3,
+    ShopBundle_CoinsBundle4,
+    ShopBundle_CoinsBundle5,
+    ShopBundle_PremBundle1,
+    ShopBundle_PremBundle2,
+    ShopBundle_PremBundle3,
+    ShopBundle_PremBundle4,
+    ShopBundle_PremBundle5
 }

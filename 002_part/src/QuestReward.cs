@@ -36,6 +36,19 @@ public class QuestReward
     public List<RandomElement> RandomItems { get; private set; }
 
     /// <summary>
+    /// The reward's first currency, for a reward of one currency (a price); None without one.
+    /// </summary>
+    public InGameCurrencies CurrencyType
+    {
+        get { return Currencies.Select(c => c.Key).FirstOrDefault(); }
+    }
+
+    public int CurrencyAmount
+    {
+        get { return Currencies[CurrencyType]; }
+    }
+
+    /// <summary>
     /// Box to count of unopened packs.
     /// </summary>
     public SortedDictionary<Shop.Box, int> Packs { get; set; }
@@ -156,5 +169,15 @@ public class QuestReward
         public int Count { get; set; }
 
         public Category ItemCategory { get; set; }
+
+        /// <summary>
+        /// The kinds of item the element picks from.
+        /// </summary>
+        public HashSet<ItemType> AvailableTypes { get; set; }
+
+        public void AddTo(List<RandomElement> list)
+        {
+            list.Add(this);
+        }
     }
 }

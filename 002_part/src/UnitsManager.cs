@@ -17,6 +17,11 @@ public class UnitsManager : CommonReader, ISaveable
     /// </summary>
     private readonly HashSet<CreatureTemplate.CreatureType> claimedUnits = new HashSet<CreatureTemplate.CreatureType>();
 
+    /// <summary>
+    /// The claimed units the player has seen; saved as "UnitsManager.ShownUnits".
+    /// </summary>
+    private readonly HashSet<CreatureTemplate.CreatureType> shownUnits = new HashSet<CreatureTemplate.CreatureType>();
+
     private readonly List<CreatureTemplate.CreatureType> unitsSelectedForBattle = new List<CreatureTemplate.CreatureType>();
 
     /// <summary>
@@ -29,6 +34,8 @@ public class UnitsManager : CommonReader, ISaveable
     private UnitsManager() : base("unit_")
     {
     }
+
+    public event Action<CreatureTemplate.CreatureType> UnitShowedFirstTime = delegate { };
 
     public static UnitsManager Instance
     {
@@ -211,9 +218,29 @@ public class UnitsManager : CommonReader, ISaveable
         return new UnitUnlockInfo(!claimedUnits.Contains(unit));
     }
 
+    /// <summary>
+    /// A human the player has claimed but not seen yet.
+    /// </summary>
+    public bool IsNewHumanUnit(CreatureTemplate.CreatureType unit)
+    {
+        return IsHumanPerson(unit) && claimedUnits.Contains(unit) && !shownUnits.Contains(unit);
+    }
+
+    /// <summary>
+    /// The first time a unit is shown to the player, UnitShowedFirstTime is raised.
+    /// </summary>
+    public void SetUnitShowed(CreatureTemplate.CreatureType unit)
+    {
+        if (shownUnits.Add(unit))
+        {
+            UnitShowedFirstTime(unit);
+        }
+    }
+
     void ISaveable.CleanupBeforeOnLoad()
     {
         claimedUnits.Clear();
+        shownUnits.Clear();
     }
 
     void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
@@ -224,11 +251,16 @@ public class UnitsManager : CommonReader, ISaveable
             CreatureTemplate.ParseUnit(name, out unit);
             claimedUnits.Add(unit);
         }
+        foreach (var name in loaderServer.LoadItem("UnitsManager.ShownUnits", string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            shownUnits.Add(CreatureTemplate.ParseUnit(name));
+        }
     }
 
     void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
     {
         saverServer.SaveItem("UnitsManager.ClaimedUnits", string.Join(" ", claimedUnits.Select(u => u.ToString()).ToArray()));
+        saverServer.SaveItem("UnitsManager.ShownUnits", string.Join(" ", shownUnits.Select(u => u.ToString()).ToArray()));
     }
 
     public class UnitUnlockInfo

@@ -4,6 +4,19 @@
 /// </summary>
 public abstract class WindowMenu : CommonMenu
 {
+    /// <summary>
+    /// ShowCompleted follows once the menu has been shown for ShowTime.
+    /// </summary>
+    public override void Show()
+    {
+        base.Show();
+        this.CallAfter(ShowTime, ShowCompleted);
+    }
+
+    public virtual void ShowCompleted()
+    {
+    }
+
     public override void Hide()
     {
         base.Hide();

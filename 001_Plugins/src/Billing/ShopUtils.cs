@@ -26,6 +26,8 @@ namespace Billing
         public abstract class ShopPacks
         {
             public abstract int ElementCount { get; }
+
+            public abstract QuestReward GetRewardByIndex(int index);
         }
 
         public class IAPPacks : ShopPacks
@@ -47,6 +49,16 @@ namespace Billing
             public QuestReward GetRewardByProductID(ProductId id)
             {
                 return reward(Array.IndexOf(products, id));
+            }
+
+            public override QuestReward GetRewardByIndex(int index)
+            {
+                return reward(index);
+            }
+
+            public ProductId GetProductIdByIndex(int index)
+            {
+                return products[index];
             }
         }
 
@@ -70,6 +82,16 @@ namespace Billing
             public override int ElementCount
             {
                 get { return packs.Count; }
+            }
+
+            public override QuestReward GetRewardByIndex(int index)
+            {
+                return packs[index].Reward;
+            }
+
+            public QuestReward GetPriceByIndex(int index)
+            {
+                return packs[index].Price;
             }
         }
 

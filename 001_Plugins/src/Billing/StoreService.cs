@@ -1,13 +1,18 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using SaveGame;
 using UI.Blockers;
 using UnityEngine;
 
 namespace Billing
 {
     /// <summary>
-    /// The game's store: the platform's IStore (StoreIOS on iOS, none elsewhere). Purchases the
-    /// player started in the App Store (promo IAPs) wait here until the game processes them.
+    /// The game's store: the platform's IStore (StoreIOS on iOS, none elsewhere). Products are
+    /// known to the store by their ProductId's name. A purchase the store reports paid is given
+    /// through Shop, saved, then finalized; an unpaid one gives nothing. Purchases the player
+    /// started in the App Store (promo IAPs) wait here until the game processes them.
     /// </summary>
     public class StoreService
     {
@@ -17,7 +22,14 @@ namespace Billing
 
         private readonly List<string> unconsumedPromoIAPs = new List<string>();
 
+        private readonly Dictionary<ProductId, string> prices = new Dictionary<ProductId, string>();
+
         private InAppUIBlocker blocker;
+
+        /// <summary>
+        /// A product's formatted price arrived.
+        /// </summary>
+        public event Action<ProductId> PriceReceived = delegate { };
 
         private StoreService()
         {
@@ -26,12 +38,97 @@ namespace Billing
                 var storeIOS = new StoreIOS(Game.Instance.BeginInvokeOnMainThread);
                 storeIOS.PromoIAPReceivedIos += productId => unconsumedPromoIAPs.Add(productId);
                 store = storeIOS;
+                store.ProductInfoReceived += OnProductInfoReceived;
+                store.ItemPurchased += OnItemPurchased;
             }
         }
 
         public static StoreService Instance
         {
             get { return instance ?? (instance = new StoreService()); }
+        }
+
+        /// <summary>
+        /// Asks the store for the prices of every product.
+        /// </summary>
+        public void RequestPrices()
+        {
+            var products = (ProductId[])Enum.GetValues(typeof(ProductId));
+            store.RequestPrices(products.Select(p => p.ToString()).ToArray(), products.Select(p => GetShopBundle(p) == Shop.ShopBundleType.None).ToArray());
+        }
+
+        /// <summary>
+        /// The store's formatted price; null until it arrives.
+        /// </summary>
+        public string GetPrice(ProductId productId)
+        {
+            string price;
+            prices.TryGetValue(productId, out price);
+            return price;
+        }
+
+        public void RequestPayment(ProductId productId)
+        {
+            store.RequestPayment(productId.ToString());
+        }
+
+        public static ProductId GetShopBundleProductId(Shop.ShopBundleType bundle)
+        {
+            return (ProductId)Enum.Parse(typeof(ProductId), "ShopBundle_" + bundle);
+        }
+
+        private static Shop.ShopBundleType GetShopBundle(ProductId productId)
+        {
+            var name = productId.ToString();
+            return name.StartsWith("ShopBundle_") ? (Shop.ShopBundleType)Enum.Parse(typeof(Shop.ShopBundleType), name.Substring("ShopBundle_".Length)) : Shop.ShopBundleType.None;
+        }
+
+        private void OnProductInfoReceived(string productId, string formattedPrice)
+        {
+            ProductId id;
+            if (Enum.TryParse(productId, out id))
+            {
+                prices[id] = formattedPrice;
+                PriceReceived(id);
+            }
+        }
+
+        /// <summary>
+        /// Gives what was paid for, saves, then finalizes the transaction. A product the game
+        /// doesn't know is left unfinalized.
+        /// </summary>
+        private void OnItemPurchased(string productId, string transactionId)
+        {
+            ProductId id;
+            if (!Enum.TryParse(productId, out id))
+            {
+                Debug.LogWarning("StoreService: unknown product purchased: " + productId);
+                return;
+            }
+
+            var bundle = GetShopBundle(id);
+            switch (id)
+            {
+                case ProductId.CoinPack1:
+                case ProductId.CoinPack2:
+                case ProductId.CoinPack3:
+                    Shop.Instance.BuyCoinPackForIAP(id);
+                    break;
+                case ProductId.SupplyPack:
+                    Shop.Instance.BuyShoxBox1PackForIAP(id);
+                    break;
+                case ProductId.LegendaryBoxes1:
+                case ProductId.LegendaryBoxes2:
+                case ProductId.LegendaryBoxes3:
+                    Shop.Instance.BuyLegendaryBoxesForIAP(id);
+                    break;
+                default:
+                    Shop.Instance.BuyShopBundle(bundle, id, productId);
+                    break;
+            }
+
+            SaveGameService.Instance.SaveUserData("StoreService.OnItemPurchased", SaveGameService.SaveMode.LocalAndServer, false);
+            store.FinalizeSuccessfulPayment(productId, transactionId);
         }
 
         /// <summary>

@@ -1,0 +1,9 @@
+using UnityEngine.UI;
+
+/// <summary>
+/// The green button; RequireGlow asks for its glow.
+/// </summary>
+public class GreenButton : Button
+{
+    public bool RequireGlow { get; set; }
+}

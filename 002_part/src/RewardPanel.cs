@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Shows a reward: a text for each currency, one for the items and packs, and an info toggle.
+/// </summary>
+public class RewardPanel : MonoBehaviour
+{
+    [SerializeField]
+    private TextV2 textCoins;
+    [SerializeField]
+    private TextV2 textPrem;
+    [SerializeField]
+    private TextV2 textItems;
+    [SerializeField]
+    private Toggle toggleInfo;
+
+    public event Action<Toggle> ToggleInfoClicked = delegate { };
+
+    public Toggle ToggleInfo
+    {
+        get { return toggleInfo; }
+    }
+
+    private void Awake()
+    {
+        toggleInfo.onValueChanged.AddListener(isOn => ToggleInfoClicked(toggleInfo));
+    }
+
+    /// <summary>
+    /// A currency's text shows only when the reward holds it; showInfo shows the info toggle. The
+    /// numbers show at once; animated is for the menus that count them up.
+    /// </summary>
+    public void Set(QuestReward reward, bool animated = false, bool showInfo = true)
+    {
+        textCoins.gameObject.SetActive(reward.Currencies[InGameCurrencies.Coins] != 0);
+        textCoins.text = FxMoneyFormatter.FormatMoney(reward.Currencies[InGameCurrencies.Coins]);
+        textPrem.gameObject.SetActive(reward.Currencies[InGameCurrencies.Prem] != 0);
+        textPrem.text = FxMoneyFormatter.FormatMoney(reward.Currencies[InGameCurrencies.Prem]);
+
+        var entries = new List<string>();
+        entries.AddRange(reward.Items.Select(i => LocalizationManager.Instance.Get("item." + i.Key.Id) + " x" + i.Value));
+        entries.AddRange(reward.RandomItems.Select(r => LocalizationManager.Instance.Get("random." + r.ItemCategory.ToString().ToLowerInvariant()) + " x" + r.Count));
+        entries.AddRange(reward.Packs.Select(p => LocalizationManager.Instance.Get("shopbox." + p.Key.ToString().ToLowerInvariant()) + " x" + p.Value));
+        textItems.text = string.Join(", ", entries.ToArray());
+
+        toggleInfo.gameObject.SetActive(showInfo);
+    }
+
+    public TextV2 GetTextForCurrency(InGameCurrencies currency)
+    {
+        return currency == InGameCurrencies.Prem ? textPrem : textCoins;
+    }
+}

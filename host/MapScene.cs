@@ -81,6 +81,11 @@ namespace Host
 			Set(controller, "mapViewer", Child("MapViewer", controllerObject).AddComponent<MapViewer>());
 			Set(controller, "presenter", presenter);
 			Set(presenter, "view", waitingIndicator);
+			var balloons = Child("BalloonMsgManager", canvasHUD.gameObject).AddComponent<BalloonMsgManager>();
+			var balloon = Child("BalloonMessage", prefabs).AddComponent<BalloonMessage>();
+			Set(balloon, "text", Child("Text", balloon.gameObject).AddComponent<TextV2>());
+			Set(balloons, "prefab", balloon);
+			Set(controller, "balloonMsgManager", balloons);
 
 			var mapObject = Root("Map");
 			var map = mapObject.AddComponent<Map>();
@@ -110,6 +115,8 @@ namespace Host
 				Menu<TeamMenu>(prefabs, "closeButton"),
 				Menu<PVPMenu>(prefabs, null),
 				Menu<WeeklyEventMenu>(prefabs, null),
+				ShopMenu(prefabs),
+				PackOpenMenu(prefabs),
 			});
 
 			var questPanels = Child("QuestPanels", prefabs).AddComponent<RectTransform>();
@@ -131,6 +138,155 @@ namespace Host
 			{
 				root.SetActive(true);
 			}
+		}
+
+		/// <summary>
+		/// The shop window and the prefabs it spawns its sections from: the trader, the promo holder
+		/// and promos, the open-boxes section with its case panels, the pack sections and cards.
+		/// </summary>
+		static AssistantPackShopMenu ShopMenu(GameObject prefabs)
+		{
+			var menu = Menu<AssistantPackShopMenu>(prefabs, null);
+			var go = menu.gameObject;
+			go.AddComponent<RectTransform>();
+			Set(menu, "caption", RectChild("Caption", go).AddComponent<TextV2>());
+			var scrollRect = RectChild("Scroll", go).AddComponent<ScrollRect>();
+			var scrollGroup = RectChild("Content", scrollRect.gameObject).AddComponent<VerticalLayoutGroup>();
+			scrollRect.content = (RectTransform)scrollGroup.transform;
+			Set(menu, "scrollRect", scrollRect);
+			Set(menu, "scrollGroup", scrollGroup);
+			Set(menu, "wideMask", (RectTransform)RectChild("WideMask", go).transform);
+			Set(menu, "craftRewardFade", RectChild("CraftRewardFade", go).AddComponent<RawImage>());
+			Set(menu, "contentHideBeforeStart", 0.2f);
+			Set(menu, "contentHideTimeHide", 0.4f);
+			Set(menu, "imagesBoxes", new List<Sprite> { Sprite("box_legbox_1"), Sprite("box_legbox_2"), Sprite("box_legbox_3") });
+			Set(menu, "goldImages", new List<Sprite> { Sprite("gold_1"), Sprite("gold_2"), Sprite("gold_3") });
+
+			var card = RectChild("QuestRewardCard", prefabs).AddComponent<QuestRewardCard>();
+			Set(card, "image", RectChild("Image", card.gameObject).AddComponent<Image>());
+			Set(card, "textReward", RectChild("Reward", card.gameObject).AddComponent<TextV2>());
+			Set(card, "textPrice", RectChild("Price", card.gameObject).AddComponent<TextV2>());
+			var cost = RectChild("Cost", card.gameObject).AddComponent<CostNameplate>();
+			Set(cost, "text", cost.gameObject.AddComponent<TextV2>());
+			Set(card, "costNameplate", cost);
+			Set(card, "buttonBuy", RectChild("Buy", card.gameObject).AddComponent<Button>());
+			Set(menu, "panelPrefab", card);
+
+			var section = RectChild("ShopMenuSection", prefabs).AddComponent<ShopMenuSection>();
+			Set(section, "title", RectChild("Title", section.gameObject).AddComponent<TextV2>());
+			Set(section, "groupPanels", RectChild("Panels", section.gameObject).AddComponent<VerticalLayoutGroup>());
+			Set(menu, "prefabShopMenuSection", section);
+
+			var holder = (RectTransform)RectChild("PromoContentHolder", prefabs).transform;
+			holder.gameObject.AddComponent<CanvasGroup>();
+			holder.gameObject.AddComponent<RectMask2DManual>().enabled = false;
+			holder.gameObject.AddComponent<VerticalLayoutGroup>();
+			holder.gameObject.AddComponent<LayoutElement>();
+			Set(menu, "prefabContentHolder", holder);
+			var contents = new List<AssistantPackShopContent.ShopContent_relation>();
+			foreach (AssistantPackShopContent.ContentType type in Enum.GetValues(typeof(AssistantPackShopContent.ContentType)))
+			{
+				if (type == AssistantPackShopContent.ContentType.none) continue;
+				var content = type == AssistantPackShopContent.ContentType.circusShopBundle
+					? RectChild("APshopContent_" + type, prefabs).AddComponent<APshopContent_circusShopBundle>()
+					: RectChild("APshopContent_" + type, prefabs).AddComponent<AssistantPackShopContent>();
+				foreach (var label in new[] { "topTitle", "labelTitle", "labelDescription", "labelUnits", "labelSkin" })
+				{
+					if (content is APshopContent_circusShopBundle) Set(content, label, RectChild(label, content.gameObject).AddComponent<TextV2>());
+				}
+				var info = new APshopContentController.InitInfo();
+				Set(info, "buyButton", RectChild("Buy", content.gameObject).AddComponent<Button>());
+				Set(info, "priceText", RectChild("Price", content.gameObject).AddComponent<TextV2>());
+				Set(content, "info", info);
+				var relation = new AssistantPackShopContent.ShopContent_relation();
+				Set(relation, "contentType", type);
+				Set(relation, "content", content);
+				contents.Add(relation);
+			}
+			Set(menu, "contentList", contents);
+
+			var trader = RectChild("TraderContent", prefabs).AddComponent<TraderContent>();
+			Set(trader, "textMoneyLeft", RectChild("MoneyLeft", trader.gameObject).AddComponent<TextV2>());
+			Set(trader, "slotsHolder", (RectTransform)RectChild("Slots", trader.gameObject).transform);
+			Set(trader, "sellMenu", (RectTransform)RectChild("SellMenu", trader.gameObject).transform);
+			Set(trader, "prefabSlot", ButtonWithText("TraderSlot", prefabs));
+			Set(trader, "prefabSellItem", ButtonWithText("SellItem", prefabs));
+			Set(menu, "prefabTraderContent", trader);
+
+			var rewardPanel = RectChild("RewardPanel", prefabs).AddComponent<RewardPanel>();
+			foreach (var text in new[] { "textCoins", "textPrem", "textItems" })
+			{
+				Set(rewardPanel, text, RectChild(text, rewardPanel.gameObject).AddComponent<TextV2>());
+			}
+			Set(rewardPanel, "toggleInfo", RectChild("Info", rewardPanel.gameObject).AddComponent<Toggle>());
+			var boxes = ScriptableObject.CreateInstance<SpriteHolder>();
+			Set(boxes, "sprites", new List<Sprite> { Sprite("box_Shop_Box1"), Sprite("box_LegBox") });
+			var casePanel = RectChild("CasePanel", prefabs).AddComponent<CasePanel>();
+			var open = RectChild("Open", casePanel.gameObject).AddComponent<GreenButton>();
+			open.gameObject.AddComponent<MaterialGroupReplacer>();
+			Set(casePanel, "buttonOpen", open);
+			foreach (var text in new[] { "textButtonOpen", "textPacksCount", "textTitle", "textContains" })
+			{
+				Set(casePanel, text, RectChild(text, casePanel.gameObject).AddComponent<TextV2>());
+			}
+			Set(casePanel, "imageCase", RectChild("Case", casePanel.gameObject).AddComponent<Image>());
+			Set(casePanel, "imageNotifHasPacks", RectChild("HasPacks", casePanel.gameObject).AddComponent<Image>());
+			Set(casePanel, "rewardPanelInstance", PrefabInstanceOf(rewardPanel.gameObject, casePanel.gameObject));
+			Set(casePanel, "spriteHolderShopBoxesBig", boxes);
+			var cases = RectChild("OpenCasesSection", prefabs).AddComponent<OpenCasesSection>();
+			Set(cases, "prefabCasePanel", casePanel);
+			Set(cases, "groupPanels", RectChild("Panels", cases.gameObject).AddComponent<VerticalLayoutGroup>());
+			Set(menu, "prefabOpenCasesSection", cases);
+			return menu;
+		}
+
+		/// <summary>
+		/// The pack opening: the closed case, the opening animation with its event, the chests.
+		/// </summary>
+		static AssistantPackOpenMenu PackOpenMenu(GameObject prefabs)
+		{
+			var menu = Menu<AssistantPackOpenMenu>(prefabs, null);
+			var go = menu.gameObject;
+			go.AddComponent<CanvasGroup>();
+			Set(menu, "background", RectChild("Background", go).AddComponent<Image>());
+			Set(menu, "backgroundGradient", RectChild("Gradient", go).AddComponent<Image>());
+			Set(menu, "imageClosedCase", RectChild("ClosedCase", go).AddComponent<Image>());
+			var opened = RectChild("OpenedCase", go);
+			opened.AddComponent<Image>();
+			opened.AddComponent<AnimationEventHandler>();
+			Set(menu, "animatorOpenedCase", opened.AddComponent<Animator>());
+			var chestPlace = RectChild("ChestPlace", prefabs).AddComponent<ChestPlace>();
+			Set(chestPlace, "chestPrefab", ButtonWithText("Chest", prefabs));
+			Set(menu, "chestPlaceInstance", PrefabInstanceOf(chestPlace.gameObject, go));
+			Set(menu, "prefabExplosion", RectChild("FlyingMoneyExplosion", prefabs).AddComponent<FlyingMoneyExplosion>());
+			var boxes = ScriptableObject.CreateInstance<SpriteHolder>();
+			Set(boxes, "sprites", new List<Sprite> { Sprite("box_Shop_Box1"), Sprite("box_LegBox") });
+			Set(menu, "spriteHolderShopBoxesBig", boxes);
+			return menu;
+		}
+
+		static Button ButtonWithText(string name, GameObject parent)
+		{
+			var button = RectChild(name, parent).AddComponent<Button>();
+			RectChild("Text", button.gameObject).AddComponent<TextV2>();
+			return button;
+		}
+
+		/// <summary>
+		/// A UI object: its transform is a RectTransform.
+		/// </summary>
+		static GameObject RectChild(string name, GameObject parent)
+		{
+			var go = Child(name, parent);
+			go.AddComponent<RectTransform>();
+			return go;
+		}
+
+		static Sprite Sprite(string name)
+		{
+			var sprite = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+			sprite.name = name;
+			return sprite;
 		}
 
 		static T Menu<T>(GameObject holder, string buttonField) where T : CommonMenu

@@ -2,17 +2,32 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Receives the animation event of its object's animator clip and raises AnimationEvent.
+/// Raises AnimationEvent where its object's clips put their event: once the clip its animator
+/// plays has played through, once each time the object is enabled.
 /// </summary>
 public class AnimationEventHandler : MonoBehaviour
 {
+    private Animator animator;
+    private bool raised;
+
     public event Action AnimationEvent = delegate { };
 
-    /// <summary>
-    /// Called by the clip's animation event.
-    /// </summary>
-    public void OnAnimationEvent()
+    private void Awake()
     {
-        AnimationEvent();
+        animator = GetComponent<Animator>();
+    }
+
+    private void OnEnable()
+    {
+        raised = false;
+    }
+
+    private void Update()
+    {
+        if (!raised && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+        {
+            raised = true;
+            AnimationEvent();
+        }
     }
 }

@@ -16,11 +16,15 @@ public class ShopMenuTests
 {
 	/// <summary>
 	/// Boots a played save (privacy accepted, the first set won) with these saved values at the
-	/// server date, loads the map, taps its queued menus until it shows.
+	/// server date (the bundled config, or the one given), loads the map, taps its queued menus until it shows.
 	/// </summary>
-	static string ShowMap(DateTime? serverDate = null, string save = "{}")
+	static string ShowMap(DateTime? serverDate = null, string save = "{}", JObject config = null)
 	{
 		var folder = NewStart.Run();
+		if (config != null)
+		{
+			NewStart.Server.Files["/dat"] = System.Text.Encoding.UTF8.GetBytes(config.ToString());
+		}
 		File.WriteAllText(Path.Combine(folder, "SaveServer.json"), save);
 		NewStart.StartGame(serverDate);
 		Assert.True(SaveGameService.Instance.LoadUserData());
@@ -165,13 +169,13 @@ public class ShopMenuTests
 		Assert.True(PlayerLoop.RunUntil(() => open.GetComponentsInChildren<ChestPlace>().Any(p => p.GetComponentsInChildren<Button>().Length == 3), 300), string.Join("\n", PlayerLoop.LoggedExceptions));
 
 		Assert.Equal(0, Shop.Instance.GetUnopenedAssistantPacksCount(Shop.Box.Shop_Box1));
-		var coins = MoneyManager.Instance.Coins;
-		var prem = MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Prem);
-		var items = ItemStorage.Instance.AvailableInventory.Count();
-		Assert.True(coins > 0 || prem > 0 || items > 0);
-		Assert.Equal(3, coins / 100 + prem / 2 + (items > 0 ? 1 : 0) + (items > 1 ? items - 1 : 0) + 0 * items);
+		// shopReward_shop_box1's rows: coins 100, random item 1, prem 2; one a chest.
 		var saved = Saved(folder);
-		Assert.Equal(coins, (int)saved["MoneyManager.coins_acc"]);
+		var coins = (int)saved["MoneyManager.coins_acc"];
+		var prem = (int)saved["MoneyManager.prem_acc"];
+		var items = ((JObject)saved["ItemStorage.Inventory"]).Properties().Sum(p => (int)p.Value);
+		Assert.Equal(3, coins / 100 + prem / 2 + items);
+		Assert.Equal(coins, MoneyManager.Instance.Coins);
 		Assert.Equal("shop_box1 0", (string)saved["Shop.UnopenedAssistantPacks"]);
 
 		var chests = open.GetComponentInChildren<ChestPlace>().GetComponentsInChildren<Button>();
@@ -183,5 +187,98 @@ public class ShopMenuTests
 		PlayerLoop.RunFrames(30);
 		Assert.False(open.IsShowing);
 		Assert.Empty(PlayerLoop.LoggedExceptions);
+	}
+
+	[Fact]
+	public void OpeningWithNoPackLeftScrollsToTheLegendaryBoxesOrWarns()
+	{
+		ShowMap();
+		var shop = OpenShop();
+		var warnings = new List<string>();
+		Application.LogCallback log = (message, stack, type) => { if (type == LogType.Warning) warnings.Add(message); };
+		Application.logMessageReceived += log;
+		try
+		{
+			Find<CasePanel>(shop, "shopbox.legbox").GetComponentInChildren<GreenButton>().onClick.Invoke();
+			Assert.True(shop.Locked);
+			Assert.Empty(warnings);
+			PlayerLoop.RunFrames(30);
+			Find<CasePanel>(shop, "shopbox.shop_box1").GetComponentInChildren<GreenButton>().onClick.Invoke();
+			Assert.Equal(new[] { "WarningMessageManager: gui.menu.shop.warning.noBoxes" }, warnings);
+			Assert.False(MenuManager.Instance.GetMenu<AssistantPackOpenMenu>().IsShowing);
+		}
+		finally
+		{
+			Application.logMessageReceived -= log;
+		}
+	}
+
+	static Button Slot(AssistantPackShopMenu shop, int slotId)
+	{
+		return shop.TraderContent.GetComponentsInChildren<Button>(true).Where(b => b.name.StartsWith("TraderSlot")).ElementAt(slotId);
+	}
+
+	[Fact]
+	public void J12_ATradersSlotCostsItsPriceWhichRisesPerSaleUpToTheRanksCap()
+	{
+		// Rank 2: two sales a slot; seller_drop's slot 3 is "item bandage 3" (bandage: 20).
+		var folder = ShowMap(save: "{\"MoneyManager.coins_acc\": 200, \"RankStorage.xp\": 150}");
+		var shop = OpenShop(AssistantPackShopMenu.OpenState.Seller);
+		var slot = Slot(shop, 3);
+		Assert.Equal("item bandage 3: 60", slot.GetComponentInChildren<TextV2>().text);
+
+		slot.onClick.Invoke();
+		Assert.Equal(140, MoneyManager.Instance.Coins);
+		Assert.Equal("item bandage 3: 66", slot.GetComponentInChildren<TextV2>().text);
+		slot.onClick.Invoke();
+		Assert.Equal(74, MoneyManager.Instance.Coins);
+		Assert.False(slot.interactable);
+		slot.onClick.Invoke();
+		Assert.Equal(74, MoneyManager.Instance.Coins);
+		SaveGameService.Instance.SaveUserData("test");
+		Assert.Equal(6, (int)Saved(folder)["ItemStorage.Inventory"]["bandage"]);
+		Assert.Equal(600 + 126, SellerManager.Instance.MoneyLeft);
+	}
+
+	[Fact]
+	public void TooFewCoinsForASlotScrollTheShopToTheGoldPacks()
+	{
+		ShowMap(save: "{\"MoneyManager.coins_acc\": 10}");
+		var shop = OpenShop(AssistantPackShopMenu.OpenState.Seller);
+		var slot = Slot(shop, 4);
+		Assert.Equal("prem 5: 500", slot.GetComponentInChildren<TextV2>().text);
+		Assert.False(shop.Locked);
+
+		slot.onClick.Invoke();
+		Assert.True(shop.Locked);
+		Assert.Equal(10, MoneyManager.Instance.Coins);
+		Assert.Equal(0, MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Prem));
+	}
+
+	[Fact]
+	public void J12_SellingToTheTraderPaysFromItsBudgetWithTheRepeatDiscountAndIsRefusedBeyondIt()
+	{
+		var config = JObject.Parse(File.ReadAllText(Path.Combine(Resources.Folder, "primarydata.json")));
+		config["sellerLimit_1"]["CoinsForBuy"] = 150;
+		ShowMap(save: "{\"ItemStorage.Inventory\": {\"battery\": 2, \"gasmask\": 1}}", config: config);
+		var shop = MenuManager.Instance.Present<AssistantPackShopMenu>(m => m.Init(AssistantPackShopMenu.OpenState.Seller, true));
+		PlayerLoop.RunFrames(5);
+		Func<string, Button> item = text => shop.TraderContent.GetComponentsInChildren<Button>().Where(b => b.name.StartsWith("SellItem")).Single(b => b.GetComponentInChildren<TextV2>().text == text);
+
+		item("item.battery: 90").onClick.Invoke();
+		PlayerLoop.RunFrames(1);
+		Assert.Equal(90, MoneyManager.Instance.Coins);
+		Assert.Equal(60, SellerManager.Instance.MoneyLeft);
+		Assert.False(item("item.battery: 81").interactable);
+		Assert.True(item("item.gasmask: 45").interactable);
+
+		item("item.battery: 81").onClick.Invoke();
+		PlayerLoop.RunFrames(1);
+		Assert.Equal(90, MoneyManager.Instance.Coins);
+		item("item.gasmask: 45").onClick.Invoke();
+		PlayerLoop.RunFrames(1);
+		Assert.Equal(135, MoneyManager.Instance.Coins);
+		Assert.Equal(15, SellerManager.Instance.MoneyLeft);
+		Assert.Equal(new[] { "battery" }, ItemStorage.Instance.AvailableInventory.Select(i => i.Item.Id));
 	}
 }

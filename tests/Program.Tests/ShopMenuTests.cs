@@ -281,4 +281,22 @@ public class ShopMenuTests
 		Assert.Equal(15, SellerManager.Instance.MoneyLeft);
 		Assert.Equal(new[] { "battery" }, ItemStorage.Instance.AvailableInventory.Select(i => i.Item.Id));
 	}
+
+	[Fact]
+	public void WithPremShownTheGoldPacksAreSoldForPremAndRefusedWhileItFallsShort()
+	{
+		ShowMap(save: "{\"MoneyManager.prem_acc\": 15}");
+		Settings.Instance.LocalSave.IsPremEnabled = true;
+		var shop = OpenShop();
+		var card = Card(shop, "coins 1000");
+		Assert.False(card.TextPrice.gameObject.activeSelf);
+		Assert.Equal("10", card.CostNameplate.GetComponent<TextV2>().text);
+
+		Buy(card);
+		Assert.Equal(1000, MoneyManager.Instance.Coins);
+		Assert.Equal(5, MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Prem));
+		Assert.Equal(Colors.MoneyTextInsufficient, card.CostNameplate.GetComponent<TextV2>().color);
+		Buy(card);
+		Assert.Equal(1000, MoneyManager.Instance.Coins);
+	}
 }

@@ -299,4 +299,35 @@ public class ShopMenuTests
 		Buy(card);
 		Assert.Equal(1000, MoneyManager.Instance.Coins);
 	}
+
+	[Fact]
+	public void AUnitsBadgeShowsItsDiscountWhileItRunsAndNewUntilTheUnitIsShown()
+	{
+		var config = JObject.Parse(File.ReadAllText(Path.Combine(Resources.Folder, "primarydata.json")));
+		config["discount_saw"] = JObject.Parse("{\"unit\": \"h_saw\", \"percent\": 30, \"start\": \"2025-07-01 00:00:00\", \"end\": \"2025-07-03 00:00:00\"}");
+		ShowMap(new DateTime(2025, 7, 2), "{\"UnitsManager.ClaimedUnits\": \"h_jailer\"}", config);
+		var prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		var badgePrefab = new GameObject("Badge");
+		badgePrefab.transform.SetParent(prefabs.transform, false);
+		new GameObject("Text").AddComponent<TextV2>().transform.SetParent(badgePrefab.transform, false);
+		Func<CreatureTemplate.CreatureType, OfferIndicator> indicator = unit =>
+		{
+			var offer = new GameObject("Offer").AddComponent<OfferIndicator>();
+			typeof(OfferIndicator).GetField("prefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(offer, badgePrefab);
+			offer.Init(unit, true);
+			return offer;
+		};
+
+		var saw = indicator(CreatureTemplate.CreatureType.h_saw);
+		var jailer = indicator(CreatureTemplate.CreatureType.h_jailer);
+		Assert.Equal("-30%", saw.GetComponentInChildren<TextV2>().text);
+		Assert.Equal("New!", jailer.GetComponentInChildren<TextV2>().text);
+
+		UnitsManager.Instance.SetUnitShowed(CreatureTemplate.CreatureType.h_jailer);
+		DiscountsManager.Instance.RemoveCurrentDiscount();
+		PlayerLoop.RunFrame(0f);
+		Assert.Null(saw.GetComponentInChildren<TextV2>());
+		Assert.Null(jailer.GetComponentInChildren<TextV2>());
+	}
 }

@@ -1,5 +1,6 @@
 public enum Achievement
 {
     Win3Stars,
-    UseXRay
+    UseXRay,
+    OpenMilitaryPack
 }

@@ -18,6 +18,11 @@ public class UnitsManager : CommonReader, ISaveable
     private readonly HashSet<CreatureTemplate.CreatureType> claimedUnits = new HashSet<CreatureTemplate.CreatureType>();
 
     /// <summary>
+    /// The claimed units the player has seen; saved as "UnitsManager.ShownUnits".
+    /// </summary>
+    private readonly HashSet<CreatureTemplate.CreatureType> shownUnits = new HashSet<CreatureTemplate.CreatureType>();
+
+    /// <summary>
     /// The player's battle deck; saved as "UnitsManager.UnitsSelectedForBattle", ids separated by
     /// spaces. A save without one starts with the config's unit_startDeck.
     /// </summary>
@@ -35,6 +40,8 @@ public class UnitsManager : CommonReader, ISaveable
     private UnitsManager() : base("unit_")
     {
     }
+
+    public event Action<CreatureTemplate.CreatureType> UnitShowedFirstTime = delegate { };
 
     public static UnitsManager Instance
     {
@@ -240,10 +247,30 @@ public class UnitsManager : CommonReader, ISaveable
         return new UnitUnlockInfo(!claimedUnits.Contains(unit));
     }
 
+    /// <summary>
+    /// A human the player has claimed but not seen yet.
+    /// </summary>
+    public bool IsNewHumanUnit(CreatureTemplate.CreatureType unit)
+    {
+        return IsHumanPerson(unit) && claimedUnits.Contains(unit) && !shownUnits.Contains(unit);
+    }
+
+    /// <summary>
+    /// The first time a unit is shown to the player, UnitShowedFirstTime is raised.
+    /// </summary>
+    public void SetUnitShowed(CreatureTemplate.CreatureType unit)
+    {
+        if (shownUnits.Add(unit))
+        {
+            UnitShowedFirstTime(unit);
+        }
+    }
+
     void ISaveable.CleanupBeforeOnLoad()
     {
         claimedUnits.Clear();
         unitsSelectedForBattle.Clear();
+        shownUnits.Clear();
     }
 
     void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
@@ -260,12 +287,17 @@ public class UnitsManager : CommonReader, ISaveable
             CreatureTemplate.ParseUnit(name, out unit);
             unitsSelectedForBattle.Add(unit);
         }
+        foreach (var name in loaderServer.LoadItem("UnitsManager.ShownUnits", string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            shownUnits.Add(CreatureTemplate.ParseUnit(name));
+        }
     }
 
     void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
     {
         saverServer.SaveItem("UnitsManager.ClaimedUnits", string.Join(" ", claimedUnits.Select(u => u.ToString()).ToArray()));
         saverServer.SaveItem("UnitsManager.UnitsSelectedForBattle", string.Join(" ", unitsSelectedForBattle.Select(u => u.ToString()).ToArray()));
+        saverServer.SaveItem("UnitsManager.ShownUnits", string.Join(" ", shownUnits.Select(u => u.ToString()).ToArray()));
     }
 
     public class UnitUnlockInfo

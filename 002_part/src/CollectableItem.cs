@@ -3,10 +3,12 @@
 /// </summary>
 public class CollectableItem
 {
-    public CollectableItem(string id, int buyPrice)
+    public CollectableItem(string id, int buyPrice, UnitUpgradeManager.UpgradeType upgradeType = UnitUpgradeManager.UpgradeType.None, int bonus = 0)
     {
         Id = id;
         BuyPrice = buyPrice;
+        UpgradeType = upgradeType;
+        Bonus = bonus;
     }
 
     public string Id { get; private set; }
@@ -15,4 +17,11 @@ public class CollectableItem
     /// What the seller pays the player for one.
     /// </summary>
     public int BuyPrice { get; private set; }
+
+    /// <summary>
+    /// The stat that the item, reserved in a unit's slot, raises by Bonus.
+    /// </summary>
+    public UnitUpgradeManager.UpgradeType UpgradeType { get; private set; }
+
+    public int Bonus { get; private set; }
 }

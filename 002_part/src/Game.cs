@@ -103,6 +103,7 @@ public class Game : MonoBehaviour
         SaveGameService.Instance.Register(AWSCognito.Instance);
         SaveGameService.Instance.Register(RankStorage.Instance);
         SaveGameService.Instance.Register(ItemStorage.Instance);
+        SaveGameService.Instance.Register(UnitUpgradeManager.Instance);
         SaveGameService.Instance.Register(MoneyManager.Instance);
         SaveGameService.Instance.Register(UnitsManager.Instance);
         SaveGameService.Instance.Register(Shop.Instance);

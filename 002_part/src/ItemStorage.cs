@@ -15,7 +15,13 @@ public class ItemStorage : CommonReader, ISaveable
 
     private ItemStorage() : base("item_")
     {
+        UnitReservedItems = new UnitReservedItems(this);
     }
+
+    /// <summary>
+    /// The items in the units' slots.
+    /// </summary>
+    public UnitReservedItems UnitReservedItems { get; private set; }
 
     public static ItemStorage Instance
     {
@@ -36,7 +42,8 @@ public class ItemStorage : CommonReader, ISaveable
     }
 
     /// <summary>
-    /// item_&lt;id&gt;: {"BuyPrice": n}. Read here rather than key by key, so that the readers after
+    /// item_&lt;id&gt;: {"BuyPrice": n}, and for an item a unit's slot takes {"UpgradeType": a
+    /// UnitUpgradeManager.UpgradeType, "Bonus": n}. Read here rather than key by key, so that the readers after
     /// this one find the items when they parse rewards.
     /// </summary>
     public override bool LoadItems(Dictionary<string, object> dict)
@@ -45,7 +52,11 @@ public class ItemStorage : CommonReader, ISaveable
         {
             var id = pair.Key.Substring(ItemPrefix.Length);
             var data = (Dictionary<string, object>)pair.Value;
-            items.Add(id, new CollectableItem(id, System.Convert.ToInt32(data["BuyPrice"])));
+            object upgradeType;
+            data.TryGetValue("UpgradeType", out upgradeType);
+            object bonus;
+            data.TryGetValue("Bonus", out bonus);
+            items.Add(id, new CollectableItem(id, System.Convert.ToInt32(data["BuyPrice"]), upgradeType == null ? UnitUpgradeManager.UpgradeType.None : (UnitUpgradeManager.UpgradeType)System.Enum.Parse(typeof(UnitUpgradeManager.UpgradeType), (string)upgradeType), System.Convert.ToInt32(bonus)));
         }
         return true;
     }
@@ -78,15 +89,18 @@ public class ItemStorage : CommonReader, ISaveable
 
     void ISaveable.CleanupBeforeOnLoad()
     {
+        UnitReservedItems.Clear();
     }
 
     void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
     {
         inventory = loaderServer.LoadItem("ItemStorage.Inventory", new JObject()).ToObject<SortedDictionary<string, int>>();
+        UnitReservedItems.Load(loaderServer);
     }
 
     void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
     {
         saverServer.SaveItem("ItemStorage.Inventory", JObject.FromObject(inventory));
+        UnitReservedItems.Save(saverServer);
     }
 }

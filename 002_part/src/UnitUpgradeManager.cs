@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+using SaveGame;
 
-public class UnitUpgradeManager : CommonReader
+public class UnitUpgradeManager : CommonReader, ISaveable
 {
     private static readonly UnitUpgradeManager instance = new UnitUpgradeManager();
 
@@ -70,6 +72,11 @@ public class UnitUpgradeManager : CommonReader
             values.TryGetValue(type, out value);
             return value;
         }
+
+        public void AddItemBonus(CollectableItem item)
+        {
+            SetValue(item.UpgradeType, GetValue(item.UpgradeType) + item.Bonus);
+        }
     }
 
     /// <summary>
@@ -96,6 +103,24 @@ public class UnitUpgradeManager : CommonReader
         }
     }
 
+    /// <summary>
+    /// The stat of a unit's slot: health, the unit's attack (melee or ranged), fortune.
+    /// </summary>
+    public static UpgradeType GetUpgradeTypeForSlot(int slotIndex, CreatureTemplate unit)
+    {
+        switch (slotIndex)
+        {
+            case 0: return UpgradeType.Health;
+            case 1: return unit.IsMeleeUnit ? UpgradeType.Melee : UpgradeType.Ranged;
+            default: return UpgradeType.Fortune;
+        }
+    }
+
+    /// <summary>
+    /// unitUpgrade_maxRank: the rank past which a unit can't be upgraded.
+    /// </summary>
+    public int MaxRank { get; private set; }
+
     private readonly Dictionary<CreatureTemplate.CreatureType, UnitUpgradeRecord> records = new Dictionary<CreatureTemplate.CreatureType, UnitUpgradeRecord>();
 
     /// <summary>
@@ -109,25 +134,61 @@ public class UnitUpgradeManager : CommonReader
     }
 
     /// <summary>
-    /// The unit's upgrades as battle bonuses; none for a unit without a record.
+    /// The unit's upgrades and the items reserved in its slots as battle bonuses.
     /// </summary>
     public BonusBattle GetBonusBattle(CreatureTemplate.CreatureType unit)
     {
         var bonus = new BonusBattle();
+        var upgrades = new UnitUpgradeRecord();
+        upgrades.GainNextRank(ItemStorage.Instance.UnitReservedItems.GetReservedItemsBonusTotal(unit));
         UnitUpgradeRecord record = GetRecord(unit);
         if (record != null)
         {
-            bonus.SetFromUpgradeRecord(record);
+            var rankTotal = new BonusTotal();
+            foreach (UpgradeType type in System.Enum.GetValues(typeof(UpgradeType)))
+            {
+                rankTotal.SetValue(type, record.GetTotalUpgrade(type));
+            }
+            upgrades.GainNextRank(rankTotal);
         }
+        bonus.SetFromUpgradeRecord(upgrades);
         return bonus;
     }
 
     public override void ClearLoadedItems()
     {
+        MaxRank = 0;
     }
 
     public override bool LoadItems(Dictionary<string, object> dict)
     {
+        MaxRank = GetPrefixedIntValue(dict, "maxRank", 0, required: false);
         return true;
+    }
+
+    void ISaveable.CleanupBeforeOnLoad()
+    {
+        records.Clear();
+    }
+
+    /// <summary>
+    /// "UnitUpgradeManager.Ranks": a unit's rank by its id.
+    /// </summary>
+    void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
+    {
+        foreach (var pair in loaderServer.LoadItem("UnitUpgradeManager.Ranks", new JObject()))
+        {
+            records[CreatureTemplate.ParseUnit(pair.Key)] = new UnitUpgradeRecord { CurrentRank = (int)pair.Value };
+        }
+    }
+
+    void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
+    {
+        var ranks = new JObject();
+        foreach (var pair in records)
+        {
+            ranks[pair.Key.ToString()] = pair.Value.CurrentRank;
+        }
+        saverServer.SaveItem("UnitUpgradeManager.Ranks", ranks);
     }
 }

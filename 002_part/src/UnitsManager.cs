@@ -178,7 +178,8 @@ public class UnitsManager : CommonReader, ISaveable
     /// <summary>
     /// unit_&lt;type&gt;: hp, shield, damage (melee), crit, water or rage (the cost; a unit the
     /// enemy sends has none), cooldown (seconds), speed, agility, aggression, noise, resist and
-    /// antiResist (damage type to fraction), and for a gunner weapon (a Weapon.WeaponType),
+    /// antiResist (damage type to fraction), unlock&lt;Currency&gt; (its price to hire) and rank (the
+    /// player's rank it needs), and for a gunner weapon (a Weapon.WeaponType),
     /// weaponDamage, weaponCrit, range, clip (rounds), reload (seconds).
     /// </summary>
     private static CreatureTemplate ReadCreature(CreatureTemplate.CreatureType unit, Dictionary<string, object> data)
@@ -200,6 +201,8 @@ public class UnitsManager : CommonReader, ISaveable
         creature.Agility = ReadInt(data, "agility");
         creature.Aggression = ReadInt(data, "aggression");
         creature.Noise = ReadInt(data, "noise");
+        creature.BuyCondition = CreatureTemplate.UnitBuyCondition.Parse(data);
+        creature.PlayerRank = ReadInt(data, "rank");
         ReadResists(data, "resist", creature.DamageResist.SetResist);
         ReadResists(data, "antiResist", creature.DamageResist.SetAntiResist);
 
@@ -240,6 +243,38 @@ public class UnitsManager : CommonReader, ISaveable
         {
             set((DamageType)Enum.Parse(typeof(DamageType), resist.Key), Convert.ToSingle(resist.Value));
         }
+    }
+
+    /// <summary>
+    /// The units the player has that are not in the battle deck.
+    /// </summary>
+    public IEnumerable<CreatureTemplate.CreatureType> GetAvailableUnselectedUnits()
+    {
+        return claimedUnits.Where(u => !unitsSelectedForBattle.Contains(u)).OrderBy(u => u);
+    }
+
+    /// <summary>
+    /// Fills units (cleared first) with the people the player doesn't have that can be bought
+    /// (unlock&lt;Currency&gt; in the config) at the player's rank.
+    /// </summary>
+    public void GetLockedUnitsAvailableToHire(List<CreatureTemplate.CreatureType> units)
+    {
+        units.Clear();
+        units.AddRange(creatures.Values.Where(c => IsHumanPerson(c.UnitId) && !IsOwned(c.UnitId) && c.BuyCondition != null && c.PlayerRank <= RankStorage.Instance.PlayerLevel).Select(c => c.UnitId).OrderBy(u => u));
+    }
+
+    /// <summary>
+    /// A person the player has, below the last rank.
+    /// </summary>
+    public bool CanUpgradeHumanUnit(CreatureTemplate.CreatureType unit)
+    {
+        var record = UnitUpgradeManager.Instance.GetRecord(unit);
+        return IsHumanPerson(unit) && IsOwned(unit) && (record == null ? 0 : record.CurrentRank) < UnitUpgradeManager.Instance.MaxRank;
+    }
+
+    private bool IsOwned(CreatureTemplate.CreatureType unit)
+    {
+        return claimedUnits.Contains(unit) || unitsSelectedForBattle.Contains(unit);
     }
 
     public UnitUnlockInfo GetUnitUnlockInfo(CreatureTemplate.CreatureType unit)

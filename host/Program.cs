@@ -3,7 +3,7 @@
 // runs frames; it raises the device's events for the plug-ins and answers the device's alerts.
 // Then it loads the map scene through the game's scene switching, taps through the menus the map
 // presents and prints what happens.
-//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played] [-- cloud] [-- shop]
+//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played] [-- cloud] [-- shop] [-- card]
 //   offline: the config server is down; nodate: the date source is down too; played: the first
 //   set's missions are won (as the battles, which come later, would record them) before the map;
 //   shop: once the map shows, the player opens the shop (ShopDemo).
@@ -78,6 +78,8 @@ namespace Host
 				{
 					ShopDemo.Run();
 				}
+				else if (args.Contains("card") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
+					CardDemo.Run();
 				PlayerLoop.SendApplicationQuit();
 			}
 			return 0;

@@ -1,13 +1,21 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The player's team. Its units' views come with the team's issue.
+/// The player's team: a button a unit (the battle deck, then the other units the player has); a tap
+/// presents the unit's card. The units' other views come with the team's issue.
 /// </summary>
 public class TeamMenu : CommonMenu
 {
     [SerializeField]
     private Button closeButton;
+
+    [SerializeField]
+    private Button unitButtonPrefab;
+
+    private readonly List<Button> unitButtons = new List<Button>();
 
     protected override void Awake()
     {
@@ -17,6 +25,20 @@ public class TeamMenu : CommonMenu
 
     public void Init()
     {
+        foreach (var button in unitButtons)
+        {
+            Destroy(button.gameObject);
+        }
+        unitButtons.Clear();
+        foreach (var unit in UnitsManager.Instance.UnitsSelectedForBattle.Concat(UnitsManager.Instance.GetAvailableUnselectedUnits()))
+        {
+            var unitId = unit;
+            var button = Instantiate(unitButtonPrefab, transform, false);
+            button.name = unitId.ToString();
+            button.GetComponentInChildren<TextV2>().text = unitId.ToString();
+            button.onClick.AddListener(() => MenuManager.Instance.Present<CardMenu>(m => m.SetUnit(unitId, false), MenuManager.PresentMenuOptions.HideAllMenus));
+            unitButtons.Add(button);
+        }
     }
 
     public override void Hide()

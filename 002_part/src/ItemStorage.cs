@@ -56,7 +56,8 @@ public class ItemStorage : CommonReader, ISaveable
             data.TryGetValue("UpgradeType", out upgradeType);
             object bonus;
             data.TryGetValue("Bonus", out bonus);
-            items.Add(id, new CollectableItem(id, System.Convert.ToInt32(data["BuyPrice"]), upgradeType == null ? UnitUpgradeManager.UpgradeType.None : (UnitUpgradeManager.UpgradeType)System.Enum.Parse(typeof(UnitUpgradeManager.UpgradeType), (string)upgradeType), System.Convert.ToInt32(bonus)));
+            var type = upgradeType == null ? UnitUpgradeManager.UpgradeType.None : (UnitUpgradeManager.UpgradeType)System.Enum.Parse(typeof(UnitUpgradeManager.UpgradeType), (string)upgradeType);
+            items.Add(id, new CollectableItem(id, System.Convert.ToInt32(data["BuyPrice"]), type, System.Convert.ToInt32(bonus)));
         }
         return true;
     }

@@ -30,12 +30,7 @@ public abstract class ReservedItems<T>
     public CollectableItem[] GetItems(T key)
     {
         CollectableItem[] items;
-        if (!slots.TryGetValue(key, out items))
-        {
-            items = new CollectableItem[GetSlotCount(key)];
-            slots.Add(key, items);
-        }
-        return items;
+        return slots.TryGetValue(key, out items) ? items : new CollectableItem[GetSlotCount(key)];
     }
 
     /// <summary>
@@ -44,6 +39,7 @@ public abstract class ReservedItems<T>
     public void SetItem(T key, int slotIndex, CollectableItem item)
     {
         var items = GetItems(key);
+        slots[key] = items;
         if (items[slotIndex] != null)
         {
             itemStorage.AddItem(items[slotIndex].Id, 1);
@@ -71,6 +67,7 @@ public abstract class ReservedItems<T>
             }
             var ids = pair.Value.ToObject<string[]>();
             var items = GetItems(key);
+            slots[key] = items;
             for (var i = 0; i < items.Length && i < ids.Length; i++)
             {
                 items[i] = ids[i] == string.Empty ? null : itemStorage.GetAbstractItem(ids[i]);

@@ -138,19 +138,19 @@ public class UnitUpgradeManager : CommonReader, ISaveable
     /// </summary>
     public BonusBattle GetBonusBattle(CreatureTemplate.CreatureType unit)
     {
-        var bonus = new BonusBattle();
-        var upgrades = new UnitUpgradeRecord();
-        upgrades.GainNextRank(ItemStorage.Instance.UnitReservedItems.GetReservedItemsBonusTotal(unit));
+        var total = ItemStorage.Instance.UnitReservedItems.GetReservedItemsBonusTotal(unit);
         UnitUpgradeRecord record = GetRecord(unit);
         if (record != null)
         {
-            var rankTotal = new BonusTotal();
             foreach (UpgradeType type in System.Enum.GetValues(typeof(UpgradeType)))
             {
-                rankTotal.SetValue(type, record.GetTotalUpgrade(type));
+                total.SetValue(type, total.GetValue(type) + record.GetTotalUpgrade(type));
             }
-            upgrades.GainNextRank(rankTotal);
         }
+        // The ranks' and the items' totals as one rank of a record of their own.
+        var upgrades = new UnitUpgradeRecord();
+        upgrades.GainNextRank(total);
+        var bonus = new BonusBattle();
         bonus.SetFromUpgradeRecord(upgrades);
         return bonus;
     }

@@ -35,6 +35,12 @@ public class WeeklyEventData : IDisposable
     /// </summary>
     public event Action<EventStates> EventStateChanged = delegate { };
 
+    /// <summary>
+    /// Raised on every date tick: the time until the event finishes while Active, else until the
+    /// next event starts.
+    /// </summary>
+    public event Action<TimeSpan> TimerToNextEvent = delegate { };
+
     public WeeklyEventData(Dictionary<string, object> dict)
     {
         start = DateTime.ParseExact((string)dict["start"], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
@@ -132,5 +138,6 @@ public class WeeklyEventData : IDisposable
             lastEventId = eventId;
             EventStateChanged(state);
         }
+        TimerToNextEvent(state == EventStates.Active ? TimeToEventFinished : TimeToEventStarted);
     }
 }

@@ -14,6 +14,8 @@ namespace FacebookManager
             LoggedIn
         }
 
+        public static event Action<LoginState> SessionStateChanged = delegate { };
+
         public static LoginState State { get; private set; }
 
         public static string AccessToken { get; private set; }

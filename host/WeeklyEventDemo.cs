@@ -1,0 +1,147 @@
+// The weekly event (-- event): the config's event on a Wednesday of its Active days, the event
+// server stand-in, the player signed in to Game Center, and WeeklyEventMenu with its bottom panel.
+using System;
+using System.Reflection;
+using System.Threading;
+using Leaderboards;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static class WeeklyEventDemo
+	{
+		/// <summary>Wednesday of event 153 (from Monday 2026-12-07), 84 h before it finishes.</summary>
+		/// <summary>The panel's class is internal to the game's assembly.</summary>
+		public static readonly Type PanelType = typeof(WeeklyEventMenu).Assembly.GetType("WeeklyEventBottomPanel");
+
+		public static readonly DateTime Wednesday = new DateTime(2026, 12, 9, 12, 0, 0);
+
+		public static int Run(Servers.ConfigServer configServer)
+		{
+			Console.WriteLine("== weekly event ==");
+			configServer.Date = Wednesday;
+			using (var server = new Servers.WeeklyEventServer())
+			{
+				server.MapHost("weekly-event-api.example");
+				var loaded = false;
+				ConfigAndDateLoader.Instance.Loaded += () => loaded = true;
+				new GameObject("Game").AddComponent<Game>();
+				Frames(() => loaded);
+				var manager = WeeklyEventManager.Instance;
+				Console.WriteLine("event " + manager.EventData.CurrentEventId + ": " + manager.EventData.EventState + " at " + ConfigAndDateLoader.Instance.NTPBasedDate.ToString("u"));
+				// Another player's result is on the server already.
+				server.Players["G:2000000001"] = new Servers.WeeklyEventServer.Player { Nick = "Rival", Attempt = 1, Best = 40, Total = 40 };
+
+				LeaderboardService.Instance.AuthenticateWithUI(delegate { });
+				var menu = Menu(new GameObject("Menus"));
+				var panel = menu.transform.GetChild(0).GetComponent(PanelType);
+				menu.gameObject.SetActive(true);
+				menu.Show();
+				Frames(() => manager.AllCommandsExecuted);
+				PlayerLoop.RunFrame(1f);
+				Print(panel);
+
+				manager.StartEventBattleAuthorized += free => Console.WriteLine("start authorized, free: " + free);
+				manager.StartEventBattleAuthorizeFail += () => Console.WriteLine("start refused");
+				manager.ResultsSuccessfullySent += () => Console.WriteLine("results sent");
+				manager.ResultsSendFail += () => Console.WriteLine("results not sent");
+				manager.GiveRewardForParticipationInEvent += (position, kills) => Console.WriteLine("reward: position " + position + " of " + kills + " kills");
+				foreach (var kills in new[] { 25, 30 })
+				{
+					Text(panel, "freeStartButton").GetComponent<Button>().onClick.Invoke();
+					Frames(() => manager.AllCommandsExecuted);
+					Console.WriteLine("battle: " + kills + " zombies killed");
+					manager.SendEventBattleResults(kills);
+					Frames(() => manager.AllCommandsExecuted);
+					Print(panel);
+					foreach (var player in manager.Top) Console.WriteLine("  top: " + player.Nick + " " + player.Score + " (best " + player.Best + ")");
+				}
+
+				Console.WriteLine("-- a start with a stale attempt number (400: me again)");
+				manager.Me.Attempt = 0;
+				Text(panel, "freeStartButton").GetComponent<Button>().onClick.Invoke();
+				Frames(() => manager.AllCommandsExecuted);
+				Console.WriteLine("me: attempt " + manager.Me.Attempt + ", total " + manager.Me.Total);
+
+				Console.WriteLine("-- the event finishes; the menu shows again");
+				menu.Hide();
+				PlayerLoop.RunFrame(86 * 3600f);
+				Console.WriteLine("event " + manager.EventData.CurrentEventId + ": " + manager.EventData.EventState + ", reward pending: " + manager.NeedShowRewardMenu);
+				menu.gameObject.SetActive(true);
+				menu.Show();
+				Frames(() => manager.AllCommandsExecuted);
+				Console.WriteLine("reward pending: " + manager.NeedShowRewardMenu + "; server's commands: " + string.Join(" ", server.Commands));
+
+				Console.WriteLine("-- the server fails the top list (500)");
+				server.Failures["top"] = 500;
+				PlayerLoop.RunFrame(120f);
+				manager.RequestLeaderBoardInfo();
+				Frames(() => manager.AllCommandsExecuted);
+				var alert = IOSDevice.AlertMessage();
+				Console.WriteLine("alert: " + alert);
+				IOSDevice.TapAlertButton(true);
+			}
+			PlayerLoop.SendApplicationQuit();
+			return 0;
+		}
+
+		static void Frames(Func<bool> done)
+		{
+			for (var frame = 0; frame < 3000 && !done(); frame++)
+			{
+				PlayerLoop.RunFrame(1f / 30f);
+				Thread.Sleep(2);
+			}
+		}
+
+		static void Print(Component panel)
+		{
+			Console.WriteLine("panel: " + Text(panel, "eventTimerText").GetComponent<Text>().text + " | " + Text(panel, "freeStartButtonPlaceHolder").GetComponent<Text>().text + " | " + Text(panel, "totalSurvivorsText").GetComponent<Text>().text + " " + Text(panel, "totalSurvivorsNumber").GetComponent<Text>().text + " | start section " + Text(panel, "startButtonSwitcher").GetComponent<SectionSelector>().ActiveSectionIndex + ", inactive " + Text(panel, "inactivePanel").gameObject.activeSelf);
+		}
+
+		/// <summary>The component a serialized field of the panel refers to.</summary>
+		public static Component Text(Component panel, string field)
+		{
+			return (Component)PanelType.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+		}
+
+		/// <summary>
+		/// The menu as its prefab holds it (inactive): the bottom panel with an object a serialized
+		/// field, each switch with two sections.
+		/// </summary>
+		public static WeeklyEventMenu Menu(GameObject holder)
+		{
+			var menuObject = new GameObject("WeeklyEventMenu");
+			menuObject.SetActive(false);
+			menuObject.transform.SetParent(holder.transform, false);
+			var panelObject = new GameObject("WeeklyEventBottomPanel");
+			panelObject.SetActive(false);
+			panelObject.transform.SetParent(menuObject.transform, false);
+			var panel = panelObject.AddComponent(PanelType);
+			foreach (var field in PanelType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+			{
+				if (!typeof(Component).IsAssignableFrom(field.FieldType))
+				{
+					continue;
+				}
+				var child = new GameObject(field.Name);
+				child.transform.SetParent(panelObject.transform, false);
+				if (field.FieldType == typeof(SectionSelector))
+				{
+					new GameObject("Section0").transform.SetParent(child.transform, false);
+					new GameObject("Section1").transform.SetParent(child.transform, false);
+				}
+				if (field.FieldType == typeof(CostNameplate))
+				{
+					child.AddComponent<TextV2>();
+				}
+				field.SetValue(panel, field.FieldType == typeof(RectTransform) ? child.AddComponent<RectTransform>() : child.AddComponent(field.FieldType));
+			}
+			panelObject.SetActive(true);
+			var menu = menuObject.AddComponent<WeeklyEventMenu>();
+			typeof(WeeklyEventMenu).GetField("bottomPanel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(menu, panel);
+			return menu;
+		}
+	}
+}

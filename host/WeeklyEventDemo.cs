@@ -54,6 +54,7 @@ namespace Host
 					Console.WriteLine("battle: " + kills + " zombies killed");
 					manager.SendEventBattleResults(kills);
 					Frames(() => manager.AllCommandsExecuted);
+					PlayerLoop.RunFrame(1f);
 					Print(panel);
 					foreach (var player in manager.Top) Console.WriteLine("  top: " + player.Nick + " " + player.Score + " (best " + player.Best + ")");
 				}
@@ -71,6 +72,8 @@ namespace Host
 				menu.gameObject.SetActive(true);
 				menu.Show();
 				Frames(() => manager.AllCommandsExecuted);
+				PlayerLoop.RunFrame(1f);
+				Print(panel);
 				Console.WriteLine("reward pending: " + manager.NeedShowRewardMenu + "; server's commands: " + string.Join(" ", server.Commands));
 
 				Console.WriteLine("-- the server fails the top list (500)");

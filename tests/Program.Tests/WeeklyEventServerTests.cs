@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Leaderboards;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// J11: the weekly event against the event server stand-in: WeeklyEventMenu with its bottom panel
+/// (built as host/WeeklyEventDemo builds it) on a Wednesday of the config's event 113, the player
+/// signed in to Game Center.
+/// </summary>
+public class WeeklyEventServerTests : IDisposable
+{
+	static readonly DateTime Wednesday = new DateTime(2026, 3, 4, 12, 0, 0);
+
+	readonly Servers.WeeklyEventServer server = new Servers.WeeklyEventServer();
+	WeeklyEventManager manager;
+	WeeklyEventMenu menu;
+	Component panel;
+	readonly List<string> events = new List<string>();
+
+	public WeeklyEventServerTests()
+	{
+		server.MapHost("weekly-event-api.example");
+	}
+
+	public void Dispose()
+	{
+		server.Dispose();
+	}
+
+	void Start(bool signIn = true)
+	{
+		NewStart.Run();
+		NewStart.StartGame(Wednesday);
+		manager = WeeklyEventManager.Instance;
+		if (signIn)
+		{
+			LeaderboardService.Instance.AuthenticateWithUI(delegate { });
+		}
+		manager.StartEventBattleAuthorized += free => events.Add("authorized " + free);
+		manager.StartEventBattleAuthorizeFail += () => events.Add("refused");
+		manager.ResultsSuccessfullySent += () => events.Add("sent");
+		manager.ResultsSendFail += () => events.Add("not sent");
+		manager.GiveRewardForParticipationInEvent += (position, kills) => events.Add("reward " + position + " " + kills);
+		menu = Host.WeeklyEventDemo.Menu(new GameObject("Menus"));
+		panel = menu.transform.GetChild(0).GetComponent(Host.WeeklyEventDemo.PanelType);
+	}
+
+	void Show()
+	{
+		menu.gameObject.SetActive(true);
+		menu.Show();
+		Wait();
+	}
+
+	void Wait()
+	{
+		for (var frame = 0; frame < 2000 && !manager.AllCommandsExecuted; frame++)
+		{
+			PlayerLoop.RunFrame(0f);
+			Thread.Sleep(2);
+		}
+		Assert.True(manager.AllCommandsExecuted);
+	}
+
+	void TapStart()
+	{
+		((Button)Host.WeeklyEventDemo.Text(panel, "freeStartButton")).onClick.Invoke();
+		Wait();
+	}
+
+	string Text(string field)
+	{
+		return ((Text)Host.WeeklyEventDemo.Text(panel, field)).text;
+	}
+
+	string Alert()
+	{
+		var message = IOSDevice.AlertMessage();
+		IOSDevice.TapAlertButton(true);
+		return message;
+	}
+
+	[Fact]
+	public void TheEventsBattleIsStartedPostedRankedAndRewardedOnce()
+	{
+		server.Players["G:2000000001"] = new Servers.WeeklyEventServer.Player { Nick = "Rival", Attempt = 1, Best = 40, Total = 40 };
+		Start();
+		Show();
+		PlayerLoop.RunFrame(1f);
+		Assert.Equal("Time left: 3d 11h", Text("eventTimerText"));
+		Assert.Equal("Free tries: 3/3 (11:59:59)", Text("freeStartButtonPlaceHolder"));
+		Assert.Equal("1", Text("totalSurvivorsNumber"));
+		Assert.False(Host.WeeklyEventDemo.Text(panel, "inactivePanel").gameObject.activeSelf);
+		Assert.Equal(0, manager.Me.Attempt);
+
+		TapStart();
+		manager.SendEventBattleResults(50);
+		Wait();
+		Assert.Equal(new[] { "authorized True", "sent" }, events);
+		Assert.Equal(new[] { "StubPlayer1 50", "Rival 40" }, manager.Top.Select(p => p.Nick + " " + p.Score));
+		Assert.Equal(1, manager.CurrentPlayerTopPosition);
+		Assert.Equal(90, manager.GlobalKills);
+		PlayerLoop.RunFrame(1f);
+		Assert.Equal("Free tries: 2/3 (11:59:58)", Text("freeStartButtonPlaceHolder"));
+
+		menu.Hide();
+		PlayerLoop.RunFrame(86 * 3600f);
+		Assert.True(manager.NeedShowRewardMenu);
+		Show();
+		Show2();
+		Assert.Equal(new[] { "authorized True", "sent", "reward 1 90" }, events);
+		Assert.False(manager.NeedShowRewardMenu);
+		Assert.True(Host.WeeklyEventDemo.Text(panel, "inactivePanel").gameObject.activeSelf);
+		Assert.Equal(new[] { "me", "top", "start", "post", "top", "reward", "top" }, server.Commands);
+		Assert.Null(IOSDevice.AlertMessage());
+	}
+
+	void Show2()
+	{
+		menu.Hide();
+		PlayerLoop.RunFrame(120f);
+		Show();
+	}
+}

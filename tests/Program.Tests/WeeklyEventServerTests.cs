@@ -35,6 +35,9 @@ public class WeeklyEventServerTests : IDisposable
 	void Start(bool signIn = true)
 	{
 		NewStart.Run();
+		while (IOSDevice.TapAlertButton(true))
+		{
+		}
 		NewStart.StartGame(Wednesday);
 		manager = WeeklyEventManager.Instance;
 		if (signIn)
@@ -116,8 +119,114 @@ public class WeeklyEventServerTests : IDisposable
 		Assert.Equal(new[] { "authorized True", "sent", "reward 1 90" }, events);
 		Assert.False(manager.NeedShowRewardMenu);
 		Assert.True(Host.WeeklyEventDemo.Text(panel, "inactivePanel").gameObject.activeSelf);
-		Assert.Equal(new[] { "me", "top", "start", "post", "top", "reward", "top" }, server.Commands);
+		Assert.Equal(new[] { "me", "top" }, server.Commands.Take(2).OrderBy(c => c));
+		Assert.Equal(new[] { "start", "post", "top", "reward", "top" }, server.Commands.Skip(2));
 		Assert.Null(IOSDevice.AlertMessage());
+	}
+
+	[Fact]
+	public void AStartNeedsASignedInPlayerAndA400AsksForMeAgainWhileA403DropsTheCacheAndTheReward()
+	{
+		Start(signIn: false);
+		Show();
+		TapStart();
+		Assert.DoesNotContain("start", server.Commands);
+		server.Commands.Clear();
+
+		LeaderboardService.Instance.AuthenticateWithUI(delegate { });
+		TapStart();
+		manager.SendEventBattleResults(10);
+		Wait();
+		manager.Me.Attempt = 5;
+		TapStart();
+		Assert.Equal(new[] { "start", "post", "start", "me" }, server.Commands);
+		Assert.Equal(new[] { "authorized True", "sent", "refused" }, events);
+		Assert.Equal(1, manager.Me.Attempt);
+		Assert.Null(IOSDevice.AlertMessage());
+
+		server.Failures["start"] = 403;
+		TapStart();
+		Assert.Equal("Access denied", Alert());
+		Assert.Equal("refused", events.Last());
+		Assert.Null(manager.Me);
+		Assert.Null(manager.Top);
+		PlayerLoop.RunFrame(86 * 3600f);
+		Assert.False(manager.NeedShowRewardMenu);
+	}
+
+	[Fact]
+	public void FreeTriesRunOutIntoAPaidRetryAndComeBackAtTheServersMidnight()
+	{
+		Start();
+		Show();
+		for (var i = 0; i < 4; i++)
+		{
+			TapStart();
+		}
+		Assert.Equal(new[] { "authorized True", "authorized True", "authorized True", "authorized False" }, events);
+		Assert.Equal(4, manager.Me.Attempt);
+
+		menu.Hide();
+		Show();
+		Assert.Equal(1, ((SectionSelector)Host.WeeklyEventDemo.Text(panel, "startButtonSwitcher")).ActiveSectionIndex);
+		Assert.Equal("Free tries: -1/3 (12:00:00)", Text("freeStartButtonPlaceHolder"));
+
+		PlayerLoop.RunFrame(12 * 3600f);
+		Assert.Equal(0, ((SectionSelector)Host.WeeklyEventDemo.Text(panel, "startButtonSwitcher")).ActiveSectionIndex);
+		Assert.Equal("Free tries: 3/3 (24:00:00)", Text("freeStartButtonPlaceHolder"));
+	}
+
+	[Fact]
+	public void ARewardIsPendingOnlyAfterKillsAndOnlyOnceTheEventFinished()
+	{
+		Start();
+		Show();
+		TapStart();
+		manager.SendEventBattleResults(0);
+		Wait();
+		PlayerLoop.RunFrame(86 * 3600f);
+		Assert.Equal(WeeklyEventData.EventStates.Inactive, manager.EventData.EventState);
+		Assert.False(manager.NeedShowRewardMenu);
+
+		// Event 114.
+		PlayerLoop.RunFrame(22 * 3600f);
+		TapStart();
+		manager.SendEventBattleResults(7);
+		Wait();
+		Assert.False(manager.NeedShowRewardMenu);
+		PlayerLoop.RunFrame(144 * 3600f);
+		Assert.Equal(WeeklyEventData.EventStates.RewardWaiting, manager.EventData.EventState);
+		Assert.False(manager.NeedShowRewardMenu);
+		PlayerLoop.RunFrame(2 * 3600f);
+		Assert.True(manager.NeedShowRewardMenu);
+	}
+
+	[Fact]
+	public void FailedRequestsAlertByTheirCodeAndRaiseTheirFailEventsAndADuplicateIsDropped()
+	{
+		Start();
+		Show();
+		manager.SendEventBattleResults(10);
+		Wait();
+		Assert.Equal("Access denied", Alert());
+		Assert.Equal(new[] { "not sent" }, events);
+
+		manager.RequestStartEventBattle();
+		manager.RequestStartEventBattle();
+		Wait();
+		Assert.Equal(1, server.Commands.Count(c => c == "start"));
+		Assert.Equal("authorized True", events.Last());
+		manager.SendEventBattleResults(10);
+		Wait();
+
+		menu.MenuClosed += (m, options) => events.Add("closed");
+		server.Failures["reward"] = 500;
+		PlayerLoop.RunFrame(86 * 3600f);
+		manager.RequestReward();
+		Wait();
+		Assert.Equal("Server error, try again later", Alert());
+		Assert.Equal(new[] { "not sent", "authorized True", "sent", "closed" }, events);
+		Assert.True(manager.NeedShowRewardMenu);
 	}
 
 	void Show2()

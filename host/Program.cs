@@ -38,9 +38,7 @@ namespace Host
 					StandInSettings.Hosts["time.configserver.example"] = "127.0.0.1:9";
 				}
 				if (args.Contains("event"))
-				{
 					return WeeklyEventDemo.Run(server);
-				}
 				Boot();
 				if (!ConfigAndDateLoader.Instance.IsConfigLoaded || !SaveGameService.Instance.IsLoaded)
 				{

@@ -99,6 +99,8 @@ namespace Host
 			var canvas = Child("CanvasHUD", controllerObject).AddComponent<Canvas>();
 			Set(controller, "unitButtonPrefab", unitButtonView);
 			Set(controller, "unitButtonsParent", Child("UnitButtons", canvas.gameObject).AddComponent<RectTransform>());
+			Set(controller, "menuManager", BattleMenus.Build(controllerObject, prefabs, battleEffects));
+			Set(controller, "inputModule", controllerObject.AddComponent<InputModule>());
 
 			effects.SetActive(true);
 			controllerObject.SetActive(true);

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -10,7 +9,9 @@ public class AnimationEventHandler : MonoBehaviour
     private Animator animator;
     private bool raised;
 
-    public event Action AnimationEvent = delegate { };
+    public delegate void AnimationEventDelegate();
+
+    public AnimationEventDelegate AnimationEvent = delegate { };
 
     private void Awake()
     {

@@ -52,5 +52,7 @@ public class CarPartsManager : CommonReader
         /// What the seller pays the player for one.
         /// </summary>
         public int BuyPrice { get; private set; }
+
+        public ItemType Type { get; private set; }
     }
 }

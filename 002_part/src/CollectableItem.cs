@@ -15,4 +15,9 @@ public class CollectableItem
     /// What the seller pays the player for one.
     /// </summary>
     public int BuyPrice { get; private set; }
+
+    /// <summary>
+    /// The config's items are all common items.
+    /// </summary>
+    public ItemType Type { get; private set; }
 }

@@ -5,4 +5,5 @@ using UnityEngine;
 /// </summary>
 public class EventZombiesCounter : MonoBehaviour
 {
+    public int ZombiesKilled { get; set; }
 }

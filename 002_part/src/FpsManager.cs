@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The frame rate: high while any animation asks for it (each request by its key), low otherwise.
+/// The frame rate: the latest request's while any is held (each by its key), low otherwise.
 /// </summary>
 public class FpsManager
 {
@@ -11,7 +11,7 @@ public class FpsManager
 
     private static readonly FpsManager instance = new FpsManager();
 
-    private readonly List<string> highFpsRequests = new List<string>();
+    private readonly List<KeyValuePair<string, int>> requests = new List<KeyValuePair<string, int>>();
 
     public static FpsManager Instance
     {
@@ -20,13 +20,21 @@ public class FpsManager
 
     public void PushHighFps(string key)
     {
-        highFpsRequests.Add(key);
-        Application.targetFrameRate = HighFps;
+        PushFps(key, HighFps);
     }
 
+    public void PushFps(string key, int fps)
+    {
+        requests.Add(new KeyValuePair<string, int>(key, fps));
+        Application.targetFrameRate = fps;
+    }
+
+    /// <summary>
+    /// The latest request still held sets the rate.
+    /// </summary>
     public void PopFps(string key)
     {
-        highFpsRequests.Remove(key);
-        Application.targetFrameRate = highFpsRequests.Count > 0 ? HighFps : LowFps;
+        requests.RemoveAll(r => r.Key == key);
+        Application.targetFrameRate = requests.Count > 0 ? requests[requests.Count - 1].Value : LowFps;
     }
 }

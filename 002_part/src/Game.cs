@@ -20,6 +20,9 @@ public class Game : MonoBehaviour
 
     private SceneController sceneController;
 
+    [SerializeField]
+    private LightsStorage lightsStorage;
+
     public static Game Instance { get; private set; }
 
     /// <summary>
@@ -66,6 +69,14 @@ public class Game : MonoBehaviour
     public IOSBackgroundTasks IOSBackgroundTasks { get; private set; }
 
     /// <summary>
+    /// The light behind loot of each item type.
+    /// </summary>
+    public LightsStorage LightsStorage
+    {
+        get { return lightsStorage; }
+    }
+
+    /// <summary>
     /// The loaded scene's controller.
     /// </summary>
     public SceneController SceneController
@@ -110,6 +121,7 @@ public class Game : MonoBehaviour
         SaveGameService.Instance.Register(PVPScheduler.Instance);
         SaveGameService.Instance.Register(WeeklyEventManager.Instance);
         SaveGameService.Instance.Register(SetManager.Instance);
+        SaveGameService.Instance.Register(StaminaManager.Instance);
         Settings.Instance.Init();
         SyncManager.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();
@@ -119,6 +131,7 @@ public class Game : MonoBehaviour
         // Before any config is applied: their readers fill the reward tables made here.
         Shop.Instance.Init();
         SellerManager.Instance.Init();
+        AdBreakManager.Instance.Init(new UnityAds.UnityAdsAndroid(BeginInvokeOnMainThread));
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ using UnityEngine;
 /// left team: the bus, its door spawner, Bill and the resources; the enemy's the right team: the
 /// waves and their base) and decides the outcome from the bases' health.
 /// </summary>
-public class GameController : MonoBehaviour
+public class GameController : SceneController
 {
     [SerializeField] private BattleEffects battleEffects;
     [SerializeField] private CameraController cameraController;
@@ -25,6 +25,9 @@ public class GameController : MonoBehaviour
     [SerializeField] private Generator generatorPrefab;
     [SerializeField] private Turret turretPrefab;
     [SerializeField] private HolderActionDrops holderActionDrops;
+    [SerializeField] private MenuManager menuManager;
+
+    private bool isBattlePaused;
 
     /// <summary>
     /// What the battle is played for, set before the battle scene loads.
@@ -41,6 +44,30 @@ public class GameController : MonoBehaviour
     public UnitRegister UnitRegister { get; private set; }
     public FireZonesTracker FireZonesTracker { get; private set; }
     public CooldownManager CooldownManager { get; private set; }
+    public BattleLoot BattleLoot { get; private set; }
+
+    /// <summary>
+    /// Set once the battle is being left, for the map or a retry.
+    /// </summary>
+    public bool ExitProcessStarted { get; private set; }
+
+    /// <summary>
+    /// A paused battle stands still: the game's time stops.
+    /// </summary>
+    public bool IsBattlePaused
+    {
+        get { return isBattlePaused; }
+        set
+        {
+            isBattlePaused = value;
+            Time.timeScale = value ? 0f : 1f;
+        }
+    }
+
+    public MenuManager MenuManager
+    {
+        get { return menuManager; }
+    }
 
     public BattleEffects BattleEffects
     {
@@ -107,8 +134,9 @@ public class GameController : MonoBehaviour
         RightTeamWon
     }
 
-    private void Awake()
+    protected override void Awake()
     {
+        base.Awake();
         Instance = this;
         UnitRegister = new UnitRegister();
         FireZonesTracker = new FireZonesTracker();
@@ -130,6 +158,7 @@ public class GameController : MonoBehaviour
         BattleParams battleParams = BattleParams.Instance;
         waterManager.Init(battleParams.WaterGainSpeedPer10Seconds, battleParams.StartingManaResource, battleParams.StartingRageResource);
         CooldownManager = new CooldownManager(UnitsManager.Instance.UnitsSelectedForBattle, battleParams.StartingCooldownSkipSeconds);
+        BattleLoot = new BattleLoot(mission);
 
         humanSpawner.InitHumanSpawner(UnitTeam.Left, battleBus, waterManager);
         humanSpawner.Activate();
@@ -182,6 +211,45 @@ public class GameController : MonoBehaviour
         waterManager.enabled = false;
         Debug.Log("Battle ended: " + result);
         BattleEnded();
+
+        if (Settings.Mode != Mode.Campaign)
+        {
+            return;
+        }
+        MissionInfo mission = Settings.Mission;
+        int busHP = (int)humanBase.HealthPoints.CurrentInPercent;
+        if (result == BattleStateEnum.LeftTeamWon)
+        {
+            MissionsStorage.Instance.AddMissionWin(mission.Id, MissionsStorage.Instance.GetStarCountForBusHP(humanBase.HealthPoints, mission), busHP);
+            menuManager.Present<VictoryMenu>(m => m.Init());
+        }
+        else
+        {
+            MissionsStorage.Instance.AddMissionLoss(mission.Id, busHP);
+        }
+    }
+
+    /// <summary>
+    /// Leaves the battle for the map.
+    /// </summary>
+    public void ExitFromBattle()
+    {
+        LeaveFor("Map");
+    }
+
+    /// <summary>
+    /// Plays the battle again with the same settings.
+    /// </summary>
+    public void RetryBattle()
+    {
+        LeaveFor("Battle");
+    }
+
+    private void LeaveFor(string scene)
+    {
+        ExitProcessStarted = true;
+        IsBattlePaused = false;
+        SceneSwitcher.Instance.LoadScene(scene, null, false);
     }
 
     private void OnDestroy()

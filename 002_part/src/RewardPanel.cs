@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,6 +18,8 @@ public class RewardPanel : MonoBehaviour
     private TextV2 textItems;
     [SerializeField]
     private Toggle toggleInfo;
+
+    private QuestReward reward;
 
     public event Action<Toggle> ToggleInfoClicked = delegate { };
 
@@ -36,6 +39,7 @@ public class RewardPanel : MonoBehaviour
     /// </summary>
     public void Set(QuestReward reward, bool animated = false, bool showInfo = true)
     {
+        this.reward = reward;
         textCoins.gameObject.SetActive(reward.Currencies[InGameCurrencies.Coins] != 0);
         textCoins.text = FxMoneyFormatter.FormatMoney(reward.Currencies[InGameCurrencies.Coins]);
         textPrem.gameObject.SetActive(reward.Currencies[InGameCurrencies.Prem] != 0);
@@ -48,6 +52,15 @@ public class RewardPanel : MonoBehaviour
         textItems.text = string.Join(", ", entries.ToArray());
 
         toggleInfo.gameObject.SetActive(showInfo);
+    }
+
+    /// <summary>
+    /// Counts the coins up from zero, then calls onComplete.
+    /// </summary>
+    public void AnimateNumbers(Action onComplete)
+    {
+        DOTween.To(() => 0f, x => textCoins.text = FxMoneyFormatter.FormatMoney((int)x), reward.Currencies[InGameCurrencies.Coins], 0.5f)
+            .OnComplete(() => onComplete());
     }
 
     public TextV2 GetTextForCurrency(InGameCurrencies currency)

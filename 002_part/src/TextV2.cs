@@ -5,4 +5,10 @@ using UnityEngine.UI;
 /// </summary>
 public class TextV2 : Text
 {
+    public void SetAlpha(float alpha)
+    {
+        var c = color;
+        c.a = alpha;
+        color = c;
+    }
 }

@@ -13,6 +13,14 @@ public class TipsManager : CommonReader
         get { return instance; }
     }
 
+    /// <summary>
+    /// The next hint of the category to link from a menu; the config's tips hold none yet.
+    /// </summary>
+    public LinkHintData GetNextLinkHint(LinkHint.HintCategory category)
+    {
+        return null;
+    }
+
     public override void ClearLoadedItems()
     {
     }
@@ -20,5 +28,10 @@ public class TipsManager : CommonReader
     public override bool LoadItems(Dictionary<string, object> dict)
     {
         return true;
+    }
+
+    public class LinkHintData
+    {
+        public string HintDataType { get; private set; }
     }
 }

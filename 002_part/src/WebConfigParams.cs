@@ -33,6 +33,14 @@ public class WebConfigParams : CommonReader
     /// </summary>
     public TimeSpan WeeklyEventsTopRequestCooldown { get; private set; }
 
+    /// <summary>
+    /// param_staminaSpendBattle, param_staminaSpendSideBattle: the fuel a campaign battle costs, and a
+    /// side battle.
+    /// </summary>
+    public int StaminaSpendBattle { get; private set; }
+
+    public int StaminaSpendSideBattle { get; private set; }
+
     public override void ClearLoadedItems()
     {
     }
@@ -42,6 +50,8 @@ public class WebConfigParams : CommonReader
         BossMissions = (string)GetPrefixedValue(dict, "bossMissions", string.Empty, required: true);
         WeeklyEventsUnlockStars = GetPrefixedIntValue(dict, "weeklyEventsUnlockStars", 0, true);
         WeeklyEventsTopRequestCooldown = TimeSpan.FromSeconds(GetPrefixedIntValue(dict, "weeklyEventsTopRequestCooldown", 0, true));
+        StaminaSpendBattle = GetPrefixedIntValue(dict, "staminaSpendBattle", 0, true);
+        StaminaSpendSideBattle = GetPrefixedIntValue(dict, "staminaSpendSideBattle", 0, true);
         return true;
     }
 }

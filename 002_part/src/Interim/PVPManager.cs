@@ -21,6 +21,13 @@ public class PVPManager
     public bool NeedSendDeck { get; set; }
 
     /// <summary>
+    /// Tells the PVP server which room users were beaten; PVP is unavailable until PVPManager.cs builds.
+    /// </summary>
+    public void EndFightRoom(string[] defeated)
+    {
+    }
+
+    /// <summary>
     /// PVP comes with PVPManager.cs; until then it is unavailable and its menu never needs showing.
     /// </summary>
     public bool NeedShowPVPAvailableMenu

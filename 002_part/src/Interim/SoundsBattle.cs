@@ -35,4 +35,12 @@ public class SoundsBattle : MonoBehaviour
     public void PlayMinigun(AudioSource source)
     {
     }
+
+    public void Star()
+    {
+    }
+
+    public void DoLoot()
+    {
+    }
 }

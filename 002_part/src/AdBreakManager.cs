@@ -1,0 +1,42 @@
+using System;
+using UnityAds;
+
+/// <summary>
+/// The ad breaks: a video ad of the ads plug-in, shown on request; AdFinished when it ends.
+/// </summary>
+public class AdBreakManager
+{
+    private const string GameId = "1234567";
+    private const string Placement = "video";
+
+    private static readonly AdBreakManager instance = new AdBreakManager();
+
+    private IUnityAds ads;
+
+    public static AdBreakManager Instance
+    {
+        get { return instance; }
+    }
+
+    public event Action AdFinished = delegate { };
+
+    public void Init(IUnityAds ads)
+    {
+        this.ads = ads;
+        ads.AdFinished += OnAdFinished;
+        ads.Initialize(GameId, !Game.IsProduction);
+    }
+
+    public void ShowAd()
+    {
+        ads.ShowAd(Placement);
+    }
+
+    private void OnAdFinished(string placementId, bool shown)
+    {
+        if (placementId == Placement)
+        {
+            AdFinished();
+        }
+    }
+}

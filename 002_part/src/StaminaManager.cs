@@ -1,0 +1,46 @@
+using System;
+using SaveGame;
+
+/// <summary>
+/// The player's fuel, spent on battles. It is saved in the server save as "StaminaManager.stamina".
+/// </summary>
+public class StaminaManager : ISaveable
+{
+    private static StaminaManager instance = new StaminaManager();
+
+    public static StaminaManager Instance
+    {
+        get { return instance; }
+    }
+
+    public event Action StaminaChanged = delegate { };
+
+    public int Stamina { get; private set; }
+
+    public void Add(int amount)
+    {
+        Stamina += amount;
+        StaminaChanged();
+    }
+
+    public void Remove(int amount)
+    {
+        Stamina -= amount;
+        StaminaChanged();
+    }
+
+    void ISaveable.CleanupBeforeOnLoad()
+    {
+        Stamina = 0;
+    }
+
+    void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
+    {
+        Stamina = loaderServer.LoadItem("StaminaManager.stamina", 0);
+    }
+
+    void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
+    {
+        saverServer.SaveItem("StaminaManager.stamina", Stamina);
+    }
+}

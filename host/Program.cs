@@ -72,7 +72,9 @@ namespace Host
 				if (Map())
 				{
 					var battle = args.FirstOrDefault(a => a.StartsWith("battle="));
-					Battle(battle == null || battle != "battle=loss");
+					if (battle == "battle=pause") BattleEndDemo.Pause();
+					else Battle(battle == null || battle != "battle=loss");
+					if (battle != "battle=pause") BattleEndDemo.AfterBattle();
 				}
 				else if (args.Contains("shop") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
 				{

@@ -18,6 +18,17 @@ namespace Host
 		/// </summary>
 		public static MenuManager Build(GameObject controllerObject, GameObject prefabs, BattleEffects effects)
 		{
+			// The menus' shared assets, as the map's builder makes them, when the map has not yet.
+			var uiPrefabs = Resources.Load<CommonUIPrefabs>("CommonUIPrefabs");
+			if (uiPrefabs == null || uiPrefabs.Empty == null)
+			{
+				var assets = new GameObject("Assets");
+				assets.SetActive(false);
+				UnityEngine.Object.DontDestroyOnLoad(assets);
+				uiPrefabs = ScriptableObject.CreateInstance<CommonUIPrefabs>();
+				Set(uiPrefabs, "empty", Child("Empty", assets).AddComponent<RectTransform>());
+				Resources.Add("CommonUIPrefabs", uiPrefabs);
+			}
 			var text = Child("FxEarnedResourceText", prefabs).AddComponent<FxEarnedResourceText>();
 			Set(text, "text", text.gameObject.AddComponent<TextV2>());
 			Set(effects, "fxEarnedResourceText", text);

@@ -234,7 +234,7 @@ public class GameController : SceneController
     /// </summary>
     public void ExitFromBattle()
     {
-        LeaveFor("Map");
+        LeaveFor("Map", false);
     }
 
     /// <summary>
@@ -242,14 +242,14 @@ public class GameController : SceneController
     /// </summary>
     public void RetryBattle()
     {
-        LeaveFor("Battle");
+        LeaveFor("Battle", true);
     }
 
-    private void LeaveFor(string scene)
+    private void LeaveFor(string scene, bool allowReload)
     {
         ExitProcessStarted = true;
         IsBattlePaused = false;
-        SceneSwitcher.Instance.LoadScene(scene, null, false);
+        SceneSwitcher.Instance.LoadScene(scene, null, allowReload);
     }
 
     private void OnDestroy()

@@ -1,12 +1,11 @@
 // The battle scene's menus, the engine's part only: the menu manager with its canvases and bars,
 // the victory and pause menus' prefabs with their parts, and the floating text of picked-up loot.
 // BattleScene's builder calls it; the game presents the menus.
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.BattleScene;
 
 namespace Host
 {
@@ -125,29 +124,6 @@ namespace Host
 			var instance = Child(prefab.name + "Instance", parent).AddComponent<PrefabInstance>();
 			Set(instance, "prefab", prefab);
 			return instance;
-		}
-
-		static GameObject Child(string name, GameObject parent)
-		{
-			var go = new GameObject(name);
-			go.SetActive(false);
-			go.transform.SetParent(parent.transform, false);
-			go.SetActive(true);
-			return go;
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			for (var type = target.GetType(); type != null; type = type.BaseType)
-			{
-				var f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 	}
 }

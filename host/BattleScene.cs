@@ -139,7 +139,7 @@ namespace Host
 			return go;
 		}
 
-		static GameObject Child(string name, GameObject parent)
+		internal static GameObject Child(string name, GameObject parent)
 		{
 			var go = new GameObject(name);
 			go.SetActive(false);
@@ -148,7 +148,7 @@ namespace Host
 			return go;
 		}
 
-		static void Set(object target, string field, object value)
+		internal static void Set(object target, string field, object value)
 		{
 			for (var type = target.GetType(); type != null; type = type.BaseType)
 			{

@@ -99,6 +99,8 @@ namespace Host
 			var canvas = Child("CanvasHUD", controllerObject).AddComponent<Canvas>();
 			Set(controller, "unitButtonPrefab", unitButtonView);
 			Set(controller, "unitButtonsParent", Child("UnitButtons", canvas.gameObject).AddComponent<RectTransform>());
+			Set(controller, "menuManager", BattleMenus.Build(controllerObject, prefabs, battleEffects));
+			Set(controller, "inputModule", controllerObject.AddComponent<InputModule>());
 
 			effects.SetActive(true);
 			controllerObject.SetActive(true);
@@ -137,7 +139,7 @@ namespace Host
 			return go;
 		}
 
-		static GameObject Child(string name, GameObject parent)
+		internal static GameObject Child(string name, GameObject parent)
 		{
 			var go = new GameObject(name);
 			go.SetActive(false);
@@ -146,7 +148,7 @@ namespace Host
 			return go;
 		}
 
-		static void Set(object target, string field, object value)
+		internal static void Set(object target, string field, object value)
 		{
 			for (var type = target.GetType(); type != null; type = type.BaseType)
 			{

@@ -24,4 +24,9 @@ public class CollectableItem
     public UnitUpgradeManager.UpgradeType UpgradeType { get; private set; }
 
     public int Bonus { get; private set; }
+
+    /// <summary>
+    /// The config's items are all common items.
+    /// </summary>
+    public ItemType Type { get; private set; }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading;
 using Amazon;
 using AppsFlyerSDK;
-using AWSCognito;
+using static AWSCognito;
 using Billing;
 using Facebook.Unity;
 using Newtonsoft.Json;
@@ -327,7 +327,7 @@ public class Analytics : ISaveable
         // original arguments and replayed by OnPrivacyAccepted. The global parameters are built
         // only after this check, so a replayed event carries unixtime, session and session_time
         // from the replay moment, not from when it happened.
-        if (PrivacyManager.Instance.PrivacyState == PrivacyManager.PrivacyStates.Unknown)
+        if (PrivacyManager.Instance.PrivacyState == PrivacyManager.State.Undefined)
         {
             actionsAfterPrivacyAccepted.Add(
                 () => LogEvent(facebookName, kinesisName, parameters, fbParameters, options));
@@ -378,7 +378,7 @@ public class Analytics : ISaveable
 
         // Kinesis is also called directly (install, conversion data), so it defers itself in the
         // same way.
-        if (PrivacyManager.Instance.PrivacyState == PrivacyManager.PrivacyStates.Unknown)
+        if (PrivacyManager.Instance.PrivacyState == PrivacyManager.State.Undefined)
         {
             actionsAfterPrivacyAccepted.Add(() => LogToKinesis(name, parameters, globalParams, options));
             return;

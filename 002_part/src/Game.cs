@@ -39,6 +39,14 @@ public class Game : MonoBehaviour
     }
 
     /// <summary>
+    /// A build changed after it was made.
+    /// </summary>
+    public static bool IsModified
+    {
+        get { return !Application.genuine; }
+    }
+
+    /// <summary>
     /// The version as the config files name it: its first two numbers ("1.4" of "1.4.2").
     /// </summary>
     public static string ApplicationVersionShort
@@ -110,6 +118,7 @@ public class Game : MonoBehaviour
         SaveGameService.Instance.Register(PVPScheduler.Instance);
         SaveGameService.Instance.Register(WeeklyEventManager.Instance);
         SaveGameService.Instance.Register(SetManager.Instance);
+        SaveGameService.Instance.Register(Analytics.Instance);
         Settings.Instance.Init();
         SyncManager.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();
@@ -119,6 +128,7 @@ public class Game : MonoBehaviour
         // Before any config is applied: their readers fill the reward tables made here.
         Shop.Instance.Init();
         SellerManager.Instance.Init();
+        Analytics.Instance.Init();
     }
 
     /// <summary>

@@ -33,6 +33,8 @@ public class GameController : MonoBehaviour
 
     public static GameController Instance { get; private set; }
 
+    public BuffActionsManager BuffActionsManager { get; private set; }
+
     public event Action BattleEnded = delegate { };
 
     public Team LeftTeam { get; private set; }
@@ -112,6 +114,7 @@ public class GameController : MonoBehaviour
         Instance = this;
         UnitRegister = new UnitRegister();
         FireZonesTracker = new FireZonesTracker();
+        BuffActionsManager = new BuffActionsManager();
         LeftTeam = new Team { Base = humanBase, Spawner = humanSpawner, BattleBus = battleBus, WaterManager = waterManager };
         RightTeam = new Team { Base = zombieBase, Spawner = zombieSpawner };
     }

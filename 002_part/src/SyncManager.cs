@@ -198,6 +198,7 @@ public class SyncManager : ISaveable
     private void OnSyncFinished(AWSCognito.SyncResultObject result, JObject newAccSyncData)
     {
         Debug.Log("SyncManager: sync finished " + result.State);
+        Analytics.Instance.LogEventProgressSync(result);
         SetState(result.State == AWSCognito.SyncResult.Failed ? SyncState.Failed : SyncState.Ok);
         SaveGameService.Instance.SaveUserData("SyncManager sync finished");
         string json;

@@ -32,4 +32,17 @@ public static class TimeUtils
         }
         return string.Join(" ", parts);
     }
+
+    public static double ConvertToUnixTimestamp(DateTime date)
+    {
+        return (date - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+    }
+
+    /// <summary>
+    /// The device's offset from UTC.
+    /// </summary>
+    public static TimeSpan TimezoneOffset
+    {
+        get { return TimeZoneInfo.Local.GetUtcOffset(DateTime.Now); }
+    }
 }

@@ -59,6 +59,11 @@ namespace UnityEngine
 			return Convert<T>(Invoke(methodName, args));
 		}
 
+		public T GetStatic<T>(string fieldName)
+		{
+			return Get<T>(fieldName);
+		}
+
 		public T Get<T>(string fieldName)
 		{
 			var type = instance != null ? instance.GetType() : StandIn(className);

@@ -35,6 +35,8 @@ namespace UnityEngine
 
 		public static string version { get { return StandInSettings.Version; } }
 
+		public static bool genuine { get { return StandInSettings.Genuine; } }
+
 		public static SystemLanguage systemLanguage { get { return StandInSettings.Language; } }
 
 		public static NetworkReachability internetReachability { get { return StandInSettings.Reachability; } }

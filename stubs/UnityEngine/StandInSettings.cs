@@ -16,6 +16,9 @@ namespace UnityEngine
 		public static string Version = Environment.GetEnvironmentVariable("UNITY_VERSION") ?? "1.0.0";
 
 		/// <summary>UNITY_DEVELOPMENT_BUILD: "false" makes a release build (Debug.isDebugBuild false).</summary>
+		/// <summary>Application.genuine: false for a build changed after it was made (a test sets it).</summary>
+		public static bool Genuine = true;
+
 		public static bool DevelopmentBuild = Environment.GetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD") != "false";
 
 		/// <summary>UNITY_INSTALL_MODE: how the app was installed (Store for a store build); DeveloperBuild when unset.</summary>

@@ -48,6 +48,11 @@ namespace Billing
             get { return instance ?? (instance = new StoreService()); }
         }
 
+        public IStore Store
+        {
+            get { return store; }
+        }
+
         /// <summary>
         /// Asks the store for the prices of every product.
         /// </summary>

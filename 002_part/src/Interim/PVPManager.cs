@@ -20,6 +20,8 @@ public class PVPManager
 
     public bool NeedSendDeck { get; set; }
 
+    public int LastKnownLeague { get; private set; }
+
     /// <summary>
     /// PVP comes with PVPManager.cs; until then it is unavailable and its menu never needs showing.
     /// </summary>

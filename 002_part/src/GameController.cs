@@ -126,6 +126,7 @@ public class GameController : MonoBehaviour
     {
         MissionInfo mission = Settings.Mission;
         Debug.Log("Battle: mission " + mission.Id);
+        Analytics.Instance.BeginEventLevelAchieved(mission.Id);
 
         humanBase.Init(UnitTeam.Left, BusManager.Instance.GetFeatureValue(BusManager.Feature.Health, BusManager.FeatureSource.BusLevel, BusManager.FeatureLevel.Current));
         zombieBase.Init(UnitTeam.Right, (int)mission.HP);

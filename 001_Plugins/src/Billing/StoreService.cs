@@ -26,6 +26,8 @@ namespace Billing
 
         private InAppUIBlocker blocker;
 
+        private int purchasedCount;
+
         /// <summary>
         /// A product's formatted price arrived.
         /// </summary>
@@ -37,6 +39,9 @@ namespace Billing
             {
                 var storeIOS = new StoreIOS(Game.Instance.BeginInvokeOnMainThread);
                 storeIOS.PromoIAPReceivedIos += productId => unconsumedPromoIAPs.Add(productId);
+                // A build not installed from the App Store buys in its sandbox.
+                storeIOS.ItemPurchasedIos += (productId, price, currency, transactionId, isRestored, receipt, title, description, localizedPrice) =>
+                    Analytics.Instance.OnItemPurchasedIos(productId, price, currency, transactionId, isRestored, !Game.IsAppStore, ++purchasedCount);
                 store = storeIOS;
                 store.ProductInfoReceived += OnProductInfoReceived;
                 store.ItemPurchased += OnItemPurchased;

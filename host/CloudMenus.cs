@@ -19,6 +19,25 @@ namespace Host
 			return menu;
 		}
 
+		/// <summary>
+		/// The fuel requests' window: a friend's panel (with its picture and a checked and an empty
+		/// box) as its prefab, the select-all toggle, and the invite panel below the friends.
+		/// </summary>
+		public static AskFuelMenu AskFuel(GameObject holder)
+		{
+			var menu = Build<AskFuelMenu>(holder);
+			var panel = (AskFuelMenuPanel)Get(menu, "panelPrefab");
+			var selector = (SectionSelector)Get(panel, "checkboxSelector");
+			Child<RectTransform>("Checked", selector.gameObject);
+			Child<RectTransform>("Empty", selector.gameObject);
+			panel.gameObject.SetActive(false);
+			var toggle = Child<Toggle>("ToggleSelectAll", holder);
+			Child<TextV2>("Label", toggle.gameObject);
+			SetPrefab(menu, "toggleSelectAllInstance", toggle.gameObject);
+			Build<FbInvitePanel>(menu.gameObject);
+			return menu;
+		}
+
 		public static CrossPromoMenu CrossPromo(GameObject holder)
 		{
 			return Build<CrossPromoMenu>(holder);

@@ -117,6 +117,7 @@ namespace Host
 				Menu<WeeklyEventMenu>(prefabs, null),
 				CloudMenus.ConflictSave(prefabs),
 				CloudMenus.CrossPromo(prefabs),
+				CloudMenus.AskFuel(prefabs),
 				ShopMenu(prefabs),
 				PackOpenMenu(prefabs),
 			});

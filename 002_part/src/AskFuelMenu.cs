@@ -1,6 +1,7 @@
 using Facebook.Unity;
 using System.Collections.Generic;
 using System.Linq;
+using FacebookManager;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,7 @@
 using System;
 using Button = UnityEngine.UI.Button;
 using Image = UnityEngine.UI.Image;
+using FacebookManager;
 using UnityEngine;
 
 public class AskFuelMenuPanel : MonoBehaviour {

@@ -23,4 +23,13 @@ public static class Disabler
             graphic.material = grayscale ? grayscaleMaterial : null;
         }
     }
+
+    /// <summary>
+    /// The element takes taps only when enabled, and is greyed out otherwise.
+    /// </summary>
+    public static void SetUIElementInteractableOrGrayscale(Selectable element, bool interactable)
+    {
+        element.interactable = interactable;
+        SetUIElementGrayscale(element.transform, !interactable);
+    }
 }

@@ -19,7 +19,7 @@ public class FbInvitePanel : MonoBehaviour
 	private void OnButtonInviteClicked()
 	{
 		// new Uri throws if AppInviteLink is null or is not a valid absolute URI.
-		FB.Mobile.AppInvite(new Uri(FacebookManager.Instance.AppInviteLink), null, null);
+		FB.Mobile.AppInvite(new Uri(FacebookManager.FbRequests.AppInviteLink), null, null);
 	}
 
 	[SerializeField]

@@ -1,4 +1,5 @@
 using System;
+using FacebookManager;
 using UnityEngine;
 using UnityEngine.UI;
 

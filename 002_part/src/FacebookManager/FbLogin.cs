@@ -1,10 +1,11 @@
 using System;
+using Facebook.Unity;
 
 namespace FacebookManager
 {
     /// <summary>
-    /// The player's Facebook sign-in. Nobody signs in here: the state stays Uninitialized and the
-    /// user's fields stay null.
+    /// The player's Facebook sign-in, taken from the Facebook SDK's session. Until the player signs
+    /// in, the state stays Uninitialized and the user's fields stay null.
     /// </summary>
     public static class FbLogin
     {
@@ -13,6 +14,8 @@ namespace FacebookManager
             Uninitialized,
             LoggedIn
         }
+
+        public static event Action<LoginState> SessionStateChanged = delegate { };
 
         public static LoginState State { get; private set; }
 
@@ -23,6 +26,23 @@ namespace FacebookManager
         public static string UserName { get; private set; }
 
         public static string UserPictureUrl { get; private set; }
+
+        /// <summary>
+        /// Takes the SDK's signed-in user, if any.
+        /// </summary>
+        public static void LogIn()
+        {
+            if (!FB.IsLoggedIn)
+            {
+                return;
+            }
+            AccessToken = FB.AccessToken;
+            UserId = FB.UserId;
+            UserName = FB.UserName;
+            UserPictureUrl = FbPicturesStorage.GetPictureUrl(UserId);
+            State = LoginState.LoggedIn;
+            SessionStateChanged(State);
+        }
 
         /// <summary>
         /// Answers whether a signed-in player's token lets the save sync.

@@ -78,6 +78,8 @@ namespace Host
 				{
 					ShopDemo.Run();
 				}
+				if (args.Contains("fuel") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished) SocialDemo.Fuel();
+				if (args.Contains("analytics")) SocialDemo.Analytics();
 				PlayerLoop.SendApplicationQuit();
 			}
 			return 0;

@@ -5,7 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
-/// Localized invite button that opens the Facebook mobile app invite for the manager's invite link.
+/// Localized invite button that opens the Facebook mobile app invite for FbRequests' invite link.
 /// </summary>
 public class FbInvitePanel : MonoBehaviour
 {

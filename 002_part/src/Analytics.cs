@@ -33,7 +33,7 @@ public class Analytics : ISaveable
     private TimeSpan playTime;
     private bool saveExists;
     /// <summary>
-    /// Calls made while the privacy state was Unknown, run in order by OnPrivacyAccepted.
+    /// Calls made while the privacy state was Undefined, run in order by OnPrivacyAccepted.
     /// </summary>
     private List<Action> actionsAfterPrivacyAccepted = new List<Action>();
     private bool needLogOnSaveLoadSourceAppDA;
@@ -323,7 +323,7 @@ public class Analytics : ISaveable
             return;
         }
 
-        // While the privacy choice is Unknown, the whole call is queued as a closure with its
+        // While the privacy choice is Undefined, the whole call is queued as a closure with its
         // original arguments and replayed by OnPrivacyAccepted. The global parameters are built
         // only after this check, so a replayed event carries unixtime, session and session_time
         // from the replay moment, not from when it happened.
@@ -1063,7 +1063,7 @@ public class Analytics : ISaveable
         }
 
         // Swap in a fresh list before replaying. A replayed call that finds the privacy state
-        // still Unknown re-queues into the new list, and adding to the list being enumerated would
+        // still Undefined re-queues into the new list, and adding to the list being enumerated would
         // throw InvalidOperationException.
         List<Action> tmpArr = actionsAfterPrivacyAccepted;
         actionsAfterPrivacyAccepted = new List<Action>();

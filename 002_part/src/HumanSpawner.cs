@@ -98,10 +98,6 @@ public class HumanSpawner : CarsDoorSpawner<BattleBus>
     public void SpawnFromDoorAndPay(CreatureTemplate.CreatureType unitId)
     {
         SpendResources(unitId);
-        if (Analytics.Instance.CurrentMissionStats != null)
-        {
-            Analytics.Instance.CurrentMissionStats.AddUnit(unitId);
-        }
         AutoSpawn(unitId);
     }
 

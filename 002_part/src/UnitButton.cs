@@ -73,5 +73,9 @@ public class UnitButton : MonoBehaviour
         }
         cooldowns.UpdateLastCallTime(CreatureType);
         spawner.SpawnFromDoorAndPay(CreatureType);
+        if (Analytics.Instance.CurrentMissionStats != null)
+        {
+            Analytics.Instance.CurrentMissionStats.AddUnit(CreatureType);
+        }
     }
 }

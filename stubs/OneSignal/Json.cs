@@ -1,11 +1,8 @@
-// Stands in for OneSignal's MiniJSON (OneSignalPush.MiniJSON), named by the game's files.
+// Stands in for OneSignal's MiniJSON (OneSignalPush.MiniJSON), whose namespace Analytics names; the
+// game calls none of its members.
 namespace OneSignalPush.MiniJSON
 {
 	public static class Json
 	{
-		public static string Serialize(object obj)
-		{
-			return Newtonsoft.Json.JsonConvert.SerializeObject(obj);
-		}
 	}
 }

@@ -84,6 +84,8 @@ namespace Host
 				}
 				else if (args.Contains("card") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
 					CardDemo.Run();
+				if (args.Contains("fuel") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished) SocialDemo.Fuel();
+				if (args.Contains("analytics")) SocialDemo.Analytics();
 				PlayerLoop.SendApplicationQuit();
 			}
 			return 0;

@@ -5,7 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
-/// Localized invite button that opens the Facebook mobile app invite for the manager's invite link.
+/// Localized invite button that opens the Facebook mobile app invite for FbRequests' invite link.
 /// </summary>
 public class FbInvitePanel : MonoBehaviour
 {
@@ -19,7 +19,7 @@ public class FbInvitePanel : MonoBehaviour
 	private void OnButtonInviteClicked()
 	{
 		// new Uri throws if AppInviteLink is null or is not a valid absolute URI.
-		FB.Mobile.AppInvite(new Uri(FacebookManager.Instance.AppInviteLink), null, null);
+		FB.Mobile.AppInvite(new Uri(FacebookManager.FbRequests.AppInviteLink), null, null);
 	}
 
 	[SerializeField]

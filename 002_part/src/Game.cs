@@ -42,6 +42,14 @@ public class Game : MonoBehaviour
     }
 
     /// <summary>
+    /// A build changed after it was made.
+    /// </summary>
+    public static bool IsModified
+    {
+        get { return !Application.genuine; }
+    }
+
+    /// <summary>
     /// The version as the config files name it: its first two numbers ("1.4" of "1.4.2").
     /// </summary>
     public static string ApplicationVersionShort
@@ -123,6 +131,7 @@ public class Game : MonoBehaviour
         SaveGameService.Instance.Register(WeeklyEventManager.Instance);
         SaveGameService.Instance.Register(SetManager.Instance);
         SaveGameService.Instance.Register(StaminaManager.Instance);
+        SaveGameService.Instance.Register(Analytics.Instance);
         Settings.Instance.Init();
         SyncManager.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();
@@ -133,6 +142,7 @@ public class Game : MonoBehaviour
         Shop.Instance.Init();
         SellerManager.Instance.Init();
         AdBreakManager.Instance.Init(new UnityAds.UnityAdsAndroid(BeginInvokeOnMainThread));
+        Analytics.Instance.Init();
     }
 
     /// <summary>

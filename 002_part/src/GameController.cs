@@ -36,6 +36,8 @@ public class GameController : SceneController
 
     public static GameController Instance { get; private set; }
 
+    public BuffActionsManager BuffActionsManager { get; private set; }
+
     public event Action BattleEnded = delegate { };
 
     public Team LeftTeam { get; private set; }
@@ -140,6 +142,7 @@ public class GameController : SceneController
         Instance = this;
         UnitRegister = new UnitRegister();
         FireZonesTracker = new FireZonesTracker();
+        BuffActionsManager = new BuffActionsManager();
         LeftTeam = new Team { Base = humanBase, Spawner = humanSpawner, BattleBus = battleBus, WaterManager = waterManager };
         RightTeam = new Team { Base = zombieBase, Spawner = zombieSpawner };
     }
@@ -151,6 +154,7 @@ public class GameController : SceneController
     {
         MissionInfo mission = Settings.Mission;
         Debug.Log("Battle: mission " + mission.Id);
+        Analytics.Instance.BeginEventLevelAchieved(mission.Id);
 
         humanBase.Init(UnitTeam.Left, BusManager.Instance.GetFeatureValue(BusManager.Feature.Health, BusManager.FeatureSource.BusLevel, BusManager.FeatureLevel.Current));
         zombieBase.Init(UnitTeam.Right, (int)mission.HP);

@@ -23,4 +23,8 @@ public class PVPBattleSettings
     public List<string> NewDefeatedUserIds { get; set; }
 
     public PVPEnemy CurrentEnemy { get; set; }
+
+    public List<PVPEnemy> Enemies { get; set; }
+
+    public List<PVPUnit> CurrentPlayerDeck { get; set; }
 }

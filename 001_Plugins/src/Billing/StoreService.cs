@@ -26,6 +26,8 @@ namespace Billing
 
         private InAppUIBlocker blocker;
 
+        private int purchasedCount;
+
         /// <summary>
         /// A product's formatted price arrived.
         /// </summary>
@@ -37,6 +39,9 @@ namespace Billing
             {
                 var storeIOS = new StoreIOS(Game.Instance.BeginInvokeOnMainThread);
                 storeIOS.PromoIAPReceivedIos += productId => unconsumedPromoIAPs.Add(productId);
+                // A build not installed from the App Store buys in its sandbox.
+                storeIOS.ItemPurchasedIos += (productId, price, currency, transactionId, isRestored, receipt, title, description, localizedPrice) =>
+                    Analytics.Instance.OnItemPurchasedIos(productId, price, currency, transactionId, isRestored, !Game.IsAppStore, ++purchasedCount);
                 store = storeIOS;
                 store.ProductInfoReceived += OnProductInfoReceived;
                 store.ItemPurchased += OnItemPurchased;
@@ -46,6 +51,11 @@ namespace Billing
         public static StoreService Instance
         {
             get { return instance ?? (instance = new StoreService()); }
+        }
+
+        public IStore Store
+        {
+            get { return store; }
         }
 
         /// <summary>

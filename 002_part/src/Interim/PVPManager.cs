@@ -20,6 +20,8 @@ public class PVPManager
 
     public bool NeedSendDeck { get; set; }
 
+    public int LastKnownLeague { get; private set; }
+
     /// <summary>
     /// Tells the PVP server which room users were beaten; PVP is unavailable until PVPManager.cs builds.
     /// </summary>

@@ -114,6 +114,7 @@ namespace Host
 				Menu<TimeBoxesMenu>(prefabs, "closeButton"),
 				Menu<TeamMenu>(prefabs, "closeButton"),
 				Menu<PVPMenu>(prefabs, null),
+				Menu<PVPAvailableMenu>(prefabs, "closeButton"),
 				Menu<WeeklyEventMenu>(prefabs, null),
 				CloudMenus.ConflictSave(prefabs),
 				CloudMenus.CrossPromo(prefabs),

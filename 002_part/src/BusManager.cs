@@ -31,6 +31,14 @@ public class BusManager
     /// </summary>
     public int Level { get; private set; } = 1;
 
+    /// <summary>
+    /// The bus as the PVP server keeps it: its paint's byte (no car parts are owned in this build).
+    /// </summary>
+    public Newtonsoft.Json.Linq.JArray GetBusInfoForPVPServer()
+    {
+        return new Newtonsoft.Json.Linq.JArray((byte)PaintManager.Instance.Current);
+    }
+
     public int GetFeatureValue(Feature feature, FeatureSource source, FeatureLevel level)
     {
         return BusCharacteristicsStorage.Instance.GetValue(feature, Level);

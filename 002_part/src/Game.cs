@@ -31,6 +31,14 @@ public class Game : MonoBehaviour
     }
 
     /// <summary>
+    /// A development build installed from the store: a test of the release, on its servers.
+    /// </summary>
+    public static bool IsProductionTesting
+    {
+        get { return Debug.isDebugBuild && IsAppStore; }
+    }
+
+    /// <summary>
     /// A build installed from the store.
     /// </summary>
     public static bool IsAppStore
@@ -110,9 +118,11 @@ public class Game : MonoBehaviour
         SaveGameService.Instance.Register(PVPScheduler.Instance);
         SaveGameService.Instance.Register(WeeklyEventManager.Instance);
         SaveGameService.Instance.Register(SetManager.Instance);
+        SaveGameService.Instance.Register(PVPManager.Instance);
         Settings.Instance.Init();
         SyncManager.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();
+        PVPServer.Instance.Init();
         MissionsStorage.Instance.Init();
         PVPScheduler.Instance.Init();
         WeeklyEventManager.Instance.Init();

@@ -189,6 +189,14 @@ public class GameController : MonoBehaviour
         Instance = null;
     }
 
+    /// <summary>
+    /// Back to the map.
+    /// </summary>
+    public void ExitFromBattle(bool allowReload = false)
+    {
+        SceneSwitcher.Instance.LoadScene("Map", null, allowReload);
+    }
+
     public Team GetTeam(UnitTeam team)
     {
         return team == UnitTeam.Left ? LeftTeam : RightTeam;

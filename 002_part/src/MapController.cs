@@ -101,6 +101,16 @@ public class MapController : SceneController
     }
 
     /// <summary>
+    /// Leaves the map for a PVP battle against the rivals' decks.
+    /// </summary>
+    public void LoadPvP(PVPBattleSettings settings)
+    {
+        Debug.Log("MapController.LoadPvP: " + settings.CurrentMode + ", league " + settings.CurrentLeague);
+        GameController.Settings = new GameController.BattleSettings { Mission = MissionsStorage.Instance.GetMission(PVPManager.PVPMissionId), Mode = GameController.Mode.PvP, PVPSettings = settings };
+        SceneSwitcher.Instance.LoadScene("Battle", null, false);
+    }
+
+    /// <summary>
     /// Leaves the map for the mission's battle.
     /// </summary>
     public void LoadBattle(MissionInfo mission)

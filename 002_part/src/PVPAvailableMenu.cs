@@ -15,8 +15,13 @@ public class PVPAvailableMenu : CommonMenu
         closeButton.onClick.AddListener(OnCloseClicked);
     }
 
+    /// <summary>
+    /// The menu shows once for each availability state.
+    /// </summary>
     public void Init()
     {
+        PVPManager.Instance.OnPVPAvailableMenuShowed();
+        SaveGame.SaveGameService.Instance.SaveUserData("PVP available menu showed");
     }
 
     public override void Hide()

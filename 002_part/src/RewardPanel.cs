@@ -50,6 +50,24 @@ public class RewardPanel : MonoBehaviour
         toggleInfo.gameObject.SetActive(showInfo);
     }
 
+    /// <summary>
+    /// The numbers already show in full (Set), so nothing is left to count up.
+    /// </summary>
+    public void AnimateNumbers()
+    {
+    }
+
+    /// <summary>
+    /// The given reward's flight to the bars; the bars already show it, so it lands at once.
+    /// </summary>
+    public void AnimateFlyingReward(QuestReward reward, Action onFinished, bool fromCenter)
+    {
+        if (onFinished != null)
+        {
+            onFinished();
+        }
+    }
+
     public TextV2 GetTextForCurrency(InGameCurrencies currency)
     {
         return currency == InGameCurrencies.Prem ? textPrem : textCoins;

@@ -8,6 +8,14 @@ public static class TimeUtils
     /// Hours, minutes and seconds as "hh:mm:ss", the hours counting whole days too: 1 day 2:03:04
     /// gives "26:03:04".
     /// </summary>
+    /// <summary>
+    /// Unix seconds as a UTC date.
+    /// </summary>
+    public static DateTime ConvertToDateTime(long unixSeconds)
+    {
+        return DateTimeOffset.FromUnixTimeSeconds(unixSeconds).UtcDateTime;
+    }
+
     public static string GetFormatTimerTextHMS(TimeSpan time)
     {
         return string.Format("{0:00}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds);

@@ -56,6 +56,14 @@ public class UnitsManager : CommonReader, ISaveable
         get { return unitsSelectedForBattle; }
     }
 
+    /// <summary>
+    /// The claimed humans, the units a PVP deck is made of.
+    /// </summary>
+    public IEnumerable<CreatureTemplate.CreatureType> UnitsAvailableForPVP
+    {
+        get { return claimedUnits.Where(IsHumanPerson); }
+    }
+
     public static bool IsHumanPerson(CreatureTemplate.CreatureType unit)
     {
         return unit > CreatureTemplate.CreatureType.HumanPeopleBegin && unit < CreatureTemplate.CreatureType.HumanPeopleEnd;

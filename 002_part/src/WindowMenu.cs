@@ -13,6 +13,10 @@ public abstract class WindowMenu : CommonMenu
         this.CallAfter(ShowTime, ShowCompleted);
     }
 
+    protected virtual void OnDestroy()
+    {
+    }
+
     public virtual void ShowCompleted()
     {
     }

@@ -50,7 +50,8 @@ public class MapTests
 
 		Boot(folder);
 		var menus = LoadMapAndTapMenus();
-		Assert.Equal(new[] { "RankGainedMenu", "RankGainedMenu", "SetCompletedMenu" }, menus);
+		// Three wins open PVP: its menu tells the player to collect units for it.
+		Assert.Equal(new[] { "RankGainedMenu", "RankGainedMenu", "SetCompletedMenu", "PVPAvailableMenu" }, menus);
 		Assert.Equal("Map", SceneManager.GetActiveScene().name);
 		Assert.False(RankStorage.Instance.NeedTakeReward);
 

@@ -15,6 +15,11 @@ public class Analytics
     /// Analytics.cs sends the event only for a mission whose stats it collects (CurrentMissionStats);
     /// nothing in the build starts collecting them yet, so nothing is sent.
     /// </summary>
+    /// <summary>
+    /// Analytics.cs counts the sessions in its save; until it builds no session is counted.
+    /// </summary>
+    public int SessionCount { get; private set; }
+
     public void EndEventLevelAchieved(MissionsStorage.MissionResult result, int humanBaseHP)
     {
     }

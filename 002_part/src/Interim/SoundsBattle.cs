@@ -35,4 +35,16 @@ public class SoundsBattle : MonoBehaviour
     public void PlayMinigun(AudioSource source)
     {
     }
+
+    public void Star()
+    {
+    }
+
+    public void PlayBattleLose()
+    {
+    }
+
+    public void PVPStarWithoutWin()
+    {
+    }
 }

@@ -1,0 +1,4 @@
+public enum CarId
+{
+    Bus1
+}

@@ -280,6 +280,7 @@ public class PVPServer
 
 	private IEnumerator CoRequest(JObject body, Action<JObject> callback)
 	{
+		JObject obj = null;
 		try
 		{
 			using (request = new UnityWebRequest(GetServerUrl(), "POST"))
@@ -289,6 +290,10 @@ public class PVPServer
 				request.uploadHandler.contentType = "text/plain";
 				request.downloadHandler = new DownloadHandlerBuffer();
 				yield return request.SendWebRequest();
+				// The reply is read before the request is disposed; a failed or aborted request (the field
+				// cleared by OnAuthenticationChanged) gives null.
+				if (request != null && !request.isNetworkError && !request.isHttpError)
+					obj = JObject.Parse(request.downloadHandler.text);
 			}
 		}
 		finally
@@ -297,8 +302,6 @@ public class PVPServer
 			// OnAuthenticationChanged never aborts a disposed request.
 			request = null;
 		}
-
-		JObject obj = null;
 
 		callback(obj);
 	}

@@ -99,26 +99,26 @@ public class UnitUpgradeManager : CommonReader
     private readonly Dictionary<CreatureTemplate.CreatureType, UnitUpgradeRecord> records = new Dictionary<CreatureTemplate.CreatureType, UnitUpgradeRecord>();
 
     /// <summary>
-    /// The unit's upgrade record; null for a unit that has none.
+    /// The unit's upgrade record; a unit not upgraded yet gets an empty one (rank 0, no upgrades).
     /// </summary>
     public UnitUpgradeRecord GetRecord(CreatureTemplate.CreatureType unit)
     {
         UnitUpgradeRecord record;
-        records.TryGetValue(unit, out record);
+        if (!records.TryGetValue(unit, out record))
+        {
+            record = new UnitUpgradeRecord();
+            records[unit] = record;
+        }
         return record;
     }
 
     /// <summary>
-    /// The unit's upgrades as battle bonuses; none for a unit without a record.
+    /// The unit's upgrades as battle bonuses.
     /// </summary>
     public BonusBattle GetBonusBattle(CreatureTemplate.CreatureType unit)
     {
         var bonus = new BonusBattle();
-        UnitUpgradeRecord record = GetRecord(unit);
-        if (record != null)
-        {
-            bonus.SetFromUpgradeRecord(record);
-        }
+        bonus.SetFromUpgradeRecord(GetRecord(unit));
         return bonus;
     }
 

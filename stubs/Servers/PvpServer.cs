@@ -103,24 +103,37 @@ namespace Servers
 				{
 					return;
 				}
-				var response = context.Response;
-				string body;
-				using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
-				JObject reply = null;
-				if (!Failing)
+				try
 				{
-					var request = JObject.Parse(body);
-					Requests.Enqueue(request);
-					lock (league) reply = Answer(request);
+					Respond(context);
 				}
-				response.StatusCode = Failing ? 500 : reply == null ? 403 : 200;
-				if (reply != null)
+				catch (Exception)
 				{
-					var bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
-					response.OutputStream.Write(bytes, 0, bytes.Length);
+					// A body it can't answer, or the server was closed: the connection is dropped.
+					context.Response.Abort();
 				}
-				response.Close();
 			}
+		}
+
+		void Respond(HttpListenerContext context)
+		{
+			var response = context.Response;
+			string body;
+			using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
+			JObject reply = null;
+			if (!Failing)
+			{
+				var request = JObject.Parse(body);
+				Requests.Enqueue(request);
+				lock (league) reply = Answer(request);
+			}
+			response.StatusCode = Failing ? 500 : reply == null ? 403 : 200;
+			if (reply != null)
+			{
+				var bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
+				response.OutputStream.Write(bytes, 0, bytes.Length);
+			}
+			response.Close();
 		}
 
 		JObject Answer(JObject request)

@@ -21,10 +21,10 @@ public class PvpTests
 	static readonly byte[] RivalDeck = { (byte)Farmer, 3, 1, 2, 0, 5, (byte)Builder, 2, 0, 0, 1, 9 };
 
 	/// <summary>
-	/// A played save with four PVP units, signed in to Game Center, on the map; the PVP server
+	/// A played save with four PVP units, signed in to Game Center (unless not asked), on the map; the PVP server
 	/// stand-in holds a room of two rivals.
 	/// </summary>
-	static Servers.PvpServer ShowMap()
+	static Servers.PvpServer ShowMap(bool signIn = true)
 	{
 		var folder = NewStart.Run();
 		File.WriteAllText(Path.Combine(folder, "SaveServer.json"), "{\"UnitsManager.ClaimedUnits\": \"h_farmer h_charlotte h_builder h_carlos\"}");
@@ -38,7 +38,10 @@ public class PvpTests
 		{
 			MissionsStorage.Instance.AddMissionWin(id, MissionsStorage.MaxStars, 100);
 		}
-		Leaderboards.LeaderboardService.Instance.AuthenticateWithUI(() => { });
+		if (signIn)
+		{
+			Leaderboards.LeaderboardService.Instance.AuthenticateWithUI(() => { });
+		}
 		Host.MapScene.Register();
 		SceneManager.RegisterBuilder("Battle", () => { });
 		SceneSwitcher.Instance.LoadScene("Map", null, false);
@@ -60,15 +63,37 @@ public class PvpTests
 		return menu;
 	}
 
+	/// <summary>
+	/// Runs frames until the condition holds, giving the server's replies time to come.
+	/// </summary>
+	static bool Until(Func<bool> condition)
+	{
+		return PlayerLoop.RunUntil(() =>
+		{
+			System.Threading.Thread.Sleep(1);
+			return condition();
+		});
+	}
+
 	static void Wait(CommonMenu menu)
 	{
-		Assert.True(PlayerLoop.RunUntil(() => !menu.Locked, 600));
+		Assert.True(Until(() => !menu.Locked));
 		PlayerLoop.RunFrames(2);
 	}
 
 	static T View<T>(PVPMenu menu) where T : Component
 	{
 		return menu.GetComponentInChildren<T>(true);
+	}
+
+	/// <summary>
+	/// The battle's end menu, shown.
+	/// </summary>
+	static EndPVPBattleMenu EndMenu()
+	{
+		var menu = Host.PvpScene.EndBattleMenu(new GameObject("BattleMenus"));
+		menu.gameObject.SetActive(true);
+		return menu;
 	}
 
 	static List<string> Commands(Servers.PvpServer server)
@@ -103,7 +128,7 @@ public class PvpTests
 			Assert.Equal(new[] { "Rival One", "Rival Two" }, rows.Select(r => Get<TextV2>(r, "userName").text));
 
 			Get<Button>(rows[0], "combatButton").onClick.Invoke();
-			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Battle", 600));
+			Assert.True(Until(() => SceneManager.GetActiveScene().name == "Battle"));
 			var pvp = GameController.Settings.PVPSettings;
 			Assert.Equal(GameController.Mode.PvP, GameController.Settings.Mode);
 			Assert.Equal("r1", pvp.CurrentEnemy.UserId);
@@ -113,15 +138,167 @@ public class PvpTests
 
 			// The fight is won: the end menu gives league 1's end battle reward and tells the server.
 			var coins = MoneyManager.Instance.Coins;
-			var end = Host.PvpScene.EndBattleMenu(new GameObject("Battle"));
-			end.gameObject.SetActive(true);
-			end.UserFightInit(GameController.BattleStateEnum.LeftTeamWon, pvp.CurrentLeague);
+			EndMenu().UserFightInit(GameController.BattleStateEnum.LeftTeamWon, pvp.CurrentLeague);
 			Assert.Equal(coins + 10, MoneyManager.Instance.Coins);
-			Assert.True(PlayerLoop.RunUntil(() => server.PlayerMedals == 1, 600));
+			Assert.True(Until(() => server.PlayerMedals == 1));
 			Assert.Equal(new[] { "GetStatus", "GetStatus", "BeginFightUser", "EndFightUser" }, Commands(server));
 			Assert.True(server.Rivals[0].Beaten);
 			Assert.Empty(PlayerLoop.LoggedExceptions);
 		}
+	}
+
+	/// <summary>
+	/// A player the server knows (its password and deck) opens PVPMenu in league 2 of 10.
+	/// </summary>
+	static PVPMenu OpenKnownPlayer(Servers.PvpServer server, int status)
+	{
+		PVPServerPasswordHandler.Instance.Password = server.Password;
+		server.PlayerDeck = new byte[] { (byte)Farmer, 0 };
+		server.League = 2;
+		server.Status = status;
+		return OpenPvp();
+	}
+
+	[Theory]
+	[InlineData(1, 1, "20")]
+	[InlineData(3, 1, "20")]
+	[InlineData(4, 2, "40")]
+	public void StatusesOneThreeAndFourShowTheCoolRewardOfTheLeagueLeftOrOfTheCurrentOne(int status, int rewardLeague, string prem)
+	{
+		using (var server = ShowMap())
+		{
+			var menu = OpenKnownPlayer(server, status);
+			// Status 3 waits a second after the reply.
+			PlayerLoop.RunFrames(40);
+			var view = View<RewardView>(menu);
+			Assert.True(view.gameObject.activeSelf);
+			Assert.False(View<RoomView>(menu).gameObject.activeSelf);
+			Assert.Equal(rewardLeague + " / 2 / 10", Get<TextV2>(view, "leagueText").text);
+			Assert.Equal(prem, Get<TextV2>(view.GetComponentInChildren<RewardPanel>(true), "textPrem").text);
+
+			var before = MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Prem);
+			Get<Button>(view, "claimButton").onClick.Invoke();
+			Assert.Equal(before + int.Parse(prem), MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Prem));
+			Assert.True(View<RoomView>(menu).gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void StatusTwoPresentsTheLeagueEndedMenuWhoseOkGivesTheSimpleReward()
+	{
+		using (var server = ShowMap())
+		{
+			var coins = MoneyManager.Instance.Coins;
+			OpenKnownPlayer(server, 2);
+			var ended = UnityEngine.Object.FindObjectsOfType<PVPLeagueEndedMenu>().Single(m => m.IsShowing);
+			// The standings: the rivals first by medals, the player's row marked.
+			var rows = ended.GetComponentsInChildren<PVPPanelFake>().Where(p => p != Get<PVPPanelFake>(ended, "fakePanelProt")).ToList();
+			Assert.Equal(new[] { "Rival One", "Rival Two", "Player" }, rows.Select(r => Get<TextV2>(r, "userName").text));
+			Get<Button>(ended, "buttonOk").onClick.Invoke();
+			// League 2's simple reward: coins 1000, a gasmask.
+			Assert.Equal(coins + 1000, MoneyManager.Instance.Coins);
+			Assert.Contains(ItemStorage.Instance.AvailableInventory, i => i.Item.Id == "gasmask");
+		}
+	}
+
+	[Fact]
+	public void ANullReplyLeavesTheRoomEmptyAndTheMenuUnlocked()
+	{
+		using (var server = ShowMap())
+		{
+			var logged = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => logged.Add(text);
+			PVPServerPasswordHandler.Instance.Password = server.Password;
+			server.Failing = true;
+			Room room = new Room();
+			int code = 0;
+			PVPManager.Instance.GetStatus(true, new PVPManager.CancellationToken(), (r, deck, c, data) => { room = r; code = c; });
+			Assert.True(Until(() => room == null));
+			Assert.Equal(-1, code);
+
+			var menu = OpenPvp();
+			Assert.Empty(View<RoomView>(menu).UserPanels);
+			Assert.False(menu.Locked);
+			((IViewMediator)menu).BeginFightUser("r1", "Rival One");
+			Wait(menu);
+			Assert.Contains("Empty response.", logged);
+			Assert.Equal("Map", SceneManager.GetActiveScene().name);
+		}
+	}
+
+	[Fact]
+	public void WithoutAPasswordOnlyASignedInPlayersGetStatusReachesTheServer()
+	{
+		using (var server = ShowMap(false))
+		{
+			var answered = new List<Room>();
+			PVPManager.Instance.GetStatus(true, new PVPManager.CancellationToken(), (r, deck, c, data) => answered.Add(r));
+			PVPServer.Instance.EndFightUser("r1", r => answered.Add(r));
+			PlayerLoop.RunFrames(5);
+			Assert.Equal(new Room[] { null, null }, answered);
+			Assert.Empty(server.Requests);
+		}
+	}
+
+	[Fact]
+	public void ARepeatedPendingCommandThrowsButARepeatedGetStatusIsAnsweredNull()
+	{
+		using (var server = ShowMap())
+		{
+			PVPServerPasswordHandler.Instance.Password = server.Password;
+			int rooms = 0;
+			PVPServer.Instance.BeginFightRoom((ids, nicks, decks, buses, defeated, wins) => rooms++);
+			Assert.Throws<Exception>(() => PVPServer.Instance.BeginFightRoom((ids, nicks, decks, buses, defeated, wins) => { }));
+			Assert.True(Until(() => rooms == 1));
+
+			var statuses = new List<int>();
+			PVPServer.Instance.GetStatus((r, deck, c, data) => statuses.Add(r == null ? -2 : c));
+			PVPServer.Instance.GetStatus((r, deck, c, data) => statuses.Add(r == null ? -2 : c));
+			Assert.Equal(new[] { -2 }, statuses);
+			Assert.True(Until(() => statuses.Count == 2));
+			// The player without a deck on the server: status 0.
+			Assert.Equal(0, statuses[1]);
+		}
+	}
+
+	[Fact]
+	public void TheEndMenuTellsTheServerOnlyOfAUserFightWonOrOfRivalsDefeatedInARoom()
+	{
+		using (var server = ShowMap())
+		{
+			var logged = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => logged.Add(text);
+			var menu = OpenKnownPlayer(server, -1);
+			((IViewMediator)menu).BeginFightRoom();
+			Assert.True(Until(() => SceneManager.GetActiveScene().name == "Battle"));
+			Assert.Equal(2, GameController.Settings.PVPSettings.InstaPromoteWins);
+			var coins = MoneyManager.Instance.Coins;
+
+			EndMenu().UserFightInit(GameController.BattleStateEnum.RightTeamWon, 2);
+			EndMenu().RoomFightInit(new List<string>(), new List<string>(), false, 2);
+			EndMenu().RoomFightInit(new List<string>(), new List<string> { "r1", "r2" }, true, 2);
+			// Two dog tags: league 2's end battle reward twice.
+			Assert.Equal(coins + 40, MoneyManager.Instance.Coins);
+			Assert.True(Until(() => logged.Contains("PVPManager.EndFightRoom finished")));
+			Assert.Equal(2, server.PlayerMedals);
+			Assert.Equal(new[] { "GetStatus", "BeginFightRoom", "EndFightRoom" }, Commands(server));
+
+			// Both rivals beaten: the next status is the insta promotion's (3), kept from EndFightRoom.
+			int code = 0;
+			PVPManager.Instance.GetStatus(true, new PVPManager.CancellationToken(), (r, deck, c, data) => code = c);
+			Assert.True(Until(() => code != 0));
+			Assert.Equal(3, code);
+		}
+	}
+
+	[Fact]
+	public void ThePositionsOnlyFormPacksAndUnpacksADeckToTheSameUnits()
+	{
+		var deck = new List<PVPUnit> { new PVPUnit(Farmer, 0), new PVPUnit(Builder, 15) };
+		var packed = PVPUnitsSerializer.Serialize(deck, PVPUnitsSerializer.PVPUnitsSerializerOptions.OnlyPositions);
+		Assert.Equal(new[] { (byte)Farmer, (byte)0, (byte)Builder, (byte)15 }, packed.ToObject<byte[]>());
+		var unpacked = PVPUnitsSerializer.Deserialize(packed.ToObject<byte[]>(), PVPUnitsSerializer.PVPUnitsSerializerOptions.OnlyPositions);
+		Assert.Equal(deck.Select(u => (u.CreatureType, u.Position)), unpacked.Select(u => (u.CreatureType, u.Position)));
 	}
 
 	static T Get<T>(object target, string field)

@@ -3,7 +3,7 @@
 // runs frames; it raises the device's events for the plug-ins and answers the device's alerts.
 // Then it loads the map scene through the game's scene switching, taps through the menus the map
 // presents and prints what happens.
-//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played] [-- cloud] [-- shop]
+//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played] [-- cloud] [-- shop] [-- pvp]
 //   offline: the config server is down; nodate: the date source is down too; played: the first
 //   set's missions are won (as the battles, which come later, would record them) before the map;
 //   shop: once the map shows, the player opens the shop (ShopDemo).
@@ -77,6 +77,10 @@ namespace Host
 				else if (args.Contains("shop") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
 				{
 					ShopDemo.Run();
+				}
+				if (args.Contains("pvp") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
+				{
+					PvpDemo.Run();
 				}
 				PlayerLoop.SendApplicationQuit();
 			}

@@ -79,9 +79,7 @@ namespace Host
 					ShopDemo.Run();
 				}
 				if (args.Contains("pvp") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
-				{
 					PvpDemo.Run();
-				}
 				PlayerLoop.SendApplicationQuit();
 			}
 			return 0;

@@ -261,6 +261,14 @@ public class GameController : SceneController
         Instance = null;
     }
 
+    /// <summary>
+    /// Back to the map.
+    /// </summary>
+    public void ExitFromBattle(bool allowReload = false)
+    {
+        SceneSwitcher.Instance.LoadScene("Map", null, allowReload);
+    }
+
     public Team GetTeam(UnitTeam team)
     {
         return team == UnitTeam.Left ? LeftTeam : RightTeam;

@@ -63,6 +63,25 @@ public class RewardPanel : MonoBehaviour
             .OnComplete(() => onComplete());
     }
 
+    /// <summary>
+    /// Counts the coins up from zero.
+    /// </summary>
+    public void AnimateNumbers()
+    {
+        AnimateNumbers(delegate { });
+    }
+
+    /// <summary>
+    /// The given reward's flight to the bars; the bars already show it, so it lands at once.
+    /// </summary>
+    public void AnimateFlyingReward(QuestReward reward, Action onFinished, bool fromCenter)
+    {
+        if (onFinished != null)
+        {
+            onFinished();
+        }
+    }
+
     public TextV2 GetTextForCurrency(InGameCurrencies currency)
     {
         return currency == InGameCurrencies.Prem ? textPrem : textCoins;

@@ -124,12 +124,16 @@ public class UnitUpgradeManager : CommonReader, ISaveable
     private readonly Dictionary<CreatureTemplate.CreatureType, UnitUpgradeRecord> records = new Dictionary<CreatureTemplate.CreatureType, UnitUpgradeRecord>();
 
     /// <summary>
-    /// The unit's upgrade record; null for a unit that has none.
+    /// The unit's upgrade record; a unit not upgraded yet gets an empty one (rank 0, no upgrades).
     /// </summary>
     public UnitUpgradeRecord GetRecord(CreatureTemplate.CreatureType unit)
     {
         UnitUpgradeRecord record;
-        records.TryGetValue(unit, out record);
+        if (!records.TryGetValue(unit, out record))
+        {
+            record = new UnitUpgradeRecord();
+            records[unit] = record;
+        }
         return record;
     }
 

@@ -43,4 +43,12 @@ public class SoundsBattle : MonoBehaviour
     public void DoLoot()
     {
     }
+
+    public void PlayBattleLose()
+    {
+    }
+
+    public void PVPStarWithoutWin()
+    {
+    }
 }

@@ -2,5 +2,7 @@ public enum Achievement
 {
     Win3Stars,
     UseXRay,
-    OpenMilitaryPack
+    OpenMilitaryPack,
+    Freeze3Zombies,
+    KillUndeadMolotov
 }

@@ -12,6 +12,11 @@ public class AchievementService
         get { return instance; }
     }
 
+    public void Post(Achievement achievement)
+    {
+        Post(achievement, 1);
+    }
+
     public void Post(Achievement achievement, int progress)
     {
         Debug.Log("AchievementService.Post: " + achievement + " +" + progress);

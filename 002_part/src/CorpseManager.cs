@@ -10,4 +10,14 @@ public static class CorpseManager
     {
         return false;
     }
+
+    /// <summary>
+    /// The skeletons and the undead.
+    /// </summary>
+    public static bool IsUndead(CreatureTemplate.CreatureType type)
+    {
+        return type == CreatureTemplate.CreatureType.z_skeleton || type == CreatureTemplate.CreatureType.z_blackSkeleton
+            || type == CreatureTemplate.CreatureType.z_skeletonMillitary || type == CreatureTemplate.CreatureType.z_skeletonSapper
+            || type == CreatureTemplate.CreatureType.z_undead;
+    }
 }

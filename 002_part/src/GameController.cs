@@ -22,6 +22,7 @@ public class GameController : MonoBehaviour
     [SerializeField] private UnitButton unitButtonPrefab;
     [SerializeField] private Transform unitButtonsParent;
     [SerializeField] private AoeStorage_Templates aoeTemplates;
+    [SerializeField] private BackgroundManager backgroundManager;
     [SerializeField] private Generator generatorPrefab;
     [SerializeField] private Turret turretPrefab;
     [SerializeField] private HolderActionDrops holderActionDrops;
@@ -40,6 +41,8 @@ public class GameController : MonoBehaviour
     public BattleStateEnum BattleState { get; set; }
     public UnitRegister UnitRegister { get; private set; }
     public FireZonesTracker FireZonesTracker { get; private set; }
+    public FireManager FireManager { get; private set; }
+    public FreezeManager FreezeManager { get; private set; }
     public CooldownManager CooldownManager { get; private set; }
 
     public BattleEffects BattleEffects
@@ -77,6 +80,11 @@ public class GameController : MonoBehaviour
         get { return aoeTemplates; }
     }
 
+    public BackgroundManager BackgroundManager
+    {
+        get { return backgroundManager; }
+    }
+
     public Generator GeneratorPrefab
     {
         get { return generatorPrefab; }
@@ -112,6 +120,8 @@ public class GameController : MonoBehaviour
         Instance = this;
         UnitRegister = new UnitRegister();
         FireZonesTracker = new FireZonesTracker();
+        FireManager = gameObject.AddComponent<FireManager>();
+        FreezeManager = gameObject.AddComponent<FreezeManager>();
         LeftTeam = new Team { Base = humanBase, Spawner = humanSpawner, BattleBus = battleBus, WaterManager = waterManager };
         RightTeam = new Team { Base = zombieBase, Spawner = zombieSpawner };
     }
@@ -126,6 +136,8 @@ public class GameController : MonoBehaviour
 
         humanBase.Init(UnitTeam.Left, BusManager.Instance.GetFeatureValue(BusManager.Feature.Health, BusManager.FeatureSource.BusLevel, BusManager.FeatureLevel.Current));
         zombieBase.Init(UnitTeam.Right, (int)mission.HP);
+
+        aoeTemplates.Load(FireZonesTracker);
 
         BattleParams battleParams = BattleParams.Instance;
         waterManager.Init(battleParams.WaterGainSpeedPer10Seconds, battleParams.StartingManaResource, battleParams.StartingRageResource);

@@ -178,7 +178,7 @@ public class UnitsManager : CommonReader, ISaveable
     /// <summary>
     /// unit_&lt;type&gt;: hp, shield, damage (melee), crit, water or rage (the cost; a unit the
     /// enemy sends has none), cooldown (seconds), speed, agility, aggression, noise, resist and
-    /// antiResist (damage type to fraction), and for a gunner weapon (a Weapon.WeaponType),
+    /// antiResist (damage type to fraction), aoeRadius and aoeHalfRadiusZ (an area's half-size), and for a gunner weapon (a Weapon.WeaponType),
     /// weaponDamage, weaponCrit, range, clip (rounds), reload (seconds).
     /// </summary>
     private static CreatureTemplate ReadCreature(CreatureTemplate.CreatureType unit, Dictionary<string, object> data)
@@ -200,6 +200,8 @@ public class UnitsManager : CommonReader, ISaveable
         creature.Agility = ReadInt(data, "agility");
         creature.Aggression = ReadInt(data, "aggression");
         creature.Noise = ReadInt(data, "noise");
+        creature.AoeRadius = ReadFloat(data, "aoeRadius");
+        creature.AoeHalfRadiusZ = ReadFloat(data, "aoeHalfRadiusZ");
         ReadResists(data, "resist", creature.DamageResist.SetResist);
         ReadResists(data, "antiResist", creature.DamageResist.SetAntiResist);
 

@@ -86,6 +86,14 @@ public class ZombieSpawner : Spawner
     }
 
     /// <summary>
+    /// The unit rises from under the road at the given point.
+    /// </summary>
+    public void SpawnUnitOnRoad(CreatureTemplate.CreatureType type, float x, float z)
+    {
+        RequestSpawn(type, x, z, TeamToDir(Team), Colors.DefaultUnitColor, CommonUnitBehaviour.ResurrectType.Corpse);
+    }
+
+    /// <summary>
     /// Every enemy killed can bring the player Rage.
     /// </summary>
     protected virtual void RequestSpawn(CreatureTemplate.CreatureType visualType, float startXPos, float posZ, int spawnLookDirectionX,

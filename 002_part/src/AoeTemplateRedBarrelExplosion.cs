@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using CreatureType = CreatureTemplate.CreatureType;
+
+/// <summary>
+/// Red barrel explosion at the barrel's upgrade level: a one-off blast, ignition and a fire zone, followed by visuals. It lasts 8 s.
+/// </summary>
+public class AoeTemplateRedBarrelExplosion : IHardcodedTemplateLoader
+{
+    public void AddEffects(List<Aoe.Effect> effects, AoeOptions<Aoe.TemplateOption> templateOptions)
+    {
+        effects.Add(Aoe.Effect.DamageOnce_RedBarrel);
+        effects.Add(Aoe.Effect.Igniter_RedBarrel);
+        effects.Add(Aoe.Effect.ZoneFireDamage_RedBarrel);
+        effects.Add(Aoe.Effect.Visual_SmallExplosionAnimation);
+        effects.Add(Aoe.Effect.Visual_FireZoneSmall);
+        effects.Add(Aoe.Effect.Visual_DustExplosion);
+        effects.Add(Aoe.Effect.Visual_RoadCrack);
+    }
+
+    public Vector2 GetHalfSize()
+    {
+        CreatureTemplate creatureTemplate = UnitsManager.Instance.GetCreature(CreatureType.item_red_barrel);
+        return new Vector2(creatureTemplate.AoeRadius, creatureTemplate.AoeHalfRadiusZ);
+    }
+
+    public TimeSpan GetLifeTime()
+    {
+        return TimeSpan.FromSeconds(8);
+    }
+
+    public Aoe.Template GetTemplate()
+    {
+        return Aoe.Template.RedBarrelExplosion;
+    }
+
+    public bool IsTrakingUnits()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Small explosion: 75 explosion damage once, then a small fire at 5 damage, over 8 s.
+/// </summary>
+public class AoeTemplateSmallFireExplosion : IHardcodedTemplateLoader
+{
+    public void AddEffects(List<Aoe.Effect> effects, AoeOptions<Aoe.TemplateOption> templateOptions)
+    {
+        effects.Add(Aoe.Effect.DamageOnce_SmallExplosion);
+        effects.Add(Aoe.Effect.Igniter_SmallExplosion);
+        effects.Add(Aoe.Effect.ZoneFireDamage_SmallExplosion);
+        effects.Add(Aoe.Effect.Visual_SmallExplosionAnimation);
+        effects.Add(Aoe.Effect.Visual_FireZoneSmall);
+        effects.Add(Aoe.Effect.Visual_DustExplosion);
+        effects.Add(Aoe.Effect.Visual_RoadCrack);
+    }
+
+    public Vector2 GetHalfSize()
+    {
+        return new Vector2(18, 12);
+    }
+
+    public TimeSpan GetLifeTime()
+    {
+        return TimeSpan.FromSeconds(8);
+    }
+
+    public Aoe.Template GetTemplate()
+    {
+        return Aoe.Template.SmallFireExplosion;
+    }
+
+    public bool IsTrakingUnits()
+    {
+        return true;
+    }
+}

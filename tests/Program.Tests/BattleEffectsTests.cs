@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using CreatureType = CreatureTemplate.CreatureType;
+
+/// <summary>
+/// The battle's effects: the area effects the templates place (a blast once, freeze, fire, the
+/// necromancer's spawns), lightning, health bars, the van, sounds; the bus's parts, layers and
+/// paint. Then the rules they rest on.
+/// </summary>
+public class BattleEffectsTests
+{
+	static GameController StartBattle()
+	{
+		NewStart.Run();
+		NewStart.StartGame();
+		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
+		UnityEngine.Random.InitState(7);
+		Host.BattleScene.Register();
+		GameController.Settings = new GameController.BattleSettings { Mission = MissionsStorage.Instance.GetMission(1), Mode = GameController.Mode.Campaign };
+		SceneManager.LoadScene(Host.BattleScene.Name);
+		PlayerLoop.RunFrames(1);
+		return GameController.Instance;
+	}
+
+	static List<CommonUnitBehaviour> Zombies(GameController controller)
+	{
+		return controller.UnitRegister.Units.OfType<CommonUnitBehaviour>().Where(u => u.Team == UnitTeam.Right && !u.IsDead).ToList();
+	}
+
+	static int Hp(CommonUnitBehaviour unit)
+	{
+		return unit.Creature.HealthPoints.Current;
+	}
+
+	[Fact]
+	public void J5_AnExplosionHitsTheUnitsInItsAreaOnceAndTheFireBurnsThem()
+	{
+		var controller = StartBattle();
+		var zombies = Zombies(controller);
+		var target = zombies[0];
+		var far = zombies.Where(z => Math.Abs(z.XYZ.x - target.XYZ.x) > 18f || Math.Abs(z.XYZ.z - target.XYZ.z) > 12f).ToList();
+		var baseHp = controller.ZombieBase.HealthPoints.Current;
+
+		target.Creature.HealthPoints = new HealthPoints(100, 0);
+
+		// The blast (35) and the fire zone's first burn (5) on the first update.
+		controller.AoeTemplates.Spawn(Aoe.Template.FirefighterExplosion, target.XYZ);
+		PlayerLoop.RunFrames(1);
+		Assert.Equal(100 - 35 - 5, Hp(target));
+		Assert.All(far, z => Assert.Equal(40, Hp(z)));
+		Assert.True(controller.FireManager.IsBurning(target));
+		Assert.Single(controller.FireZonesTracker.Zones);
+
+		// Set alight, it takes 5 a second three times, besides the zone's burns while it stands in it.
+		Assert.True(PlayerLoop.RunUntil(() => !controller.FireManager.IsBurning(target), 120));
+		Assert.True(Hp(target) <= 60 - 3 * 5);
+		Assert.Equal(baseHp, controller.ZombieBase.HealthPoints.Current);
+		// The zone ends after 8 s.
+		PlayerLoop.RunFrames(9 * 30);
+		Assert.Empty(controller.FireZonesTracker.Zones);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<AoeObject>());
+	}
+}

@@ -50,7 +50,6 @@ namespace Host
 			Set(controller, "cameraController", camera.AddComponent<CameraController>());
 			Set(controller, "effectsParent", Child("Effects", controllerObject).transform);
 			Set(controller, "aoeTemplates", Child("AoeTemplates", controllerObject).AddComponent<AoeStorage_Templates>());
-			EffectsScene.Add(controller, controllerObject, prefabs);
 			Set(controller, "skeletonSpawner", Child("SkeletonSpawner", controllerObject).AddComponent<SkeletonSpawner>());
 
 			// The bus: its door lets the units out; Bill comes up through its roof door.
@@ -101,6 +100,7 @@ namespace Host
 			Set(controller, "unitButtonPrefab", unitButtonView);
 			Set(controller, "unitButtonsParent", Child("UnitButtons", canvas.gameObject).AddComponent<RectTransform>());
 
+			EffectsScene.Add(controller, controllerObject, prefabs);
 			effects.SetActive(true);
 			controllerObject.SetActive(true);
 		}

@@ -1,6 +1,6 @@
 // The battle scene's area effects and background, the engine's part only: the effects storage
 // prefab with a visual prefab for every Visual_* effect the templates list, and the background
-// with its sand storm. BattleScene calls Add while it builds the scene.
+// with its sand storm, a part on the bus and its bang. BattleScene calls Add while it builds the scene.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -38,6 +38,16 @@ namespace Host
 			var backgroundManager = background.AddComponent<BackgroundManager>();
 			Set(backgroundManager, "sandEffect", background.AddComponent<SandEffect>());
 			Set(controller, "backgroundManager", backgroundManager);
+
+			// A part on the bus's window and the bang it dies with.
+			var bang = new GameObject("BangExplosion");
+			bang.transform.SetParent(prefabs.transform, false);
+			Set(controller.BattleEffects, "bangExplosion", bang);
+			var presenter = controller.GetComponentInChildren<BusPresenter>(true);
+			var window = new GameObject("WindowBars");
+			window.transform.SetParent(presenter.transform, false);
+			window.transform.localPosition = new Vector3(-101.5f, -13f, 0f);
+			Set(window.AddComponent<CarPartSimple>(), "id", CarPartId.WindowBars);
 		}
 
 		static void Set(object target, string field, object value)

@@ -7,6 +7,7 @@ public class BattleEffects : MonoBehaviour
 {
     [SerializeField] private FxBalloon fxBalloon;
     [SerializeField] private FxBulletHit fxBulletHit;
+    [SerializeField] private GameObject bangExplosion;
 
     public FxBalloon FxBalloon
     {
@@ -16,5 +17,10 @@ public class BattleEffects : MonoBehaviour
     public FxBulletHit FxBulletHit
     {
         get { return fxBulletHit; }
+    }
+
+    public GameObject BangExplosion
+    {
+        get { return bangExplosion; }
     }
 }

@@ -11,4 +11,15 @@ public class BusPresenter : MonoBehaviour
     {
         get { return skin; }
     }
+
+    /// <summary>
+    /// The parts on the bus get their owned part, and with it their shield in battle.
+    /// </summary>
+    public void InitParts()
+    {
+        foreach (CarPartBase part in GetComponentsInChildren<CarPartBase>())
+        {
+            part.Init(new OwnedPart(part.Id));
+        }
+    }
 }

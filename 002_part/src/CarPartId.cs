@@ -1,4 +1,6 @@
 public enum CarPartId
 {
-    None
+    None,
+    WindowBars,
+    ExhaustPipe
 }

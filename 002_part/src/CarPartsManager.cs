@@ -1,8 +1,8 @@
+using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// The bus's parts. No part exists yet: parts come with the bus (Van), so none is owned and none
-/// has info.
+/// The bus's parts: carPart_&lt;id&gt; gives a part's category and shield. None is owned yet.
 /// </summary>
 public class CarPartsManager : CommonReader
 {
@@ -17,12 +17,35 @@ public class CarPartsManager : CommonReader
         get { return instance; }
     }
 
+    private readonly Dictionary<CarPartId, CarPartInfo> infos = new Dictionary<CarPartId, CarPartInfo>();
+
+    public static CarPartCategory GetCategory(CarPartId id)
+    {
+        CarPartInfo info = Instance.GetCarPartInfo(id, true);
+        return info == null ? CarPartCategory.None : info.Category;
+    }
+
     public override void ClearLoadedItems()
     {
+        infos.Clear();
     }
 
     public override bool LoadItems(Dictionary<string, object> dict)
     {
+        foreach (var pair in dict)
+        {
+            var data = pair.Value as Dictionary<string, object>;
+            CarPartId id;
+            if (data == null || !pair.Key.StartsWith(ItemPrefix) || !Enum.TryParse(pair.Key.Substring(ItemPrefix.Length), out id))
+            {
+                continue;
+            }
+            infos[id] = new CarPartInfo
+            {
+                Category = (CarPartCategory)Enum.Parse(typeof(CarPartCategory), (string)data["category"]),
+                Shield = Convert.ToInt32(data["shield"]),
+            };
+        }
         return true;
     }
 
@@ -39,6 +62,11 @@ public class CarPartsManager : CommonReader
     /// </summary>
     public CarPartInfo GetCarPartInfo(CarPartId id, bool allowMissing)
     {
+        CarPartInfo info;
+        if (infos.TryGetValue(id, out info))
+        {
+            return info;
+        }
         if (!allowMissing)
         {
             throw new KeyNotFoundException("CarPartsManager: no part " + id);
@@ -52,5 +80,12 @@ public class CarPartsManager : CommonReader
         /// What the seller pays the player for one.
         /// </summary>
         public int BuyPrice { get; private set; }
+
+        public CarPartCategory Category { get; set; }
+
+        /// <summary>
+        /// The part's shield HP in battle; 0 for none.
+        /// </summary>
+        public int Shield { get; set; }
     }
 }

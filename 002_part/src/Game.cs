@@ -110,6 +110,7 @@ public class Game : MonoBehaviour
         SaveGameService.Instance.Register(PVPScheduler.Instance);
         SaveGameService.Instance.Register(WeeklyEventManager.Instance);
         SaveGameService.Instance.Register(SetManager.Instance);
+        SaveGameService.Instance.Register(PaintManager.Instance);
         Settings.Instance.Init();
         SyncManager.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();
@@ -119,6 +120,7 @@ public class Game : MonoBehaviour
         // Before any config is applied: their readers fill the reward tables made here.
         Shop.Instance.Init();
         SellerManager.Instance.Init();
+        PaintManager.Instance.Init();
     }
 
     /// <summary>

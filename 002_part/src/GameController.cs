@@ -138,6 +138,7 @@ public class GameController : MonoBehaviour
         zombieBase.Init(UnitTeam.Right, (int)mission.HP);
 
         aoeTemplates.Load(FireZonesTracker);
+        battleBus.Presenter.InitParts();
 
         BattleParams battleParams = BattleParams.Instance;
         waterManager.Init(battleParams.WaterGainSpeedPer10Seconds, battleParams.StartingManaResource, battleParams.StartingRageResource);

@@ -64,4 +64,37 @@ public class BattleEffectsTests
 		Assert.Empty(controller.FireZonesTracker.Zones);
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<AoeObject>());
 	}
+
+	[Fact]
+	public void J16_TheBussPartsTakeHitsAndExplodeAndABundlesPaintIsSetAndSaved()
+	{
+		var controller = StartBattle();
+		var part = controller.GetComponentInChildren<CarPartSimple>();
+		Assert.Equal(CarPartId.WindowBars, part.OwnedPart.Id);
+		Assert.Equal(CarPartCategory.Window, part.Category);
+		Assert.Equal(30, part.HP.Current);
+		var died = new List<CarPartBase>();
+		part.Died += died.Add;
+		Assert.False(part.Attacked(20));
+		Assert.True(part.Attacked(20));
+		Assert.Single(died);
+		Assert.False(part.gameObject.activeSelf);
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("BangExplosion") && t.gameObject.activeInHierarchy);
+		PlayerLoop.RunFrames(1);
+		Assert.True(part == null);
+
+		// The starter bundle brings the black paint; it is set and survives a reload.
+		var folder = NewStart.Run();
+		NewStart.StartGame();
+		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
+		Assert.Throws<InvalidOperationException>(() => PaintManager.Instance.Current = PaintManager.Paint.black);
+		Shop.Instance.BuyShopBundle(Shop.ShopBundleType.Starter, ProductId.SupplyPack, "starter");
+		PaintManager.Instance.Current = PaintManager.Paint.black;
+		SaveGame.SaveGameService.Instance.SaveUserData("test");
+		NewStart.Run(folder);
+		NewStart.StartGame();
+		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
+		Assert.Equal(PaintManager.Paint.black, PaintManager.Instance.Current);
+		Assert.True(PaintManager.Instance.IsPaintUnlocked(PaintManager.Paint.black));
+	}
 }

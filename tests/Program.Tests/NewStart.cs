@@ -42,7 +42,7 @@ static class NewStart
 		{
 			typeof(Settings).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Settings.Instance, null);
 		}
-		foreach (var type in new[] { typeof(PVPServerPasswordHandler), typeof(MissionsStorage), typeof(Shop), typeof(SellerManager), typeof(PVPScheduler), typeof(WeeklyEventManager), typeof(DiscountsManager), typeof(WebConfigLoader), typeof(ConfigAndDateLoader), typeof(AWSCognito), typeof(SyncManager) })
+		foreach (var type in new[] { typeof(PVPServerPasswordHandler), typeof(MissionsStorage), typeof(Shop), typeof(SellerManager), typeof(PVPScheduler), typeof(WeeklyEventManager), typeof(DiscountsManager), typeof(WebConfigLoader), typeof(ConfigAndDateLoader), typeof(AWSCognito), typeof(SyncManager), typeof(PaintManager) })
 		{
 			type.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Activator.CreateInstance(type, true));
 		}

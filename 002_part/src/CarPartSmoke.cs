@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A smoke puff a part on the bus shows.
+/// </summary>
+public class CarPartSmoke : MonoBehaviour
+{
+}

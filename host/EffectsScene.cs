@@ -1,6 +1,6 @@
 // The battle scene's area effects and background, the engine's part only: the effects storage
 // prefab with a visual prefab for every Visual_* effect the templates list, and the background
-// with its sand storm, a part on the bus and its bang. BattleScene calls Add while it builds the scene.
+// with its sand storm, the battle's sounds, a part on the bus and its bang. BattleScene calls Add while it builds the scene.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -39,6 +39,29 @@ namespace Host
 			Set(backgroundManager, "sandEffect", background.AddComponent<SandEffect>());
 			Set(controller, "backgroundManager", backgroundManager);
 
+			// The battle's sounds, each clip a blank placeholder named after its field, each list two.
+			var soundsObject = new GameObject("SoundsBattle");
+			soundsObject.transform.SetParent(controllerObject.transform, false);
+			var sounds = soundsObject.AddComponent<SoundsBattle>();
+			foreach (var field in typeof(SoundsBattle).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+			{
+				if (field.FieldType == typeof(AudioClip))
+					field.SetValue(sounds, Clip(field.Name));
+				else if (field.FieldType == typeof(AudioSource))
+					field.SetValue(sounds, soundsObject.AddComponent<AudioSource>());
+				else if (field.FieldType == typeof(System.Collections.Generic.List<AudioClip>))
+					field.SetValue(sounds, new System.Collections.Generic.List<AudioClip> { Clip(field.Name + "1"), Clip(field.Name + "2") });
+				else if (field.FieldType == typeof(System.Collections.Generic.List<AudioSource>))
+					field.SetValue(sounds, new System.Collections.Generic.List<AudioSource> { soundsObject.AddComponent<AudioSource>(), soundsObject.AddComponent<AudioSource>() });
+				else if (field.FieldType == typeof(SoundList))
+				{
+					var soundList = new SoundList();
+					Set(soundList, "clips", new System.Collections.Generic.List<AudioClip> { Clip(field.Name + "1"), Clip(field.Name + "2") });
+					Set(soundList, "sources", new System.Collections.Generic.List<AudioSource> { soundsObject.AddComponent<AudioSource>() });
+					field.SetValue(sounds, soundList);
+				}
+			}
+
 			// A part on the bus's window and the bang it dies with.
 			var bang = new GameObject("BangExplosion");
 			bang.transform.SetParent(prefabs.transform, false);
@@ -48,6 +71,11 @@ namespace Host
 			window.transform.SetParent(presenter.transform, false);
 			window.transform.localPosition = new Vector3(-101.5f, -13f, 0f);
 			Set(window.AddComponent<CarPartSimple>(), "id", CarPartId.WindowBars);
+		}
+
+		static AudioClip Clip(string name)
+		{
+			return AudioClip.Create(name, 44100, 1, 44100, false);
 		}
 
 		static void Set(object target, string field, object value)

@@ -5,6 +5,14 @@ using UnityEngine;
 /// </summary>
 public abstract class CommonBehaviour : MonoBehaviour, ICommonBehaviour
 {
+    /// <summary>
+    /// The player's units are the heroes.
+    /// </summary>
+    public static class Types
+    {
+        public const UnitType Hero = UnitType.Human;
+    }
+
     public UnitTeam Team { get; protected set; }
     public UnitType Type { get; protected set; }
     public abstract CreatureTemplate.CreatureType CreatureType { get; }

@@ -5,4 +5,10 @@ using UnityEngine;
 /// </summary>
 public abstract class CommonCar : MonoBehaviour
 {
+    public enum State
+    {
+        None,
+        Slows,
+        Moving,
+    }
 }

@@ -63,4 +63,30 @@ public class SoundManager
     {
         battleAudioCheckers[source] = check;
     }
+
+    /// <summary>
+    /// Plays on the first source that isn't playing; nothing plays when all are busy.
+    /// </summary>
+    public void PlayOnFreeAudioSource(List<AudioSource> sources, AudioClip clip)
+    {
+        AudioSource source = sources.Find(s => !s.isPlaying);
+        if (source != null)
+        {
+            PlaySound(source, clip);
+        }
+    }
+
+    /// <summary>
+    /// A random element other than the one picked last (last: its index, kept by the caller).
+    /// </summary>
+    public T GetRandomArrayElement<T>(List<T> list, ref int last)
+    {
+        int index = UnityEngine.Random.Range(0, list.Count);
+        if (index == last && list.Count > 1)
+        {
+            index = (index + 1) % list.Count;
+        }
+        last = index;
+        return list[index];
+    }
 }

@@ -97,4 +97,25 @@ public class BattleEffectsTests
 		Assert.Equal(PaintManager.Paint.black, PaintManager.Instance.Current);
 		Assert.True(PaintManager.Instance.IsPaintUnlocked(PaintManager.Paint.black));
 	}
+
+	static List<string> Played()
+	{
+		return UnityEngine.Object.FindObjectOfType<SoundsBattle>().GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name).ToList();
+	}
+
+	[Fact]
+	public void J5_TheBattlesSoundsPlayThroughTheSoundManager()
+	{
+		StartBattle();
+		SoundManager.Instance.TryPlayOn<SoundsBattle>(m => m.PlayVanKick());
+		Assert.Contains("soundVanKick", Played());
+
+		// A hero's normal melee hit plays one of the humans' melee list, a critical one the crit clip.
+		var hero = UnityEngine.Object.FindObjectOfType<BillBehaviour>();
+		SoundManager.Instance.TryPlayOn<SoundsBattle>(m => m.MeleeHit(false, hero));
+		SoundManager.Instance.TryPlayOn<SoundsBattle>(m => m.MeleeHit(true, hero));
+		var played = Played();
+		Assert.Contains(played, c => c.StartsWith("soundsMeleeAttacksHumans"));
+		Assert.Contains("soundMeleeCritAttack", played);
+	}
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Frozen units stand still (their behaviour stops) for the seconds the freeze gives.
+/// Frozen units carry the freeze debuff for the seconds the freeze gives.
 /// </summary>
 public class FreezeManager : MonoBehaviour
 {
@@ -36,7 +36,6 @@ public class FreezeManager : MonoBehaviour
             return FreezeResult.Resisted;
         }
         frozenUntil[unit] = Time.time + seconds;
-        unit.enabled = false;
         return FreezeResult.Frozen;
     }
 
@@ -47,10 +46,6 @@ public class FreezeManager : MonoBehaviour
             if (pair.Key == null || Time.time >= pair.Value)
             {
                 frozenUntil.Remove(pair.Key);
-                if (pair.Key != null)
-                {
-                    pair.Key.enabled = true;
-                }
             }
         }
     }

@@ -118,4 +118,69 @@ public class BattleEffectsTests
 		Assert.Contains(played, c => c.StartsWith("soundsMeleeAttacksHumans"));
 		Assert.Contains("soundMeleeCritAttack", played);
 	}
+
+	[Fact]
+	public void FreezeStopsTheUnitsInItsZoneForTheNitrogensSecondsExceptThoseResisting()
+	{
+		var controller = StartBattle();
+		var zombies = Zombies(controller);
+		var resisting = zombies[1];
+		resisting.HaveResistForFreezeDebuff = true;
+		var centre = zombies[0].XYZ;
+		var inside = zombies.Where(z => Math.Abs(z.XYZ.x - centre.x) <= 50f && Math.Abs(z.XYZ.z - centre.z) <= 20f).ToList();
+		Assert.Contains(resisting, inside);
+
+		controller.AoeTemplates.Spawn(Aoe.Template.Freeze, centre);
+		PlayerLoop.RunFrames(1);
+		Assert.All(inside.Where(z => z != resisting), z => Assert.True(controller.FreezeManager.IsFrozen(z)));
+		Assert.False(controller.FreezeManager.IsFrozen(resisting));
+		// The nitrogen's level 0 freezes for 3 s.
+		PlayerLoop.RunFrames(80);
+		Assert.True(controller.FreezeManager.IsFrozen(zombies[0]));
+		PlayerLoop.RunFrames(20);
+		Assert.False(controller.FreezeManager.IsFrozen(zombies[0]));
+	}
+
+	[Fact]
+	public void AFireZoneGoesInStrongWindAndABlastSparesTheBasesItsFireDoesNot()
+	{
+		var controller = StartBattle();
+		var baseHp = controller.ZombieBase.HealthPoints.Current;
+		controller.AoeTemplates.Spawn(Aoe.Template.SmallFireExplosion, controller.ZombieBase.XYZ);
+		PlayerLoop.RunFrames(1);
+		// Only the zone's burn (5) reaches the base; the blast (75) ignores bases.
+		Assert.Equal(baseHp - 5, controller.ZombieBase.HealthPoints.Current);
+		Assert.Single(controller.FireZonesTracker.Zones);
+
+		controller.BackgroundManager.SandEffect.State = SandEffect.SandStormState.Active;
+		PlayerLoop.RunFrames(20);
+		Assert.Empty(controller.FireZonesTracker.Zones);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<AoeObject>());
+	}
+
+	[Fact]
+	public void TheNecromancersZoneBringsOneBlackSkeletonASpawnEventInsideIt()
+	{
+		var controller = StartBattle();
+		var zone = controller.AoeTemplates.Spawn(Aoe.Template.NecromancerZone, new Vector3(300f, 0f, 50f));
+		zone.RaiseEvent(Aoe.Event.None);
+		zone.RaiseEvent(Aoe.Event.Spawn);
+		var skeletons = controller.UnitRegister.Units.OfType<CommonUnitBehaviour>().Where(u => u.CreatureType == CreatureType.z_blackSkeleton).ToList();
+		Assert.Single(skeletons);
+		Assert.InRange(skeletons[0].XYZ.x, 282f, 318f);
+	}
+
+	[Fact]
+	public void TemplatesLoadOnlyWhenEveryEffectTheyListExists()
+	{
+		var controller = StartBattle();
+		Assert.Throws<KeyNotFoundException>(() => controller.AoeTemplates.Spawn(Aoe.Template.None, Vector3.zero));
+
+		var effects = controller.AoeTemplates.GetComponentInChildren<AoeStorage_Effects>();
+		var field = typeof(AoeStorage_Effects).GetField("visualEffects", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		var list = (System.Collections.IList)field.GetValue(effects);
+		list.RemoveAt(0);
+		var error = Assert.Throws<Exception>(() => controller.AoeTemplates.Load(controller.FireZonesTracker));
+		Assert.StartsWith("AoeEffect not found: Visual_", error.Message);
+	}
 }

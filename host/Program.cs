@@ -3,7 +3,7 @@
 // runs frames; it raises the device's events for the plug-ins and answers the device's alerts.
 // Then it loads the map scene through the game's scene switching, taps through the menus the map
 // presents and prints what happens.
-//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played] [-- cloud] [-- shop]
+//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played] [-- cloud] [-- shop] [-- effects]
 //   offline: the config server is down; nodate: the date source is down too; played: the first
 //   set's missions are won (as the battles, which come later, would record them) before the map;
 //   shop: once the map shows, the player opens the shop (ShopDemo).
@@ -71,6 +71,7 @@ namespace Host
 				}
 				if (Map())
 				{
+					if (args.Contains("effects")) EffectsDemo.Run();
 					var battle = args.FirstOrDefault(a => a.StartsWith("battle="));
 					Battle(battle == null || battle != "battle=loss");
 				}

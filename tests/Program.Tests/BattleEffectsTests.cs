@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -182,5 +183,86 @@ public class BattleEffectsTests
 		list.RemoveAt(0);
 		var error = Assert.Throws<Exception>(() => controller.AoeTemplates.Load(controller.FireZonesTracker));
 		Assert.StartsWith("AoeEffect not found: Visual_", error.Message);
+	}
+
+	static void Boot(string folder = null)
+	{
+		NewStart.Run(folder);
+		NewStart.StartGame();
+		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
+	}
+
+	[Fact]
+	public void APaintUnlocksOnceAndRandomUnlocksTakeOnlyReservedUsualPaints()
+	{
+		Boot();
+		var paints = PaintManager.Instance;
+		Assert.Equal(PaintManager.Paint.blue, paints.UnlockPaint(PaintManager.Paint.blue, false));
+		Assert.Equal(PaintManager.Paint.none, paints.UnlockPaint(PaintManager.Paint.blue, false));
+		Assert.True(paints.HaveNewPaint);
+		Assert.Throws<InvalidOperationException>(() => paints.UnlockPaint(PaintManager.Paint.none, false));
+
+		// Bundle and christmas paints are never random; the reserve is capped at the usual locked ones.
+		var ready = paints.GetRandomPaintsCountReadyToUnlock();
+		Assert.Equal(ready, paints.TryReserveToUnlock(ready + 5));
+		Assert.Equal(0, paints.GetRandomPaintsCountReadyToUnlock());
+		var random = paints.GetRandomPaintForUnlock(DropManager.RandomSeed.Common, null);
+		Assert.True(PaintManager.IsUsualPaint(random));
+		Assert.Equal(random, paints.UnlockPaint(random, true));
+		Assert.Throws<InvalidOperationException>(() => paints.GetRandomPaintForUnlock(DropManager.RandomSeed.Common, paints.LockedPaints));
+
+		// The circus bundle brings the circus paint.
+		Shop.Instance.BuyShopBundle(Shop.ShopBundleType.Circus, ProductId.SupplyPack, "circus");
+		Assert.True(paints.IsPaintUnlocked(PaintManager.Paint.circus));
+		// One reserved slot is used: releasing them all is one too many.
+		Assert.Throws<InvalidOperationException>(() => paints.CancelReserve(ready));
+	}
+
+	[Fact]
+	public void ASavedPaintThatIsLockedFallsBackToYellow()
+	{
+		var folder = NewStart.Run();
+		File.WriteAllText(Path.Combine(folder, "SaveServer.json"), "{\"PaintManager.Unlocked\": \"blue;;red\", \"PaintManager.Current\": \"black\"}");
+		Boot(folder);
+		Assert.Equal(PaintManager.Paint.yellow, PaintManager.Instance.Current);
+		Assert.Equal(new[] { PaintManager.Paint.yellow, PaintManager.Paint.blue, PaintManager.Paint.red }, PaintManager.Instance.UnlockedPaints.OrderBy(p => p));
+	}
+
+	[Fact]
+	public void TheBussLayersBounceOnRollJumpAndTouchAndRestAfterwards()
+	{
+		NewStart.Run();
+		var holder = new GameObject("Holder").transform;
+		Func<string, Transform> layer = name =>
+		{
+			var t = new GameObject(name).transform;
+			t.SetParent(holder, false);
+			return t;
+		};
+		var back = layer("Back");
+		var middle = layer("Middle");
+		var front = layer("Front");
+		var effects = new CarLayersEffects(layer("NoJump"), back, middle, front, holder);
+		var moved = new HashSet<string>();
+		Action record = () => { foreach (var t in new[] { back, middle, front, holder }) if (t.localPosition != Vector3.zero) moved.Add(t.name); };
+
+		effects.StartRolling(2);
+		for (var i = 0; i < 60; i++) { PlayerLoop.RunFrames(1); record(); }
+		Assert.NotEmpty(moved);
+		effects.StopRolling();
+		moved.Clear();
+		effects.Jump();
+		for (var i = 0; i < 60; i++) { PlayerLoop.RunFrames(1); record(); }
+		Assert.Contains("Holder", moved);
+		moved.Clear();
+		effects.StartRollingTouch();
+		for (var i = 0; i < 60; i++) { PlayerLoop.RunFrames(1); record(); }
+		Assert.NotEmpty(moved);
+		PlayerLoop.RunFrames(120);
+		Assert.All(new[] { back, middle, front }, t => Assert.Equal(Vector3.zero, t.localPosition));
+
+		effects.Kill();
+		effects.SetRollToDown(3);
+		Assert.Equal(Vector3.zero, middle.localPosition);
 	}
 }

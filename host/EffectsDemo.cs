@@ -1,6 +1,6 @@
 // -- effects: once the map's battle has started, the battle's effects act on the road (EffectsDemo):
 // an area effect of each kind where the enemies stand, the battle sounds through the sound
-// manager, the bus's part hit until it explodes; then a paint the starter bundle unlocks is set
+// manager, a lightning strike, the bus's part hit until it explodes; then a paint the starter bundle unlocks is set
 // and saved, and a locked one is refused.
 using System;
 using System.Linq;
@@ -33,6 +33,15 @@ namespace Host
 			PlayerLoop.RunFrames(30, 1f / 30f);
 			Console.WriteLine("fire zones: " + controller.FireZonesTracker.Zones.Count);
 			controller.BackgroundManager.SandEffect.State = SandEffect.SandStormState.None;
+
+			var striker = Enemies(controller).FirstOrDefault();
+			if (striker != null)
+			{
+				var cameraAt = controller.CameraController.transform.localPosition;
+				new FxLightingSpawner().DoLightStikeByUnit(striker);
+				PlayerLoop.RunFrames(8, 1f / 30f);
+				Console.WriteLine("lightning by " + striker.name + ": " + string.Join(", ", striker.BattleUnit.AudioSource.PlayedClips.Select(c => c.name)) + "; camera shaking: " + (controller.CameraController.transform.localPosition != cameraAt));
+			}
 
 			var necromancerZone = controller.AoeTemplates.Spawn(Aoe.Template.NecromancerZone, new Vector3(300f, 0f, 50f));
 			necromancerZone.RaiseEvent(Aoe.Event.Spawn);

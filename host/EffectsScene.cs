@@ -1,6 +1,6 @@
 // The battle scene's area effects and background, the engine's part only: the effects storage
 // prefab with a visual prefab for every Visual_* effect the templates list, and the background
-// with its sand storm, the battle's sounds, a part on the bus and its bang. BattleScene calls Add while it builds the scene.
+// with its sand storm, the battle's sounds, the lightning's prefabs, a part on the bus and its bang. BattleScene calls Add while it builds the scene.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -62,6 +62,15 @@ namespace Host
 				}
 			}
 
+			// The lightning's prefabs: its flash, the dust and the damage explosion.
+			Set(controller.BattleEffects, "fxLightning", Prefab("FxLightning", prefabs));
+			Set(controller.BattleEffects, "fxDustExplosion", Prefab("FxDustExplosion", prefabs));
+			var explosions = new GameObject("Explosions");
+			explosions.transform.SetParent(controllerObject.transform, false);
+			var explosionsComponent = explosions.AddComponent<Explosions>();
+			Set(explosionsComponent, "damageExplosion", Prefab("DamageExplosion", prefabs).AddComponent<DamageExplosion>());
+			Set(controller, "explosions", explosionsComponent);
+
 			// A part on the bus's window and the bang it dies with.
 			var bang = new GameObject("BangExplosion");
 			bang.transform.SetParent(prefabs.transform, false);
@@ -71,6 +80,13 @@ namespace Host
 			window.transform.SetParent(presenter.transform, false);
 			window.transform.localPosition = new Vector3(-101.5f, -13f, 0f);
 			Set(window.AddComponent<CarPartSimple>(), "id", CarPartId.WindowBars);
+		}
+
+		static GameObject Prefab(string name, GameObject prefabs)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(prefabs.transform, false);
+			return go;
 		}
 
 		static AudioClip Clip(string name)

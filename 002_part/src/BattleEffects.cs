@@ -8,6 +8,8 @@ public class BattleEffects : MonoBehaviour
     [SerializeField] private FxBalloon fxBalloon;
     [SerializeField] private FxBulletHit fxBulletHit;
     [SerializeField] private GameObject bangExplosion;
+    [SerializeField] private GameObject fxLightning;
+    [SerializeField] private GameObject fxDustExplosion;
 
     public FxBalloon FxBalloon
     {
@@ -22,5 +24,15 @@ public class BattleEffects : MonoBehaviour
     public GameObject BangExplosion
     {
         get { return bangExplosion; }
+    }
+
+    public GameObject FxLightning
+    {
+        get { return fxLightning; }
+    }
+
+    public GameObject FxDustExplosion
+    {
+        get { return fxDustExplosion; }
     }
 }

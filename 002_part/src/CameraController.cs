@@ -2,12 +2,13 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// The battle camera: it shakes on shots.
+/// The battle camera: it shakes on shots and ground hits.
 /// </summary>
 public class CameraController : MonoBehaviour
 {
     private const float BulletShotDuration = 0.1f;
     private const float BulletShotStrength = 2f;
+    private const float GroundHitStrength = 4f;
 
     private Coroutine shaking;
 
@@ -18,6 +19,18 @@ public class CameraController : MonoBehaviour
             return;
         }
         shaking = StartCoroutine(CoShake(BulletShotDuration, BulletShotStrength));
+    }
+
+    /// <summary>
+    /// A ground hit's shake replaces a running one.
+    /// </summary>
+    public void ShakeOnGroundHit(float duration)
+    {
+        if (shaking != null)
+        {
+            StopCoroutine(shaking);
+        }
+        shaking = StartCoroutine(CoShake(duration, GroundHitStrength));
     }
 
     private IEnumerator CoShake(float duration, float strength)

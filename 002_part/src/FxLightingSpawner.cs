@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using Common;
-using SoundsBattleEvents;
 using UnityEngine;
 
 public class FxLightingSpawner

@@ -23,6 +23,7 @@ public class GameController : MonoBehaviour
     [SerializeField] private Transform unitButtonsParent;
     [SerializeField] private AoeStorage_Templates aoeTemplates;
     [SerializeField] private BackgroundManager backgroundManager;
+    [SerializeField] private Explosions explosions;
     [SerializeField] private Generator generatorPrefab;
     [SerializeField] private Turret turretPrefab;
     [SerializeField] private HolderActionDrops holderActionDrops;
@@ -83,6 +84,11 @@ public class GameController : MonoBehaviour
     public BackgroundManager BackgroundManager
     {
         get { return backgroundManager; }
+    }
+
+    public Explosions Explosions
+    {
+        get { return explosions; }
     }
 
     public Generator GeneratorPrefab

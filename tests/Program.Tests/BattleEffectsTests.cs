@@ -265,4 +265,35 @@ public class BattleEffectsTests
 		effects.SetRollToDown(3);
 		Assert.Equal(Vector3.zero, middle.localPosition);
 	}
+
+	[Fact]
+	public void J5_LightningStrikesThenItsExplosionGoesOffAndTheCameraShakes()
+	{
+		var controller = StartBattle();
+		var zombies = Zombies(controller);
+		var source = zombies[0];
+		var hp = zombies.ToDictionary(z => z, Hp);
+		var camera = controller.CameraController.transform;
+		var cameraAt = camera.localPosition;
+
+		new FxLightingSpawner().DoLightStikeByUnit(source);
+		PlayerLoop.RunFrames(1);
+		Assert.Contains(source.BattleUnit.AudioSource.PlayedClips, c => c.name == "soundLighting");
+		var names = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.name).ToList();
+		Assert.Contains(names, n => n.StartsWith("FxLightning"));
+		Assert.Contains(names, n => n.StartsWith("FxDustExplosion"));
+
+		var shaken = false;
+		for (var i = 0; i < 30; i++)
+		{
+			PlayerLoop.RunFrames(1);
+			shaken |= camera.localPosition != cameraAt;
+		}
+		Assert.True(shaken);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<DamageExplosion>());
+		// The explosion hits the striker's enemies only.
+		Assert.All(zombies, z => Assert.Equal(hp[z], Hp(z)));
+		PlayerLoop.RunFrames(60);
+		Assert.Equal(cameraAt, camera.localPosition);
+	}
 }

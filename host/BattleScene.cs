@@ -102,6 +102,7 @@ namespace Host
 			Set(controller, "menuManager", BattleMenus.Build(controllerObject, prefabs, battleEffects));
 			Set(controller, "inputModule", controllerObject.AddComponent<InputModule>());
 
+			EffectsScene.Add(controller, controllerObject, prefabs);
 			effects.SetActive(true);
 			controllerObject.SetActive(true);
 		}

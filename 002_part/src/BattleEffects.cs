@@ -8,6 +8,9 @@ public class BattleEffects : MonoBehaviour
     [SerializeField] private FxBalloon fxBalloon;
     [SerializeField] private FxBulletHit fxBulletHit;
     [SerializeField] private FxEarnedResourceText fxEarnedResourceText;
+    [SerializeField] private GameObject bangExplosion;
+    [SerializeField] private GameObject fxLightning;
+    [SerializeField] private GameObject fxDustExplosion;
 
     public FxBalloon FxBalloon
     {
@@ -22,5 +25,20 @@ public class BattleEffects : MonoBehaviour
     public FxEarnedResourceText FxEarnedResourceText
     {
         get { return fxEarnedResourceText; }
+    }
+
+    public GameObject BangExplosion
+    {
+        get { return bangExplosion; }
+    }
+
+    public GameObject FxLightning
+    {
+        get { return fxLightning; }
+    }
+
+    public GameObject FxDustExplosion
+    {
+        get { return fxDustExplosion; }
     }
 }

@@ -141,6 +141,7 @@ public class Game : MonoBehaviour
         SaveGameService.Instance.Register(StaminaManager.Instance);
         SaveGameService.Instance.Register(Analytics.Instance);
         SaveGameService.Instance.Register(PVPManager.Instance);
+        SaveGameService.Instance.Register(PaintManager.Instance);
         Settings.Instance.Init();
         SyncManager.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();
@@ -153,6 +154,7 @@ public class Game : MonoBehaviour
         SellerManager.Instance.Init();
         AdBreakManager.Instance.Init(new UnityAds.UnityAdsAndroid(BeginInvokeOnMainThread));
         Analytics.Instance.Init();
+        PaintManager.Instance.Init();
     }
 
     /// <summary>

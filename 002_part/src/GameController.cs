@@ -22,6 +22,8 @@ public class GameController : SceneController
     [SerializeField] private UnitButton unitButtonPrefab;
     [SerializeField] private Transform unitButtonsParent;
     [SerializeField] private AoeStorage_Templates aoeTemplates;
+    [SerializeField] private BackgroundManager backgroundManager;
+    [SerializeField] private Explosions explosions;
     [SerializeField] private Generator generatorPrefab;
     [SerializeField] private Turret turretPrefab;
     [SerializeField] private HolderActionDrops holderActionDrops;
@@ -45,6 +47,8 @@ public class GameController : SceneController
     public BattleStateEnum BattleState { get; set; }
     public UnitRegister UnitRegister { get; private set; }
     public FireZonesTracker FireZonesTracker { get; private set; }
+    public FireManager FireManager { get; private set; }
+    public FreezeManager FreezeManager { get; private set; }
     public CooldownManager CooldownManager { get; private set; }
     public BattleLoot BattleLoot { get; private set; }
 
@@ -106,6 +110,16 @@ public class GameController : SceneController
         get { return aoeTemplates; }
     }
 
+    public BackgroundManager BackgroundManager
+    {
+        get { return backgroundManager; }
+    }
+
+    public Explosions Explosions
+    {
+        get { return explosions; }
+    }
+
     public Generator GeneratorPrefab
     {
         get { return generatorPrefab; }
@@ -143,6 +157,8 @@ public class GameController : SceneController
         UnitRegister = new UnitRegister();
         FireZonesTracker = new FireZonesTracker();
         BuffActionsManager = new BuffActionsManager();
+        FireManager = gameObject.AddComponent<FireManager>();
+        FreezeManager = gameObject.AddComponent<FreezeManager>();
         LeftTeam = new Team { Base = humanBase, Spawner = humanSpawner, BattleBus = battleBus, WaterManager = waterManager };
         RightTeam = new Team { Base = zombieBase, Spawner = zombieSpawner };
     }
@@ -158,6 +174,9 @@ public class GameController : SceneController
 
         humanBase.Init(UnitTeam.Left, BusManager.Instance.GetFeatureValue(BusManager.Feature.Health, BusManager.FeatureSource.BusLevel, BusManager.FeatureLevel.Current));
         zombieBase.Init(UnitTeam.Right, (int)mission.HP);
+
+        aoeTemplates.Load(FireZonesTracker);
+        battleBus.Presenter.InitParts();
 
         BattleParams battleParams = BattleParams.Instance;
         waterManager.Init(battleParams.WaterGainSpeedPer10Seconds, battleParams.StartingManaResource, battleParams.StartingRageResource);

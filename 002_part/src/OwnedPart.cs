@@ -17,4 +17,9 @@ public class OwnedPart
         Car = car;
         Slot = slot;
     }
+
+    public CarPartsManager.CarPartInfo Info
+    {
+        get { return CarPartsManager.Instance.GetCarPartInfo(Id, true); }
+    }
 }

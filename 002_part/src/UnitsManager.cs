@@ -187,7 +187,8 @@ public class UnitsManager : CommonReader, ISaveable
     /// unit_&lt;type&gt;: hp, shield, damage (melee), crit, water or rage (the cost; a unit the
     /// enemy sends has none), cooldown (seconds), speed, agility, aggression, noise, resist and
     /// antiResist (damage type to fraction), unlock&lt;Currency&gt; (its price to hire) and rank (the
-    /// player's rank it needs), and for a gunner weapon (a Weapon.WeaponType),
+    /// player's rank it needs), aoeRadius and aoeHalfRadiusZ (an area's half-size), and for a gunner
+    /// weapon (a Weapon.WeaponType),
     /// weaponDamage, weaponCrit, range, clip (rounds), reload (seconds).
     /// </summary>
     private static CreatureTemplate ReadCreature(CreatureTemplate.CreatureType unit, Dictionary<string, object> data)
@@ -211,6 +212,8 @@ public class UnitsManager : CommonReader, ISaveable
         creature.Noise = ReadInt(data, "noise");
         creature.BuyCondition = CreatureTemplate.UnitBuyCondition.Parse(data);
         creature.PlayerRank = ReadInt(data, "rank");
+        creature.AoeRadius = ReadFloat(data, "aoeRadius");
+        creature.AoeHalfRadiusZ = ReadFloat(data, "aoeHalfRadiusZ");
         ReadResists(data, "resist", creature.DamageResist.SetResist);
         ReadResists(data, "antiResist", creature.DamageResist.SetAntiResist);
 

@@ -118,7 +118,7 @@ namespace Host
 				PvpScene.LeagueEndedMenu(prefabs),
 				PvpScene.PromotedPlayersMenu(prefabs),
 				Menu<PVPAvailableMenu>(prefabs, "closeButton"),
-				Menu<WeeklyEventMenu>(prefabs, null),
+				WeeklyEventDemo.Menu(prefabs),
 				CloudMenus.ConflictSave(prefabs),
 				CloudMenus.CrossPromo(prefabs),
 				CloudMenus.AskFuel(prefabs),

@@ -240,6 +240,11 @@ public class GameController : SceneController
             return;
         }
         MissionInfo mission = Settings.Mission;
+        if (mission.IsEvent)
+        {
+            WeeklyEventManager.Instance.SendEventBattleResults(menuManager.ZombiesCounter.ZombiesKilled);
+            return;
+        }
         int busHP = (int)humanBase.HealthPoints.CurrentInPercent;
         if (result == BattleStateEnum.LeftTeamWon)
         {

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -18,12 +19,14 @@ public class WeeklyEventMenu : WindowMenu
 		bottomPanel.OnGCLoginButtonClicked.AddListener(() => Leaderboards.LeaderboardService.Instance.AuthenticateWithUI(delegate { }));
 		WeeklyEventManager.Instance.GiveRewardForParticipationInEvent += OnGiveReward;
 		WeeklyEventManager.Instance.CloseWeeklyEventMenu += RaiseMenuClosed;
+		WeeklyEventManager.Instance.StartEventBattleAuthorized += OnStartEventBattleAuthorized;
 	}
 
 	void OnDestroy()
 	{
 		WeeklyEventManager.Instance.GiveRewardForParticipationInEvent -= OnGiveReward;
 		WeeklyEventManager.Instance.CloseWeeklyEventMenu -= RaiseMenuClosed;
+		WeeklyEventManager.Instance.StartEventBattleAuthorized -= OnStartEventBattleAuthorized;
 	}
 
 	public override void Show()
@@ -35,6 +38,14 @@ public class WeeklyEventMenu : WindowMenu
 		{
 			WeeklyEventManager.Instance.RequestReward();
 		}
+	}
+
+	/// <summary>
+	/// The server's start leads to the config's event mission.
+	/// </summary>
+	void OnStartEventBattleAuthorized(bool free)
+	{
+		MapController.Instance.LoadBattle(MissionsStorage.Instance.Missions.Values.First(m => m.IsEvent));
 	}
 
 	void OnGiveReward(int position, int globalKills)

@@ -94,7 +94,7 @@ public class ZombieSpawner : Spawner
     }
 
     /// <summary>
-    /// Every enemy killed can bring the player Rage.
+    /// Every enemy killed can bring the player Rage; the event's battle counts them.
     /// </summary>
     protected virtual void RequestSpawn(CreatureTemplate.CreatureType visualType, float startXPos, float posZ, int spawnLookDirectionX,
         Color overrideColor, CommonUnitBehaviour.ResurrectType resurrectType = CommonUnitBehaviour.ResurrectType.None, int resurrectCounter = 0, bool fromStartWave = false, bool fromFinalWave = false)
@@ -103,6 +103,10 @@ public class ZombieSpawner : Spawner
         if (unit != null)
         {
             unit.Died += u => GameController.Instance.LeftTeam.WaterManager.EnemyKilled();
+            if (GameController.Settings.Mission.IsEvent)
+            {
+                unit.Died += u => GameController.Instance.MenuManager.ZombiesCounter.ZombiesKilled++;
+            }
         }
     }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Leaderboards;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -44,13 +45,26 @@ public class WeeklyEventServerTests : IDisposable
 		{
 			LeaderboardService.Instance.AuthenticateWithUI(delegate { });
 		}
+		Listen();
+		// The menu stands outside the map here: a kept MapController leads a start to a battle
+		// scene that only stands for it.
+		var map = new GameObject("Map");
+		UnityEngine.Object.DontDestroyOnLoad(map);
+		map.AddComponent<MapController>();
+		SceneManager.RegisterBuilder("Battle", () => { });
+		var holder = new GameObject("Menus");
+		UnityEngine.Object.DontDestroyOnLoad(holder);
+		menu = Host.WeeklyEventDemo.Menu(holder);
+		panel = menu.transform.GetChild(0).GetComponent(Host.WeeklyEventDemo.PanelType);
+	}
+
+	void Listen()
+	{
 		manager.StartEventBattleAuthorized += free => events.Add("authorized " + free);
 		manager.StartEventBattleAuthorizeFail += () => events.Add("refused");
 		manager.ResultsSuccessfullySent += () => events.Add("sent");
 		manager.ResultsSendFail += () => events.Add("not sent");
 		manager.GiveRewardForParticipationInEvent += (position, kills) => events.Add("reward " + position + " " + kills);
-		menu = Host.WeeklyEventDemo.Menu(new GameObject("Menus"));
-		panel = menu.transform.GetChild(0).GetComponent(Host.WeeklyEventDemo.PanelType);
 	}
 
 	void Show()
@@ -86,6 +100,66 @@ public class WeeklyEventServerTests : IDisposable
 		var message = IOSDevice.AlertMessage();
 		IOSDevice.TapAlertButton(true);
 		return message;
+	}
+
+	/// <summary>
+	/// J11 on the map: WeeklyEventMenu presented through MenuManager, its start leads to the config's
+	/// event mission, the zombies killed there are posted at the battle's end and the top list comes back.
+	/// </summary>
+	[Fact]
+	public void J11_TheEventsBattleFromTheMapPostsTheZombiesKilledAndTheTopListComesBack()
+	{
+		server.Players["G:2000000001"] = new Servers.WeeklyEventServer.Player { Nick = "Rival", Attempt = 1, Best = 40, Total = 40 };
+		NewStart.Run();
+		while (IOSDevice.TapAlertButton(true))
+		{
+		}
+		NewStart.StartGame(Wednesday);
+		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
+		manager = WeeklyEventManager.Instance;
+		PrivacyManager.Instance.Accept();
+		foreach (var id in TilesStorage.Instance.GetMissions(SetManager.Instance.ActiveSet))
+		{
+			MissionsStorage.Instance.AddMissionWin(id, MissionsStorage.MaxStars, 100);
+		}
+		LeaderboardService.Instance.AuthenticateWithUI(delegate { });
+		Listen();
+		Host.MapScene.Register();
+		Host.BattleScene.Register();
+		SceneSwitcher.Instance.LoadScene("Map", null, false);
+		Assert.True(PlayerLoop.RunUntil(() =>
+		{
+			foreach (var shown in UnityEngine.Object.FindObjectsOfType<CommonMenu>().Where(m => m.IsShowing))
+			{
+				shown.GetComponentInChildren<Button>().onClick.Invoke();
+			}
+			return MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished;
+		}));
+		menu = MenuManager.Instance.Present<WeeklyEventMenu>();
+		panel = menu.transform.GetChild(0).GetComponent(Host.WeeklyEventDemo.PanelType);
+		Wait();
+		PlayerLoop.RunFrame(1f);
+		Assert.StartsWith("Free tries: 3/3 ", Text("freeStartButtonPlaceHolder"));
+
+		TapStart();
+		Assert.True(PlayerLoop.RunUntil(() => GameController.Instance != null && GameController.Instance.BattleState == GameController.BattleStateEnum.Battle));
+		var controller = GameController.Instance;
+		Assert.Equal(195, GameController.Settings.Mission.Id);
+		// The start wave's three zombies fall; then the bus.
+		foreach (var zombie in controller.UnitRegister.Units.OfType<CommonUnitBehaviour>().Where(u => u.Team == UnitTeam.Right).ToList())
+		{
+			zombie.Attacked(null, 100000, DamageType.Range, 1, new AttackOptions());
+		}
+		Assert.True(PlayerLoop.RunUntil(() => controller.MenuManager.ZombiesCounter.ZombiesKilled == 3));
+		controller.HumanBase.Attacked(null, 100000, DamageType.Range, 1, new AttackOptions());
+		PlayerLoop.RunFrames(1);
+		Wait();
+		Assert.Equal(new[] { "authorized True", "sent" }, events);
+		Assert.Equal(new[] { "Rival 40", "StubPlayer1 3" }, manager.Top.Select(p => p.Nick + " " + p.Score));
+		Assert.Equal(2, manager.CurrentPlayerTopPosition);
+		Assert.Equal(43, manager.GlobalKills);
+		Assert.Equal(new[] { "start", "post" }, server.Commands.Skip(server.Commands.Count - 2));
+		Assert.Null(IOSDevice.AlertMessage());
 	}
 
 	[Fact]

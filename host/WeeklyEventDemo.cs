@@ -1,6 +1,7 @@
 // The weekly event (-- event): the config's event on a Wednesday of its Active days, the event
 // server stand-in, the player signed in to Game Center, and WeeklyEventMenu with its bottom panel.
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Leaderboards;
@@ -33,30 +34,42 @@ namespace Host
 				// Another player's result is on the server already.
 				server.Players["G:2000000001"] = new Servers.WeeklyEventServer.Player { Nick = "Rival", Attempt = 1, Best = 40, Total = 40 };
 
+				Frames(() => SaveGame.SaveGameService.Instance.IsLoaded);
+				PrivacyManager.Instance.Accept();
+				foreach (var id in TilesStorage.Instance.GetMissions(SetManager.Instance.ActiveSet))
+				{
+					MissionsStorage.Instance.AddMissionWin(id, MissionsStorage.MaxStars, 100);
+				}
 				LeaderboardService.Instance.AuthenticateWithUI(delegate { });
-				var menu = Menu(new GameObject("Menus"));
-				var panel = menu.transform.GetChild(0).GetComponent(PanelType);
-				menu.gameObject.SetActive(true);
-				menu.Show();
-				Frames(() => manager.AllCommandsExecuted);
-				PlayerLoop.RunFrame(1f);
-				Print(panel);
-
+				MapScene.Register();
+				BattleScene.Register();
 				manager.StartEventBattleAuthorized += free => Console.WriteLine("start authorized, free: " + free);
 				manager.StartEventBattleAuthorizeFail += () => Console.WriteLine("start refused");
 				manager.ResultsSuccessfullySent += () => Console.WriteLine("results sent");
 				manager.ResultsSendFail += () => Console.WriteLine("results not sent");
 				manager.GiveRewardForParticipationInEvent += (position, kills) => Console.WriteLine("reward: position " + position + " of " + kills + " kills");
-				foreach (var kills in new[] { 25, 30 })
+				var menu = OpenOnMap();
+				var panel = menu.transform.GetChild(0).GetComponent(PanelType);
+				foreach (var round in new[] { 1, 2 })
 				{
 					Text(panel, "freeStartButton").GetComponent<Button>().onClick.Invoke();
+					Frames(() => GameController.Instance != null && GameController.Instance.BattleState == GameController.BattleStateEnum.Battle);
+					var controller = GameController.Instance;
+					Console.WriteLine("battle: mission " + GameController.Settings.Mission.Id + ", event " + GameController.Settings.Mission.IsEvent);
+					// The zombies on the road fall, then the bus.
+					foreach (var zombie in controller.UnitRegister.Units.OfType<CommonUnitBehaviour>().Where(u => u.Team == UnitTeam.Right).ToList())
+					{
+						zombie.Attacked(null, 100000, DamageType.Range, 1, new AttackOptions());
+					}
+					PlayerLoop.RunFrames(30);
+					Console.WriteLine("zombies killed: " + controller.MenuManager.ZombiesCounter.ZombiesKilled);
+					controller.HumanBase.Attacked(null, 100000, DamageType.Range, 1, new AttackOptions());
+					PlayerLoop.RunFrame(0f);
 					Frames(() => manager.AllCommandsExecuted);
-					Console.WriteLine("battle: " + kills + " zombies killed");
-					manager.SendEventBattleResults(kills);
-					Frames(() => manager.AllCommandsExecuted);
-					PlayerLoop.RunFrame(1f);
-					Print(panel);
 					foreach (var player in manager.Top) Console.WriteLine("  top: " + player.Nick + " " + player.Score + " (best " + player.Best + ")");
+					controller.ExitFromBattle();
+					menu = OpenOnMap();
+					panel = menu.transform.GetChild(0).GetComponent(PanelType);
 				}
 
 				Console.WriteLine("-- a start with a stale attempt number (400: me again)");
@@ -69,11 +82,7 @@ namespace Host
 				menu.Hide();
 				PlayerLoop.RunFrame(86 * 3600f);
 				Console.WriteLine("event " + manager.EventData.CurrentEventId + ": " + manager.EventData.EventState + ", reward pending: " + manager.NeedShowRewardMenu);
-				menu.gameObject.SetActive(true);
-				menu.Show();
-				Frames(() => manager.AllCommandsExecuted);
-				PlayerLoop.RunFrame(1f);
-				Print(panel);
+				menu = OpenOnMap();
 				Console.WriteLine("reward pending: " + manager.NeedShowRewardMenu + "; server's commands: " + string.Join(" ", server.Commands));
 
 				Console.WriteLine("-- the server fails the top list (500)");
@@ -87,6 +96,27 @@ namespace Host
 			}
 			PlayerLoop.SendApplicationQuit();
 			return 0;
+		}
+
+		/// <summary>
+		/// The map (its menus tapped away), then WeeklyEventMenu presented through MenuManager.
+		/// </summary>
+		static WeeklyEventMenu OpenOnMap()
+		{
+			SceneSwitcher.Instance.LoadScene(MapScene.Name, null, false);
+			Frames(() =>
+			{
+				foreach (var shown in UnityEngine.Object.FindObjectsOfType<CommonMenu>().Where(m => m.IsShowing && !(m is WeeklyEventMenu)))
+				{
+					shown.GetComponentInChildren<Button>().onClick.Invoke();
+				}
+				return MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished;
+			});
+			var menu = MenuManager.Instance.GetMenu<WeeklyEventMenu>().IsShowing ? MenuManager.Instance.GetMenu<WeeklyEventMenu>() : MenuManager.Instance.Present<WeeklyEventMenu>();
+			Frames(() => WeeklyEventManager.Instance.AllCommandsExecuted);
+			PlayerLoop.RunFrame(1f);
+			Print(menu.transform.GetChild(0).GetComponent(PanelType));
+			return menu;
 		}
 
 		static void Frames(Func<bool> done)

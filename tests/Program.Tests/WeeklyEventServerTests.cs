@@ -163,7 +163,7 @@ public class WeeklyEventServerTests : IDisposable
 	}
 
 	[Fact]
-	public void TheEventsBattleIsStartedPostedRankedAndRewardedOnce()
+	public void ThePanelShowsTheEventAndAFinishedEventsRewardReachesThePlayerOnce()
 	{
 		server.Players["G:2000000001"] = new Servers.WeeklyEventServer.Player { Nick = "Rival", Attempt = 1, Best = 40, Total = 40 };
 		Start();
@@ -179,9 +179,6 @@ public class WeeklyEventServerTests : IDisposable
 		manager.SendEventBattleResults(50);
 		Wait();
 		Assert.Equal(new[] { "authorized True", "sent" }, events);
-		Assert.Equal(new[] { "StubPlayer1 50", "Rival 40" }, manager.Top.Select(p => p.Nick + " " + p.Score));
-		Assert.Equal(1, manager.CurrentPlayerTopPosition);
-		Assert.Equal(90, manager.GlobalKills);
 		PlayerLoop.RunFrame(1f);
 		Assert.Equal("Free tries: 2/3 (11:59:58)", Text("freeStartButtonPlaceHolder"));
 

@@ -46,7 +46,7 @@ namespace Host
 			fuelBar.gameObject.SetActive(false);
 			Set(menuManager, "staminaBar", fuelBar);
 			Set(menuManager, "zombiesCounter", Child("ZombiesCounter", hud).AddComponent<EventZombiesCounter>());
-			Set(menuManager, "menuPrefabs", new List<CommonMenu> { Victory(prefabs), Pause(prefabs) });
+			Set(menuManager, "menuPrefabs", new List<CommonMenu> { Victory(prefabs), Pause(prefabs), PvpScene.EndBattleMenu(prefabs) });
 			holder.SetActive(true);
 			return menuManager;
 		}

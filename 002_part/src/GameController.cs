@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -184,6 +186,11 @@ public class GameController : SceneController
         BattleLoot = new BattleLoot(mission);
 
         humanSpawner.InitHumanSpawner(UnitTeam.Left, battleBus, waterManager);
+        if (Settings.Mode == Mode.PvP)
+        {
+            StartPvP();
+            return;
+        }
         humanSpawner.Activate();
 
         billUnit.gameObject.AddComponent<BillBehaviour>().InitBill(UnitTeam.Left, CreatureTemplate.CreatureType.h_bill, billUnit, battleBus, waterManager);
@@ -208,7 +215,33 @@ public class GameController : SceneController
     }
 
     /// <summary>
-    /// The side whose base falls loses.
+    /// A PvP battle: the player's deck and the rival's stand on their cells of the field and fight.
+    /// </summary>
+    private void StartPvP()
+    {
+        PVPBattleSettings pvp = Settings.PVPSettings;
+        zombieSpawner.InitZombieSpawner(UnitTeam.Right, zombieSpawner.transform, false);
+        float centerX = (humanBase.transform.position.x + zombieBase.transform.position.x) / 2f;
+        foreach (PVPUnit unit in pvp.CurrentPlayerDeck)
+        {
+            Vector3 pos = PVPManager.Instance.GetUnitPosition(unit.Position, UnitTeam.Left);
+            humanSpawner.SpawnUnit(unit.CreatureType, centerX + pos.x, pos.z, Spawner.TeamToDir(UnitTeam.Left), Colors.DefaultUnitColor);
+        }
+        foreach (PVPUnit unit in pvp.CurrentEnemy.Deck)
+        {
+            Vector3 pos = PVPManager.Instance.GetUnitPosition(unit.Position, UnitTeam.Right);
+            zombieSpawner.SpawnUnit(unit.CreatureType, centerX + pos.x, pos.z, Spawner.TeamToDir(UnitTeam.Right), Colors.DefaultUnitColor);
+        }
+        BattleState = BattleStateEnum.Battle;
+    }
+
+    private bool HasUnits(UnitTeam team)
+    {
+        return UnitRegister.Units.Any(u => u.Team == team && u.Type != UnitType.Base && !u.IsDead);
+    }
+
+    /// <summary>
+    /// The side whose base falls loses; in PvP also the side with no units left.
     /// </summary>
     private void Update()
     {
@@ -216,7 +249,15 @@ public class GameController : SceneController
         {
             return;
         }
-        if (humanBase.IsDead)
+        if (Settings.Mode == Mode.PvP && !HasUnits(UnitTeam.Left))
+        {
+            EndBattle(BattleStateEnum.RightTeamWon);
+        }
+        else if (Settings.Mode == Mode.PvP && !HasUnits(UnitTeam.Right))
+        {
+            EndBattle(BattleStateEnum.LeftTeamWon);
+        }
+        else if (humanBase.IsDead)
         {
             EndBattle(BattleStateEnum.RightTeamWon);
         }
@@ -235,6 +276,11 @@ public class GameController : SceneController
         Debug.Log("Battle ended: " + result);
         BattleEnded();
 
+        if (Settings.Mode == Mode.PvP)
+        {
+            EndPvP(result);
+            return;
+        }
         if (Settings.Mode != Mode.Campaign)
         {
             return;
@@ -250,6 +296,27 @@ public class GameController : SceneController
         {
             MissionsStorage.Instance.AddMissionLoss(mission.Id, busHP);
         }
+    }
+
+    /// <summary>
+    /// EndPVPBattleMenu shows the result: a user fight's, or a room fight's rivals defeated.
+    /// </summary>
+    private void EndPvP(BattleStateEnum result)
+    {
+        PVPBattleSettings pvp = Settings.PVPSettings;
+        if (pvp.CurrentMode == PVPBattleSettings.BattleMode.User)
+        {
+            menuManager.Present<EndPVPBattleMenu>(m => m.UserFightInit(result, pvp.CurrentLeague));
+            return;
+        }
+        if (result == BattleStateEnum.LeftTeamWon)
+        {
+            pvp.WonBattles.Add(pvp.CurrentEnemy);
+            pvp.NewDefeatedUserIds.Add(pvp.CurrentEnemy.UserId);
+        }
+        List<string> oldDefeated = pvp.Enemies.Where(e => e.Defeated).Select(e => e.UserId).ToList();
+        bool lastRivalDefeated = result == BattleStateEnum.LeftTeamWon && pvp.CurrentBattleNumber == pvp.Enemies.Count - 1;
+        menuManager.Present<EndPVPBattleMenu>(m => m.RoomFightInit(oldDefeated, pvp.NewDefeatedUserIds, lastRivalDefeated, pvp.CurrentLeague));
     }
 
     /// <summary>

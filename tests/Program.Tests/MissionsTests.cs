@@ -30,7 +30,7 @@ public class MissionsTests
 	{
 		var folder = NewStart.Run();
 		var missions = Start(folder);
-		Assert.Equal(new[] { 1, 2, 3 }, missions.Missions.Keys);
+		Assert.Equal(new[] { 1, 2, 3, PVPManager.PVPMissionId }, missions.Missions.Keys);
 		var mission = missions.GetMission(2);
 		Assert.Equal(2, mission.MissionComplexity);
 		Assert.Equal(150, mission.GetReward(true).Currencies[InGameCurrencies.Coins]);

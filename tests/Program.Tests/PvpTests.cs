@@ -106,6 +106,7 @@ public class PvpTests
 	{
 		using (var server = ShowMap())
 		{
+			Host.BattleScene.Register();
 			Assert.Equal(PVPManager.PVPAvailability.FightAvailable, PVPManager.Instance.PVPAvailabilityState);
 			var menu = OpenPvp();
 			// No deck on the server: status 0 opens the deck editor; the reply's password is kept.
@@ -136,9 +137,14 @@ public class PvpTests
 			Assert.Equal(new[] { 3, 2 }, pvp.CurrentEnemy.Deck.Select(u => u.UnitLevel));
 			Assert.Equal(PaintManager.Paint.yellow + 2, pvp.CurrentEnemy.BusPaint);
 
-			// The fight is won: the end menu gives league 1's end battle reward and tells the server.
+			// Both decks stand on their cells and fight; the player's wins: the end menu gives league 1's
+			// end battle reward and tells the server.
+			var controller = GameController.Instance;
+			Assert.Equal(new[] { Farmer, CreatureTemplate.CreatureType.h_charlotte, Farmer, Builder }, controller.UnitRegister.Units.Where(u => u.Type != UnitType.Base).Select(u => u.CreatureType));
 			var coins = MoneyManager.Instance.Coins;
-			EndMenu().UserFightInit(GameController.BattleStateEnum.LeftTeamWon, pvp.CurrentLeague);
+			Assert.True(Until(() => controller.BattleState != GameController.BattleStateEnum.Battle));
+			Assert.Equal(GameController.BattleStateEnum.LeftTeamWon, controller.BattleState);
+			Assert.True(UnityEngine.Object.FindObjectsOfType<EndPVPBattleMenu>().Single().IsShowing);
 			Assert.Equal(coins + 10, MoneyManager.Instance.Coins);
 			Assert.True(Until(() => server.PlayerMedals == 1));
 			Assert.Equal(new[] { "GetStatus", "GetStatus", "BeginFightUser", "EndFightUser" }, Commands(server));

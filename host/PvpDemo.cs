@@ -1,8 +1,8 @@
 // PVP, opened by the player (the host) once the map shows: the PVP server stand-in holds a room of
 // two rivals; the player signs in to Game Center, opens PVPMenu (a new player: the deck editor),
 // puts units on the deck and saves it as the league ends (status 2: the league ended menu and its
-// reward), sees the room, fights the first rival and wins (the battle's PVP side is not built: its
-// scene holds only EndPVPBattleMenu, told the result).
+// reward), sees the room and fights the first rival in the battle scene: both decks stand on their
+// cells and fight; EndPVPBattleMenu shows the result.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -28,8 +28,6 @@ namespace Host
 				server.AddRival("r1", "Rival One", 4, deck, new byte[] { 2 });
 				server.AddRival("r2", "Rival Two", 1, deck);
 				Leaderboards.LeaderboardService.Instance.AuthenticateWithUI(() => { });
-				EndPVPBattleMenu end = null;
-				SceneManager.RegisterBuilder("Battle", () => end = PvpScene.EndBattleMenu(new GameObject("BattleMenus")));
 
 				var menu = Open();
 				var editor = menu.GetComponentInChildren<EditDeckView>(true);
@@ -61,14 +59,16 @@ namespace Host
 
 				coins = MoneyManager.Instance.Coins;
 				Tap(rows[0], "combatButton");
-				PlayerLoop.RunUntil(() => { System.Threading.Thread.Sleep(1); return end != null; });
+				PlayerLoop.RunUntil(() => { System.Threading.Thread.Sleep(1); return GameController.Instance != null; });
+				var controller = GameController.Instance;
 				var pvp = GameController.Settings.PVPSettings;
 				Console.WriteLine("battle: " + pvp.CurrentMode + " against " + pvp.CurrentEnemy.Nick + ", bus " + pvp.CurrentEnemy.BusPaint + ", deck " + string.Join(" ", pvp.CurrentEnemy.Deck.Select(u => u.CreatureType + " rank " + u.UnitLevel + "@" + u.Position)));
-				end.gameObject.SetActive(true);
-				end.UserFightInit(GameController.BattleStateEnum.LeftTeamWon, pvp.CurrentLeague);
-				PlayerLoop.RunUntil(() => { System.Threading.Thread.Sleep(1); return server.PlayerMedals == 1; });
+				Console.WriteLine("on the field: " + string.Join(" ", controller.UnitRegister.Units.Where(u => u.Type != UnitType.Base).Select(u => u.Team + " " + u.CreatureType + " at " + u.XZ.x.ToString("0") + "," + u.XZ.y.ToString("0"))));
+				PlayerLoop.RunUntil(() => { System.Threading.Thread.Sleep(1); return controller.BattleState != GameController.BattleStateEnum.Battle; });
+				PlayerLoop.RunUntil(() => { System.Threading.Thread.Sleep(1); return controller.BattleState != GameController.BattleStateEnum.LeftTeamWon || server.PlayerMedals == 1; });
 				PlayerLoop.RunFrames(60);
-				Console.WriteLine("won: coins +" + (MoneyManager.Instance.Coins - coins) + ", medals on the server " + server.PlayerMedals);
+				var end = UnityEngine.Object.FindObjectsOfType<EndPVPBattleMenu>().FirstOrDefault(m => m.IsShowing);
+				Console.WriteLine("battle ended at " + Time.time.ToString("0.0") + " s: " + controller.BattleState + "; EndPVPBattleMenu shown: " + (end != null) + "; coins +" + (MoneyManager.Instance.Coins - coins) + ", medals on the server " + server.PlayerMedals);
 				Console.WriteLine("commands: " + string.Join(" ", server.Requests.Select(r => (string)r["Cmd"])));
 			}
 		}

@@ -268,6 +268,31 @@ public class PvpTests
 	}
 
 	[Fact]
+	public void InTheBattleSceneTheSideWithoutUnitsLosesAndARoomFightWonTellsTheServerOfTheRival()
+	{
+		using (var server = ShowMap())
+		{
+			Host.BattleScene.Register();
+			PVPServerPasswordHandler.Instance.Password = server.Password;
+			server.PlayerDeck = new byte[] { (byte)CreatureTemplate.CreatureType.h_charlotte, 0 };
+			server.League = 2;
+			var menu = OpenPvp();
+			((IViewMediator)menu).BeginFightRoom();
+			Assert.True(Until(() => GameController.Instance != null));
+			var controller = GameController.Instance;
+			// Charlotte against the first rival's farmer and builder.
+			Assert.Equal(new[] { UnitTeam.Left, UnitTeam.Right, UnitTeam.Right }, controller.UnitRegister.Units.Where(u => u.Type != UnitType.Base).Select(u => u.Team));
+			Assert.True(Until(() => controller.BattleState != GameController.BattleStateEnum.Battle));
+			Assert.Equal(GameController.BattleStateEnum.LeftTeamWon, controller.BattleState);
+			Assert.False(controller.ZombieBase.IsDead);
+			Assert.True(UnityEngine.Object.FindObjectsOfType<EndPVPBattleMenu>().Single().IsShowing);
+			Assert.Equal(new[] { "r1" }, GameController.Settings.PVPSettings.NewDefeatedUserIds);
+			Assert.True(Until(() => server.PlayerMedals == 1));
+			Assert.Equal(new[] { "GetStatus", "BeginFightRoom", "EndFightRoom" }, Commands(server));
+		}
+	}
+
+	[Fact]
 	public void TheEndMenuTellsTheServerOnlyOfAUserFightWonOrOfRivalsDefeatedInARoom()
 	{
 		using (var server = ShowMap())

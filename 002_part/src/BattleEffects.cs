@@ -11,6 +11,7 @@ public class BattleEffects : MonoBehaviour
     [SerializeField] private GameObject bangExplosion;
     [SerializeField] private GameObject fxLightning;
     [SerializeField] private GameObject fxDustExplosion;
+    [SerializeField] private FxLootItem fxLootItem;
 
     public FxBalloon FxBalloon
     {
@@ -40,5 +41,10 @@ public class BattleEffects : MonoBehaviour
     public GameObject FxDustExplosion
     {
         get { return fxDustExplosion; }
+    }
+
+    public FxLootItem FxLootItem
+    {
+        get { return fxLootItem; }
     }
 }

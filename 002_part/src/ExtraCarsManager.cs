@@ -11,4 +11,9 @@ public class ExtraCarsManager
     }
 
     public bool NeedExtraCarReward { get; private set; }
+
+    public void SetNeedExtraReward()
+    {
+        NeedExtraCarReward = true;
+    }
 }

@@ -6,7 +6,7 @@ using System.Linq;
 /// What the player gets: currencies, items, random items and unopened packs. Its string form
 /// (Parse, QuestRewardSaveToString) lists entries separated by commas: "coins 100", "prem 5",
 /// "item &lt;id&gt; &lt;count&gt;", "random item &lt;count&gt;" (items picked when the reward is resolved)
-/// and "pack &lt;box&gt; &lt;count&gt;" ("pack legbox 1").
+/// "pack &lt;box&gt; &lt;count&gt;" ("pack legbox 1") and "part &lt;car part&gt; &lt;count&gt;" ("part WindowBars 1").
 /// </summary>
 public class QuestReward
 {
@@ -34,6 +34,16 @@ public class QuestReward
     }
 
     public List<RandomElement> RandomItems { get; private set; }
+
+    /// <summary>
+    /// Each car part as often as its count.
+    /// </summary>
+    public IEnumerable<CarPartId> CarPartsList
+    {
+        get { return carParts; }
+    }
+
+    private readonly List<CarPartId> carParts = new List<CarPartId>();
 
     /// <summary>
     /// The reward's first currency, for a reward of one currency (a price); None without one.
@@ -80,6 +90,9 @@ public class QuestReward
                             ItemCategory = (RandomElement.Category)Enum.Parse(typeof(RandomElement.Category), words[1], true),
                             Count = int.Parse(words[2])
                         });
+                        break;
+                    case "part":
+                        reward.carParts.AddRange(Enumerable.Repeat((CarPartId)Enum.Parse(typeof(CarPartId), words[1], true), int.Parse(words[2])));
                         break;
                     case "pack":
                         reward.AddPacks((Shop.Box)Enum.Parse(typeof(Shop.Box), words[1], true), int.Parse(words[2]));

@@ -103,6 +103,7 @@ namespace Host
 			Set(controller, "inputModule", controllerObject.AddComponent<InputModule>());
 
 			EffectsScene.Add(controller, controllerObject, prefabs);
+			VanScene.Add(controller, controllerObject, prefabs, battleEffects, unitPrefab.GetComponent<BattleUnit>());
 			effects.SetActive(true);
 			controllerObject.SetActive(true);
 		}

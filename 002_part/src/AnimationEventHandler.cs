@@ -2,10 +2,13 @@ using UnityEngine;
 
 /// <summary>
 /// Raises AnimationEvent where its object's clips put their event: once the clip its animator
-/// plays has played through, once each time the object is enabled.
+/// plays has played through (eventState's clip when one is named), once each time the object is
+/// enabled.
 /// </summary>
 public class AnimationEventHandler : MonoBehaviour
 {
+    [SerializeField] private string eventState;
+
     private Animator animator;
     private bool raised;
 
@@ -25,7 +28,8 @@ public class AnimationEventHandler : MonoBehaviour
 
     private void Update()
     {
-        if (!raised && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+        var state = animator.GetCurrentAnimatorStateInfo(0);
+        if (!raised && state.normalizedTime >= 1f && (string.IsNullOrEmpty(eventState) || state.IsName(eventState)))
         {
             raised = true;
             AnimationEvent();

@@ -12,6 +12,14 @@ public class ExtraCarsManager
 
     public bool NeedExtraCarReward { get; private set; }
 
+    /// <summary>
+    /// A new battle: no van opened in it yet.
+    /// </summary>
+    public void Init()
+    {
+        NeedExtraCarReward = false;
+    }
+
     public void SetNeedExtraReward()
     {
         NeedExtraCarReward = true;

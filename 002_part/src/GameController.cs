@@ -28,6 +28,7 @@ public class GameController : SceneController
     [SerializeField] private Turret turretPrefab;
     [SerializeField] private HolderActionDrops holderActionDrops;
     [SerializeField] private MenuManager menuManager;
+    [SerializeField] private Van van;
 
     private bool isBattlePaused;
 
@@ -202,6 +203,14 @@ public class GameController : SceneController
         if (!string.IsNullOrEmpty(mission.SpawnUnderTheRoad))
         {
             skeletonSpawner.Init(mission.SpawnUnderTheRoad);
+        }
+
+        ExtraCarsManager.Instance.Init();
+        if (!string.IsNullOrEmpty(mission.ExtraCarInfo.Name))
+        {
+            van.transform.position = mission.ExtraCarInfo.Position;
+            van.gameObject.SetActive(true);
+            van.Init(MissionsStorage.Instance.IsExtraCarOpened(mission.Id, mission.ExtraCarInfo.Name), mission);
         }
 
         BattleState = BattleStateEnum.Battle;

@@ -71,9 +71,11 @@ namespace Host
 				{
 					CloudDemo.Run();
 				}
+				if (args.Contains("van")) VanDemo.Prepare();
 				if (Map())
 				{
 					if (args.Contains("effects")) EffectsDemo.Run();
+					if (args.Contains("van")) VanDemo.Run();
 					var battle = args.FirstOrDefault(a => a.StartsWith("battle="));
 					if (battle == "battle=pause") BattleEndDemo.Pause();
 					else Battle(battle == null || battle != "battle=loss");

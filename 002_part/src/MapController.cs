@@ -20,6 +20,9 @@ public class MapController : SceneController
     private Canvas canvasHUD;
 
     [SerializeField]
+    private Canvas canvasDebug;
+
+    [SerializeField]
     private Transform mapGUI;
 
     [SerializeField]
@@ -54,6 +57,11 @@ public class MapController : SceneController
     public Canvas CanvasHUD
     {
         get { return canvasHUD; }
+    }
+
+    public Canvas CanvasDebug
+    {
+        get { return canvasDebug; }
     }
 
     /// <summary>

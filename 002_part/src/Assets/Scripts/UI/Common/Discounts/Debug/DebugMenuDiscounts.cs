@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Assets.Scripts.UI.Common.Discounts.Debug
+{
+    public class DebugMenuDiscounts : MonoBehaviour
+    {
+    }
+}

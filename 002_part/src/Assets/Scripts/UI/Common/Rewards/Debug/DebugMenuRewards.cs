@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Assets.Scripts.UI.Common.Rewards.Debug
+{
+    public class DebugMenuRewards : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Assets.Scripts.UI.Common.UnitsUpgradePopup.Debug
+{
+    public class DebugMenuUpgradeUnits : MonoBehaviour
+    {
+    }
+}

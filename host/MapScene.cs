@@ -77,6 +77,7 @@ namespace Host
 			Set(controller, "blackCamera", Child("BlackCamera", controllerObject).AddComponent<Camera>());
 			Set(controller, "mainCamera", mainCamera);
 			Set(controller, "canvasHUD", canvasHUD);
+			Set(controller, "canvasDebug", Child("CanvasDebug", controllerObject).AddComponent<Canvas>());
 			Set(controller, "mapGUI", Child("MapGUI", canvasHUD.gameObject).AddComponent<RectTransform>());
 			Set(controller, "mapViewer", Child("MapViewer", controllerObject).AddComponent<MapViewer>());
 			Set(controller, "presenter", presenter);

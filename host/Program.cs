@@ -3,7 +3,7 @@
 // runs frames; it raises the device's events for the plug-ins and answers the device's alerts.
 // Then it loads the map scene through the game's scene switching, taps through the menus the map
 // presents and prints what happens.
-//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played] [-- cloud] [-- shop] [-- card] [-- pvp] [-- effects]
+//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played] [-- cloud] [-- shop] [-- card] [-- pvp] [-- effects] [-- debug]
 //   offline: the config server is down; nodate: the date source is down too; played: the first
 //   set's missions are won (as the battles, which come later, would record them) before the map;
 //   shop: once the map shows, the player opens the shop (ShopDemo).
@@ -89,6 +89,8 @@ namespace Host
 				if (args.Contains("analytics")) SocialDemo.Analytics();
 				if (args.Contains("pvp") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
 					PvpDemo.Run();
+				if (args.Contains("debug") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
+					DebugDemo.Run();
 				PlayerLoop.SendApplicationQuit();
 			}
 			return 0;

@@ -12,6 +12,31 @@ public class AchievementService
         get { return instance; }
     }
 
+    private readonly System.Collections.Generic.Dictionary<Achievement, int> progress = new System.Collections.Generic.Dictionary<Achievement, int>();
+
+    public void Show()
+    {
+        Debug.Log("AchievementService.Show");
+    }
+
+    public void ResetAll()
+    {
+        progress.Clear();
+    }
+
+    public void Load()
+    {
+        Debug.Log("AchievementService.Load: " + progress.Count);
+    }
+
+    public void PostAll()
+    {
+        foreach (var pair in progress)
+        {
+            Debug.Log("AchievementService.Post: " + pair.Key + " " + pair.Value);
+        }
+    }
+
     public void Post(Achievement achievement)
     {
         Post(achievement, 1);
@@ -20,5 +45,8 @@ public class AchievementService
     public void Post(Achievement achievement, int progress)
     {
         Debug.Log("AchievementService.Post: " + achievement + " +" + progress);
+        int current;
+        this.progress.TryGetValue(achievement, out current);
+        this.progress[achievement] = current + progress;
     }
 }

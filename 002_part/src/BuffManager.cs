@@ -16,7 +16,10 @@ public class BuffManager : CommonReader
     public enum Type
     {
         None = 0,
-        EnergyDrink
+        EnergyDrink,
+        EnhancedTeam,
+        ImprovedGenerator,
+        Count
     }
 
     public enum RankDependentType
@@ -29,6 +32,23 @@ public class BuffManager : CommonReader
     /// "buff_&lt;Type&gt;": { "&lt;RankDependentType&gt;": number }.
     /// </summary>
     private readonly Dictionary<Type, Dictionary<string, object>> buffs = new Dictionary<Type, Dictionary<string, object>>();
+
+    private readonly Dictionary<Type, int> storage = new Dictionary<Type, int>();
+
+    public event System.Action BuffStorageChanged = delegate { };
+
+    public int GetBuffCount(Type type)
+    {
+        int count;
+        storage.TryGetValue(type, out count);
+        return count;
+    }
+
+    public void AddBuffToStorage(Type type, int count)
+    {
+        storage[type] = GetBuffCount(type) + count;
+        BuffStorageChanged();
+    }
 
     /// <summary>
     /// The buff's value of that kind; 0 when the config has none. The config gives one value for

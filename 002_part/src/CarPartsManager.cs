@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.Collections.Generic;
 
@@ -18,6 +19,35 @@ public class CarPartsManager : CommonReader
     }
 
     private readonly Dictionary<CarPartId, CarPartInfo> infos = new Dictionary<CarPartId, CarPartInfo>();
+
+    private readonly List<OwnedPart> ownedParts = new List<OwnedPart>();
+
+    public event Action PartsChanged = delegate { };
+
+    public IEnumerable<CarPartInfo> AllPartInfos
+    {
+        get { return infos.Values; }
+    }
+
+    public int OwnedPartsCount
+    {
+        get { return ownedParts.Count; }
+    }
+
+    public void AddOwnedPart(CarPartId id)
+    {
+        ownedParts.Add(new OwnedPart(id));
+        PartsChanged();
+    }
+
+    /// <summary>
+    /// Any part of the pool (all parts when null) but the excluded ones.
+    /// </summary>
+    public CarPartId GetRandomDetail(ICollection<CarPartId> exclude, ICollection<CarPartId> pool, DropManager.RandomSeed seed)
+    {
+        var candidates = (pool ?? infos.Keys).Where(i => exclude == null || !exclude.Contains(i)).ToList();
+        return candidates[DropManager.Instance.RandomInt(0, candidates.Count, seed)];
+    }
 
     public static CarPartCategory GetCategory(CarPartId id)
     {
@@ -42,6 +72,7 @@ public class CarPartsManager : CommonReader
             }
             infos[id] = new CarPartInfo
             {
+                Id = id,
                 Category = (CarPartCategory)Enum.Parse(typeof(CarPartCategory), (string)data["category"]),
                 Shield = Convert.ToInt32(data["shield"]),
             };
@@ -76,6 +107,8 @@ public class CarPartsManager : CommonReader
 
     public class CarPartInfo
     {
+        public CarPartId Id { get; set; }
+
         /// <summary>
         /// What the seller pays the player for one.
         /// </summary>

@@ -653,7 +653,7 @@ public class DebugMenu : WindowMenu
     /// This and the handlers below only adapt event signatures. Their arguments are ignored and the
     /// whole info text is rebuilt.
     /// </summary>
-    void OnStaminaChanged(int stamina)
+    void OnStaminaChanged()
     {
         UpdateCheatsInfo();
     }

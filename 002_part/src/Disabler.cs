@@ -27,8 +27,12 @@ public static class Disabler
     /// <summary>
     /// The element takes taps only when enabled, and is greyed out otherwise.
     /// </summary>
-    public static void SetUIElementInteractableOrGrayscale(Selectable element, bool interactable)
+    public static void SetUIElementInteractableOrGrayscale(Selectable element, bool interactable, Material material = null)
     {
+        if (material != null)
+        {
+            grayscaleMaterial = material;
+        }
         element.interactable = interactable;
         SetUIElementGrayscale(element.transform, !interactable);
     }

@@ -6,4 +6,9 @@ using UnityEngine.UI;
 public class GreenButton : Button
 {
     public bool RequireGlow { get; set; }
+
+    public TextV2 Text
+    {
+        get { return GetComponentInChildren<TextV2>(); }
+    }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -31,6 +32,18 @@ public class ItemStorage : CommonReader, ISaveable
     /// <summary>
     /// The owned items, one entry an item.
     /// </summary>
+    public event Action ItemChanged = delegate { };
+
+    public IEnumerable<CollectableItem> AllItems
+    {
+        get { return items.Values; }
+    }
+
+    public int AvailableItemsCount
+    {
+        get { return inventory.Values.Sum(); }
+    }
+
     public IEnumerable<InventoryItem> AvailableInventory
     {
         get { return inventory.Where(p => p.Value > 0).Select(p => new InventoryItem(items[p.Key])); }
@@ -81,11 +94,31 @@ public class ItemStorage : CommonReader, ISaveable
         return candidates[DropManager.Instance.RandomInt(0, candidates.Count, seed)];
     }
 
+    /// <summary>
+    /// Any item of the pool (all items when null) but the excluded ones.
+    /// </summary>
+    public CollectableItem GetRandomItem(ICollection<CollectableItem> exclude, ICollection<CollectableItem> pool, DropManager.RandomSeed seed)
+    {
+        var candidates = (pool ?? items.Values).Where(i => exclude == null || !exclude.Contains(i)).ToList();
+        return candidates[DropManager.Instance.RandomInt(0, candidates.Count, seed)];
+    }
+
     public void AddItem(string id, int count)
     {
         int amount;
         inventory.TryGetValue(id, out amount);
         inventory[id] = amount + count;
+        ItemChanged();
+    }
+
+    public void RemoveItem(string id, int count)
+    {
+        inventory[id] -= count;
+        if (inventory[id] <= 0)
+        {
+            inventory.Remove(id);
+        }
+        ItemChanged();
     }
 
     void ISaveable.CleanupBeforeOnLoad()

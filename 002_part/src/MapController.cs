@@ -103,6 +103,12 @@ public class MapController : SceneController
     /// <summary>
     /// A fullscreen menu turns the map's camera off while it shows.
     /// </summary>
+    public void ShowLoadScreen()
+    {
+        blackCamera.enabled = true;
+        SceneSwitcher.Instance.LoadScene("Map", null, true);
+    }
+
     public void ToggleMainCamera(bool on)
     {
         mainCamera.enabled = on;

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections;
 using UnityEngine;
 
@@ -8,6 +9,17 @@ using UnityEngine;
 public class MapViewer : MonoBehaviour
 {
     public bool IsAnimatingReward { get; private set; }
+
+    /// <summary>
+    /// Wins every mission of the map's set with all its stars.
+    /// </summary>
+    public void ForceOpenCurrentSet()
+    {
+        foreach (var mission in MissionsStorage.Instance.Missions.Values.Where(m => m.SetId == SetManager.Instance.ActiveSet).ToList())
+        {
+            MissionsStorage.Instance.AddMissionWin(mission.Id, MissionsStorage.MaxStars, 0);
+        }
+    }
 
     public IEnumerator CoAnimateCompletedMission()
     {

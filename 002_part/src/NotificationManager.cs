@@ -13,6 +13,24 @@ public class NotificationManager
 
     public NotificationType LaunchNotificationToHandle { get; private set; }
 
+    private readonly System.Collections.Generic.List<NotificationType> scheduled = new System.Collections.Generic.List<NotificationType>();
+
+    public void ClearNotifications()
+    {
+        scheduled.Clear();
+    }
+
+    public void PrintLocalNotifications()
+    {
+        UnityEngine.Debug.Log("NotificationManager: " + string.Join(", ", scheduled));
+    }
+
+    public void ScheduleNotificationsAndUpdateBadgeNumber()
+    {
+        scheduled.Clear();
+        scheduled.Add(NotificationType.None);
+    }
+
     public void SetLaunchNotificationHandled()
     {
         LaunchNotificationToHandle = NotificationType.None;

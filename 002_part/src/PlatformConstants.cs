@@ -7,7 +7,8 @@ public static class PlatformConstants
 {
     public enum Keys
     {
-        SourceAppDA
+        SourceAppDA,
+        DownloadDAZW
     }
 
     private static readonly Dictionary<Keys, string> values = new Dictionary<Keys, string>();
@@ -15,6 +16,11 @@ public static class PlatformConstants
     public static string SourceAppDA
     {
         get { return values[Keys.SourceAppDA]; }
+    }
+
+    public static string DownloadDAZW
+    {
+        get { return values[Keys.DownloadDAZW]; }
     }
 
     public static bool HaveValue(Keys key)

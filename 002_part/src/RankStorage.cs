@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using SaveGame;
 
@@ -28,6 +29,11 @@ public class RankStorage : CommonReader, ISaveable
     /// </summary>
     public event Action LevelGained = delegate { };
 
+    /// <summary>
+    /// Raised when xp is added: the xp now, and the xp added.
+    /// </summary>
+    public event Action<int, int> ExpGained = delegate { };
+
     public static RankStorage Instance
     {
         get { return instance; }
@@ -46,6 +52,25 @@ public class RankStorage : CommonReader, ISaveable
             int level;
             GetPlayerXpInfo(XP, out percent, out level);
             return level;
+        }
+    }
+
+    /// <summary>
+    /// The xp at which the next level is reached.
+    /// </summary>
+    public int RequiredXP
+    {
+        get { return levelsXp.Take(PlayerLevel).Sum(); }
+    }
+
+    public void AddXP(int xp)
+    {
+        int level = PlayerLevel;
+        XP += xp;
+        ExpGained(XP, xp);
+        if (PlayerLevel > level)
+        {
+            LevelGained();
         }
     }
 

@@ -35,6 +35,17 @@ public class SetManager : CommonReader, ISaveable
     /// </summary>
     public int ActiveSet { get; private set; }
 
+    public IEnumerable<int> AllVisibleSetsIds
+    {
+        get { return Enumerable.Range(1, VisibleSetCount); }
+    }
+
+    public void ChangeSet(int set, Action onChanged)
+    {
+        ActiveSet = set;
+        onChanged();
+    }
+
     public override void ClearLoadedItems()
     {
     }

@@ -17,6 +17,23 @@ public class StaminaManager : ISaveable
 
     public int Stamina { get; private set; }
 
+    private int stash;
+
+    public void AddToStash(int amount)
+    {
+        stash += amount;
+    }
+
+    /// <summary>
+    /// Moves up to amount from the stash into the stamina.
+    /// </summary>
+    public void AddFromStash(int amount)
+    {
+        amount = Math.Min(amount, stash);
+        stash -= amount;
+        Add(amount);
+    }
+
     public void Add(int amount)
     {
         Stamina += amount;
@@ -32,15 +49,18 @@ public class StaminaManager : ISaveable
     void ISaveable.CleanupBeforeOnLoad()
     {
         Stamina = 0;
+        stash = 0;
     }
 
     void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
     {
         Stamina = loaderServer.LoadItem("StaminaManager.stamina", 0);
+        stash = loaderServer.LoadItem("StaminaManager.stash", 0);
     }
 
     void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
     {
         saverServer.SaveItem("StaminaManager.stamina", Stamina);
+        saverServer.SaveItem("StaminaManager.stash", stash);
     }
 }

@@ -52,6 +52,11 @@ public class SyncManager : ISaveable
 
     public SyncState State { get; private set; }
 
+    public bool IsLoggedInAndSynced
+    {
+        get { return !string.IsNullOrEmpty(AWSCognito.Instance.IdentityId) && DidFullSyncAtLeastOnce; }
+    }
+
     public int LoadedSaveGameVersion { get; private set; }
 
     /// <summary>

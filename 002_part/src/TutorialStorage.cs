@@ -14,6 +14,16 @@ public class TutorialStorage
         get { return instance; }
     }
 
+    /// <summary>
+    /// Every tutorial counts as done.
+    /// </summary>
+    public bool AllPassed { get; private set; }
+
+    public void PassAll()
+    {
+        AllPassed = true;
+    }
+
     public void UpdateTutorial(string tutorialName, int missionId)
     {
         missionByTutorial[tutorialName] = missionId;

@@ -283,6 +283,15 @@ public class UnitsManager : CommonReader, ISaveable
         return IsHumanPerson(unit) && IsOwned(unit) && (record == null ? 0 : record.CurrentRank) < UnitUpgradeManager.Instance.MaxRank;
     }
 
+    /// <summary>
+    /// The player gets every person.
+    /// </summary>
+    public void UnlockAllUnits()
+    {
+        claimedUnits.UnionWith(creatures.Keys.Where(IsHumanPerson));
+        SaveGameService.Instance.SaveUserData("All units unlocked");
+    }
+
     private bool IsOwned(CreatureTemplate.CreatureType unit)
     {
         return claimedUnits.Contains(unit) || unitsSelectedForBattle.Contains(unit);

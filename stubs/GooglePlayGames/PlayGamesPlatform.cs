@@ -29,6 +29,8 @@ namespace PlayGames
 
 		public bool IsAuthenticated() { return authenticated; }
 
+		public void SignOut() { authenticated = false; }
+
 		public string GetUserId() { return authenticated ? availableId : null; }
 
 		public string GetUserDisplayName() { return authenticated ? availableName : null; }

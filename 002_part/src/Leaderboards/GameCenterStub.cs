@@ -40,6 +40,11 @@ namespace Leaderboards
         /// <summary>
         /// A signature of the player id and time, which only a signed-in player gets.
         /// </summary>
+        public override void Logout()
+        {
+            isAuthenticated = false;
+        }
+
         public override void GenerateIdentityVerificationSignature()
         {
             if (!isAuthenticated)

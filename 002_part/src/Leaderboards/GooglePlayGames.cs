@@ -33,6 +33,11 @@ namespace Leaderboards
             PlayGamesPlatform.Instance.Authenticate(callback);
         }
 
+        public override void Logout()
+        {
+            PlayGamesPlatform.Instance.SignOut();
+        }
+
         public void GetIdToken(Action<string> callback)
         {
             PlayGamesPlatform.Instance.GetIdToken(token =>

@@ -17,5 +17,9 @@ namespace Leaderboards
         /// Signs the player in, showing the platform's login; the callback gets whether it worked.
         /// </summary>
         public abstract void Authenticate(Action<bool> callback);
+
+        public virtual void Logout()
+        {
+        }
     }
 }

@@ -53,6 +53,40 @@ namespace Leaderboards
             get { return Leaderboard.LocalPlayerId; }
         }
 
+        public string PlayerAlias
+        {
+            get { return Leaderboard.LocalPlayerAlias; }
+        }
+
+        public void Logout()
+        {
+            Leaderboard.Logout();
+            AuthenticationChanged();
+        }
+
+        /// <summary>
+        /// Runs the action once signed in (signing in first if needed), else shows a warning.
+        /// </summary>
+        public void AuthenticateAndExecuteActionOrShowWarning(Action action)
+        {
+            if (IsAuthenticated)
+            {
+                action();
+                return;
+            }
+            AuthenticateWithUI(delegate
+            {
+                if (IsAuthenticated)
+                {
+                    action();
+                }
+                else
+                {
+                    WarningMessageManager.Instance.ShowMessage("Not signed in");
+                }
+            });
+        }
+
         public void AuthenticateWithUI(Action onComplete)
         {
             Leaderboard.Authenticate(success =>

@@ -105,14 +105,29 @@ namespace Host
 			Tap(menu, "debugRewardsButton");
 			Console.WriteLine("rewards panels: " + MapController.Instance.CanvasHUD.GetComponentsInChildren<Assets.Scripts.UI.Common.Rewards.Debug.DebugMenuRewards>(true).Length);
 			Field<Toggle>(menu, "simulationToggle").isOn = false;
+
+			Console.WriteLine("units before open progress: " + UnitsManager.Instance.UnitsAvailableForPVP.Count());
+			var map = MapController.Instance;
+			Tap(menu, "openProgress");
+			PlayerLoop.RunUntil(() => MapController.Instance != null && MapController.Instance != map);
+			PlayerLoop.RunFrames(1, 0.1f);
+			Console.WriteLine("map reloaded, units: " + UnitsManager.Instance.UnitsAvailableForPVP.Count());
+
+			menu = Build(MapController.Instance.CanvasDebug);
+			menu.gameObject.SetActive(true);
+			var mission = MissionsStorage.Instance.FirstMission;
+			Field<InputField>(menu, "startMissionInput").text = mission.Id.ToString();
+			Tap(menu, "startMissionButton");
+			PlayerLoop.RunFrames(2, 0.1f);
+			Console.WriteLine("mission " + mission.Id + " started: scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", last debug mission " + Settings.Instance.LocalSave.LastDebugMissionToStartId);
 		}
 
-		internal static T Field<T>(DebugMenu menu, string name)
+		public static T Field<T>(DebugMenu menu, string name)
 		{
 			return (T)typeof(DebugMenu).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
 		}
 
-		internal static void Tap(DebugMenu menu, string name)
+		public static void Tap(DebugMenu menu, string name)
 		{
 			Field<Button>(menu, name).onClick.Invoke();
 		}

@@ -17,11 +17,11 @@ public class TutorialStorage
     /// <summary>
     /// Every tutorial counts as done.
     /// </summary>
-    public bool AllPassed { get; private set; }
+    private bool allPassed;
 
     public void PassAll()
     {
-        AllPassed = true;
+        allPassed = true;
     }
 
     public void UpdateTutorial(string tutorialName, int missionId)

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// The zombies the player has opened in the zombiepedia.
 /// </summary>
@@ -12,10 +10,10 @@ public class ZombiepediaManager
         get { return instance; }
     }
 
-    public bool AllZombiesUnlocked { get; private set; }
+    private bool allZombiesUnlocked;
 
     public void UnlockAllZombies()
     {
-        AllZombiesUnlocked = true;
+        allZombiesUnlocked = true;
     }
 }

@@ -20,6 +20,9 @@ public class MapController : SceneController
     private Canvas canvasHUD;
 
     [SerializeField]
+    private Canvas canvasDebug;
+
+    [SerializeField]
     private Transform mapGUI;
 
     [SerializeField]
@@ -54,6 +57,11 @@ public class MapController : SceneController
     public Canvas CanvasHUD
     {
         get { return canvasHUD; }
+    }
+
+    public Canvas CanvasDebug
+    {
+        get { return canvasDebug; }
     }
 
     /// <summary>
@@ -95,6 +103,12 @@ public class MapController : SceneController
     /// <summary>
     /// A fullscreen menu turns the map's camera off while it shows.
     /// </summary>
+    public void ShowLoadScreen()
+    {
+        blackCamera.enabled = true;
+        SceneSwitcher.Instance.LoadScene("Map", null, true);
+    }
+
     public void ToggleMainCamera(bool on)
     {
         mainCamera.enabled = on;

@@ -14,6 +14,16 @@ public class TutorialStorage
         get { return instance; }
     }
 
+    /// <summary>
+    /// Every tutorial counts as done.
+    /// </summary>
+    private bool allPassed;
+
+    public void PassAll()
+    {
+        allPassed = true;
+    }
+
     public void UpdateTutorial(string tutorialName, int missionId)
     {
         missionByTutorial[tutorialName] = missionId;

@@ -11,15 +11,13 @@ namespace Host
 {
 	public static class VanDemo
 	{
+		/// <summary>
+		/// The map's first battle is the config's mission 2, which has a van: the game's own debug
+		/// mission choice (outside production).
+		/// </summary>
 		public static void Prepare()
 		{
-			foreach (var mission in MissionsStorage.Instance.Missions.Values)
-			{
-				mission.ExtraCarInfo.Name = "Van";
-				mission.ExtraCarInfo.Position = new Vector3(300f, 0f, 60f);
-				mission.ExtraCarInfo.ExtraWave = "z_naked z_nakedRun";
-				mission.ExtraCarInfo.ExtraReward = "item medkit 1,part WindowBars 1";
-			}
+			Settings.Instance.LocalSave.LastDebugMissionToStartId = 2;
 		}
 
 		public static void Run()

@@ -24,7 +24,7 @@ namespace Host
 			configServer.Date = Wednesday;
 			using (var server = new Servers.WeeklyEventServer())
 			{
-				server.MapHost("weekly-event-api.example");
+				server.MapHosts("weekly-event-api.example");
 				var loaded = false;
 				ConfigAndDateLoader.Instance.Loaded += () => loaded = true;
 				new GameObject("Game").AddComponent<Game>();

@@ -10,15 +10,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Servers
 {
-	public class PvpServer : IDisposable
+	public class PvpServer : LoopbackServer
 	{
 		public class Rival
 		{
@@ -33,7 +31,6 @@ namespace Servers
 			public bool BeatPlayer;
 		}
 
-		readonly HttpListener listener = new HttpListener();
 		readonly object league = new object();
 
 		public readonly List<Rival> Rivals = new List<Rival>();
@@ -62,27 +59,6 @@ namespace Servers
 		/// <summary>The player's deck as GetStatus returns it: type and position a unit.</summary>
 		public byte[] PlayerDeck;
 
-		public PvpServer()
-		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
-			listener.Start();
-			new Thread(Serve) { IsBackground = true }.Start();
-		}
-
-		public int Port { get; private set; }
-
-		public string Address { get { return "127.0.0.1:" + Port; } }
-
-		/// <summary>Points the given host names at this server.</summary>
-		public void MapHosts(params string[] hosts)
-		{
-			foreach (var host in hosts) UnityEngine.StandInSettings.Hosts[host] = Address;
-		}
-
 		public Rival AddRival(string id, string nick, int medals, byte[] deck, byte[] bus = null)
 		{
 			var rival = new Rival { Id = id, Nick = nick, Medals = medals, Deck = deck, Bus = bus ?? new byte[0] };
@@ -90,32 +66,20 @@ namespace Servers
 			return rival;
 		}
 
-		void Serve()
+		protected override void Respond(HttpListenerContext context)
 		{
-			while (listener.IsListening)
+			try
 			{
-				HttpListenerContext context;
-				try
-				{
-					context = listener.GetContext();
-				}
-				catch (Exception)
-				{
-					return;
-				}
-				try
-				{
-					Respond(context);
-				}
-				catch (Exception)
-				{
-					// A body it can't answer, or the server was closed: the connection is dropped.
-					context.Response.Abort();
-				}
+				Reply(context);
+			}
+			catch (Exception)
+			{
+				// A body it can't answer, or the server was closed: the connection is dropped.
+				context.Response.Abort();
 			}
 		}
 
-		void Respond(HttpListenerContext context)
+		void Reply(HttpListenerContext context)
 		{
 			var response = context.Response;
 			string body;
@@ -249,11 +213,6 @@ namespace Servers
 				{ "Medals", new JArray(rows.Select(r => r.Medals)) },
 				{ "PlayerIndex", rows.FindIndex(r => r.Nick == PlayerNick) },
 			};
-		}
-
-		public void Dispose()
-		{
-			listener.Close();
 		}
 	}
 }

@@ -10,14 +10,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 
 namespace Servers
 {
-	public class WeeklyEventServer : IDisposable
+	public class WeeklyEventServer : LoopbackServer
 	{
 		public class Player
 		{
@@ -29,7 +27,6 @@ namespace Servers
 			public string Token;
 		}
 
-		readonly HttpListener listener = new HttpListener();
 		readonly object sync = new object();
 
 		/// <summary>Players by id (Game Center id or Google token).</summary>
@@ -44,59 +41,28 @@ namespace Servers
 		/// <summary>An HTTP code to answer a command with instead (e.g. "top" = 500), once.</summary>
 		public readonly Dictionary<string, int> Failures = new Dictionary<string, int>();
 
-		public WeeklyEventServer()
+		protected override void Respond(HttpListenerContext context)
 		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
-			listener.Start();
-			new Thread(Serve) { IsBackground = true }.Start();
-		}
-
-		public int Port { get; private set; }
-
-		/// <summary>Points the event's host name at this server.</summary>
-		public void MapHost(string host)
-		{
-			UnityEngine.StandInSettings.Hosts[host] = "127.0.0.1:" + Port;
-		}
-
-		void Serve()
-		{
-			while (listener.IsListening)
+			int code;
+			JObject answer;
+			try
 			{
-				HttpListenerContext context;
-				try
-				{
-					context = listener.GetContext();
-				}
-				catch (Exception)
-				{
-					return;
-				}
-				int code;
-				JObject answer;
-				try
-				{
-					string text;
-					using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) text = reader.ReadToEnd();
-					var request = JObject.Parse(text);
-					lock (sync) code = Answer(request, context.Request.Url.AbsolutePath.EndsWith("/rewards"), out answer);
-				}
-				catch (Exception e)
-				{
-					code = 400;
-					answer = new JObject { { "error", e.Message } };
-				}
-				var content = Encoding.UTF8.GetBytes(answer.ToString());
-				var response = context.Response;
-				response.StatusCode = code;
-				response.ContentType = "application/json";
-				response.OutputStream.Write(content, 0, content.Length);
-				response.Close();
+				string text;
+				using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) text = reader.ReadToEnd();
+				var request = JObject.Parse(text);
+				lock (sync) code = Answer(request, context.Request.Url.AbsolutePath.EndsWith("/rewards"), out answer);
 			}
+			catch (Exception e)
+			{
+				code = 400;
+				answer = new JObject { { "error", e.Message } };
+			}
+			var content = Encoding.UTF8.GetBytes(answer.ToString());
+			var response = context.Response;
+			response.StatusCode = code;
+			response.ContentType = "application/json";
+			response.OutputStream.Write(content, 0, content.Length);
+			response.Close();
 		}
 
 		int Answer(JObject request, bool rewards, out JObject answer)
@@ -192,11 +158,6 @@ namespace Servers
 		static JObject Me(Player player)
 		{
 			return new JObject { { "attempt", player.Attempt }, { "best", player.Best }, { "total", player.Total } };
-		}
-
-		public void Dispose()
-		{
-			listener.Close();
 		}
 	}
 }

@@ -25,7 +25,7 @@ public class WeeklyEventServerTests : IDisposable
 
 	public WeeklyEventServerTests()
 	{
-		server.MapHost("weekly-event-api.example");
+		server.MapHosts("weekly-event-api.example");
 	}
 
 	public void Dispose()

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Tells the player of the new version and of the packs it gives back.
 /// </summary>
-public class NewUpdateMenu : CommonMenu
+public class NewUpdateMenu : WindowMenu
 {
     [SerializeField]
     private Button closeButton;
@@ -23,13 +23,6 @@ public class NewUpdateMenu : CommonMenu
     {
         this.isPayingUser = isPayingUser;
         this.packsToRefund = packsToRefund;
-    }
-
-    public override void Hide()
-    {
-        base.Hide();
-        gameObject.SetActive(false);
-        RaiseHideFinished();
     }
 
     private void OnCloseClicked()

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Tells the player that PVP has opened. Its views come with PVP.
 /// </summary>
-public class PVPAvailableMenu : CommonMenu
+public class PVPAvailableMenu : WindowMenu
 {
     [SerializeField]
     private Button closeButton;
@@ -22,13 +22,6 @@ public class PVPAvailableMenu : CommonMenu
     {
         PVPManager.Instance.OnPVPAvailableMenuShowed();
         SaveGame.SaveGameService.Instance.SaveUserData("PVP available menu showed");
-    }
-
-    public override void Hide()
-    {
-        base.Hide();
-        gameObject.SetActive(false);
-        RaiseHideFinished();
     }
 
     private void OnCloseClicked()

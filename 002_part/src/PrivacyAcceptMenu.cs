@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Asks the player to accept the privacy terms.
 /// </summary>
-public class PrivacyAcceptMenu : CommonMenu
+public class PrivacyAcceptMenu : WindowMenu
 {
     public enum Mode
     {
@@ -25,13 +25,6 @@ public class PrivacyAcceptMenu : CommonMenu
     public void Init(Mode mode)
     {
         this.mode = mode;
-    }
-
-    public override void Hide()
-    {
-        base.Hide();
-        gameObject.SetActive(false);
-        RaiseHideFinished();
     }
 
     private void OnAcceptClicked()

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The player reached a new rank; closing it takes the rank's reward.
 /// </summary>
-public class RankGainedMenu : CommonMenu
+public class RankGainedMenu : WindowMenu
 {
     [SerializeField]
     private Button closeButton;
@@ -13,13 +13,6 @@ public class RankGainedMenu : CommonMenu
     {
         base.Awake();
         closeButton.onClick.AddListener(OnCloseClicked);
-    }
-
-    public override void Hide()
-    {
-        base.Hide();
-        gameObject.SetActive(false);
-        RaiseHideFinished();
     }
 
     private void OnCloseClicked()

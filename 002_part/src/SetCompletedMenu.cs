@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Every mission of the map's set has all its stars.
 /// </summary>
-public class SetCompletedMenu : CommonMenu
+public class SetCompletedMenu : WindowMenu
 {
     [SerializeField]
     private Button closeButton;
@@ -19,13 +19,6 @@ public class SetCompletedMenu : CommonMenu
     {
         base.Show();
         SetManager.Instance.OnSetCompletedMenuShowed(SetManager.Instance.ActiveSet);
-    }
-
-    public override void Hide()
-    {
-        base.Hide();
-        gameObject.SetActive(false);
-        RaiseHideFinished();
     }
 
     private void OnCloseClicked()

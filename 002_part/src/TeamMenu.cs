@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// The player's team: a button a unit (the battle deck, then the other units the player has); a tap
 /// presents the unit's card. The units' other views come with the team's issue.
 /// </summary>
-public class TeamMenu : CommonMenu
+public class TeamMenu : WindowMenu
 {
     [SerializeField]
     private Button closeButton;
@@ -39,13 +39,6 @@ public class TeamMenu : CommonMenu
             button.onClick.AddListener(() => MenuManager.Instance.Present<CardMenu>(m => m.SetUnit(unitId, false), MenuManager.PresentMenuOptions.HideAllMenus));
             unitButtons.Add(button);
         }
-    }
-
-    public override void Hide()
-    {
-        base.Hide();
-        gameObject.SetActive(false);
-        RaiseHideFinished();
     }
 
     private void OnCloseClicked()

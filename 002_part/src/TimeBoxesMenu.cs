@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The time boxes. Their views come with the time boxes' issue.
 /// </summary>
-public class TimeBoxesMenu : CommonMenu
+public class TimeBoxesMenu : WindowMenu
 {
     [SerializeField]
     private Button closeButton;
@@ -17,13 +17,6 @@ public class TimeBoxesMenu : CommonMenu
 
     public void Init()
     {
-    }
-
-    public override void Hide()
-    {
-        base.Hide();
-        gameObject.SetActive(false);
-        RaiseHideFinished();
     }
 
     private void OnCloseClicked()

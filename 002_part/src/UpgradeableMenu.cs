@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// right contents its neighbours. A swipe to the next card makes the right content the current one
 /// (and the previous to the left); the contents then swap sides and InitContent sets them up again.
 /// </summary>
-public abstract class UpgradeableMenu<T> : CommonMenu, ISwipeHandler
+public abstract class UpgradeableMenu<T> : WindowMenu, ISwipeHandler
 {
     [SerializeField]
     private UpgradeableContent<T> leftContent;
@@ -92,12 +92,5 @@ public abstract class UpgradeableMenu<T> : CommonMenu, ISwipeHandler
             rightContent = current;
         }
         InitContent();
-    }
-
-    public override void Hide()
-    {
-        base.Hide();
-        gameObject.SetActive(false);
-        RaiseHideFinished();
     }
 }

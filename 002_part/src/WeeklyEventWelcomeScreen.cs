@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Welcomes the player to the weekly event; shown once a day (WeeklyEventManager.NeedShowScreen).
 /// </summary>
-public class WeeklyEventWelcomeScreen : CommonMenu
+public class WeeklyEventWelcomeScreen : WindowMenu
 {
     [SerializeField]
     private Button closeButton;
@@ -22,13 +22,6 @@ public class WeeklyEventWelcomeScreen : CommonMenu
         manager.LastScreenPresentationDate = ConfigAndDateLoader.Instance.NTPBasedDate.Date;
         manager.LastScreenPresentationVersion = WeeklyEventManager.WeeklyEventVersion;
         manager.PresentationsAmount++;
-    }
-
-    public override void Hide()
-    {
-        base.Hide();
-        gameObject.SetActive(false);
-        RaiseHideFinished();
     }
 
     private void OnCloseClicked()

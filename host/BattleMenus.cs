@@ -6,6 +6,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static Host.BattleScene;
+using static Host.SceneBuilding;
 
 namespace Host
 {

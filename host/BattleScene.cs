@@ -3,12 +3,12 @@
 // player's door spawner and resources, the enemy's spawner, both bases, the unit buttons' panel,
 // the camera and the effect prefabs under an inactive holder) and sets the serialized references
 // they use. GameController sets the battle up for the mission when it starts.
-using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static Host.SceneBuilding;
 
 namespace Host
 {
@@ -132,36 +132,6 @@ namespace Host
 			var animation = go.AddComponent<RepaintableAnimation>();
 			Set(animation, "spriteRenderer", go.AddComponent<SpriteRenderer>());
 			return animation;
-		}
-
-		static GameObject Root(string name)
-		{
-			var go = new GameObject(name);
-			go.SetActive(false);
-			return go;
-		}
-
-		internal static GameObject Child(string name, GameObject parent)
-		{
-			var go = new GameObject(name);
-			go.SetActive(false);
-			go.transform.SetParent(parent.transform, false);
-			go.SetActive(true);
-			return go;
-		}
-
-		internal static void Set(object target, string field, object value)
-		{
-			for (var type = target.GetType(); type != null; type = type.BaseType)
-			{
-				var f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 	}
 }

@@ -1,10 +1,9 @@
 // The map scene's team menu and unit card menu, as their prefabs would be: every serialized
 // reference is a child with that component (a button with its label), the card's three contents
 // each with their name, level icon (its selector's two sections), item slots and stat panels.
-using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.SceneBuilding;
 
 namespace Host
 {
@@ -72,20 +71,6 @@ namespace Host
 			var go = new GameObject(name);
 			go.transform.SetParent(parent.transform, false);
 			return go.AddComponent<T>();
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			for (var type = target.GetType(); type != null; type = type.BaseType)
-			{
-				var f = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 	}
 }

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Reflection;
 using UnityEngine;
+using static Host.SceneBuilding;
 
 namespace Host
 {
@@ -92,20 +93,6 @@ namespace Host
 		static AudioClip Clip(string name)
 		{
 			return AudioClip.Create(name, 44100, 1, 44100, false);
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			for (var type = target.GetType(); type != null; type = type.BaseType)
-			{
-				var f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 	}
 }

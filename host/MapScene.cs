@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UI.Blockers;
 using UnityEngine.UI;
+using static Host.SceneBuilding;
 
 namespace Host
 {
@@ -314,39 +315,6 @@ namespace Host
 			var instance = Child(prefab.name + "Instance", parent).AddComponent<PrefabInstance>();
 			Set(instance, "prefab", prefab);
 			return instance;
-		}
-
-		static GameObject Root(string name)
-		{
-			var go = new GameObject(name);
-			go.SetActive(false);
-			return go;
-		}
-
-		static GameObject Child(string name, GameObject parent)
-		{
-			var go = new GameObject(name);
-			go.SetActive(false);
-			go.transform.SetParent(parent.transform, false);
-			go.SetActive(true);
-			return go;
-		}
-
-		/// <summary>
-		/// A serialized field, as the scene file fills it.
-		/// </summary>
-		static void Set(object target, string field, object value)
-		{
-			for (var type = target.GetType(); type != null; type = type.BaseType)
-			{
-				var f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 	}
 }

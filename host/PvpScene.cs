@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.SceneBuilding;
 
 namespace Host
 {
@@ -113,11 +114,6 @@ namespace Host
 		static object Get(object target, string field)
 		{
 			return Field(target, field).GetValue(target);
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			Field(target, field).SetValue(target, value);
 		}
 
 		static FieldInfo Field(object target, string field)

@@ -5,6 +5,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.SceneBuilding;
 
 namespace Host
 {
@@ -12,35 +13,35 @@ namespace Host
 	{
 		public static void Add(GameController controller, GameObject controllerObject, GameObject prefabs, BattleEffects battleEffects, BattleUnit unitPrefab)
 		{
-			var vanObject = BattleScene.Child("Van", controllerObject);
+			var vanObject = Child("Van", controllerObject);
 			vanObject.SetActive(false);
 			var van = vanObject.AddComponent<Van>();
-			BattleScene.Set(van, "animator", vanObject.AddComponent<Animator>());
+			Set(van, "animator", vanObject.AddComponent<Animator>());
 			var handler = vanObject.AddComponent<AnimationEventHandler>();
-			BattleScene.Set(handler, "eventState", "Open");
-			BattleScene.Set(van, "handler", handler);
-			BattleScene.Set(van, "carcassRend", vanObject.AddComponent<SpriteRenderer>());
-			BattleScene.Set(van, "openedDoorsSprite", Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero));
-			BattleScene.Set(van, "vanButton", vanObject.AddComponent<Button>());
-			var spawner = BattleScene.Child("ExtraZombiesSpawner", vanObject).AddComponent<ZombieSpawner>();
-			BattleScene.Set(spawner, "battleUnitPrefab", unitPrefab);
-			BattleScene.Set(van, "extraZombiesSpawner", spawner);
-			BattleScene.Set(controller, "van", van);
+			Set(handler, "eventState", "Open");
+			Set(van, "handler", handler);
+			Set(van, "carcassRend", vanObject.AddComponent<SpriteRenderer>());
+			Set(van, "openedDoorsSprite", Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero));
+			Set(van, "vanButton", vanObject.AddComponent<Button>());
+			var spawner = Child("ExtraZombiesSpawner", vanObject).AddComponent<ZombieSpawner>();
+			Set(spawner, "battleUnitPrefab", unitPrefab);
+			Set(van, "extraZombiesSpawner", spawner);
+			Set(controller, "van", van);
 
-			var loot = BattleScene.Child("FxLootItem", prefabs);
+			var loot = Child("FxLootItem", prefabs);
 			var lootItem = loot.AddComponent<FxLootItem>();
-			BattleScene.Set(lootItem, "button", loot.AddComponent<Button>());
-			BattleScene.Set(lootItem, "icon", loot.AddComponent<SpriteRenderer>());
-			BattleScene.Set(lootItem, "animator", loot.AddComponent<Animator>());
-			BattleScene.Set(lootItem, "animationHandler", loot.AddComponent<AnimationEventHandler>());
-			BattleScene.Set(lootItem, "lighting", BattleScene.Child("Light", loot).AddComponent<SpriteRenderer>());
-			BattleScene.Set(battleEffects, "fxLootItem", lootItem);
+			Set(lootItem, "button", loot.AddComponent<Button>());
+			Set(lootItem, "icon", loot.AddComponent<SpriteRenderer>());
+			Set(lootItem, "animator", loot.AddComponent<Animator>());
+			Set(lootItem, "animationHandler", loot.AddComponent<AnimationEventHandler>());
+			Set(lootItem, "lighting", Child("Light", loot).AddComponent<SpriteRenderer>());
+			Set(battleEffects, "fxLootItem", lootItem);
 
 			if (Game.Instance.LightsStorage == null)
 			{
 				var lights = ScriptableObject.CreateInstance<LightsStorage>();
-				BattleScene.Set(lights, "lights", new List<Sprite> { null });
-				BattleScene.Set(Game.Instance, "lightsStorage", lights);
+				Set(lights, "lights", new List<Sprite> { null });
+				Set(Game.Instance, "lightsStorage", lights);
 			}
 		}
 	}

@@ -71,7 +71,7 @@ namespace Host
 		static void Print(CardMenu card)
 		{
 			var content = Current(card);
-			var level = content.GetComponentInChildren<UnitLevelIcon>();
+			var level = content.GetComponentInChildren<UnitLevelIcon>(true);
 			Console.WriteLine("card " + card.UnitId + (card.IsShowing ? "" : " (not showing)") + ": level " + (!level.gameObject.activeSelf ? "hidden" : level.GetComponentInChildren<TextV2>() == null ? "no number" : level.GetComponentInChildren<TextV2>().text)
 				+ "; " + string.Join(", ", content.transform.Find("Panels").GetComponentsInChildren<TextV2>().Select(t => t.text))
 				+ "; slots " + string.Join(", ", Enumerable.Range(0, 3).Select(i => content.transform.Find("Slot" + i).GetComponent<TextV2>().text).Select(t => t == "" ? "-" : t)));

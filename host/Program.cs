@@ -3,10 +3,11 @@
 // runs frames; it raises the device's events for the plug-ins and answers the device's alerts.
 // Then it loads the map scene through the game's scene switching, taps through the menus the map
 // presents and prints what happens.
-//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played] [-- cloud] [-- shop] [-- card] [-- pvp] [-- effects] [-- debug]
+//   dotnet run --project host [-- offline] [-- nodate] [-- name=NAME] [-- played] [-- cloud] [-- shop] [-- card] [-- pvp] [-- effects] [-- debug] [-- ktplay=N] [-- promo]
 //   offline: the config server is down; nodate: the date source is down too; played: the first
-//   set's missions are won (as the battles, which come later, would record them) before the map;
-//   shop: once the map shows, the player opens the shop (ShopDemo).
+//   set's missions are won (as the battles would record them) before the map; shop: once the map
+//   shows, the player opens the shop (ShopDemo); ktplay=N: KTPlay's notification asks the map for
+//   set N's discussion; promo: once the map shows, the cross promo (PromoDemo).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -72,6 +73,8 @@ namespace Host
 					CloudDemo.Run();
 				}
 				if (args.Contains("van")) VanDemo.Prepare();
+				var ktplay = args.FirstOrDefault(a => a.StartsWith("ktplay="));
+				if (ktplay != null) MapLoader.KTPlaySetDiscussionRequested = int.Parse(ktplay.Substring("ktplay=".Length));
 				if (Map())
 				{
 					if (args.Contains("effects")) EffectsDemo.Run();
@@ -80,6 +83,9 @@ namespace Host
 					if (battle == "battle=pause") BattleEndDemo.Pause();
 					else Battle(battle == null || battle != "battle=loss");
 					if (battle != "battle=pause") BattleEndDemo.AfterBattle();
+					// The map loaded after the battle runs until it shows: a deeplink asked for before the
+					// battle opens on it, the promo comes once it shows.
+					if (ktplay != null || args.Contains("promo")) PlayerLoop.RunUntil(() => MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished, 30 * 20);
 				}
 				else if (args.Contains("shop") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
 				{
@@ -93,6 +99,8 @@ namespace Host
 					PvpDemo.Run();
 				if (args.Contains("debug") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
 					DebugDemo.Run();
+				if (args.Contains("promo") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
+					PromoDemo.Run();
 				PlayerLoop.SendApplicationQuit();
 			}
 			return 0;
@@ -100,8 +108,7 @@ namespace Host
 
 		/// <summary>
 		/// The boot scene's next scene, the map, loaded through the game's scene switching. The
-		/// player taps the button of each menu the map presents. The battle scene's objects come with
-		/// the battle; its builder only reports that it was asked for.
+		/// player taps the button of each menu the map presents; BattleScene builds the battle's scene.
 		/// </summary>
 		static bool Map()
 		{

@@ -1,6 +1,6 @@
 /// <summary>
 /// The game's local notifications. The app was launched from one when LaunchNotificationToHandle
-/// is not None, until the map handles it; scheduling them comes with the notifications.
+/// is not None, until the map handles it; nothing is scheduled on the device.
 /// </summary>
 public class NotificationManager
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Tells the player that PVP has opened. Its views come with PVP.
+/// Tells the player that PVP has opened.
 /// </summary>
 public class PVPAvailableMenu : WindowMenu
 {

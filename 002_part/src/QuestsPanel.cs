@@ -2,8 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// A panel of the map's quests. The quests come with their issue; until then there are none to
-/// animate.
+/// A panel of the map's quests. There are no quests, so nothing to animate.
 /// </summary>
 public class QuestsPanel : MonoBehaviour
 {

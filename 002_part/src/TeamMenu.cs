@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The player's team: a button a unit (the battle deck, then the other units the player has); a tap
-/// presents the unit's card. The units' other views come with the team's issue.
+/// presents the unit's card.
 /// </summary>
 public class TeamMenu : WindowMenu
 {

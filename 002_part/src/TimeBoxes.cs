@@ -14,7 +14,7 @@ public class TimeBoxes : CommonReader
     }
 
     /// <summary>
-    /// The time boxes come with their issue; until then the feature is off.
+    /// The time boxes are off.
     /// </summary>
     public bool IsFeatureAvailable
     {

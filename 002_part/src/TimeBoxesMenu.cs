@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The time boxes. Their views come with the time boxes' issue.
+/// The time boxes' menu; the time boxes are off, so it only closes.
 /// </summary>
 public class TimeBoxesMenu : WindowMenu
 {

@@ -1,6 +1,6 @@
 /// <summary>
-/// The weekly event's rewards (WeeklyEventManager.EventRewards). Nothing reads them yet: their
-/// entries come with the reward screens.
+/// The weekly event's rewards (WeeklyEventManager.EventRewards). Nothing reads them, so it holds
+/// nothing.
 /// </summary>
 public class WeeklyEventRewardsStorage
 {

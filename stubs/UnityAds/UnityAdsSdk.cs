@@ -1,8 +1,8 @@
 // Stand-in for the Unity Ads Android SDK (Java class com.unity3d.ads.UnityAds) and the game's Java
-// listener around it (com.torralio.DeadAheadTactics.unityads.UnityAdsListener), reached through
-// AndroidJavaClass/AndroidJavaObject. No ad is fetched or shown: init reports the placements
-// ready, and a shown ad starts and ends as ShownAdFinishState says. The listener calls its
-// runnable on the calling thread, once an event, with the event's data in getCallbackData.
+// listener around it (UnityAdsListener), reached through AndroidJavaClass/AndroidJavaObject. No ad
+// is fetched or shown: init reports the placements ready, and a shown ad starts and ends as
+// ShownAdFinishState says. The listener calls its runnable on the calling thread, once an event,
+// with the event's data in getCallbackData.
 using System;
 using UnityEngine;
 

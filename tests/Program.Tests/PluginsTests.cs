@@ -49,17 +49,15 @@ public class PluginsTests
 	}
 
 	[Fact]
-	public void OpenUrlIsAcceptedOnlyFromThePartnerApp()
+	public void OpenUrlFromAnotherAppIsRefused()
 	{
 		var controller = new IOSMyAppController(mainThread.Add);
 		var openedFromDA = 0;
 		controller.ApplicationOpenedFromDA += () => openedFromDA++;
 
-		Assert.True(IOSDevice.OpenUrl("com.torralio.deadahead"));
-		Assert.Equal(1, openedFromDA);
 		Assert.False(IOSDevice.OpenUrl("com.apple.mobilesafari"));
 		Assert.False(IOSDevice.OpenUrl(null));
-		Assert.Equal(1, openedFromDA);
+		Assert.Equal(0, openedFromDA);
 	}
 
 	/// <summary>

@@ -1,6 +1,6 @@
 // The battle's end from the host: the victory menu of a won campaign battle (Continue back to the
 // map), the pause menu opened by the back key (resume, the retry's cost, exit to the map), and an ad
-// break. The host taps as the player; on an Android device the back key pauses the battle.
+// break, then one with no ad ready. The host taps as the player; on an Android device the back key pauses the battle.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -86,6 +86,13 @@ namespace Host
 			menu.ShowMenu();
 			PlayerLoop.RunUntil(() => closed, 30 * 5);
 			Console.WriteLine("ad break: '" + text.text + "', closed " + closed + " after " + (Time.unscaledTime - start).ToString("0.0") + " s");
+			// The ads SDK has no ad to show now: the break closes without one.
+			UnityAdsSdk.Placements = new string[0];
+			closed = false;
+			start = Time.unscaledTime;
+			menu.ShowMenu();
+			PlayerLoop.RunUntil(() => closed, 30 * 5);
+			Console.WriteLine("no ad ready: ad break closed " + closed + " after " + (Time.unscaledTime - start).ToString("0.0") + " s");
 			UnityEngine.Object.Destroy(go);
 		}
 

@@ -1,8 +1,8 @@
 // The battle scene's builder: the engine's part only. It creates the scene's objects as the scene
 // file would (the battle controller with the bus, its door and roof, Bill's body on the roof, the
 // player's door spawner and resources, the enemy's spawner, both bases, the unit buttons' panel,
-// the camera and the effect prefabs under an inactive holder) and sets the serialized references
-// they use. GameController sets the battle up for the mission when it starts.
+// the camera, the effect prefabs and the deck items' prefabs under an inactive holder) and sets the
+// serialized references they use. GameController sets the battle up for the mission when it starts.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -101,6 +101,19 @@ namespace Host
 			Set(controller, "unitButtonsParent", Child("UnitButtons", canvas.gameObject).AddComponent<RectTransform>());
 			Set(controller, "menuManager", BattleMenus.Build(controllerObject, prefabs, battleEffects));
 			Set(controller, "inputModule", controllerObject.AddComponent<InputModule>());
+
+			// The items a deck may hold, placed on the field by HumanSpawner.SpawnAction: each sets off
+			// its area effect where it lands.
+			var drops = Child("HolderActionDrops", controllerObject).AddComponent<HolderActionDrops>();
+			var dropPrefabs = new System.Collections.Generic.List<GameObject>();
+			foreach (var item in new[] { ("item_molotov", Aoe.Template.MolotovExplosion), ("item_red_barrel", Aoe.Template.RedBarrelExplosion), ("item_nitrogen", Aoe.Template.Freeze) })
+			{
+				var drop = Child(item.Item1, prefabs);
+				Set(drop.AddComponent<MolotovSpawner>(), "template", item.Item2);
+				dropPrefabs.Add(drop);
+			}
+			Set(drops, "prefabs", dropPrefabs);
+			Set(controller, "holderActionDrops", drops);
 
 			EffectsScene.Add(controller, controllerObject, prefabs);
 			VanScene.Add(controller, controllerObject, prefabs, battleEffects, unitPrefab.GetComponent<BattleUnit>());

@@ -1,10 +1,12 @@
 // -- effects: once the map's battle has started, the battle's effects act on the road (EffectsDemo):
-// an area effect of each kind where the enemies stand, the battle sounds through the sound
-// manager, a lightning strike, the bus's part hit until it explodes; then a paint the starter bundle unlocks is set
-// and saved, and a locked one is refused.
+// the player taps each item of the deck (the red barrel, the nitrogen, the molotov) and then the
+// field where the enemies stand, and the item's area effect lands there; the battle sounds through
+// the sound manager, a lightning strike, the bus's part hit until it explodes; then a locked paint
+// is refused and the paint the save holds is set and saved.
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -15,17 +17,31 @@ namespace Host
 			Console.WriteLine("== effects ==");
 			var controller = GameController.Instance;
 			PlayerLoop.RunFrames(2, 1f / 30f);
-			foreach (var template in new[] { Aoe.Template.FirefighterExplosion, Aoe.Template.Freeze, Aoe.Template.MolotovExplosion })
+			var spawner = HumanSpawner.Instance;
+			var water = controller.LeftTeam.WaterManager;
+			Console.WriteLine("item buttons: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<UnitButton>().Where(b => UnitsManager.IsHumanItem(b.CreatureType)).Select(b => b.CreatureType + " " + UnitsManager.Instance.GetUnitCost(b.CreatureType).Amount)));
+			foreach (var item in new[] { CreatureTemplate.CreatureType.item_red_barrel, CreatureTemplate.CreatureType.item_nitrogen, CreatureTemplate.CreatureType.item_molotov })
 			{
+				var button = UnityEngine.Object.FindObjectsOfType<UnitButton>().FirstOrDefault(b => b.CreatureType == item);
+				if (button == null)
+				{
+					Console.WriteLine(item + ": not in the deck");
+					continue;
+				}
+				// The player waits for the item's courage and cooldown, then taps it and the field.
+				PlayerLoop.RunUntil(() => spawner.CanSend(item), 30 * 60);
 				var target = Enemies(controller).FirstOrDefault();
 				if (target == null)
 				{
 					break;
 				}
 				var before = Enemies(controller).ToDictionary(u => u, u => u.Creature.HealthPoints.Current);
-				controller.AoeTemplates.Spawn(template, target.XYZ);
+				var courage = water.Water.Resource;
+				button.GetComponent<Button>().onClick.Invoke();
+				spawner.PlaceAction(target.XYZ);
+				Console.WriteLine(item + " tapped, then the field at x " + target.XYZ.x.ToString("0") + ": courage " + courage + " -> " + water.Water.Resource);
 				PlayerLoop.RunFrames(30, 1f / 30f);
-				Console.WriteLine(template + " at x " + target.XYZ.x.ToString("0") + ": " + string.Join(", ", before.Select(p => p.Key.name + " " + p.Value + " -> " + p.Key.Creature.HealthPoints.Current + " hp"
+				Console.WriteLine("  " + string.Join(", ", before.Select(p => p.Key.name + " " + p.Value + " -> " + p.Key.Creature.HealthPoints.Current + " hp"
 					+ (controller.FireManager.IsBurning(p.Key) ? ", burning" : "") + (controller.FreezeManager.IsFrozen(p.Key) ? ", frozen" : ""))));
 			}
 			Console.WriteLine("fire zones: " + controller.FireZonesTracker.Zones.Count + "; strong wind");
@@ -64,18 +80,19 @@ namespace Host
 
 			var paints = PaintManager.Instance;
 			Console.WriteLine("paint: " + paints.Current + "; unlocked: " + string.Join(", ", paints.UnlockedPaints));
-			try
+			foreach (var paint in new[] { PaintManager.Paint.red, PaintManager.Paint.black })
 			{
-				paints.Current = PaintManager.Paint.black;
+				try
+				{
+					paints.Current = paint;
+				}
+				catch (InvalidOperationException e)
+				{
+					Console.WriteLine("refused: " + e.Message);
+				}
 			}
-			catch (InvalidOperationException e)
-			{
-				Console.WriteLine("refused: " + e.Message);
-			}
-			Shop.Instance.BuyShopBundle(Shop.ShopBundleType.Starter, ProductId.SupplyPack, "starter");
-			paints.Current = PaintManager.Paint.black;
 			SaveGame.SaveGameService.Instance.SaveUserData("effects");
-			Console.WriteLine("starter bundle given; paint: " + paints.Current + " (saved); unlocked: " + string.Join(", ", paints.UnlockedPaints));
+			Console.WriteLine("paint: " + paints.Current + " (saved)");
 		}
 
 		static System.Collections.Generic.IEnumerable<CommonUnitBehaviour> Enemies(GameController controller)

@@ -229,6 +229,7 @@ namespace Host
 				Console.WriteLine("mission " + mission.Id + ": complexity " + mission.MissionComplexity + ", coins " + mission.FirstCoins + "/" + mission.NextCoins + ", xp " + mission.FirstXP + "/" + mission.NextXP + ", items " + mission.RewardItems);
 			}
 			Console.WriteLine("battle deck: " + string.Join(" ", UnitsManager.Instance.UnitsSelectedForBattle));
+			Console.WriteLine("car parts owned: " + CarPartsManager.Instance.OwnedPartsCount);
 			Console.WriteLine("weekly event: " + WeeklyEventManager.Instance.EventData.EventState + " (event " + WeeklyEventManager.Instance.EventData.CurrentEventId + ")");
 			Console.WriteLine("seller: unlocked " + SellerManager.Instance.IsSellerUnlocked);
 		}

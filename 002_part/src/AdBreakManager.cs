@@ -27,8 +27,16 @@ public class AdBreakManager
         ads.Initialize(GameId, !Game.IsProduction);
     }
 
+    /// <summary>
+    /// With no ad ready the break ends at once, as an ad that wasn't shown.
+    /// </summary>
     public void ShowAd()
     {
+        if (!ads.IsReady(Placement))
+        {
+            OnAdFinished(Placement, false);
+            return;
+        }
         ads.ShowAd(Placement);
     }
 

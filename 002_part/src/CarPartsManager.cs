@@ -1,11 +1,13 @@
 using System.Linq;
 using System;
 using System.Collections.Generic;
+using SaveGame;
 
 /// <summary>
-/// The bus's parts: carPart_&lt;id&gt; gives a part's category and shield. None is owned yet.
+/// The bus's parts: carPart_&lt;id&gt; gives a part's category and shield. The parts the player owns
+/// are saved as "CarPartsManager.OwnedParts", ids separated by spaces.
 /// </summary>
-public class CarPartsManager : CommonReader
+public class CarPartsManager : CommonReader, ISaveable
 {
     private static readonly CarPartsManager instance = new CarPartsManager();
 
@@ -103,6 +105,24 @@ public class CarPartsManager : CommonReader
             throw new KeyNotFoundException("CarPartsManager: no part " + id);
         }
         return null;
+    }
+
+    void ISaveable.CleanupBeforeOnLoad()
+    {
+        ownedParts.Clear();
+    }
+
+    void ISaveable.OnLoad(ILoader loaderLocal, ILoader loaderServer)
+    {
+        foreach (var name in loaderServer.LoadItem("CarPartsManager.OwnedParts", string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            ownedParts.Add(new OwnedPart((CarPartId)Enum.Parse(typeof(CarPartId), name)));
+        }
+    }
+
+    void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)
+    {
+        saverServer.SaveItem("CarPartsManager.OwnedParts", string.Join(" ", ownedParts.Select(p => p.Id.ToString()).ToArray()));
     }
 
     public class CarPartInfo

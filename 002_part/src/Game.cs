@@ -142,6 +142,7 @@ public class Game : MonoBehaviour
         SaveGameService.Instance.Register(Analytics.Instance);
         SaveGameService.Instance.Register(PVPManager.Instance);
         SaveGameService.Instance.Register(PaintManager.Instance);
+        SaveGameService.Instance.Register(CarPartsManager.Instance);
         Settings.Instance.Init();
         SyncManager.Instance.Init();
         PVPServerPasswordHandler.Instance.Init();

@@ -21,6 +21,8 @@ public class HumanSpawner : CarsDoorSpawner<BattleBus>
 
     public WaterManager WaterManager { get; private set; }
 
+    private CreatureTemplate.CreatureType pickedAction;
+
     private void Awake()
     {
         Instance = this;
@@ -99,6 +101,38 @@ public class HumanSpawner : CarsDoorSpawner<BattleBus>
     {
         SpendResources(unitId);
         AutoSpawn(unitId);
+    }
+
+    /// <summary>
+    /// The unit's cooldown is over and its cost can be paid.
+    /// </summary>
+    public bool CanSend(CreatureTemplate.CreatureType unitId)
+    {
+        return GameController.Instance.CooldownManager.IsCooldownOver(unitId) && WaterManager.HasResources(UnitsManager.Instance.GetUnitCost(unitId));
+    }
+
+    /// <summary>
+    /// An item's button picks the item; the player's next tap on the field places it (PlaceAction).
+    /// </summary>
+    public void PickAction(CreatureTemplate.CreatureType unitId)
+    {
+        pickedAction = unitId;
+    }
+
+    /// <summary>
+    /// The player's tap on the field at pos: the picked item is placed there if it can still be
+    /// sent, and the pick is dropped.
+    /// </summary>
+    public void PlaceAction(Vector3 pos)
+    {
+        var unitId = pickedAction;
+        pickedAction = CreatureTemplate.CreatureType.None;
+        if (unitId == CreatureTemplate.CreatureType.None || !CanSend(unitId))
+        {
+            return;
+        }
+        GameController.Instance.CooldownManager.UpdateLastCallTime(unitId);
+        SpawnAction(unitId, pos);
     }
 
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 /// <summary>
-/// What the player gets: currencies, items, random items and unopened packs. Its string form
+/// What the player gets: currencies, items, random items, unopened packs and car parts. Its string form
 /// (Parse, QuestRewardSaveToString) lists entries separated by commas: "coins 100", "prem 5",
 /// "item &lt;id&gt; &lt;count&gt;", "random item &lt;count&gt;" (items picked when the reward is resolved)
 /// "pack &lt;box&gt; &lt;count&gt;" ("pack legbox 1") and "part &lt;car part&gt; &lt;count&gt;" ("part WindowBars 1").
@@ -125,6 +125,7 @@ public class QuestReward
                 sum.AddItem(item.Key, item.Value);
             }
             sum.RandomItems.AddRange(reward.RandomItems);
+            sum.carParts.AddRange(reward.carParts);
             foreach (var pack in reward.Packs)
             {
                 sum.AddPacks(pack.Key, pack.Value);
@@ -134,8 +135,8 @@ public class QuestReward
     }
 
     /// <summary>
-    /// Hands the reward to the player: currencies, items (random ones picked with randomSeed) and
-    /// packs. open and showEffect only choose how the menus show it.
+    /// Hands the reward to the player: currencies, items (random ones picked with randomSeed), packs
+    /// and car parts. open and showEffect only choose how the menus show it.
     /// </summary>
     public void Give(bool open, bool showEffect = false, DropManager.RandomSeed randomSeed = DropManager.RandomSeed.Common)
     {
@@ -152,6 +153,10 @@ public class QuestReward
         foreach (var pack in resolved.Packs)
         {
             Shop.Instance.AddUnopenedPack(pack.Key, pack.Value);
+        }
+        foreach (var part in resolved.CarPartsList)
+        {
+            CarPartsManager.Instance.AddOwnedPart(part);
         }
     }
 

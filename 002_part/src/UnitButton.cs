@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// A unit's button: its cost and background. In battle a tap sends the unit out of the bus when its
-/// cost can be paid and its cooldown is over.
+/// cost can be paid and its cooldown is over; an item's tap picks the item, which the player's next
+/// tap on the field places.
 /// </summary>
 public class UnitButton : MonoBehaviour
 {
@@ -65,13 +66,17 @@ public class UnitButton : MonoBehaviour
 
     private void SendToBattle()
     {
-        var cooldowns = GameController.Instance.CooldownManager;
         var spawner = HumanSpawner.Instance;
-        if (!cooldowns.IsCooldownOver(CreatureType) || !spawner.WaterManager.HasResources(UnitsManager.Instance.GetUnitCost(CreatureType)))
+        if (!spawner.CanSend(CreatureType))
         {
             return;
         }
-        cooldowns.UpdateLastCallTime(CreatureType);
+        if (UnitsManager.IsHumanItem(CreatureType))
+        {
+            spawner.PickAction(CreatureType);
+            return;
+        }
+        GameController.Instance.CooldownManager.UpdateLastCallTime(CreatureType);
         spawner.SpawnFromDoorAndPay(CreatureType);
         if (Analytics.Instance.CurrentMissionStats != null)
         {

@@ -333,14 +333,18 @@ public class UnitsManager : CommonReader, ISaveable
         foreach (var name in loaderServer.LoadItem("UnitsManager.ClaimedUnits", string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
         {
             CreatureTemplate.CreatureType unit;
-            CreatureTemplate.ParseUnit(name, out unit);
-            claimedUnits.Add(unit);
+            if (CreatureTemplate.ParseUnit(name, out unit))
+            {
+                claimedUnits.Add(unit);
+            }
         }
         foreach (var name in loaderServer.LoadItem("UnitsManager.UnitsSelectedForBattle", startDeck).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
         {
             CreatureTemplate.CreatureType unit;
-            CreatureTemplate.ParseUnit(name, out unit);
-            unitsSelectedForBattle.Add(unit);
+            if (CreatureTemplate.ParseUnit(name, out unit))
+            {
+                unitsSelectedForBattle.Add(unit);
+            }
         }
         foreach (var name in loaderServer.LoadItem("UnitsManager.ShownUnits", string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
         {

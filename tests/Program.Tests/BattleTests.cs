@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -16,9 +17,10 @@ public class BattleTests
 	/// <summary>
 	/// Boots the game and loads the battle scene for the config's mission, as the map does.
 	/// </summary>
-	static GameController StartBattle(Action<MissionInfo> prepare = null)
+	static GameController StartBattle(Action<MissionInfo> prepare = null, string save = null)
 	{
-		NewStart.Run();
+		var folder = NewStart.Run();
+		if (save != null) File.WriteAllText(Path.Combine(folder, "SaveServer.json"), save);
 		NewStart.StartGame();
 		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
 		UnityEngine.Random.InitState(7);
@@ -150,6 +152,44 @@ public class BattleTests
 		HumanSpawner.Instance.Activate();
 		PlayerLoop.RunFrames(90);
 		Assert.Equal(2, Units(controller, UnitTeam.Left).Count);
+	}
+
+	[Fact]
+	public void J5_AnItemsButtonThenATapOnTheFieldPlacesTheItemThereForItsCost()
+	{
+		var controller = StartBattle(save: "{\"UnitsManager.UnitsSelectedForBattle\": \"h_farmer item_nitrogen item_molotov\"}");
+		var water = controller.LeftTeam.WaterManager;
+		var zombie = Units(controller, UnitTeam.Right)[0];
+		water.Water.Resource = 40;
+		controller.CooldownManager.ForceCooldownEnd(CreatureTemplate.CreatureType.item_nitrogen);
+		// The button picks the nitrogen; the tap on the field places it and pays its 15.
+		Tap(Button(CreatureTemplate.CreatureType.item_nitrogen));
+		Assert.Equal(40, water.Water.Resource);
+		HumanSpawner.Instance.PlaceAction(zombie.XYZ);
+		Assert.Equal(25, water.Water.Resource);
+		PlayerLoop.RunFrames(2);
+		Assert.True(controller.FreezeManager.IsFrozen(zombie));
+		Assert.False(controller.FireManager.IsBurning(zombie));
+
+		// Its cooldown holds the next tap back; a field tap with nothing picked places nothing.
+		Tap(Button(CreatureTemplate.CreatureType.item_nitrogen));
+		HumanSpawner.Instance.PlaceAction(zombie.XYZ);
+		Assert.Equal(25, water.Water.Resource);
+
+		controller.CooldownManager.ForceCooldownEnd(CreatureTemplate.CreatureType.item_molotov);
+		Tap(Button(CreatureTemplate.CreatureType.item_molotov));
+		HumanSpawner.Instance.PlaceAction(zombie.XYZ);
+		Assert.Equal(15, water.Water.Resource);
+		PlayerLoop.RunFrames(2);
+		Assert.True(controller.FireManager.IsBurning(zombie));
+	}
+
+	[Fact]
+	public void AMisspelledUnitOfTheSaveIsSkippedAndTheBattleStarts()
+	{
+		StartBattle(save: "{\"UnitsManager.UnitsSelectedForBattle\": \"h_builder h_farmerr\", \"UnitsManager.ClaimedUnits\": \"h_farmerr h_charlotte\"}");
+		Assert.Equal(new[] { CreatureTemplate.CreatureType.h_builder }, UnityEngine.Object.FindObjectsOfType<UnitButton>().Select(b => b.CreatureType));
+		Assert.Equal(new[] { CreatureTemplate.CreatureType.h_charlotte }, UnitsManager.Instance.UnitsAvailableForPVP);
 	}
 
 	[Fact]

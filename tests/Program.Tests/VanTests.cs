@@ -82,6 +82,23 @@ public class VanTests
 	}
 
 	[Fact]
+	public void J6_TheVansCarPartIsGivenWithTheMissionsRewardAndLoadedBack()
+	{
+		var folder = NewStart.Run();
+		NewStart.StartGame();
+		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
+		Assert.Equal(0, CarPartsManager.Instance.OwnedPartsCount);
+		var mission = MissionsStorage.Instance.GetMission(2);
+		(mission.GetReward(true) + QuestReward.Parse(mission.ExtraCarInfo.ExtraReward)).Give(false);
+		Assert.Equal(1, CarPartsManager.Instance.OwnedPartsCount);
+		SaveGame.SaveGameService.Instance.SaveUserData("test");
+		NewStart.Run(folder);
+		NewStart.StartGame();
+		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
+		Assert.Equal(1, CarPartsManager.Instance.OwnedPartsCount);
+	}
+
+	[Fact]
 	public void AKickDuringAClipDoesNotCountAndTheThirdIsNotHeard()
 	{
 		var van = StartBattle("z_naked");

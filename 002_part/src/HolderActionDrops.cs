@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Interim: the prefabs of the items HumanSpawner.SpawnAction drops on the field (barrels, bombs,
-/// ...), by name; the items come with their issue.
-/// </summary>
+/// <summary>The prefabs of the items HumanSpawner.SpawnAction drops on the field, found by the item's name.</summary>
 public class HolderActionDrops : MonoBehaviour
 {
     [SerializeField] private List<GameObject> prefabs = new List<GameObject>();

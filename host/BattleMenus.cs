@@ -44,6 +44,7 @@ namespace Host
 			Set(currencyBar, "textAmount", Child("Amount", currencyBar.gameObject).AddComponent<TextV2>());
 			Set(menuManager, "prefabInstanceCoinsBar", Instance(currencyBar.gameObject, hud));
 			var fuelBar = Child("FuelBar", hud).AddComponent<FuelBar>();
+			Set(fuelBar, "textAmount", Child("Amount", fuelBar.gameObject).AddComponent<TextV2>());
 			fuelBar.gameObject.SetActive(false);
 			Set(menuManager, "staminaBar", fuelBar);
 			Set(menuManager, "zombiesCounter", Child("ZombiesCounter", hud).AddComponent<EventZombiesCounter>());

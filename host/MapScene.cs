@@ -88,12 +88,21 @@ namespace Host
 			Set(balloon, "text", Child("Text", balloon.gameObject).AddComponent<TextV2>());
 			Set(balloons, "prefab", balloon);
 			Set(controller, "balloonMsgManager", balloons);
+			var fuelBar = Child("FuelBar", canvasHUD.gameObject).AddComponent<FuelBar>();
+			Set(fuelBar, "textAmount", Child("Amount", fuelBar.gameObject).AddComponent<TextV2>());
+			var syncIndicator = Child("SyncIndicator", canvasHUD.gameObject);
+			syncIndicator.AddComponent<Animator>();
+			syncIndicator.AddComponent<SyncIndicator>();
 
 			var mapObject = Root("Map");
 			var map = mapObject.AddComponent<Map>();
 			Set(map, "cells", Child("Cells", mapObject).transform);
 			Set(map, "tiles", Child("Tiles", mapObject).transform);
 			Set(map, "shadowBehindTile", Child("ShadowBehindTile", mapObject).AddComponent<ShadowBehindTile>());
+			var tile = Child("Tile", prefabs).AddComponent<Button>();
+			Child("Number", tile.gameObject).AddComponent<TextV2>();
+			Set(controller.MapViewer, "map", map);
+			Set(controller.MapViewer, "tilePrefab", tile);
 
 			var menuManagerObject = Root("MenuManager");
 			var menuManager = menuManagerObject.AddComponent<MenuManager>();
@@ -102,7 +111,7 @@ namespace Host
 			Set(menuManager, "menusParent", Child("Menus", canvasMenus.gameObject).AddComponent<RectTransform>());
 			Set(menuManager, "prefabInstanceCoinsBar", PrefabInstanceOf(currencyBar.gameObject, canvasHUD.gameObject));
 			Set(menuManager, "prefabInstancePremBar", PrefabInstanceOf(currencyBar.gameObject, canvasHUD.gameObject));
-			Set(menuManager, "staminaBar", Child("FuelBar", canvasHUD.gameObject).AddComponent<FuelBar>());
+			Set(menuManager, "staminaBar", fuelBar);
 			Set(menuManager, "rankBar", Child("PlayerRank", canvasHUD.gameObject).AddComponent<PlayerRank>());
 			Set(menuManager, "menuPrefabs", new List<CommonMenu>
 			{

@@ -71,6 +71,7 @@ namespace Host
 				{
 					CloudDemo.Run();
 				}
+				if (args.Contains("fuel")) SocialDemo.SignIn();
 				if (args.Contains("van")) VanDemo.Prepare();
 				if (Map())
 				{
@@ -80,6 +81,11 @@ namespace Host
 					if (battle == "battle=pause") BattleEndDemo.Pause();
 					else Battle(battle == null || battle != "battle=loss");
 					if (battle != "battle=pause") BattleEndDemo.AfterBattle();
+					if (MapController.Instance != null && GameController.Instance == null) Tiles();
+				}
+				else if (args.Contains("cloud") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
+				{
+					CloudDemo.AfterMap();
 				}
 				else if (args.Contains("shop") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
 				{
@@ -118,26 +124,66 @@ namespace Host
 				Console.WriteLine("map scene loaded; music: " + music.clip.name + (music.isPlaying ? " playing" : " not playing"));
 				MenuManager.Instance.AllMenusClosed += () => Console.WriteLine("all menus closed");
 			}, false);
-			var shown = new HashSet<CommonMenu>();
 			for (var frame = 0; frame < 900 && !battleLoaded; frame++)
 			{
 				PlayerLoop.RunFrame(1f / 30f);
-				foreach (var menu in UnityEngine.Object.FindObjectsOfType<CommonMenu>().Where(m => m.IsShowing && shown.Add(m)))
+				if (MapShown())
 				{
-					Console.WriteLine("menu presented: " + menu.GetType().Name + " (button tapped)");
-					menu.GetComponentInChildren<Button>().onClick.Invoke();
-				}
-				if (MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished && MenuManager.Instance.GetComponentsInChildren<CommonMenu>().All(m => !m.IsShowing))
-				{
-					Console.WriteLine("coins bar: " + UnityEngine.Object.FindObjectOfType<CurrencyBar>().GetComponentInChildren<TextV2>().text);
-					SoundManager.Instance.TryPlayOn<SoundsMap>(m => m.GainRankOrUnit());
-					var common = UnityEngine.Object.FindObjectOfType<SoundsCommon>();
-					Console.WriteLine("sounds played: " + string.Join(", ", common.GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name)));
-					Console.WriteLine("map shown: set " + SetManager.Instance.ActiveSet + ", " + MissionsStorage.Instance.GetEarnedStars(SetManager.Instance.ActiveSet) + " of " + MissionsStorage.Instance.GetMaxStars(SetManager.Instance.ActiveSet) + " stars");
 					break;
 				}
 			}
 			return battleLoaded;
+		}
+
+		static readonly HashSet<CommonMenu> shown = new HashSet<CommonMenu>();
+
+		/// <summary>
+		/// The player taps the button of each menu presented (in a conflict of saves, a choice).
+		/// </summary>
+		internal static void TapMenus()
+		{
+			foreach (var menu in UnityEngine.Object.FindObjectsOfType<CommonMenu>().Where(m => m.IsShowing && shown.Add(m)))
+			{
+				Console.WriteLine("menu presented: " + menu.GetType().Name + (menu is ConflictSaveMenu ? "" : " (button tapped)"));
+				if (menu is ConflictSaveMenu) CloudDemo.Choose((ConflictSaveMenu)menu);
+				else menu.GetComponentInChildren<Button>().onClick.Invoke();
+			}
+		}
+
+		/// <summary>
+		/// The player taps the menus the map presents; true once the map shows, with its bars and
+		/// the sounds played.
+		/// </summary>
+		static bool MapShown()
+		{
+			TapMenus();
+			if (MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished && MenuManager.Instance.GetComponentsInChildren<CommonMenu>().All(m => !m.IsShowing))
+			{
+				Console.WriteLine("coins bar: " + UnityEngine.Object.FindObjectOfType<CurrencyBar>().GetComponentInChildren<TextV2>().text + ", fuel bar: " + UnityEngine.Object.FindObjectOfType<FuelBar>().GetComponentInChildren<TextV2>().text);
+				var common = UnityEngine.Object.FindObjectOfType<SoundsCommon>();
+				Console.WriteLine("sounds played: " + string.Join(", ", common.GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name)));
+				Console.WriteLine("map shown: set " + SetManager.Instance.ActiveSet + ", " + MissionsStorage.Instance.GetEarnedStars(SetManager.Instance.ActiveSet) + " of " + MissionsStorage.Instance.GetMaxStars(SetManager.Instance.ActiveSet) + " stars");
+				return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// The map after the victory: once it shows, the player taps the tile of a mission that isn't
+		/// clickable yet, then mission 2's.
+		/// </summary>
+		static void Tiles()
+		{
+			Console.WriteLine("== tiles ==");
+			PlayerLoop.RunUntil(MapShown, 900);
+			var tiles = UnityEngine.Object.FindObjectOfType<Map>().Tiles.GetComponentsInChildren<Button>();
+			Console.WriteLine("tiles: " + string.Join(", ", tiles.Select(t => t.GetComponentInChildren<TextV2>().text + (t.interactable ? " (clickable)" : ""))));
+			foreach (var number in new[] { "3", "2" })
+			{
+				tiles.Single(t => t.GetComponentInChildren<TextV2>().text == number).onClick.Invoke();
+				PlayerLoop.RunFrames(2);
+				Console.WriteLine("tile " + number + " tapped: " + (GameController.Instance != null ? "mission " + GameController.Settings.Mission.Id + "'s battle loaded" : "nothing starts"));
+			}
 		}
 
 		/// <summary>

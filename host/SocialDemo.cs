@@ -1,5 +1,6 @@
-// -- fuel: once the map shows, the player signs in to Facebook (the stand-in, with two friends),
-// asks them for fuel from the map's window, sees the daily limit, then sends fuel.
+// -- fuel: before the map loads, the player signs in to Facebook (the stand-in, with two friends) and
+// a friend sends fuel, which the map takes when it loads; once the map shows, the player asks the
+// friends for fuel from the map's window, sees the daily limit, then sends fuel.
 // -- analytics: at the end, the app goes to the background (Firehose sends its batch) and the host
 // prints what Firehose, AppsFlyer and Facebook's events received.
 using System;
@@ -13,12 +14,20 @@ namespace Host
 {
 	public static class SocialDemo
 	{
+		public static void SignIn()
+		{
+			Console.WriteLine("== facebook ==");
+			Facebook.Unity.FB.SignIn("100", "Player", new KeyValuePair<string, string>("101", "Ann"), new KeyValuePair<string, string>("102", "Bob"));
+			FbLogin.LogIn();
+			Console.WriteLine("facebook: " + FbLogin.State + " as " + FbLogin.UserName + "; fuel " + StaminaManager.Instance.Stamina);
+			Facebook.Unity.FB.Inbox.Add(new Facebook.Unity.FB.Request { From = "101", To = new List<string> { "100" }, Data = "SendFuel" });
+			Console.WriteLine("Ann sent fuel");
+		}
+
 		public static void Fuel()
 		{
 			Console.WriteLine("== fuel ==");
-			Facebook.Unity.FB.SignIn("100", "Player", new KeyValuePair<string, string>("101", "Ann"), new KeyValuePair<string, string>("102", "Bob"));
-			FbLogin.LogIn();
-			Console.WriteLine("facebook: " + FbLogin.State + " as " + FbLogin.UserName);
+			Console.WriteLine("fuel " + StaminaManager.Instance.Stamina + ", requests left in the inbox: " + Facebook.Unity.FB.Inbox.Count);
 			foreach (var mode in new[] { FbRequests.RequestMode.AskFuel, FbRequests.RequestMode.AskFuel, FbRequests.RequestMode.SendFuel })
 			{
 				var menu = MenuManager.Instance.Present<AskFuelMenu>(m => m.Init(mode));

@@ -121,6 +121,7 @@ public class MapController : SceneController
     {
         Debug.Log("MapController.LoadPvP: " + settings.CurrentMode + ", league " + settings.CurrentLeague);
         GameController.Settings = new GameController.BattleSettings { Mission = MissionsStorage.Instance.GetMission(PVPManager.PVPMissionId), Mode = GameController.Mode.PvP, PVPSettings = settings };
+        SoundManager.Instance.TryPlayOn<SoundsMap>(m => m.PVPStartButton());
         SceneSwitcher.Instance.LoadScene("Battle", null, false);
     }
 
@@ -131,6 +132,7 @@ public class MapController : SceneController
     {
         Debug.Log("MapController.LoadBattle: mission " + mission.Id);
         GameController.Settings = new GameController.BattleSettings { Mission = mission, Mode = GameController.Mode.Campaign };
+        SoundManager.Instance.TryPlayOn<SoundsMap>(m => m.StartMission());
         SceneSwitcher.Instance.LoadScene("Battle", null, false);
     }
 }

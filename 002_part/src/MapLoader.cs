@@ -68,6 +68,7 @@ public class MapLoader : MonoBehaviour
 	{
 		Instance = this;
 		AudioPlayer.Instance.PlayMusic(AudioPlayer.MusicTrack.Menu, null);
+		SoundManager.Instance.TryPlayOn<SoundsMap>(m => m.EnterTheMap());
 		// questPanels must be filled before ApplySafeAreaInset, which indexes into it.
 		RectTransform instance = questPanelsInstance.GetInstance<RectTransform>();
 		questPanels = new List<QuestsPanel>();
@@ -111,6 +112,8 @@ public class MapLoader : MonoBehaviour
 		DiscountsManager.Instance.ProcessDiscounts();
 		cameraScroller.gameObject.SetActive(true);
 		ShowUnlockables();
+		// The first pass has turned the load screen (the black camera) off.
+		OnLoadScreenFinished();
 	}
 
 	public void ShowUnlockables()

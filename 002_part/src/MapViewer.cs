@@ -1,6 +1,8 @@
 using System.Linq;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The map's view of the sets' tiles. The tiles' views and their animations come with the map's
@@ -38,5 +40,41 @@ public class MapViewer : MonoBehaviour
 
     public void GiveExpFromOpenedTiles()
     {
+    }
+
+    [SerializeField]
+    private Map map;
+
+    /// <summary>
+    /// A tile: a button with its mission's number.
+    /// </summary>
+    [SerializeField]
+    private Button tilePrefab;
+
+    /// <summary>
+    /// A tile a mission of the active set under the map's tiles; the clickable ones can be tapped.
+    /// </summary>
+    private void Start()
+    {
+        List<int> clickable = TilesStorage.Instance.FindClickableMissionIds().ToList();
+        foreach (int missionId in TilesStorage.Instance.GetMissions(SetManager.Instance.ActiveSet))
+        {
+            int id = missionId;
+            Button tile = Instantiate(tilePrefab, map.Tiles, false);
+            tile.GetComponentInChildren<TextV2>().text = id.ToString();
+            tile.interactable = clickable.Contains(id);
+            tile.onClick.AddListener(() => OnTileClicked(id));
+        }
+    }
+
+    /// <summary>
+    /// A tap starts the mission's battle while its tile is clickable.
+    /// </summary>
+    private void OnTileClicked(int missionId)
+    {
+        if (TilesStorage.Instance.FindClickableMissionIds().Contains(missionId))
+        {
+            MapController.Instance.LoadBattle(MissionsStorage.Instance.GetMission(missionId));
+        }
     }
 }

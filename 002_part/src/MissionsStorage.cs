@@ -513,6 +513,11 @@ public class MissionsStorage : CommonReader, ISaveable
                 List<int> givenRewardItems = loaderServer.LoadItem("Missions.GivenRewardItems." + id, new JArray()).ToObject<List<int>>();
                 MissionData i = new MissionData(id, stars, wins, attempts, carsStr.Split(new[] {','}, StringSplitOptions.RemoveEmptyEntries).ToList(), givenRewardItems);
                 missionsData[id] = i;
+                // A won mission's tile was tapped open, as AddMissionWin records it.
+                if (wins > 0)
+                {
+                    TilesStorage.Instance.CellCollection.AddTappedTileByMissionId(id);
+                }
             }
         }
 

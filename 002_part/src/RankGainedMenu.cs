@@ -15,6 +15,12 @@ public class RankGainedMenu : WindowMenu
         closeButton.onClick.AddListener(OnCloseClicked);
     }
 
+    public override void Show()
+    {
+        base.Show();
+        SoundManager.Instance.TryPlayOn<SoundsMap>(m => m.GainRankOrUnit());
+    }
+
     private void OnCloseClicked()
     {
         RankStorage.Instance.TakeReward();

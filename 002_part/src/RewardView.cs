@@ -40,5 +40,9 @@ public class RewardView : MonoBehaviour
         this.reward = reward;
         rewardPanelInstance.GetInstance<RewardPanel>().Set(reward, true, false);
         leagueText.text = string.Format("{0} / {1} / {2}", previousLeague, currentLeague, maxLeague);
+        if (currentLeague > previousLeague)
+        {
+            SoundManager.Instance.TryPlayOn<SoundsMap>(m => m.PVPNextLeague());
+        }
     }
 }

@@ -29,11 +29,15 @@ public class SoundManager
     }
 
     /// <summary>
-    /// One shot: sounds played on the same source overlap.
+    /// One shot: sounds played on the same source overlap. Nothing plays while the player has
+    /// turned sound off.
     /// </summary>
     public void PlaySound(AudioSource source, AudioClip clip)
     {
-        source.PlayOneShot(clip);
+        if (Settings.Instance.LocalSave.IsSoundOn)
+        {
+            source.PlayOneShot(clip);
+        }
     }
 
     /// <summary>
@@ -48,7 +52,10 @@ public class SoundManager
         }
         source.clip = clip;
         source.loop = true;
-        source.Play();
+        if (Settings.Instance.LocalSave.IsSoundOn)
+        {
+            source.Play();
+        }
     }
 
     public void StopPlaying(AudioSource source)

@@ -506,7 +506,7 @@ public class SoundsBattle : MonoBehaviour
                 // Volume goes to 0 before Play so the fade starts from silence even if the source
                 // was still audible.
                 sourceSandstorm.volume = 0;
-                sourceSandstorm.Play();
+                Manager.PlaySound(sourceSandstorm, sourceSandstorm.clip, true);
                 sandStormTween = DOTween.To(() => sourceSandstorm.volume, v => sourceSandstorm.volume = v, 1, duration)
                     .OnKill(() => { sandStormTween = null; })
                     .SetEase(Ease.Linear);

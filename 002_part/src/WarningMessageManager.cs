@@ -15,5 +15,6 @@ public class WarningMessageManager
     public void ShowMessage(string message)
     {
         Debug.LogWarning("WarningMessageManager: " + message);
+        SoundManager.Instance.TryPlayOn<SoundsMap>(m => m.PlayWarning());
     }
 }

@@ -1,5 +1,6 @@
 // Stands in for the Facebook SDK (Facebook.Unity): nobody is signed in unless a test or the host
-// calls SignIn; app events, purchases, requests and invites are kept as the code sends them.
+// calls SignIn; app events, purchases, requests and invites are kept as the code sends them, and the
+// requests friends send the user wait in Inbox until the code deletes them.
 using System;
 using System.Collections.Generic;
 
@@ -9,6 +10,7 @@ namespace Facebook.Unity
 	{
 		public class Request
 		{
+			public string From;
 			public string Message;
 			public List<string> To;
 			public string Data;
@@ -17,6 +19,9 @@ namespace Facebook.Unity
 		public static readonly List<KeyValuePair<string, Dictionary<string, object>>> AppEvents = new List<KeyValuePair<string, Dictionary<string, object>>>();
 		public static readonly List<KeyValuePair<float, Dictionary<string, object>>> Purchases = new List<KeyValuePair<float, Dictionary<string, object>>>();
 		public static readonly List<Request> Requests = new List<Request>();
+
+		/// <summary>The requests friends sent the signed-in user (a friend's device adds them).</summary>
+		public static readonly List<Request> Inbox = new List<Request>();
 
 		/// <summary>The signed-in user's friends: id and name.</summary>
 		public static readonly List<KeyValuePair<string, string>> Friends = new List<KeyValuePair<string, string>>();
@@ -45,6 +50,7 @@ namespace Facebook.Unity
 			AppEvents.Clear();
 			Purchases.Clear();
 			Requests.Clear();
+			Inbox.Clear();
 			Mobile.Invites.Clear();
 			CancelRequests = false;
 		}
@@ -69,6 +75,17 @@ namespace Facebook.Unity
 				Requests.Add(new Request { Message = message, To = new List<string>(to), Data = data });
 			}
 			callback(!CancelRequests);
+		}
+
+		/// <summary>The requests sent to the user (the Graph API's me/apprequests).</summary>
+		public static void GetAppRequests(Action<List<Request>> callback)
+		{
+			callback(new List<Request>(Inbox));
+		}
+
+		public static void DeleteAppRequest(Request request)
+		{
+			Inbox.Remove(request);
 		}
 
 		public static class Mobile

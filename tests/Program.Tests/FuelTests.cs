@@ -116,6 +116,35 @@ public class FuelTests
 	}
 
 	[Fact]
+	public void J13_AFriendsFuelGiftArrivesWhenTheMapLoadsOnTheFuelBarAndIsTakenOnce()
+	{
+		try
+		{
+			SignOut();
+			CloudTests.ShowMap(0, () =>
+			{
+				FB.SignIn("100", "Me", Ann, Bob);
+				FbLogin.LogIn();
+				foreach (var data in new[] { "SendFuel", "AskFuel", "SendFuel" })
+				{
+					FB.Inbox.Add(new FB.Request { From = "101", To = new List<string> { "100" }, Data = data });
+				}
+			});
+			Assert.Equal(2, StaminaManager.Instance.Stamina);
+			Assert.Equal(2, (int)SaveGame.SaveGameService.Instance.ServerJson["StaminaManager.stamina"]);
+			Assert.Empty(FB.Inbox);
+			var bar = UnityEngine.Object.FindObjectOfType<FuelBar>().GetComponentInChildren<TextV2>();
+			Assert.Equal("2", bar.text);
+			StaminaManager.Instance.Remove(1);
+			Assert.Equal("1", bar.text);
+		}
+		finally
+		{
+			SignOut();
+		}
+	}
+
+	[Fact]
 	public void WithoutFacebookOrFriendsTheWindowShowsTheLimitAndADisabledButton()
 	{
 		try

@@ -60,6 +60,45 @@ public class MapTests
 	}
 
 	[Fact]
+	public void J4_AClickableTileLoadsItsMissionsBattleAfterARestartAndOthersDoNothing()
+	{
+		var folder = Boot();
+		PrivacyManager.Instance.Accept();
+		MissionsStorage.Instance.AddMissionWin(1, 1, 100);
+
+		Boot(folder);
+		var battles = new List<string>();
+		using (Logged(m => { if (m.StartsWith("MapController.LoadBattle")) battles.Add(m); }))
+		{
+			LoadMapAndTapMenus();
+			var tiles = UnityEngine.Object.FindObjectOfType<Map>().Tiles.GetComponentsInChildren<Button>();
+			Assert.Equal(new[] { "1", "2", "3" }, tiles.Select(t => t.GetComponentInChildren<TextV2>().text));
+			tiles[2].onClick.Invoke();
+			PlayerLoop.RunFrames(2);
+			Assert.Empty(battles);
+			tiles[1].onClick.Invoke();
+			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Battle"));
+		}
+		Assert.Equal(new[] { "MapController.LoadBattle: mission 2" }, battles);
+	}
+
+	[Fact]
+	public void J21_WithSoundOffTheMapAndItsWarningsPlayNoSound()
+	{
+		foreach (var soundOn in new[] { true, false })
+		{
+			Boot();
+			PrivacyManager.Instance.Accept();
+			MissionsStorage.Instance.AddMissionWin(1, 1, 100);
+			Settings.Instance.LocalSave.IsSoundOn = soundOn;
+			LoadMapAndTapMenus();
+			WarningMessageManager.Instance.ShowMessage("warning");
+			var played = UnityEngine.Object.FindObjectOfType<SoundsCommon>().GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name);
+			Assert.Equal(soundOn ? new[] { "soundEnterMap", "soundWarningMessage" } : new string[0], played);
+		}
+	}
+
+	[Fact]
 	public void MapLoaderStartThrowsUnlessTheConfigIsLoaded()
 	{
 		NewStart.Run();

@@ -84,7 +84,9 @@ public class MenuTests
 		Set(menus, "menuPrefabs", new List<CommonMenu> { Prefab<QuitConfirmMenu>(), Prefab<InAppUIBlocker>(), Host.CloudMenus.ConflictSave(prefabs), Prefab<PauseMenu>() });
 		Set(menus, "prefabInstanceCoinsBar", Holder(hud, bar.gameObject));
 		Set(menus, "prefabInstancePremBar", Holder(hud, bar.gameObject));
-		Set(menus, "staminaBar", Child(hud, "FuelBar", typeof(FuelBar)).GetComponent<FuelBar>());
+		var fuelBar = Child(hud, "FuelBar", typeof(FuelBar)).GetComponent<FuelBar>();
+		Set(fuelBar, "textAmount", Child(fuelBar.transform, "Text", typeof(TextV2)).GetComponent<TextV2>());
+		Set(menus, "staminaBar", fuelBar);
 		if (map)
 		{
 			Set(menus, "rankBar", Child(hud, "PlayerRank", typeof(PlayerRank)).GetComponent<PlayerRank>());

@@ -45,11 +45,12 @@ namespace FacebookManager
         }
 
         /// <summary>
-        /// Answers whether a signed-in player's token lets the save sync.
+        /// Answers whether the save may sync: a signed-in player's token is valid, and without a
+        /// Facebook session there is no token to be invalid (Game Center or Google players sync).
         /// </summary>
         public static void CheckFBAccessTokenValidity(Action<bool> callback)
         {
-            callback(State == LoginState.LoggedIn && !string.IsNullOrEmpty(AccessToken));
+            callback(State != LoginState.LoggedIn || !string.IsNullOrEmpty(AccessToken));
         }
     }
 }

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
+using Newtonsoft.Json;
+using SaveGame;
+using UnityEngine;
 
 namespace FacebookManager
 {
@@ -20,13 +23,17 @@ namespace FacebookManager
         public const string AppInviteLink = "https://fb.me/YOUR_APP_LINK_ID";
 
         /// <summary>
-        /// The day each friend was last sent a request, a dictionary a mode.
+        /// The config names no fuel for a friend's gift.
         /// </summary>
-        private static readonly Dictionary<RequestMode, Dictionary<string, DateTime>> sentDays = new Dictionary<RequestMode, Dictionary<string, DateTime>>
-        {
-            { RequestMode.AskFuel, new Dictionary<string, DateTime>() },
-            { RequestMode.SendFuel, new Dictionary<string, DateTime>() }
-        };
+        private const int FuelPerRequest = 1;
+
+        private const string SentDaysKey = "FbRequests.SentDays";
+
+        /// <summary>
+        /// The day each friend was last sent a request, a dictionary a mode, kept in PlayerPrefs.
+        /// </summary>
+        private static readonly Dictionary<RequestMode, Dictionary<string, DateTime>> sentDays = JsonConvert.DeserializeObject<Dictionary<RequestMode, Dictionary<string, DateTime>>>(
+            PlayerPrefs.GetString(SentDaysKey, "{ \"AskFuel\": {}, \"SendFuel\": {} }"));
 
         private static DateTime Today
         {
@@ -34,11 +41,30 @@ namespace FacebookManager
         }
 
         /// <summary>
-        /// Loads the requests sent to the signed-in player. Nobody signs in to Facebook here, so
-        /// there are none to load.
+        /// Reads the requests friends sent the signed-in player: each SendFuel request gives its fuel.
+        /// The requests read are deleted.
         /// </summary>
         public static void LoadInbox()
         {
+            if (FbLogin.State != FbLogin.LoginState.LoggedIn)
+            {
+                return;
+            }
+            FB.GetAppRequests(requests =>
+            {
+                foreach (FB.Request request in requests)
+                {
+                    if (request.Data == RequestMode.SendFuel.ToString())
+                    {
+                        StaminaManager.Instance.Add(FuelPerRequest);
+                    }
+                    FB.DeleteAppRequest(request);
+                }
+                if (requests.Count > 0)
+                {
+                    SaveGameService.Instance.SaveUserData("FbRequests.LoadInbox");
+                }
+            });
         }
 
         /// <summary>
@@ -65,6 +91,8 @@ namespace FacebookManager
                     {
                         sentDays[mode][friend.Id] = Today;
                     }
+                    PlayerPrefs.SetString(SentDaysKey, JsonConvert.SerializeObject(sentDays));
+                    PlayerPrefs.Save();
                 }
                 callback(sent);
             });

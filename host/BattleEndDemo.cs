@@ -35,6 +35,8 @@ namespace Host
 			ok.onClick.Invoke();
 			PlayerLoop.RunUntil(() => mapLoaded && MapController.Instance != null, 30 * 10);
 			Console.WriteLine("map loaded: " + (MapController.Instance != null) + "; mission " + mission.Id + " wins " + MissionsStorage.Instance.GetMissionData(mission.Id).Wins + ", last result " + MissionsStorage.Instance.LastMissionResult);
+			PlayerLoop.RunUntil(() => MissionsStorage.Instance.MissionIdToGiveReward == 0, 30 * 10);
+			Console.WriteLine("the map gave the reward: " + Program.Wallet());
 			AdBreak();
 		}
 

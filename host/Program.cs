@@ -52,6 +52,7 @@ namespace Host
 				Console.WriteLine("data folder: " + Application.persistentDataPath);
 				Console.WriteLine("player name: " + Settings.Instance.PlayerName);
 				Console.WriteLine("debug simulation: " + Settings.Instance.LocalSave.DebugSimulation + ", sound: " + Settings.Instance.LocalSave.IsSoundOn);
+				Console.WriteLine("player's " + Wallet());
 				var name = args.FirstOrDefault(a => a.StartsWith("name="));
 				if (name != null)
 				{
@@ -144,7 +145,7 @@ namespace Host
 		/// The battle the map asked for, played to its end. To win, the player taps the unit buttons
 		/// whenever a unit can be paid, and taps the enemy for Bill's shots; to lose, taps nothing.
 		/// </summary>
-		static void Battle(bool sendUnits)
+		internal static void Battle(bool sendUnits)
 		{
 			Console.WriteLine("== battle ==");
 			var controller = GameController.Instance;
@@ -195,6 +196,14 @@ namespace Host
 				}
 			}
 			Console.WriteLine("battle state: " + controller.BattleState);
+		}
+
+		/// <summary>
+		/// The player's currencies and items.
+		/// </summary>
+		internal static string Wallet()
+		{
+			return "coins " + MoneyManager.Instance.Coins + ", prem " + MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Prem) + ", items " + string.Join(" ", ItemStorage.Instance.AvailableInventory.Select(i => i.Item.Id));
 		}
 
 		/// <summary>

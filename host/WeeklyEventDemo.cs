@@ -1,5 +1,6 @@
 // The weekly event (-- event): the config's event on a Wednesday of its Active days, the event
 // server stand-in, the player signed in to Game Center, and WeeklyEventMenu with its bottom panel.
+// The host taps the panel's start buttons and plays each event battle by taps as the campaign's.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -49,34 +50,25 @@ namespace Host
 				manager.ResultsSendFail += () => Console.WriteLine("results not sent");
 				manager.GiveRewardForParticipationInEvent += (position, kills) => Console.WriteLine("reward: position " + position + " of " + kills + " kills");
 				var menu = OpenOnMap();
-				var panel = menu.transform.GetChild(0).GetComponent(PanelType);
-				foreach (var round in new[] { 1, 2 })
-				{
-					Text(panel, "freeStartButton").GetComponent<Button>().onClick.Invoke();
-					Frames(() => GameController.Instance != null && GameController.Instance.BattleState == GameController.BattleStateEnum.Battle);
-					var controller = GameController.Instance;
-					Console.WriteLine("battle: mission " + GameController.Settings.Mission.Id + ", event " + GameController.Settings.Mission.IsEvent);
-					// The zombies on the road fall, then the bus.
-					foreach (var zombie in controller.UnitRegister.Units.OfType<CommonUnitBehaviour>().Where(u => u.Team == UnitTeam.Right).ToList())
-					{
-						zombie.Attacked(null, 100000, DamageType.Range, 1, new AttackOptions());
-					}
-					PlayerLoop.RunFrames(30);
-					Console.WriteLine("zombies killed: " + controller.MenuManager.ZombiesCounter.ZombiesKilled);
-					controller.HumanBase.Attacked(null, 100000, DamageType.Range, 1, new AttackOptions());
-					PlayerLoop.RunFrame(0f);
-					Frames(() => manager.AllCommandsExecuted);
-					foreach (var player in manager.Top) Console.WriteLine("  top: " + player.Nick + " " + player.Score + " (best " + player.Best + ")");
-					controller.ExitFromBattle();
-					menu = OpenOnMap();
-					panel = menu.transform.GetChild(0).GetComponent(PanelType);
-				}
+				Play(menu, "freeStartButton");
+				menu = OpenOnMap();
 
-				Console.WriteLine("-- a start with a stale attempt number (400: me again)");
-				manager.Me.Attempt = 0;
-				Text(panel, "freeStartButton").GetComponent<Button>().onClick.Invoke();
-				Frames(() => manager.AllCommandsExecuted);
+				Console.WriteLine("-- the player started a try on another device: the server's attempt number is ahead, a start is refused (400: me again)");
+				server.Players[LeaderboardService.Instance.PlayerId].Attempt++;
+				Play(menu, "freeStartButton");
 				Console.WriteLine("me: attempt " + manager.Me.Attempt + ", total " + manager.Me.Total);
+
+				Console.WriteLine("-- the free tries, then the paid retry (" + Text(Panel(menu), "paidStartButtonCostNameplate").GetComponent<TextV2>().text + " coins) until the coins are short");
+				foreach (var button in new[] { "freeStartButton", "freeStartButton", "paidStartButton", "paidStartButton" })
+				{
+					var coins = MoneyManager.Instance.Coins;
+					var played = Play(menu, button);
+					Console.WriteLine("  " + button + " with coins " + coins + ": " + (played ? "played" : "not started") + ", coins now " + MoneyManager.Instance.Coins + ", starts sent " + server.Commands.Count(c => c == "start"));
+					if (played)
+					{
+						menu = OpenOnMap();
+					}
+				}
 
 				Console.WriteLine("-- the event finishes; the menu shows again");
 				menu.Hide();
@@ -84,6 +76,7 @@ namespace Host
 				Console.WriteLine("event " + manager.EventData.CurrentEventId + ": " + manager.EventData.EventState + ", reward pending: " + manager.NeedShowRewardMenu);
 				menu = OpenOnMap();
 				Console.WriteLine("reward pending: " + manager.NeedShowRewardMenu + "; server's commands: " + string.Join(" ", server.Commands));
+				Console.WriteLine("player's " + Program.Wallet());
 
 				Console.WriteLine("-- the server fails the top list (500)");
 				server.Failures["top"] = 500;
@@ -96,6 +89,34 @@ namespace Host
 			}
 			PlayerLoop.SendApplicationQuit();
 			return 0;
+		}
+
+		/// <summary>
+		/// The panel's start button tapped: the event battle loads and is played by taps as the
+		/// campaign's; its end posts the kills, and the player goes back to the map.
+		/// </summary>
+		static bool Play(WeeklyEventMenu menu, string button)
+		{
+			Text(Panel(menu), button).GetComponent<Button>().onClick.Invoke();
+			Frames(() => WeeklyEventManager.Instance.AllCommandsExecuted);
+			Frames(() => GameController.Instance != null && GameController.Instance.BattleState == GameController.BattleStateEnum.Battle, 300);
+			var controller = GameController.Instance;
+			if (controller == null)
+			{
+				return false;
+			}
+			Console.WriteLine("battle: mission " + GameController.Settings.Mission.Id + ", event " + GameController.Settings.Mission.IsEvent);
+			Program.Battle(true);
+			Console.WriteLine("zombies killed: " + controller.MenuManager.ZombiesCounter.ZombiesKilled);
+			Frames(() => WeeklyEventManager.Instance.AllCommandsExecuted);
+			foreach (var player in WeeklyEventManager.Instance.Top) Console.WriteLine("  top: " + player.Nick + " " + player.Score + " (best " + player.Best + ")");
+			controller.ExitFromBattle();
+			return true;
+		}
+
+		static Component Panel(WeeklyEventMenu menu)
+		{
+			return menu.transform.GetChild(0).GetComponent(PanelType);
 		}
 
 		/// <summary>
@@ -115,13 +136,13 @@ namespace Host
 			var menu = MenuManager.Instance.GetMenu<WeeklyEventMenu>().IsShowing ? MenuManager.Instance.GetMenu<WeeklyEventMenu>() : MenuManager.Instance.Present<WeeklyEventMenu>();
 			Frames(() => WeeklyEventManager.Instance.AllCommandsExecuted);
 			PlayerLoop.RunFrame(1f);
-			Print(menu.transform.GetChild(0).GetComponent(PanelType));
+			Print(Panel(menu));
 			return menu;
 		}
 
-		static void Frames(Func<bool> done)
+		static void Frames(Func<bool> done, int frames = 3000)
 		{
-			for (var frame = 0; frame < 3000 && !done(); frame++)
+			for (var frame = 0; frame < frames && !done(); frame++)
 			{
 				PlayerLoop.RunFrame(1f / 30f);
 				Thread.Sleep(2);

@@ -6,7 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// The persistent object of the game: it starts the game's services once, runs what other threads
-/// hand to the main thread, and tells the game about frames, pauses and quitting.
+/// hand to the main thread, and tells the game about frames, pauses and quitting; the user data is
+/// saved when the app goes to the background and when it quits.
 /// </summary>
 public class Game : MonoBehaviour
 {
@@ -199,6 +200,7 @@ public class Game : MonoBehaviour
         IsPaused = paused;
         if (paused)
         {
+            SaveGameService.Instance.SaveUserData("Application paused");
             ApplicationPaused();
         }
         else
@@ -209,6 +211,7 @@ public class Game : MonoBehaviour
 
     private void OnApplicationQuit()
     {
+        SaveGameService.Instance.SaveUserData("Application quit");
         ApplicationQuitting();
     }
 }

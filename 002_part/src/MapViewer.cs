@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The map's view of the sets' tiles. The tiles' views and their animations come with the map's
-/// tiles; until then there is nothing to animate and each animation ends at once.
+/// tiles; until then there is nothing to animate and each animation ends at once. A won mission's
+/// reward is given when the map loads (CoAnimateCompletedMission).
 /// </summary>
 public class MapViewer : MonoBehaviour
 {
@@ -21,9 +22,39 @@ public class MapViewer : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Gives what VictoryMenu showed for the mission won last: its reward for a first or a later
+    /// win, the van's extra reward when it was opened, and the items rolled in the battle (marked
+    /// given on the mission). Then clears the pending reward and saves.
+    /// </summary>
     public IEnumerator CoAnimateCompletedMission()
     {
-        yield break;
+        var missions = MissionsStorage.Instance;
+        if (missions.MissionIdToGiveReward == 0)
+        {
+            yield break;
+        }
+        IsAnimatingReward = true;
+        var mission = missions.GetMission(missions.MissionIdToGiveReward);
+        var data = missions.GetMissionData(mission.Id);
+        var reward = mission.GetReward(data.Wins == 1);
+        if (missions.NeedGiveExtraCarReward)
+        {
+            reward += QuestReward.Parse(mission.ExtraCarInfo.ExtraReward);
+            missions.SetExtraCarOpen(mission.Id, mission.ExtraCarInfo.Name);
+        }
+        if (missions.ItemIndicesToGiveAfterMission != null)
+        {
+            var items = new MissionsStorage.ActualMissionReward(missions.CalcPossibleMissionReward(mission), missions.ItemIndicesToGiveAfterMission);
+            reward += items.Reward;
+            items.RegisterRewardItemsGiven(data);
+        }
+        reward.Give(true, true);
+        missions.MissionIdToGiveReward = 0;
+        missions.NeedGiveExtraCarReward = false;
+        missions.ItemIndicesToGiveAfterMission = null;
+        SaveGame.SaveGameService.Instance.SaveUserData("Mission reward given");
+        IsAnimatingReward = false;
     }
 
     public IEnumerator CoAnimateCompleteEventBattle()

@@ -8,7 +8,8 @@ using System.Globalization;
 /// activeHours, then RewardWaiting for rewardWaitingHours, then Inactive; its last
 /// preparationHours before the next start are Preparation. Events are numbered from start (0 is
 /// the event that starts at start), and the number changes when an event starts. State and number
-/// follow ConfigAndDateLoader's server date.
+/// follow ConfigAndDateLoader's server date. freeAttemptsPerDay starts are free each day; a start
+/// after them costs retryPrice (a price in QuestReward's form, "coins 200").
 /// </summary>
 public class WeeklyEventData : IDisposable
 {
@@ -49,11 +50,14 @@ public class WeeklyEventData : IDisposable
         rewardWaiting = TimeSpan.FromHours(Convert.ToDouble(dict["rewardWaitingHours"]));
         preparation = TimeSpan.FromHours(Convert.ToDouble(dict["preparationHours"]));
         FreeAttemptsPerDay = Convert.ToInt32(dict["freeAttemptsPerDay"]);
+        RetryPrice = QuestReward.Parse((string)dict["retryPrice"], "weeklyEvent_instance");
 
         ConfigAndDateLoader.Instance.NTPDateChanged += OnNTPDateChanged;
     }
 
     public int FreeAttemptsPerDay { get; private set; }
+
+    public QuestReward RetryPrice { get; private set; }
 
     public EventStates EventState
     {

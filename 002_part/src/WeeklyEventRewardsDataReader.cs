@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 public class WeeklyEventRewardsDataReader : CommonReader
 {
@@ -15,10 +17,25 @@ public class WeeklyEventRewardsDataReader : CommonReader
 
     public override void ClearLoadedItems()
     {
+        WeeklyEventManager.EventRewards.Ranges.Clear();
     }
 
+    /// <summary>
+    /// weeklyEventReward_&lt;n&gt;: {"From", "To", "Reward"}: the reward (QuestReward's form) of the
+    /// top list's positions From to To.
+    /// </summary>
     public override bool LoadItems(Dictionary<string, object> dict)
     {
+        foreach (var pair in dict.Where(p => p.Key.StartsWith(ItemPrefix)))
+        {
+            var entry = (Dictionary<string, object>)pair.Value;
+            WeeklyEventManager.EventRewards.Ranges.Add(new WeeklyEventRewardsStorage.Range
+            {
+                From = Convert.ToInt32(entry["From"]),
+                To = Convert.ToInt32(entry["To"]),
+                Reward = QuestReward.Parse((string)entry["Reward"], pair.Key)
+            });
+        }
         return true;
     }
 }

@@ -33,6 +33,8 @@ public class ShopMenuTests
 		{
 			MissionsStorage.Instance.AddMissionWin(id, MissionsStorage.MaxStars, 100);
 		}
+		// The last win's reward was given on an earlier map.
+		MissionsStorage.Instance.MissionIdToGiveReward = 0;
 		Host.MapScene.Register();
 		SceneManager.RegisterBuilder("Battle", () => { });
 		SceneSwitcher.Instance.LoadScene("Map", null, false);

@@ -195,6 +195,55 @@ public class WeeklyEventServerTests : IDisposable
 		Assert.Null(IOSDevice.AlertMessage());
 	}
 
+	/// <summary>
+	/// Once the free tries are used, the paid retry costs the config's price (coins 200) and is
+	/// refused, with nothing sent, while the coins fall short. The reward follows the position
+	/// (weeklyEventReward_: 2 to 3 get coins 500 and a medkit); past every range there is none.
+	/// </summary>
+	[Fact]
+	public void ThePaidRetryCostsItsPriceAndTheRewardFollowsThePosition()
+	{
+		server.Players["G:2000000001"] = new Servers.WeeklyEventServer.Player { Nick = "Rival", Attempt = 1, Best = 40, Total = 40 };
+		Start();
+		Show();
+		Assert.Equal("200", Host.WeeklyEventDemo.Text(panel, "paidStartButtonCostNameplate").GetComponent<TextV2>().text);
+		for (var i = 0; i < 3; i++)
+		{
+			TapStart();
+		}
+		MoneyManager.Instance.AddCurrency(InGameCurrencies.Coins, 399);
+		foreach (var coins in new[] { 199, 199 })
+		{
+			((Button)Host.WeeklyEventDemo.Text(panel, "paidStartButton")).onClick.Invoke();
+			Wait();
+			Assert.Equal(coins, MoneyManager.Instance.Coins);
+		}
+		Assert.Equal(4, server.Commands.Count(c => c == "start"));
+		Assert.Equal("authorized False", events.Last());
+		manager.SendEventBattleResults(10);
+		Wait();
+		PlayerLoop.RunFrame(86 * 3600f);
+		Show2();
+		Assert.Equal("reward 2 50", events.Last());
+		Assert.Equal(699, MoneyManager.Instance.Coins);
+		Assert.Equal(new[] { "medkit" }, ItemStorage.Instance.AvailableInventory.Select(i => i.Item.Id));
+
+		// Event 114: ten players ahead.
+		for (var i = 0; i < 10; i++)
+		{
+			server.Players["G:" + i] = new Servers.WeeklyEventServer.Player { Attempt = 1, Total = 100 };
+		}
+		PlayerLoop.RunFrame(22 * 3600f);
+		Show2();
+		TapStart();
+		manager.SendEventBattleResults(1);
+		Wait();
+		PlayerLoop.RunFrame(146 * 3600f);
+		Show2();
+		Assert.Equal("reward 12 1051", events.Last());
+		Assert.Equal(699, MoneyManager.Instance.Coins);
+	}
+
 	[Fact]
 	public void AStartNeedsASignedInPlayerAndA400AsksForMeAgainWhileA403DropsTheCacheAndTheReward()
 	{

@@ -5,9 +5,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The map's view of the sets' tiles. The tiles' views and their animations come with the map's
-/// tiles; until then there is nothing to animate and each animation ends at once. A won mission's
-/// reward is given when the map loads (CoAnimateCompletedMission).
+/// The map's view of the active set's tiles: a button a mission, which starts the mission's battle
+/// when its tile is clickable; the tile animations end at once. A won mission's reward is given when
+/// the map loads (CoAnimateCompletedMission).
 /// </summary>
 public class MapViewer : MonoBehaviour
 {

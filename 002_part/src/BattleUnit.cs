@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The body of a unit on the battle field: its animator, sprite, sound source and the clips its
-/// animator has. A clip's animation event fires once, when the clip is half played.
+/// animator has. A clip's animation event fires at the half of each pass of the clip (a looping
+/// clip's on every loop) while its delegate is set.
 /// </summary>
 public class BattleUnit : MonoBehaviour
 {
@@ -20,6 +21,7 @@ public class BattleUnit : MonoBehaviour
     private int playingClip;
     private int eventClip;
     private AnimationEventDelegate eventDelegate;
+    private int eventsFired;
 
     public Animator Animator { get { return animator; } }
     public GameObject SpriteContainer { get { return spriteContainer; } }
@@ -89,6 +91,7 @@ public class BattleUnit : MonoBehaviour
         playingClip = clip;
         eventClip = clip;
         eventDelegate = onEvent;
+        eventsFired = 0;
         animator.Play(clip, -1, 0f);
     }
 
@@ -120,11 +123,10 @@ public class BattleUnit : MonoBehaviour
 
     private void Update()
     {
-        if (eventDelegate != null && eventClip == playingClip && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= EventTime)
+        if (eventDelegate != null && eventClip == playingClip && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= eventsFired + EventTime)
         {
-            AnimationEventDelegate onEvent = eventDelegate;
-            eventDelegate = null;
-            onEvent();
+            eventsFired++;
+            eventDelegate();
         }
     }
 }

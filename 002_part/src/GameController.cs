@@ -313,7 +313,8 @@ public class GameController : SceneController
     }
 
     /// <summary>
-    /// EndPVPBattleMenu shows the result: a user fight's, or a room fight's rivals defeated.
+    /// EndPVPBattleMenu shows the result: a user fight's, or a room fight's rivals defeated. A room
+    /// fight won goes on against the next rival not yet defeated, in the battle scene loaded again.
     /// </summary>
     private void EndPvP(BattleStateEnum result)
     {
@@ -327,9 +328,16 @@ public class GameController : SceneController
         {
             pvp.WonBattles.Add(pvp.CurrentEnemy);
             pvp.NewDefeatedUserIds.Add(pvp.CurrentEnemy.UserId);
+            int next = pvp.Enemies.FindIndex(pvp.CurrentBattleNumber + 1, e => !e.Defeated);
+            if (next != -1)
+            {
+                pvp.CurrentBattleNumber = next;
+                RetryBattle();
+                return;
+            }
         }
         List<string> oldDefeated = pvp.Enemies.Where(e => e.Defeated).Select(e => e.UserId).ToList();
-        bool lastRivalDefeated = result == BattleStateEnum.LeftTeamWon && pvp.CurrentBattleNumber == pvp.Enemies.Count - 1;
+        bool lastRivalDefeated = result == BattleStateEnum.LeftTeamWon;
         menuManager.Present<EndPVPBattleMenu>(m => m.RoomFightInit(oldDefeated, pvp.NewDefeatedUserIds, lastRivalDefeated, pvp.CurrentLeague));
     }
 

@@ -18,6 +18,8 @@ public class PVPBattleSettings
         Enemies = enemies;
         InstaPromoteWins = instaPromoteWins;
         CurrentLeague = league;
+        // The fight starts at the first rival not yet defeated (the first when all are).
+        CurrentBattleNumber = System.Math.Max(0, enemies.FindIndex(e => !e.Defeated));
         WonBattles = new List<PVPEnemy>();
         NewDefeatedUserIds = new List<string>();
     }
@@ -30,7 +32,7 @@ public class PVPBattleSettings
     public int CurrentBattleNumber { get; set; }
 
     /// <summary>
-    /// The enemies beaten so far in this fight, and the ids of the room's users first beaten now.
+    /// The enemies beaten so far in this fight, and their ids.
     /// </summary>
     public List<PVPEnemy> WonBattles { get; set; }
 

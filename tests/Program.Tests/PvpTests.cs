@@ -267,28 +267,65 @@ public class PvpTests
 		}
 	}
 
-	[Fact]
-	public void InTheBattleSceneTheSideWithoutUnitsLosesAndARoomFightWonTellsTheServerOfTheRival()
+	/// <summary>The player's melee units: a farmer and a builder.</summary>
+	static readonly byte[] MeleeDeck = { (byte)Farmer, 0, (byte)Builder, 14 };
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void ARoomFightMeetsTheRivalsNotYetDefeatedInTurnUntilALossOrTheLast(bool lastWon)
 	{
 		using (var server = ShowMap())
 		{
 			Host.BattleScene.Register();
 			PVPServerPasswordHandler.Instance.Password = server.Password;
-			server.PlayerDeck = new byte[] { (byte)CreatureTemplate.CreatureType.h_charlotte, 0 };
-			server.League = 2;
-			var menu = OpenPvp();
-			((IViewMediator)menu).BeginFightRoom();
+			server.PlayerDeck = MeleeDeck;
+			// r1 was beaten before; r2 holds a farmer, r3 the same or six units.
+			var one = new byte[] { (byte)Farmer, 0, 0, 0, 0, 5 };
+			server.Rivals[0].Beaten = true;
+			server.Rivals[1].Deck = one;
+			server.AddRival("r3", "Rival Three", 0, lastWon ? one : RivalDeck.Concat(RivalDeck).Concat(RivalDeck).ToArray());
+			((IViewMediator)OpenPvp()).BeginFightRoom();
+			Assert.True(Until(() => GameController.Instance != null));
+			var first = GameController.Instance;
+			var pvp = GameController.Settings.PVPSettings;
+			Assert.Equal("r2", pvp.CurrentEnemy.UserId);
+			Assert.True(Until(() => first.BattleState != GameController.BattleStateEnum.Battle));
+			Assert.Equal(GameController.BattleStateEnum.LeftTeamWon, first.BattleState);
+
+			// The battle scene again, against the next rival's deck.
+			Assert.True(Until(() => GameController.Instance != null && GameController.Instance != first));
+			var second = GameController.Instance;
+			Assert.Equal("r3", pvp.CurrentEnemy.UserId);
+			Assert.Equal(lastWon ? 1 : 6, second.UnitRegister.Units.Count(u => u.Team == UnitTeam.Right && u.Type != UnitType.Base));
+			Assert.True(Until(() => second.BattleState != GameController.BattleStateEnum.Battle));
+			Assert.Equal(lastWon ? GameController.BattleStateEnum.LeftTeamWon : GameController.BattleStateEnum.RightTeamWon, second.BattleState);
+
+			// The end menu and the server get the rivals beaten in the fight.
+			var beaten = lastWon ? new[] { "r2", "r3" } : new[] { "r2" };
+			Assert.True(UnityEngine.Object.FindObjectsOfType<EndPVPBattleMenu>().Single().IsShowing);
+			Assert.Equal(beaten, pvp.WonBattles.Select(e => e.UserId));
+			Assert.Equal(beaten, pvp.NewDefeatedUserIds);
+			Assert.True(Until(() => server.PlayerMedals == beaten.Length));
+			Assert.Equal(beaten, server.Rivals.Skip(1).Where(r => r.Beaten).Select(r => r.Id));
+			Assert.Equal(new[] { "GetStatus", "BeginFightRoom", "EndFightRoom" }, Commands(server));
+		}
+	}
+
+	[Fact]
+	public void AFightOfMeleeUnitsOnlyGoesOnUntilOneSideHasNoUnits()
+	{
+		using (var server = ShowMap())
+		{
+			Host.BattleScene.Register();
+			PVPServerPasswordHandler.Instance.Password = server.Password;
+			server.PlayerDeck = MeleeDeck;
+			((IViewMediator)OpenPvp()).BeginFightUser("r1", "Rival One");
 			Assert.True(Until(() => GameController.Instance != null));
 			var controller = GameController.Instance;
-			// Charlotte against the first rival's farmer and builder.
-			Assert.Equal(new[] { UnitTeam.Left, UnitTeam.Right, UnitTeam.Right }, controller.UnitRegister.Units.Where(u => u.Type != UnitType.Base).Select(u => u.Team));
 			Assert.True(Until(() => controller.BattleState != GameController.BattleStateEnum.Battle));
-			Assert.Equal(GameController.BattleStateEnum.LeftTeamWon, controller.BattleState);
-			Assert.False(controller.ZombieBase.IsDead);
-			Assert.True(UnityEngine.Object.FindObjectsOfType<EndPVPBattleMenu>().Single().IsShowing);
-			Assert.Equal(new[] { "r1" }, GameController.Settings.PVPSettings.NewDefeatedUserIds);
-			Assert.True(Until(() => server.PlayerMedals == 1));
-			Assert.Equal(new[] { "GetStatus", "BeginFightRoom", "EndFightRoom" }, Commands(server));
+			var loser = controller.BattleState == GameController.BattleStateEnum.LeftTeamWon ? UnitTeam.Right : UnitTeam.Left;
+			Assert.DoesNotContain(controller.UnitRegister.Units, u => u.Team == loser && u.Type != UnitType.Base);
 		}
 	}
 

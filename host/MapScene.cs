@@ -104,6 +104,7 @@ namespace Host
 			Set(menuManager, "prefabInstancePremBar", PrefabInstanceOf(currencyBar.gameObject, canvasHUD.gameObject));
 			Set(menuManager, "staminaBar", Child("FuelBar", canvasHUD.gameObject).AddComponent<FuelBar>());
 			Set(menuManager, "rankBar", Child("PlayerRank", canvasHUD.gameObject).AddComponent<PlayerRank>());
+			Set(menuManager, "prefabInstanceFlyingMoney", PrefabInstanceOf(Child("FlyingMoney", prefabs).AddComponent<FlyingMoney>().gameObject, canvasMenus.gameObject));
 			Set(menuManager, "menuPrefabs", new List<CommonMenu>
 			{
 				Menu<InAppUIBlocker>(prefabs, null),

@@ -1,9 +1,12 @@
 // PVP, opened by the player (the host) once the map shows: the PVP server stand-in holds a room of
-// two rivals; the player signs in to Game Center, opens PVPMenu (a new player: the deck editor),
-// puts units on the deck and saves it as the league ends (status 2: the league ended menu and its
-// reward), sees the room and fights the first rival in the battle scene: both decks stand on their
-// cells and fight; EndPVPBattleMenu shows the result.
+// three rivals; the player signs in to Game Center, opens PVPMenu (a new player: the deck editor),
+// puts its melee units on the deck and saves it as the league ends (status 2: the league ended menu
+// and its reward), sees the room and fights the first rival, whose deck is melee only too: both
+// decks stand on their cells and fight until one side has no units; EndPVPBattleMenu shows the
+// result and its OK goes back to the map. PVP opened again, the player fights the room: the two
+// rivals not yet defeated, in turn, until a loss or the last; the end menu shows the rivals beaten.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -24,15 +27,16 @@ namespace Host
 			using (var server = new Servers.PvpServer())
 			{
 				server.MapHosts("pvp-api.example");
-				var deck = new byte[] { (byte)CreatureTemplate.CreatureType.h_farmer, 3, 1, 2, 0, 5, (byte)CreatureTemplate.CreatureType.h_builder, 2, 0, 0, 1, 9 };
-				server.AddRival("r1", "Rival One", 4, deck, new byte[] { 2 });
-				server.AddRival("r2", "Rival Two", 1, deck);
+				const byte farmer = (byte)CreatureTemplate.CreatureType.h_farmer, builder = (byte)CreatureTemplate.CreatureType.h_builder;
+				server.AddRival("r1", "Rival One", 4, new byte[] { farmer, 0, 0, 0, 0, 5 }, new byte[] { 2 });
+				server.AddRival("r2", "Rival Two", 2, new byte[] { builder, 0, 0, 0, 0, 9 });
+				server.AddRival("r3", "Rival Three", 1, new byte[] { farmer, 3, 1, 2, 0, 5, builder, 2, 0, 0, 1, 9 }, new byte[] { 1 });
 				Leaderboards.LeaderboardService.Instance.AuthenticateWithUI(() => { });
 
 				var menu = Open();
 				var editor = menu.GetComponentInChildren<EditDeckView>(true);
 				Console.WriteLine("password kept: " + PVPServerPasswordHandler.Instance.Password + ", deck editor shown: " + editor.gameObject.activeSelf);
-				foreach (var button in editor.GetComponentsInChildren<PVPHireButton>(true).Where(b => b.CreatureType != CreatureTemplate.CreatureType.None).Take(3))
+				foreach (var button in editor.GetComponentsInChildren<PVPHireButton>(true).Where(b => b.CreatureType != CreatureTemplate.CreatureType.None && UnitsManager.Instance.GetCreature(b.CreatureType).IsMeleeUnit))
 				{
 					Console.WriteLine("unit tapped: " + button.CreatureType);
 					button.GetComponentInChildren<Button>(true).onClick.Invoke();
@@ -51,26 +55,65 @@ namespace Host
 					Tap(ended, "buttonOk");
 					Console.WriteLine("league reward: coins +" + (MoneyManager.Instance.Coins - coins));
 				}
-				var rows = menu.GetComponentInChildren<RoomView>(true).UserPanels.ToList();
-				foreach (var row in rows)
-				{
-					Console.WriteLine("rival: " + string.Join(" ", row.GetComponentsInChildren<TextV2>().Take(4).Select(t => t.text)));
-				}
+				var rows = Rows(menu);
 
+				Console.WriteLine("-- user fight --");
 				coins = MoneyManager.Instance.Coins;
 				Tap(rows[0], "combatButton");
-				PlayerLoop.RunUntil(() => { System.Threading.Thread.Sleep(1); return GameController.Instance != null; });
-				var controller = GameController.Instance;
-				var pvp = GameController.Settings.PVPSettings;
-				Console.WriteLine("battle: " + pvp.CurrentMode + " against " + pvp.CurrentEnemy.Nick + ", bus " + pvp.CurrentEnemy.BusPaint + ", deck " + string.Join(" ", pvp.CurrentEnemy.Deck.Select(u => u.CreatureType + " rank " + u.UnitLevel + "@" + u.Position)));
-				Console.WriteLine("on the field: " + string.Join(" ", controller.UnitRegister.Units.Where(u => u.Type != UnitType.Base).Select(u => u.Team + " " + u.CreatureType + " at " + u.XZ.x.ToString("0") + "," + u.XZ.y.ToString("0"))));
-				PlayerLoop.RunUntil(() => { System.Threading.Thread.Sleep(1); return controller.BattleState != GameController.BattleStateEnum.Battle; });
-				PlayerLoop.RunUntil(() => { System.Threading.Thread.Sleep(1); return controller.BattleState != GameController.BattleStateEnum.LeftTeamWon || server.PlayerMedals == 1; });
-				PlayerLoop.RunFrames(60);
-				var end = UnityEngine.Object.FindObjectsOfType<EndPVPBattleMenu>().FirstOrDefault(m => m.IsShowing);
-				Console.WriteLine("battle ended at " + Time.time.ToString("0.0") + " s: " + controller.BattleState + "; EndPVPBattleMenu shown: " + (end != null) + "; coins +" + (MoneyManager.Instance.Coins - coins) + ", medals on the server " + server.PlayerMedals);
+				var end = Fight(server);
+				Console.WriteLine("coins +" + (MoneyManager.Instance.Coins - coins) + ", medals on the server " + server.PlayerMedals);
+				Tap(end, "buttonOk");
+				PlayerLoop.RunUntil(() => MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished);
+				Console.WriteLine("back on the map; PVP opened again");
+				menu = Open();
+				PlayerLoop.RunFrames(30);
+				rows = Rows(menu);
+
+				Console.WriteLine("-- room fight --");
+				coins = MoneyManager.Instance.Coins;
+				Tap(menu.GetComponentInChildren<RoomView>(true), "fightRoomButton");
+				Fight(server);
+				Console.WriteLine("rivals beaten in the fight: " + string.Join(" ", GameController.Settings.PVPSettings.WonBattles.Select(e => e.Nick)) + "; coins +" + (MoneyManager.Instance.Coins - coins) + ", medals on the server " + server.PlayerMedals + " (" + string.Join(" ", server.Rivals.Where(r => r.Beaten).Select(r => r.Id)) + ")");
 				Console.WriteLine("commands: " + string.Join(" ", server.Requests.Select(r => (string)r["Cmd"])));
 			}
+		}
+
+		/// <summary>
+		/// The fight's battles, each in the battle scene, until EndPVPBattleMenu shows.
+		/// </summary>
+		static EndPVPBattleMenu Fight(Servers.PvpServer server)
+		{
+			GameController controller = null;
+			EndPVPBattleMenu end = null;
+			var told = server.Requests.Count;
+			while (end == null)
+			{
+				PlayerLoop.RunUntil(() => { System.Threading.Thread.Sleep(1); return GameController.Instance != null && GameController.Instance != controller; });
+				controller = GameController.Instance;
+				var pvp = GameController.Settings.PVPSettings;
+				Console.WriteLine("battle: " + pvp.CurrentMode + " against " + pvp.CurrentEnemy.Nick + " (rival " + (pvp.CurrentBattleNumber + 1) + " of " + pvp.Enemies.Count + (pvp.CurrentEnemy.Defeated ? ", defeated before" : "") + "), bus " + pvp.CurrentEnemy.BusPaint + ", deck " + string.Join(" ", pvp.CurrentEnemy.Deck.Select(u => u.CreatureType + " rank " + u.UnitLevel + "@" + u.Position)));
+				Console.WriteLine("on the field: " + string.Join(" ", controller.UnitRegister.Units.Where(u => u.Type != UnitType.Base).Select(u => u.Team + " " + u.CreatureType + " at " + u.XZ.x.ToString("0") + "," + u.XZ.y.ToString("0"))));
+				var start = Time.time;
+				PlayerLoop.RunUntil(() => controller.BattleState != GameController.BattleStateEnum.Battle);
+				Console.WriteLine("battle ended after " + (Time.time - start).ToString("0.0") + " s: " + controller.BattleState + "; units left: " + string.Join(" ", controller.UnitRegister.Units.Where(u => u.Type != UnitType.Base && !u.IsDead).Select(u => u.Team + " " + u.CreatureType)));
+				PlayerLoop.RunFrames(2);
+				end = UnityEngine.Object.FindObjectsOfType<EndPVPBattleMenu>().FirstOrDefault(m => m.IsShowing);
+			}
+			// The server is told of the rivals beaten (not of a fight lost), the menu gives the reward.
+			PlayerLoop.RunUntil(() => { System.Threading.Thread.Sleep(1); return server.Requests.Count > told; }, 60);
+			PlayerLoop.RunFrames(90);
+			Console.WriteLine("EndPVPBattleMenu: " + string.Join(", ", end.GetComponentsInChildren<TextV2>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => t.text)));
+			return end;
+		}
+
+		static List<PVPUserPanel> Rows(PVPMenu menu)
+		{
+			var rows = menu.GetComponentInChildren<RoomView>(true).UserPanels.ToList();
+			foreach (var row in rows)
+			{
+				Console.WriteLine("rival: " + string.Join(" ", row.GetComponentsInChildren<TextV2>().Take(4).Select(t => t.text)));
+			}
+			return rows;
 		}
 
 		static PVPMenu Open()

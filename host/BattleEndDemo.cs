@@ -84,17 +84,16 @@ namespace Host
 			var closed = false;
 			menu.MenuClosed += () => closed = true;
 			AdBreakManager.Instance.AdFinished += () => Console.WriteLine(Time.unscaledTime.ToString("0.0") + " s: ad finished");
-			var start = Time.unscaledTime;
-			menu.ShowMenu();
-			PlayerLoop.RunUntil(() => closed, 30 * 5);
-			Console.WriteLine("ad break: '" + text.text + "', closed " + closed + " after " + (Time.unscaledTime - start).ToString("0.0") + " s");
-			// The ads SDK has no ad to show now: the break closes without one.
-			UnityAdsSdk.Placements = new string[0];
-			closed = false;
-			start = Time.unscaledTime;
-			menu.ShowMenu();
-			PlayerLoop.RunUntil(() => closed, 30 * 5);
-			Console.WriteLine("no ad ready: ad break closed " + closed + " after " + (Time.unscaledTime - start).ToString("0.0") + " s");
+			foreach (var adReady in new[] { true, false })
+			{
+				// The second time the ads SDK has no ad to show: the break closes without one.
+				if (!adReady) UnityAdsSdk.Placements = new string[0];
+				closed = false;
+				var start = Time.unscaledTime;
+				menu.ShowMenu();
+				PlayerLoop.RunUntil(() => closed, 30 * 5);
+				Console.WriteLine((adReady ? "ad break: '" + text.text + "', closed " : "no ad ready: ad break closed ") + closed + " after " + (Time.unscaledTime - start).ToString("0.0") + " s");
+			}
 			UnityEngine.Object.Destroy(go);
 		}
 

@@ -87,26 +87,26 @@ namespace Host
 					if (battle != "battle=pause") BattleEndDemo.AfterBattle();
 					// The map loaded after the battle runs until it shows: a deeplink asked for before the
 					// battle opens on it, the promo comes once it shows.
-					if (ktplay != null || args.Contains("promo")) PlayerLoop.RunUntil(() => MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished, 30 * 20);
+					if (ktplay != null || args.Contains("promo")) PlayerLoop.RunUntil(() => MapShows, 30 * 20);
 					else if (MapController.Instance != null && GameController.Instance == null) Tiles();
 				}
-				else if (args.Contains("cloud") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
+				else if (args.Contains("cloud") && MapShows)
 				{
 					CloudDemo.AfterMap();
 				}
-				else if (args.Contains("shop") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
+				else if (args.Contains("shop") && MapShows)
 				{
 					ShopDemo.Run();
 				}
-				else if (args.Contains("card") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
+				else if (args.Contains("card") && MapShows)
 					CardDemo.Run();
-				if (args.Contains("fuel") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished) SocialDemo.Fuel();
+				if (args.Contains("fuel") && MapShows) SocialDemo.Fuel();
 				if (args.Contains("analytics")) SocialDemo.Analytics();
-				if (args.Contains("pvp") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
+				if (args.Contains("pvp") && MapShows)
 					PvpDemo.Run();
-				if (args.Contains("debug") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
+				if (args.Contains("debug") && MapShows)
 					DebugDemo.Run();
-				if (args.Contains("promo") && MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished)
+				if (args.Contains("promo") && MapShows)
 					PromoDemo.Run();
 				PlayerLoop.SendApplicationQuit();
 			}
@@ -146,6 +146,14 @@ namespace Host
 		static readonly HashSet<CommonMenu> shown = new HashSet<CommonMenu>();
 
 		/// <summary>
+		/// The map is loaded and has shown its unlockables.
+		/// </summary>
+		internal static bool MapShows
+		{
+			get { return MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished; }
+		}
+
+		/// <summary>
 		/// The player taps the button of each menu presented (in a conflict of saves, a choice).
 		/// </summary>
 		internal static void TapMenus()
@@ -165,7 +173,7 @@ namespace Host
 		static bool MapShown()
 		{
 			TapMenus();
-			if (MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished && MenuManager.Instance.GetComponentsInChildren<CommonMenu>().All(m => !m.IsShowing))
+			if (MapShows && MenuManager.Instance.GetComponentsInChildren<CommonMenu>().All(m => !m.IsShowing))
 			{
 				Console.WriteLine("coins bar: " + UnityEngine.Object.FindObjectOfType<CurrencyBar>().GetComponentInChildren<TextV2>().text + ", fuel bar: " + UnityEngine.Object.FindObjectOfType<FuelBar>().GetComponentInChildren<TextV2>().text);
 				var common = UnityEngine.Object.FindObjectOfType<SoundsCommon>();

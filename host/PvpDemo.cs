@@ -63,7 +63,7 @@ namespace Host
 				var end = Fight(server);
 				Console.WriteLine("coins +" + (MoneyManager.Instance.Coins - coins) + ", medals on the server " + server.PlayerMedals);
 				Tap(end, "buttonOk");
-				PlayerLoop.RunUntil(() => MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished);
+				PlayerLoop.RunUntil(() => Program.MapShows);
 				Console.WriteLine("back on the map; PVP opened again");
 				menu = Open();
 				PlayerLoop.RunFrames(30);

@@ -131,7 +131,7 @@ namespace Host
 				{
 					shown.GetComponentInChildren<Button>().onClick.Invoke();
 				}
-				return MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished;
+				return Program.MapShows;
 			});
 			var menu = MenuManager.Instance.GetMenu<WeeklyEventMenu>().IsShowing ? MenuManager.Instance.GetMenu<WeeklyEventMenu>() : MenuManager.Instance.Present<WeeklyEventMenu>();
 			Frames(() => WeeklyEventManager.Instance.AllCommandsExecuted);

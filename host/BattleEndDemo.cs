@@ -11,14 +11,16 @@ namespace Host
 	public static class BattleEndDemo
 	{
 		/// <summary>
-		/// After the battle: a won one's victory menu, read and continued; a lost one's record.
+		/// After the battle: a won one's victory menu, read and continued; a lost one's record, and the
+		/// map it went back to.
 		/// </summary>
 		public static void AfterBattle()
 		{
 			var mission = GameController.Settings.Mission;
-			if (GameController.Instance.BattleState != GameController.BattleStateEnum.LeftTeamWon)
+			if (MissionsStorage.Instance.LastMissionResult != MissionsStorage.MissionResult.Win)
 			{
-				Console.WriteLine("mission " + mission.Id + ": " + MissionsStorage.Instance.LastMissionResult + " recorded, attempts " + MissionsStorage.Instance.GetMissionData(mission.Id).Attempts + ", wins " + MissionsStorage.Instance.GetMissionData(mission.Id).Wins);
+				PlayerLoop.RunUntil(() => MapController.Instance != null, 30 * 10);
+				Console.WriteLine("mission " + mission.Id + ": " + MissionsStorage.Instance.LastMissionResult + " recorded, attempts " + MissionsStorage.Instance.GetMissionData(mission.Id).Attempts + ", wins " + MissionsStorage.Instance.GetMissionData(mission.Id).Wins + "; map loaded: " + (MapController.Instance != null) + ", battle gone: " + (GameController.Instance == null));
 				return;
 			}
 			Console.WriteLine("== victory ==");
@@ -36,7 +38,7 @@ namespace Host
 			PlayerLoop.RunUntil(() => mapLoaded && MapController.Instance != null, 30 * 10);
 			Console.WriteLine("map loaded: " + (MapController.Instance != null) + "; mission " + mission.Id + " wins " + MissionsStorage.Instance.GetMissionData(mission.Id).Wins + ", last result " + MissionsStorage.Instance.LastMissionResult);
 			PlayerLoop.RunUntil(() => MissionsStorage.Instance.MissionIdToGiveReward == 0, 30 * 10);
-			Console.WriteLine("the map gave the reward: " + Program.Wallet());
+			Console.WriteLine("the map gave the reward: " + Program.Wallet() + ", xp " + RankStorage.Instance.XP + ", rank " + RankStorage.Instance.PlayerLevel);
 			AdBreak();
 		}
 

@@ -53,7 +53,7 @@ namespace Host
 				Console.WriteLine("data folder: " + Application.persistentDataPath);
 				Console.WriteLine("player name: " + Settings.Instance.PlayerName);
 				Console.WriteLine("debug simulation: " + Settings.Instance.LocalSave.DebugSimulation + ", sound: " + Settings.Instance.LocalSave.IsSoundOn);
-				Console.WriteLine("player's " + Wallet());
+				Console.WriteLine("player's " + Wallet() + ", xp " + RankStorage.Instance.XP);
 				var name = args.FirstOrDefault(a => a.StartsWith("name="));
 				if (name != null)
 				{

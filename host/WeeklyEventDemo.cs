@@ -58,9 +58,12 @@ namespace Host
 				Play(menu, "freeStartButton");
 				Console.WriteLine("me: attempt " + manager.Me.Attempt + ", total " + manager.Me.Total);
 
-				Console.WriteLine("-- the free tries, then the paid retry (" + Text(Panel(menu), "paidStartButtonCostNameplate").GetComponent<TextV2>().text + " coins) until the coins are short");
-				foreach (var button in new[] { "freeStartButton", "freeStartButton", "paidStartButton", "paidStartButton" })
+				Console.WriteLine("-- the free tries, then the paid retry (" + Text(Panel(menu), "paidStartButtonCostNameplate").GetComponent<TextV2>().text + " coins): refused by the server once (a try from another device again), then until the coins are short");
+				var buttons = new[] { "freeStartButton", "freeStartButton", "paidStartButton", "paidStartButton", "paidStartButton" };
+				for (var i = 0; i < buttons.Length; i++)
 				{
+					var button = buttons[i];
+					if (i == 2) server.Players[LeaderboardService.Instance.PlayerId].Attempt++;
 					var coins = MoneyManager.Instance.Coins;
 					var played = Play(menu, button);
 					Console.WriteLine("  " + button + " with coins " + coins + ": " + (played ? "played" : "not started") + ", coins now " + MoneyManager.Instance.Coins + ", starts sent " + server.Commands.Count(c => c == "start"));

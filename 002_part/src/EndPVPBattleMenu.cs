@@ -217,6 +217,6 @@ public class EndPVPBattleMenu : CommonMenu
 
     void OnButtonOkClicked()
     {
-        GameController.Instance.ExitFromBattle(false);
+        GameController.Instance.ExitFromBattle();
     }
 }

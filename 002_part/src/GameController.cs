@@ -309,6 +309,7 @@ public class GameController : SceneController
         else
         {
             MissionsStorage.Instance.AddMissionLoss(mission.Id, busHP);
+            ExitFromBattle();
         }
     }
 
@@ -367,14 +368,6 @@ public class GameController : SceneController
     private void OnDestroy()
     {
         Instance = null;
-    }
-
-    /// <summary>
-    /// Back to the map.
-    /// </summary>
-    public void ExitFromBattle(bool allowReload = false)
-    {
-        SceneSwitcher.Instance.LoadScene("Map", null, allowReload);
     }
 
     public Team GetTeam(UnitTeam team)

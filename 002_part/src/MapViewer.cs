@@ -25,9 +25,9 @@ public class MapViewer : MonoBehaviour
     }
 
     /// <summary>
-    /// Gives what VictoryMenu showed for the mission won last: its reward for a first or a later
-    /// win, the van's extra reward when it was opened, and the items rolled in the battle (marked
-    /// given on the mission). Then clears the pending reward and saves.
+    /// Gives what VictoryMenu showed for the mission won last: its reward and xp for a first or a
+    /// later win, the van's extra reward when it was opened, and the items rolled in the battle
+    /// (marked given on the mission). Then clears the pending reward and saves.
     /// </summary>
     public IEnumerator CoAnimateCompletedMission()
     {
@@ -52,6 +52,7 @@ public class MapViewer : MonoBehaviour
             items.RegisterRewardItemsGiven(data);
         }
         reward.Give(true, true);
+        RankStorage.Instance.AddXP(data.Wins == 1 ? mission.FirstXP : mission.NextXP);
         missions.MissionIdToGiveReward = 0;
         missions.NeedGiveExtraCarReward = false;
         missions.ItemIndicesToGiveAfterMission = null;
@@ -83,7 +84,8 @@ public class MapViewer : MonoBehaviour
     private Button tilePrefab;
 
     /// <summary>
-    /// A tile a mission of the active set under the map's tiles; the clickable ones can be tapped.
+    /// A tile a mission of the active set under the map's tiles; the clickable ones that the stars
+    /// earned unlock can be tapped.
     /// </summary>
     private void Start()
     {
@@ -93,19 +95,20 @@ public class MapViewer : MonoBehaviour
             int id = missionId;
             Button tile = Instantiate(tilePrefab, map.Tiles, false);
             tile.GetComponentInChildren<TextV2>().text = id.ToString();
-            tile.interactable = clickable.Contains(id);
+            tile.interactable = clickable.Contains(id) && !MissionsStorage.Instance.IsMissionLockedByStars(MissionsStorage.Instance.GetMission(id));
             tile.onClick.AddListener(() => OnTileClicked(id));
         }
     }
 
     /// <summary>
-    /// A tap starts the mission's battle while its tile is clickable.
+    /// A tap starts the mission's battle while its tile is clickable and not locked by stars.
     /// </summary>
     private void OnTileClicked(int missionId)
     {
-        if (TilesStorage.Instance.FindClickableMissionIds().Contains(missionId))
+        MissionInfo mission = MissionsStorage.Instance.GetMission(missionId);
+        if (TilesStorage.Instance.FindClickableMissionIds().Contains(missionId) && !MissionsStorage.Instance.IsMissionLockedByStars(mission))
         {
-            MapController.Instance.LoadBattle(MissionsStorage.Instance.GetMission(missionId));
+            MapController.Instance.LoadBattle(mission);
         }
     }
 }

@@ -44,15 +44,22 @@ public class WeeklyEventMenu : WindowMenu
 	}
 
 	/// <summary>
-	/// The server's start leads to the config's event mission.
+	/// The server's start leads to the config's event mission; a start that isn't free costs the
+	/// retry price.
 	/// </summary>
 	void OnStartEventBattleAuthorized(bool free)
 	{
+		if (!free)
+		{
+			var price = WeeklyEventManager.Instance.EventData.RetryPrice;
+			MoneyManager.Instance.AddCurrency(price.CurrencyType, -price.CurrencyAmount);
+		}
 		MapController.Instance.LoadBattle(MissionsStorage.Instance.Missions.Values.First(m => m.IsEvent));
 	}
 
 	/// <summary>
-	/// A player who can't pay the retry price is refused, as the shop refuses, and nothing is sent.
+	/// A player who can't pay the retry price is refused, as the shop refuses, and nothing is sent;
+	/// the price is taken once the server authorizes the start.
 	/// </summary>
 	void OnPaidStartButtonClicked()
 	{
@@ -61,7 +68,6 @@ public class WeeklyEventMenu : WindowMenu
 		{
 			return;
 		}
-		MoneyManager.Instance.AddCurrency(price.CurrencyType, -price.CurrencyAmount);
 		WeeklyEventManager.Instance.RequestStartEventBattle();
 	}
 

@@ -43,13 +43,14 @@ public class DebugMenuTests
 	{
 		var menu = ShowMenu();
 		int stars = MissionsStorage.Instance.GetTotalEarnedStars();
+		int xp = RankStorage.Instance.XP;
 		Host.DebugDemo.Tap(menu, "getStaminaButton");
 		Host.DebugDemo.Tap(menu, "buttonAddStars");
 		Host.DebugDemo.Tap(menu, "getExpButton");
 		Host.DebugDemo.Tap(menu, "buttonAddBuff");
 		Assert.Equal(10, StaminaManager.Instance.Stamina);
 		Assert.Equal(stars + 100, MissionsStorage.Instance.GetTotalEarnedStars());
-		Assert.Equal(1000, RankStorage.Instance.XP);
+		Assert.Equal(xp + 1000, RankStorage.Instance.XP);
 		Assert.Equal(10, BuffManager.Instance.GetBuffCount(BuffManager.Type.EnhancedTeam));
 		Assert.Contains("Stamina: 10", Host.DebugDemo.Field<TextV2>(menu, "cheatsInfoText").text);
 		Host.DebugDemo.Tap(menu, "debugUpgradeUnitsButton");

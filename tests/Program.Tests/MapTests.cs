@@ -60,7 +60,7 @@ public class MapTests
 	}
 
 	[Fact]
-	public void J4_AClickableTileLoadsItsMissionsBattleAfterARestartAndOthersDoNothing()
+	public void J4_AClickableTileLoadsItsMissionsBattleAfterARestartAndOthersAndStarLockedOnesDoNothing()
 	{
 		var folder = Boot();
 		PrivacyManager.Instance.Accept();
@@ -70,12 +70,21 @@ public class MapTests
 		var battles = new List<string>();
 		using (Logged(m => { if (m.StartsWith("MapController.LoadBattle")) battles.Add(m); }))
 		{
+			// Mission 2 needs 2 stars (unlock_stars): with 1 earned its tile is locked.
 			LoadMapAndTapMenus();
 			var tiles = UnityEngine.Object.FindObjectOfType<Map>().Tiles.GetComponentsInChildren<Button>();
 			Assert.Equal(new[] { "1", "2", "3" }, tiles.Select(t => t.GetComponentInChildren<TextV2>().text));
+			Assert.Equal(new[] { true, false, false }, tiles.Select(t => t.interactable));
 			tiles[2].onClick.Invoke();
+			tiles[1].onClick.Invoke();
 			PlayerLoop.RunFrames(2);
 			Assert.Empty(battles);
+
+			MissionsStorage.Instance.AddMissionWin(1, 2, 100);
+			Boot(folder);
+			LoadMapAndTapMenus();
+			tiles = UnityEngine.Object.FindObjectOfType<Map>().Tiles.GetComponentsInChildren<Button>();
+			Assert.True(tiles[1].interactable);
 			tiles[1].onClick.Invoke();
 			Assert.True(PlayerLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Battle"));
 		}

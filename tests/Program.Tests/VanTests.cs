@@ -130,6 +130,10 @@ public class VanTests
 	{
 		var van = StartBattle("z_naked");
 		var animator = Field<Animator>(van, "animator");
+		// The bus holds out: a lost battle leaves for the map.
+		var bus = GameController.Instance.HumanBase.HealthPoints;
+		bus.Max = 1000000;
+		bus.Restore(bus.Max);
 		PlayerLoop.RunFrames(9 * 30);
 		Assert.False(animator.GetCurrentAnimatorStateInfo(0).IsName("Touch_Cycle"));
 		Assert.True(PlayerLoop.RunUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName("Touch_Cycle"), 171 * 30));

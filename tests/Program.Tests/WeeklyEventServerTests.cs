@@ -196,9 +196,10 @@ public class WeeklyEventServerTests : IDisposable
 	}
 
 	/// <summary>
-	/// Once the free tries are used, the paid retry costs the config's price (coins 200) and is
-	/// refused, with nothing sent, while the coins fall short. The reward follows the position
-	/// (weeklyEventReward_: 2 to 3 get coins 500 and a medkit); past every range there is none.
+	/// Once the free tries are used, the paid retry costs the config's price (coins 200) when the
+	/// server authorizes it, nothing when the server refuses it, and is refused, with nothing sent,
+	/// while the coins fall short. The reward follows the position (weeklyEventReward_: 2 to 3 get
+	/// coins 500 and a medkit); past every range there is none.
 	/// </summary>
 	[Fact]
 	public void ThePaidRetryCostsItsPriceAndTheRewardFollowsThePosition()
@@ -212,14 +213,15 @@ public class WeeklyEventServerTests : IDisposable
 			TapStart();
 		}
 		MoneyManager.Instance.AddCurrency(InGameCurrencies.Coins, 399);
-		foreach (var coins in new[] { 199, 199 })
+		server.Failures["start"] = 400;
+		foreach (var coins in new[] { 399, 199, 199 })
 		{
 			((Button)Host.WeeklyEventDemo.Text(panel, "paidStartButton")).onClick.Invoke();
 			Wait();
 			Assert.Equal(coins, MoneyManager.Instance.Coins);
 		}
-		Assert.Equal(4, server.Commands.Count(c => c == "start"));
-		Assert.Equal("authorized False", events.Last());
+		Assert.Equal(5, server.Commands.Count(c => c == "start"));
+		Assert.Equal(new[] { "refused", "authorized False" }, events.Skip(3));
 		manager.SendEventBattleResults(10);
 		Wait();
 		PlayerLoop.RunFrame(86 * 3600f);

@@ -52,7 +52,8 @@ namespace Host
 		}
 
 		/// <summary>
-		/// Once the map shows: its sync ends (the player choosing in its conflict menu).
+		/// Once the map shows: its sync ends (the player choosing in its conflict menu) and the HUD shows
+		/// the loaded coins.
 		/// </summary>
 		public static void AfterMap()
 		{
@@ -61,7 +62,7 @@ namespace Host
 				Program.TapMenus();
 				return SyncManager.Instance.State == SyncManager.SyncState.Ok || SyncManager.Instance.State == SyncManager.SyncState.Failed;
 			}, 900);
-			Console.WriteLine("coins: " + MoneyManager.Instance.Coins);
+			Console.WriteLine("sync state: " + SyncManager.Instance.State + ", identity: '" + SyncManager.Instance.UserId + "', coins: " + MoneyManager.Instance.Coins + ", coins bar: " + MenuManager.Instance.CoinsBar.GetComponentInChildren<TextV2>().text);
 		}
 	}
 }

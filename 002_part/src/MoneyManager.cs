@@ -80,6 +80,7 @@ public class MoneyManager : ISaveable
         foreach (var currency in AllCurrencies)
         {
             amounts[currency] = loaderServer.LoadItem(SaveKey(currency), 0);
+            currencyVisualChanged[currency](amounts[currency], 0);
         }
     }
 

@@ -56,6 +56,7 @@ public class StaminaManager : ISaveable
     {
         Stamina = loaderServer.LoadItem("StaminaManager.stamina", 0);
         stash = loaderServer.LoadItem("StaminaManager.stash", 0);
+        StaminaChanged();
     }
 
     void ISaveable.OnSave(ISaver saverLocal, ISaver saverServer)

@@ -83,7 +83,8 @@ public class SyncManager : ISaveable
     }
 
     /// <summary>
-    /// Sends the save and takes the service's changes. Without a signed-in player nothing happens;
+    /// Sends the save and takes the service's changes. With sync off (Settings' IsSyncOn) or without a
+    /// signed-in player nothing happens;
     /// during a sync the request runs when it ends. A full sync sets DidFullSyncAtLeastOnce when it
     /// ends.
     /// </summary>
@@ -91,7 +92,7 @@ public class SyncManager : ISaveable
     {
         Debug.Log("SyncManager.Synchronize, full: " + full);
         var syncRequestInfo = GetSyncRequestInfo();
-        if (syncRequestInfo == null)
+        if (!Settings.Instance.LocalSave.IsSyncOn || syncRequestInfo == null)
         {
             return;
         }

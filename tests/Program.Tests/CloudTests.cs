@@ -97,6 +97,32 @@ public class CloudTests
 	}
 
 	[Fact]
+	public void WithSyncOffNothingReachesTheServiceUntilItIsOn()
+	{
+		Boot(100);
+		SignInGameCenter();
+		Settings.Instance.LocalSave.IsSyncOn = false;
+		Assert.Empty(Synchronize());
+		Assert.Equal(string.Empty, SyncManager.Instance.UserId);
+		Settings.Instance.LocalSave.IsSyncOn = true;
+		Assert.Equal(SyncManager.SyncState.Ok, Synchronize().Last());
+	}
+
+	[Fact]
+	public void J3_TheHudsBarsShowASaveLoadedByASync()
+	{
+		ShowMap(100);
+		SignInGameCenter();
+		Synchronize();
+		var save = CloudSave();
+		save["MoneyManager.coins_acc"] = 4170;
+		save["StaminaManager.stamina"] = 12;
+		CognitoService.Put(SyncManager.Instance.UserId, Dataset, "json", save.ToString());
+		Assert.Contains(SyncManager.SyncState.Stage3, Synchronize());
+		Assert.Equal(new[] { FxMoneyFormatter.FormatMoney(4170), "12" }, new[] { MenuManager.Instance.CoinsBar, (Component)MenuManager.Instance.StaminaBar }.Select(b => b.GetComponentInChildren<TextV2>().text));
+	}
+
+	[Fact]
 	public void J3_AConflictLetsThePlayerKeepEitherSaveOrNeither()
 	{
 		ShowMap(100);

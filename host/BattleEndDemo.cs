@@ -60,6 +60,7 @@ namespace Host
 			Tap(menu, "buttonResume");
 			PlayerLoop.RunFrames(30, 1f / 30f);
 			Console.WriteLine("resumed: paused " + controller.IsBattlePaused + ", menu showing " + menu.IsShowing + ", battle time " + Time.time.ToString("0.0") + " s");
+			Console.WriteLine("common sounds played: " + string.Join(", ", UnityEngine.Object.FindObjectOfType<SoundsCommon>().GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name)));
 			menu = Back();
 			var mapLoaded = false;
 			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => mapLoaded |= scene.name == MapScene.Name;

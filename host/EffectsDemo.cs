@@ -1,8 +1,10 @@
 // -- effects: once the map's battle has started, the battle's effects act on the road (EffectsDemo):
-// the player taps each item of the deck (the red barrel, the nitrogen, the molotov) and then the
-// field where the enemies stand, and the item's area effect lands there; the battle sounds through
-// the sound manager, a lightning strike, the bus's part hit until it explodes; then a locked paint
-// is refused and the paint the save holds is set and saved.
+// the host waits for the mission's own sand storm and prints its states, the sand wave's units and
+// the fire zone (the player's molotov thrown as it rises) that its wind puts out; the player taps
+// each item of the deck (the red barrel, the nitrogen, the molotov) and then the field where the
+// enemies stand, and the item's area effect lands there; the sounds the battle played, a lightning
+// strike, the bus's part hit until it explodes; then a locked paint is refused and the paint the
+// save holds is set and saved.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -20,6 +22,7 @@ namespace Host
 			var spawner = HumanSpawner.Instance;
 			var water = controller.LeftTeam.WaterManager;
 			Console.WriteLine("item buttons: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<UnitButton>().Where(b => UnitsManager.IsHumanItem(b.CreatureType)).Select(b => b.CreatureType + " " + UnitsManager.Instance.GetUnitCost(b.CreatureType).Amount)));
+			Storm(controller);
 			foreach (var item in new[] { CreatureTemplate.CreatureType.item_red_barrel, CreatureTemplate.CreatureType.item_nitrogen, CreatureTemplate.CreatureType.item_molotov })
 			{
 				var button = UnityEngine.Object.FindObjectsOfType<UnitButton>().FirstOrDefault(b => b.CreatureType == item);
@@ -44,12 +47,6 @@ namespace Host
 				Console.WriteLine("  " + string.Join(", ", before.Select(p => p.Key.name + " " + p.Value + " -> " + p.Key.Creature.HealthPoints.Current + " hp"
 					+ (controller.FireManager.IsBurning(p.Key) ? ", burning" : "") + (controller.FreezeManager.IsFrozen(p.Key) ? ", frozen" : ""))));
 			}
-			Console.WriteLine("fire zones: " + controller.FireZonesTracker.Zones.Count + "; strong wind");
-			controller.BackgroundManager.SandEffect.State = SandEffect.SandStormState.Active;
-			PlayerLoop.RunFrames(30, 1f / 30f);
-			Console.WriteLine("fire zones: " + controller.FireZonesTracker.Zones.Count);
-			controller.BackgroundManager.SandEffect.State = SandEffect.SandStormState.None;
-
 			var striker = Enemies(controller).FirstOrDefault();
 			if (striker != null)
 			{
@@ -63,9 +60,7 @@ namespace Host
 			necromancerZone.RaiseEvent(Aoe.Event.Spawn);
 			Console.WriteLine("necromancer zone's Spawn: " + controller.UnitRegister.Units.Count(u => u.CreatureType == CreatureTemplate.CreatureType.z_blackSkeleton) + " z_blackSkeleton");
 
-			SoundManager.Instance.TryPlayOn<SoundsBattle>(m => m.PlayVanKick());
-			SoundManager.Instance.TryPlayOn<SoundsBattle>(m => m.MeleeHit(true, UnityEngine.Object.FindObjectOfType<BillBehaviour>()));
-			Console.WriteLine("battle sounds played: " + string.Join(", ", UnityEngine.Object.FindObjectOfType<SoundsBattle>().GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name)));
+			Console.WriteLine("battle sounds played: " + string.Join(", ", UnityEngine.Object.FindObjectOfType<SoundsBattle>().GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name).Distinct()));
 
 			var part = UnityEngine.Object.FindObjectOfType<CarPartSimple>();
 			if (part != null)
@@ -93,6 +88,46 @@ namespace Host
 			}
 			SaveGame.SaveGameService.Instance.SaveUserData("effects");
 			Console.WriteLine("paint: " + paints.Current + " (saved)");
+		}
+
+		/// <summary>
+		/// The mission's sand storm, waited for (45 s at most): each state with the seconds since
+		/// the last and the storm's sound; as it rises the player throws the molotov at the first enemy
+		/// when it can be paid; once it is active, the units of the sand wave and the fire zones in the wind.
+		/// </summary>
+		static void Storm(GameController controller)
+		{
+			var mission = GameController.Settings.Mission;
+			var storm = controller.BackgroundManager.SandEffect;
+			var sound = UnityEngine.Object.FindObjectOfType<SoundsBattle>().GetComponents<AudioSource>().Single(a => a.clip != null && a.clip.name == "sourceSandstorm");
+			Console.WriteLine("mission " + mission.Id + "'s sand cooldown: " + mission.SandEffecMinCooldown + "-" + mission.SandEffecMaxCooldown + " s");
+			var since = Time.time;
+			var before = Enemies(controller).ToList();
+			foreach (var state in new[] { SandEffect.SandStormState.Raising, SandEffect.SandStormState.Active, SandEffect.SandStormState.Disappear, SandEffect.SandStormState.None })
+			{
+				if (!PlayerLoop.RunUntil(() => { if (storm.State == state) return true; before = Enemies(controller).ToList(); return false; }, 30 * 45))
+				{
+					Console.WriteLine("storm: none in " + (Time.time - since).ToString("0") + " s");
+					return;
+				}
+				Console.WriteLine("storm: " + state + " after " + (Time.time - since).ToString("0.0") + " s; its sound " + (sound.isPlaying ? "playing" : "stopped") + ", volume " + sound.volume.ToString("0.00") + "; strong wind " + storm.IsStrongWind);
+				since = Time.time;
+				var button = UnityEngine.Object.FindObjectsOfType<UnitButton>().FirstOrDefault(b => b.CreatureType == CreatureTemplate.CreatureType.item_molotov);
+				if (state == SandEffect.SandStormState.Raising && button != null && PlayerLoop.RunUntil(() => HumanSpawner.Instance.CanSend(button.CreatureType) || storm.State != state) && storm.State == state)
+				{
+					button.GetComponent<Button>().onClick.Invoke();
+					HumanSpawner.Instance.PlaceAction(Enemies(controller).First().XYZ);
+					PlayerLoop.RunFrames(1);
+					Console.WriteLine("item_molotov thrown as the storm rises: fire zones " + controller.FireZonesTracker.Zones.Count);
+				}
+				if (state == SandEffect.SandStormState.Active)
+				{
+					Console.WriteLine("sand wave (" + string.Join(" ", mission.SandWavesVariants.Select(v => BattleParams.Instance.SandWaveData.GetWave(v))) + "): " + string.Join(", ", Enemies(controller).Except(before).Select(u => u.name + " at x " + u.XYZ.x.ToString("0"))));
+					var zones = controller.FireZonesTracker.Zones.Count;
+					PlayerLoop.RunFrames(30);
+					Console.WriteLine("fire zones in the wind: " + zones + " -> " + controller.FireZonesTracker.Zones.Count + " in 1 s");
+				}
+			}
 		}
 
 		static System.Collections.Generic.IEnumerable<CommonUnitBehaviour> Enemies(GameController controller)

@@ -1,6 +1,6 @@
 // The battle scene's area effects and background, the engine's part only: the effects storage
 // prefab with a visual prefab for every Visual_* effect the templates list, and the background
-// with its sand storm, the battle's sounds, the lightning's prefabs, a part on the bus and its bang. BattleScene calls Add while it builds the scene.
+// with its sand storm, the battle's sounds and the common ones, the lightning's prefabs, a part on the bus and its bang. BattleScene calls Add while it builds the scene.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -40,16 +40,19 @@ namespace Host
 			Set(backgroundManager, "sandEffect", background.AddComponent<SandEffect>());
 			Set(controller, "backgroundManager", backgroundManager);
 
-			// The battle's sounds, each clip a blank placeholder named after its field, each list two.
+			// The battle's sounds and the common ones the map has too (SoundsCommon: menus, loot), each
+			// clip a blank placeholder named after its field, each list two.
 			var soundsObject = new GameObject("SoundsBattle");
 			soundsObject.transform.SetParent(controllerObject.transform, false);
-			var sounds = soundsObject.AddComponent<SoundsBattle>();
-			foreach (var field in typeof(SoundsBattle).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+			var commonObject = new GameObject("Sounds");
+			commonObject.transform.SetParent(controllerObject.transform, false);
+			foreach (var sounds in new Component[] { soundsObject.AddComponent<SoundsBattle>(), commonObject.AddComponent<SoundsCommon>() })
+			foreach (var field in sounds.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 			{
 				if (field.FieldType == typeof(AudioClip))
 					field.SetValue(sounds, Clip(field.Name));
 				else if (field.FieldType == typeof(AudioSource))
-					field.SetValue(sounds, soundsObject.AddComponent<AudioSource>());
+					field.SetValue(sounds, sounds.gameObject.AddComponent<AudioSource>());
 				else if (field.FieldType == typeof(System.Collections.Generic.List<AudioClip>))
 					field.SetValue(sounds, new System.Collections.Generic.List<AudioClip> { Clip(field.Name + "1"), Clip(field.Name + "2") });
 				else if (field.FieldType == typeof(System.Collections.Generic.List<AudioSource>))
@@ -62,6 +65,9 @@ namespace Host
 					field.SetValue(sounds, soundList);
 				}
 			}
+			// The sand storm's source holds its looped clip.
+			var sandstorm = typeof(SoundsBattle).GetField("sourceSandstorm", BindingFlags.Instance | BindingFlags.NonPublic);
+			((AudioSource)sandstorm.GetValue(soundsObject.GetComponent<SoundsBattle>())).clip = Clip("sourceSandstorm");
 
 			// The lightning's prefabs: its flash, the dust and the damage explosion.
 			Set(controller.BattleEffects, "fxLightning", Prefab("FxLightning", prefabs));

@@ -224,7 +224,8 @@ public class GameController : SceneController
     }
 
     /// <summary>
-    /// A PvP battle: the player's deck and the rival's stand on their cells of the field and fight.
+    /// A PvP battle: the player's deck and the rival's stand on their cells of the field and fight
+    /// from the gong.
     /// </summary>
     private void StartPvP()
     {
@@ -241,6 +242,7 @@ public class GameController : SceneController
             Vector3 pos = PVPManager.Instance.GetUnitPosition(unit.Position, UnitTeam.Right);
             zombieSpawner.SpawnUnit(unit.CreatureType, centerX + pos.x, pos.z, Spawner.TeamToDir(UnitTeam.Right), Colors.DefaultUnitColor);
         }
+        SoundManager.Instance.TryPlayOn<SoundsBattle>(m => m.PVPStartGong());
         BattleState = BattleStateEnum.Battle;
     }
 

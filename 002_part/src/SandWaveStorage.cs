@@ -21,4 +21,9 @@ public class SandWaveStorage
             }
         }
     }
+
+    public string GetWave(int variant)
+    {
+        return waves[variant];
+    }
 }

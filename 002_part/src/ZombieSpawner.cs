@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -56,6 +57,24 @@ public class ZombieSpawner : Spawner
             {
                 RequestSpawn(item.CreatureType, spawnPoint.position.x + dir * StartWaveStepX * i, RandomRoadZ(), dir, Colors.DefaultUnitColor, fromStartWave: true);
                 i++;
+            }
+        }
+    }
+
+    /// <summary>
+    /// A sand storm's wave: its creatures come out at the spawner's point, its delays are waited.
+    /// </summary>
+    public IEnumerator CoSandWave(string wave)
+    {
+        foreach (var item in ParseDeckFromString(wave))
+        {
+            if (item.Type == DeckItem.ItemType.Delay)
+            {
+                yield return new WaitForSeconds(item.DelaySec);
+            }
+            else
+            {
+                AutoSpawn(item.CreatureType);
             }
         }
     }

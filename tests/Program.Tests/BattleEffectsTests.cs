@@ -14,14 +14,14 @@ using CreatureType = CreatureTemplate.CreatureType;
 /// </summary>
 public class BattleEffectsTests
 {
-	static GameController StartBattle()
+	static GameController StartBattle(int mission = 1)
 	{
 		NewStart.Run();
 		NewStart.StartGame();
 		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
 		UnityEngine.Random.InitState(7);
 		Host.BattleScene.Register();
-		GameController.Settings = new GameController.BattleSettings { Mission = MissionsStorage.Instance.GetMission(1), Mode = GameController.Mode.Campaign };
+		GameController.Settings = new GameController.BattleSettings { Mission = MissionsStorage.Instance.GetMission(mission), Mode = GameController.Mode.Campaign };
 		SceneManager.LoadScene(Host.BattleScene.Name);
 		PlayerLoop.RunFrames(1);
 		return GameController.Instance;
@@ -158,6 +158,39 @@ public class BattleEffectsTests
 		PlayerLoop.RunFrames(20);
 		Assert.Empty(controller.FireZonesTracker.Zones);
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<AoeObject>());
+	}
+
+	[Fact]
+	public void J5_TheStormComesAfterTheMissionsSandCooldownRisesBlowsWithItsSandWaveAndGoes()
+	{
+		// Mission 2: sandEffectCooldown "20 40", sand wave 1 "z_naked-3".
+		var controller = StartBattle(2);
+		// The bus stands through two storms.
+		controller.HumanBase.Init(UnitTeam.Left, 100000);
+		var storm = controller.BackgroundManager.SandEffect;
+		var sound = UnityEngine.Object.FindObjectOfType<SoundsBattle>().GetComponents<AudioSource>().Single(a => a.clip != null && a.clip.name == "sourceSandstorm");
+		var time = Time.time;
+		var before = Zombies(controller);
+		var seconds = new List<float>();
+		foreach (var state in new[] { SandEffect.SandStormState.Raising, SandEffect.SandStormState.Active, SandEffect.SandStormState.Disappear, SandEffect.SandStormState.None, SandEffect.SandStormState.Raising })
+		{
+			Assert.True(PlayerLoop.RunUntil(() => { if (storm.State == state) return true; before = Zombies(controller); return false; }, 30 * 45));
+			seconds.Add(Time.time - time);
+			time = Time.time;
+			if (state == SandEffect.SandStormState.Active)
+			{
+				Assert.True(storm.IsStrongWind);
+				Assert.Equal(new[] { CreatureType.z_naked, CreatureType.z_naked, CreatureType.z_naked }, Zombies(controller).Except(before).Select(z => z.CreatureType));
+			}
+			Assert.Equal(state != SandEffect.SandStormState.None, sound.isPlaying);
+		}
+		Assert.InRange(seconds[0], 20f, 40.1f);
+		Assert.Equal(new[] { SandEffect.RisingSeconds, SandEffect.ActiveSeconds, SandEffect.DisappearingSeconds }, seconds.Skip(1).Take(3).Select(s => (float)Math.Round(s, 1)));
+		Assert.InRange(seconds[4], 20f, 40.1f);
+
+		// A mission without a sand cooldown has no storm.
+		controller = StartBattle(1);
+		Assert.False(PlayerLoop.RunUntil(() => controller.BackgroundManager.SandEffect.State != SandEffect.SandStormState.None, 30 * 45));
 	}
 
 	[Fact]

@@ -136,6 +136,7 @@ public class PvpTests
 			Assert.Equal(new[] { Farmer, Builder }, pvp.CurrentEnemy.Deck.Select(u => u.CreatureType));
 			Assert.Equal(new[] { 3, 2 }, pvp.CurrentEnemy.Deck.Select(u => u.UnitLevel));
 			Assert.Equal(PaintManager.Paint.yellow + 2, pvp.CurrentEnemy.BusPaint);
+			Assert.Contains("soundPVPStartGong", UnityEngine.Object.FindObjectOfType<SoundsCommon>().GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name));
 
 			// Both decks stand on their cells and fight; the player's wins: the end menu gives league 1's
 			// end battle reward and tells the server.

@@ -23,6 +23,13 @@ namespace Host
 			}
 			Console.WriteLine("== victory ==");
 			var menu = UnityEngine.Object.FindObjectOfType<VictoryMenu>();
+			if (menu == null)
+			{
+				// The win's record threw (e.g. Android: the game's analytics has no store), so no menu came.
+				var thrown = PlayerLoop.LoggedExceptions.Last();
+				Console.WriteLine("no victory menu: " + thrown.TargetSite.DeclaringType.Name + "." + thrown.TargetSite.Name + " threw " + thrown.Message);
+				return;
+			}
 			var ok = menu.GetComponentsInChildren<Button>(true).Single(b => b.name == "ButtonOk");
 			PlayerLoop.RunUntil(() => ok.gameObject.activeInHierarchy, 30 * 10);
 			var data = MissionsStorage.Instance.GetMissionData(mission.Id);

@@ -185,8 +185,8 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The map after the victory: once it shows, the player taps the tile of a mission that isn't
-		/// clickable yet, then mission 2's.
+		/// The map after the battle: once it shows, the player taps a tile that isn't clickable, then
+		/// the last clickable one (the next mission), whichever they are on the save, until a battle loads.
 		/// </summary>
 		static void Tiles()
 		{
@@ -194,11 +194,13 @@ namespace Host
 			PlayerLoop.RunUntil(MapShown, 900);
 			var tiles = UnityEngine.Object.FindObjectOfType<Map>().Tiles.GetComponentsInChildren<Button>();
 			Console.WriteLine("tiles: " + string.Join(", ", tiles.Select(t => t.GetComponentInChildren<TextV2>().text + (t.interactable ? " (clickable)" : ""))));
-			foreach (var number in new[] { "3", "2" })
+			foreach (var tile in new[] { tiles.FirstOrDefault(t => !t.interactable), tiles.LastOrDefault(t => t.interactable) }.Where(t => t != null))
 			{
-				tiles.Single(t => t.GetComponentInChildren<TextV2>().text == number).onClick.Invoke();
+				var number = tile.GetComponentInChildren<TextV2>().text;
+				tile.onClick.Invoke();
 				PlayerLoop.RunFrames(2);
 				Console.WriteLine("tile " + number + " tapped: " + (GameController.Instance != null ? "mission " + GameController.Settings.Mission.Id + "'s battle loaded" : "nothing starts"));
+				if (GameController.Instance != null) break;
 			}
 		}
 

@@ -5,6 +5,7 @@
 // decks stand on their cells and fight until one side has no units; EndPVPBattleMenu shows the
 // result and its OK goes back to the map. PVP opened again, the player fights the room: the two
 // rivals not yet defeated, in turn, until a loss or the last; the end menu shows the rivals beaten.
+// The whole room beaten, the server promotes the player: PVP opened after it shows the reward.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,9 +73,22 @@ namespace Host
 				Console.WriteLine("-- room fight --");
 				coins = MoneyManager.Instance.Coins;
 				Tap(menu.GetComponentInChildren<RoomView>(true), "fightRoomButton");
-				Fight(server);
+				end = Fight(server);
 				Console.WriteLine("rivals beaten in the fight: " + string.Join(" ", GameController.Settings.PVPSettings.WonBattles.Select(e => e.Nick)) + "; coins +" + (MoneyManager.Instance.Coins - coins) + ", medals on the server " + server.PlayerMedals + " (" + string.Join(" ", server.Rivals.Where(r => r.Beaten).Select(r => r.Id)) + ")");
 				Console.WriteLine("commands: " + string.Join(" ", server.Requests.Select(r => (string)r["Cmd"])));
+				Tap(end, "buttonOk");
+				PlayerLoop.RunUntil(() => Program.MapShows);
+				Console.WriteLine("back on the map, league " + server.League + " on the server; PVP opened again");
+				menu = Open();
+				// A promotion's reward shows a second after the status.
+				PlayerLoop.RunFrames(40);
+				var reward = menu.GetComponentInChildren<RewardView>(true);
+				Console.WriteLine("reward shown: " + reward.gameObject.activeSelf + (reward.gameObject.activeSelf ? ": " + string.Join(", ", reward.GetComponentsInChildren<TextV2>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => t.text)) : ""));
+				if (reward.gameObject.activeSelf)
+				{
+					Tap(reward, "claimButton");
+					Console.WriteLine("reward claimed: player's " + Program.Wallet());
+				}
 			}
 		}
 

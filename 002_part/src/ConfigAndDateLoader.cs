@@ -260,6 +260,8 @@ public class ConfigAndDateLoader
                 NTP.DateChanged += OnNTPDateChanged;
                 Game.Instance.Updated += OnGameUpdated;
                 Game.Instance.ApplicationPaused += OnApplicationPaused;
+                // Back from the background, a fresh date unpauses the date (OnNTPDateChanged).
+                Game.Instance.ApplicationResumed += NTP.Instance.RequestDate;
                 Loaded();
             }
             if (!Game.Instance.IsPaused)

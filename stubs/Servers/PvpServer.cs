@@ -2,8 +2,9 @@
 // the rivals it is given (ids, nicks, medals, decks and buses as the game packs them). Each POSTed
 // command (JSON: Cmd, Ver, Data, Auth) is answered with a reply built from it: GetStatus hands a
 // new player (no Auth.Pass) its password, keeps the deck sent and reports the room; the fights
-// answer with the rivals' decks and record the medals won. A command with a wrong password is
-// refused (403). Started by the host and tests, reached through StandInSettings.Hosts.
+// answer with the rivals' decks and record the medals won; beating the whole room promotes the
+// player to the next league (status 3 with the new league's room). A command with a wrong
+// password is refused (403). Started by the host and tests, reached through StandInSettings.Hosts.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -159,9 +160,11 @@ namespace Servers
 					break;
 				case "EndFightRoom":
 					Beat(data["Defeated"].ToObject<string[]>());
+					// Beating the whole room promotes the player at once, to the next league.
+					var promoted = Rivals.All(r => r.Beaten);
+					if (promoted) League++;
 					reply["Room"] = Room();
-					// Beating the whole room promotes the player at once.
-					if (Rivals.All(r => r.Beaten)) reply["Status"] = 3;
+					if (promoted) reply["Status"] = 3;
 					break;
 				default:
 					return null;

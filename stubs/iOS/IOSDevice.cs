@@ -1,5 +1,7 @@
 // The device's side for the host and tests: raises the iOS device's events and the App Store's
 // answers through the entry points of lib__Internal.so (internal.c), and reads the store's state.
+// Going to the background and becoming active also tell the scripts OnApplicationPause(true/false),
+// as Unity does on iOS.
 using System;
 using System.Runtime.InteropServices;
 
@@ -42,9 +44,17 @@ public static class IOSDevice
 	/// <summary>The user taps a button of the alert on screen; false when none is shown.</summary>
 	public static bool TapAlertButton(bool positive) { return IOSDeviceTapAlertButton(positive); }
 
-	public static void EnterBackground() { IOSDeviceEnterBackground(); }
+	public static void EnterBackground()
+	{
+		UnityEngine.PlayerLoop.SendApplicationPause(true);
+		IOSDeviceEnterBackground();
+	}
 
-	public static void BecomeActive() { IOSDeviceBecomeActive(); }
+	public static void BecomeActive()
+	{
+		IOSDeviceBecomeActive();
+		UnityEngine.PlayerLoop.SendApplicationPause(false);
+	}
 
 	public static void WillTerminate() { IOSDeviceWillTerminate(); }
 

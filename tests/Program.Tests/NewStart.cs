@@ -38,6 +38,7 @@ static class NewStart
 		}
 		typeof(Game).GetProperty("Instance").SetValue(null, null);
 		typeof(MapController).GetField("wasStarted", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		typeof(NTP).GetField("isRequesting", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(NTP.Instance, false);
 		typeof(TilesStorage).GetProperty("CellCollection").SetValue(TilesStorage.Instance, new CellCollection());
 		foreach (var name in new[] { "localSave", "playerName" })
 		{

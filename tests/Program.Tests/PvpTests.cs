@@ -309,6 +309,15 @@ public class PvpTests
 			Assert.True(Until(() => server.PlayerMedals == beaten.Length));
 			Assert.Equal(beaten, server.Rivals.Skip(1).Where(r => r.Beaten).Select(r => r.Id));
 			Assert.Equal(new[] { "GetStatus", "BeginFightRoom", "EndFightRoom" }, Commands(server));
+
+			// The whole room beaten, the server promotes the player to league 2: back on the map, PVP
+			// opened shows the reward of the league left.
+			Get<Button>(UnityEngine.Object.FindObjectsOfType<EndPVPBattleMenu>().Single(), "buttonOk").onClick.Invoke();
+			Assert.True(Until(() => MapLoader.Instance != null && MapLoader.Instance.IsShowUnlockablesFinished));
+			var view = View<RewardView>(OpenPvp());
+			PlayerLoop.RunFrames(40);
+			Assert.Equal(lastWon, view.gameObject.activeSelf);
+			Assert.Equal(lastWon ? "1 / 2 / 10" : "", Get<TextV2>(view, "leagueText").text);
 		}
 	}
 

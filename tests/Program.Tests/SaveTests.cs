@@ -62,6 +62,21 @@ public class SaveTests
 	}
 
 	[Fact]
+	public void TheDeviceGoingToTheBackgroundSavesAndBackTheDateRunsAgain()
+	{
+		var folder = NewStart.Run();
+		NewStart.StartGame();
+		Assert.True(UnityEngine.PlayerLoop.RunUntil(() => SaveGameService.Instance.IsLoaded));
+		Assert.False(File.Exists(Path.Combine(folder, "SaveServer.json")));
+		IOSDevice.EnterBackground();
+		Assert.True(File.Exists(Path.Combine(folder, "SaveServer.json")));
+		Assert.True(ConfigAndDateLoader.Instance.IsDatePaused);
+
+		IOSDevice.BecomeActive();
+		Assert.True(UnityEngine.PlayerLoop.RunUntil(() => { System.Threading.Thread.Sleep(1); return !ConfigAndDateLoader.Instance.IsDatePaused; }));
+	}
+
+	[Fact]
 	public void SavingDisabledWritesOnlyWhenForced()
 	{
 		var folder = NewStart.Run();

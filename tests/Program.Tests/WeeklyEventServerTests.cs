@@ -222,11 +222,16 @@ public class WeeklyEventServerTests : IDisposable
 		}
 		Assert.Equal(5, server.Commands.Count(c => c == "start"));
 		Assert.Equal(new[] { "refused", "authorized False" }, events.Skip(3));
-		manager.SendEventBattleResults(10);
-		Wait();
-		PlayerLoop.RunFrame(86 * 3600f);
-		Show2();
-		Assert.Equal("reward 2 50", events.Last());
+		// The player's kills sent, the event ends; the menu shown again gives the position's reward.
+		Func<int, float, string> endEvent = (kills, hours) =>
+		{
+			manager.SendEventBattleResults(kills);
+			Wait();
+			PlayerLoop.RunFrame(hours * 3600f);
+			Show2();
+			return events.Last();
+		};
+		Assert.Equal("reward 2 50", endEvent(10, 86));
 		Assert.Equal(699, MoneyManager.Instance.Coins);
 		Assert.Equal(new[] { "medkit" }, ItemStorage.Instance.AvailableInventory.Select(i => i.Item.Id));
 
@@ -238,11 +243,7 @@ public class WeeklyEventServerTests : IDisposable
 		PlayerLoop.RunFrame(22 * 3600f);
 		Show2();
 		TapStart();
-		manager.SendEventBattleResults(1);
-		Wait();
-		PlayerLoop.RunFrame(146 * 3600f);
-		Show2();
-		Assert.Equal("reward 12 1051", events.Last());
+		Assert.Equal("reward 12 1051", endEvent(1, 146));
 		Assert.Equal(699, MoneyManager.Instance.Coins);
 	}
 

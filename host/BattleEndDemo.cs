@@ -1,5 +1,5 @@
 // The battle's end from the host: the victory menu of a won campaign battle (Continue back to the
-// map), the pause menu opened by the back key (resume, the retry's cost, exit to the map), and an ad
+// map), the pause menu opened by the back key (resume, the retry's cost, its ad's retry, exit to the map), and an ad
 // break, then one with no ad ready. The host taps as the player; on an Android device the back key pauses the battle.
 using System;
 using System.Linq;
@@ -51,7 +51,8 @@ namespace Host
 
 		/// <summary>
 		/// The battle paused by the back key a few seconds in: resumed, paused again, the retry's
-		/// cost read, then exit to the map.
+		/// cost read, the ad's retry tapped with no ad ready, then with an ad (the battle starts
+		/// again), then exit to the map.
 		/// </summary>
 		public static void Pause()
 		{
@@ -70,6 +71,18 @@ namespace Host
 			PlayerLoop.RunFrames(30, 1f / 30f);
 			Console.WriteLine("resumed: paused " + controller.IsBattlePaused + ", menu showing " + menu.IsShowing + ", battle time " + Time.time.ToString("0.0") + " s");
 			Console.WriteLine("common sounds played: " + string.Join(", ", UnityEngine.Object.FindObjectOfType<SoundsCommon>().GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name)));
+			menu = Back();
+			// The fuel is short for the retry: its ad's retry, first with no ad ready, then with an ad shown to its end.
+			var placements = UnityAdsSdk.Placements;
+			foreach (var adReady in new[] { false, true })
+			{
+				UnityAdsSdk.Placements = adReady ? placements : new string[0];
+				Console.WriteLine("ad's retry tapped");
+				menu.GetComponentInChildren<RetryVideoButton>().Button.onClick.Invoke();
+				PlayerLoop.RunUntil(() => GameController.Instance != null && GameController.Instance != controller, 30 * 5);
+				Console.WriteLine((adReady ? "ad shown to its end" : "no ad ready") + ": battle started again " + (GameController.Instance != controller) + ", pause menu showing " + (menu != null && menu.IsShowing) + ", fuel " + StaminaManager.Instance.Stamina);
+			}
+			PlayerLoop.RunFrames(30, 1f / 30f);
 			menu = Back();
 			var mapLoaded = false;
 			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => mapLoaded |= scene.name == MapScene.Name;

@@ -51,25 +51,26 @@ namespace Host
 				manager.GiveRewardForParticipationInEvent += (position, kills) => Console.WriteLine("reward: position " + position + " of " + kills + " kills");
 				var menu = OpenOnMap();
 				Play(menu, "freeStartButton");
-				menu = OpenOnMap();
+				menu = MenuOnMap();
 
 				Console.WriteLine("-- the player started a try on another device: the server's attempt number is ahead, a start is refused (400: me again)");
 				server.Players[LeaderboardService.Instance.PlayerId].Attempt++;
 				Play(menu, "freeStartButton");
 				Console.WriteLine("me: attempt " + manager.Me.Attempt + ", total " + manager.Me.Total);
 
-				Console.WriteLine("-- the free tries, then the paid retry (" + Text(Panel(menu), "paidStartButtonCostNameplate").GetComponent<TextV2>().text + " coins): refused by the server once (a try from another device again), then until the coins are short");
+				Console.WriteLine("-- the free tries (the second one's post failed by the server: 500), then the paid retry (" + Text(Panel(menu), "paidStartButtonCostNameplate").GetComponent<TextV2>().text + " coins): refused by the server once (a try from another device again), then until the coins are short");
 				var buttons = new[] { "freeStartButton", "freeStartButton", "paidStartButton", "paidStartButton", "paidStartButton" };
 				for (var i = 0; i < buttons.Length; i++)
 				{
 					var button = buttons[i];
+					if (i == 1) server.Failures["post"] = 500;
 					if (i == 2) server.Players[LeaderboardService.Instance.PlayerId].Attempt++;
 					var coins = MoneyManager.Instance.Coins;
 					var played = Play(menu, button);
 					Console.WriteLine("  " + button + " with coins " + coins + ": " + (played ? "played" : "not started") + ", coins now " + MoneyManager.Instance.Coins + ", starts sent " + server.Commands.Count(c => c == "start"));
 					if (played)
 					{
-						menu = OpenOnMap();
+						menu = MenuOnMap();
 					}
 				}
 
@@ -96,7 +97,7 @@ namespace Host
 
 		/// <summary>
 		/// The panel's start button tapped: the event battle loads and is played by taps as the
-		/// campaign's; its end posts the kills, and the player goes back to the map.
+		/// campaign's; its end posts the kills, and the game goes back to the map, which shows the menu.
 		/// </summary>
 		static bool Play(WeeklyEventMenu menu, string button)
 		{
@@ -113,7 +114,13 @@ namespace Host
 			Console.WriteLine("zombies killed: " + controller.MenuManager.ZombiesCounter.ZombiesKilled);
 			Frames(() => WeeklyEventManager.Instance.AllCommandsExecuted);
 			foreach (var player in WeeklyEventManager.Instance.Top) Console.WriteLine("  top: " + player.Nick + " " + player.Score + " (best " + player.Best + ")");
-			controller.ExitFromBattle();
+			Frames(() => MapLoader.Instance != null && MenuManager.Instance.GetMenu<WeeklyEventMenu>().IsShowing);
+			if (IOSDevice.AlertMessage() != null)
+			{
+				Console.WriteLine("alert: " + IOSDevice.AlertMessage() + " (OK tapped)");
+				IOSDevice.TapAlertButton(true);
+			}
+			Console.WriteLine("back on the map: " + (MapLoader.Instance != null) + ", WeeklyEventMenu shown by the map " + (MapLoader.Instance != null && MenuManager.Instance.GetMenu<WeeklyEventMenu>().IsShowing));
 			return true;
 		}
 
@@ -123,11 +130,20 @@ namespace Host
 		}
 
 		/// <summary>
-		/// The map (its menus tapped away), then WeeklyEventMenu presented through MenuManager.
+		/// The map loaded, then WeeklyEventMenu presented through MenuManager.
 		/// </summary>
 		static WeeklyEventMenu OpenOnMap()
 		{
 			SceneSwitcher.Instance.LoadScene(MapScene.Name, null, false);
+			return MenuOnMap();
+		}
+
+		/// <summary>
+		/// The map shows (its other menus tapped away) with WeeklyEventMenu: the one it shows, else
+		/// one presented through MenuManager.
+		/// </summary>
+		static WeeklyEventMenu MenuOnMap()
+		{
 			Frames(() =>
 			{
 				foreach (var shown in UnityEngine.Object.FindObjectsOfType<CommonMenu>().Where(m => m.IsShowing && !(m is WeeklyEventMenu)))

@@ -20,6 +20,11 @@ public class AdBreakManager
 
     public event Action AdFinished = delegate { };
 
+    /// <summary>
+    /// Whether the last ad break's ad was shown to its end (not skipped, failed or missing).
+    /// </summary>
+    public bool IsAdShown { get; private set; }
+
     public void Init(IUnityAds ads)
     {
         this.ads = ads;
@@ -44,6 +49,7 @@ public class AdBreakManager
     {
         if (placementId == Placement)
         {
+            IsAdShown = shown;
             AdFinished();
         }
     }

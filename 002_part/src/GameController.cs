@@ -299,6 +299,8 @@ public class GameController : SceneController
         MissionInfo mission = Settings.Mission;
         if (mission.IsEvent)
         {
+            WeeklyEventManager.Instance.ResultsSuccessfullySent += OnEventResultsPosted;
+            WeeklyEventManager.Instance.ResultsSendFail += OnEventResultsPosted;
             WeeklyEventManager.Instance.SendEventBattleResults(menuManager.ZombiesCounter.ZombiesKilled);
             return;
         }
@@ -313,6 +315,17 @@ public class GameController : SceneController
             MissionsStorage.Instance.AddMissionLoss(mission.Id, busHP);
             ExitFromBattle();
         }
+    }
+
+    /// <summary>
+    /// The event battle's kills posted (or the post failed): back to the map, which shows the event's menu.
+    /// </summary>
+    private void OnEventResultsPosted()
+    {
+        WeeklyEventManager.Instance.ResultsSuccessfullySent -= OnEventResultsPosted;
+        WeeklyEventManager.Instance.ResultsSendFail -= OnEventResultsPosted;
+        MapLoader.RequestMenu(MapLoader.RequestedMenu.LeaderboardMenu);
+        ExitFromBattle();
     }
 
     /// <summary>

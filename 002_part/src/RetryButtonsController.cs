@@ -1,6 +1,6 @@
 /// <summary>
 /// A battle menu's retry of the campaign battle: for its fuel cost, or, when the fuel is short, for
-/// watching an ad. The battle starts again with the same settings; PVP offers no retry.
+/// watching an ad to its end. The battle starts again with the same settings; PVP offers no retry.
 /// </summary>
 public class RetryButtonsController
 {
@@ -63,7 +63,14 @@ public class RetryButtonsController
     private void OnAdFinished()
     {
         AdBreakManager.Instance.AdFinished -= OnAdFinished;
-        Retry();
+        if (AdBreakManager.Instance.IsAdShown)
+        {
+            Retry();
+        }
+        else
+        {
+            menu.Unlock();
+        }
     }
 
     private void Retry()

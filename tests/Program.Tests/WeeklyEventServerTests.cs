@@ -104,7 +104,8 @@ public class WeeklyEventServerTests : IDisposable
 
 	/// <summary>
 	/// J11 on the map: WeeklyEventMenu presented through MenuManager, its start leads to the config's
-	/// event mission, the zombies killed there are posted at the battle's end and the top list comes back.
+	/// event mission, the zombies killed there are posted at the battle's end and the top list comes
+	/// back; then the map loads with the menu again.
 	/// </summary>
 	[Fact]
 	public void J11_TheEventsBattleFromTheMapPostsTheZombiesKilledAndTheTopListComesBack()
@@ -160,6 +161,9 @@ public class WeeklyEventServerTests : IDisposable
 		Assert.Equal(43, manager.GlobalKills);
 		Assert.Equal(new[] { "start", "post" }, server.Commands.Skip(server.Commands.Count - 2));
 		Assert.Null(IOSDevice.AlertMessage());
+		// The post answered, the game goes back to the map, which shows the event's menu by itself.
+		Assert.True(PlayerLoop.RunUntil(() => MapLoader.Instance != null && MenuManager.Instance.GetMenu<WeeklyEventMenu>().IsShowing));
+		Assert.Null(GameController.Instance);
 	}
 
 	[Fact]

@@ -100,6 +100,13 @@ namespace Host
 				}
 				else if (args.Contains("card") && MapShows)
 					CardDemo.Run();
+				else if (MapShows && ktplay == null && !new[] { "fuel", "pvp", "debug", "promo" }.Any(args.Contains))
+				{
+					// A returning player's start: the player taps a tile and plays its battle as the first one.
+					Tiles();
+					Battle(true);
+					BattleEndDemo.AfterBattle();
+				}
 				if (args.Contains("fuel") && MapShows) SocialDemo.Fuel();
 				if (args.Contains("analytics")) SocialDemo.Analytics();
 				if (args.Contains("pvp") && MapShows)
@@ -158,6 +165,7 @@ namespace Host
 		/// </summary>
 		internal static void TapMenus()
 		{
+			shown.RemoveWhere(m => !m.IsShowing);
 			foreach (var menu in UnityEngine.Object.FindObjectsOfType<CommonMenu>().Where(m => m.IsShowing && shown.Add(m)))
 			{
 				Console.WriteLine("menu presented: " + menu.GetType().Name + (menu is ConflictSaveMenu ? "" : " (button tapped)"));

@@ -278,6 +278,18 @@ namespace Host
 		}
 
 		/// <summary>
+		/// The device's user taps OK on the alert shown, if any.
+		/// </summary>
+		internal static void TapAlert()
+		{
+			if (IOSDevice.AlertMessage() != null)
+			{
+				Console.WriteLine("alert: " + IOSDevice.AlertMessage() + " (OK tapped)");
+				IOSDevice.TapAlertButton(true);
+			}
+		}
+
+		/// <summary>
 		/// The boot scene: the Game object boots the game; frames run until the loading ends. The
 		/// device's user taps OK on an alert.
 		/// </summary>
@@ -290,11 +302,7 @@ namespace Host
 			for (var frame = 0; frame < 3000 && !loaded && ConfigAndDateLoader.Instance.AllLoadStatus != ConfigAndDateLoader.LoadOperation.Failed; frame++)
 			{
 				PlayerLoop.RunFrame(1f / 30f);
-				if (IOSDevice.AlertMessage() != null)
-				{
-					Console.WriteLine("alert: " + IOSDevice.AlertMessage() + " (OK tapped)");
-					IOSDevice.TapAlertButton(true);
-				}
+				TapAlert();
 				Thread.Sleep(5);
 			}
 			var loader = ConfigAndDateLoader.Instance;

@@ -114,13 +114,10 @@ namespace Host
 			Console.WriteLine("zombies killed: " + controller.MenuManager.ZombiesCounter.ZombiesKilled);
 			Frames(() => WeeklyEventManager.Instance.AllCommandsExecuted);
 			foreach (var player in WeeklyEventManager.Instance.Top) Console.WriteLine("  top: " + player.Nick + " " + player.Score + " (best " + player.Best + ")");
-			Frames(() => MapLoader.Instance != null && MenuManager.Instance.GetMenu<WeeklyEventMenu>().IsShowing);
-			if (IOSDevice.AlertMessage() != null)
-			{
-				Console.WriteLine("alert: " + IOSDevice.AlertMessage() + " (OK tapped)");
-				IOSDevice.TapAlertButton(true);
-			}
-			Console.WriteLine("back on the map: " + (MapLoader.Instance != null) + ", WeeklyEventMenu shown by the map " + (MapLoader.Instance != null && MenuManager.Instance.GetMenu<WeeklyEventMenu>().IsShowing));
+			Func<bool> menuShown = () => MapLoader.Instance != null && MenuManager.Instance.GetMenu<WeeklyEventMenu>().IsShowing;
+			Frames(menuShown);
+			Program.TapAlert();
+			Console.WriteLine("back on the map: " + (MapLoader.Instance != null) + ", WeeklyEventMenu shown by the map " + menuShown());
 			return true;
 		}
 

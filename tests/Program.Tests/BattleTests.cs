@@ -15,7 +15,8 @@ using Xunit;
 public class BattleTests
 {
 	/// <summary>
-	/// Boots the game and loads the battle scene for the config's mission, as the map does.
+	/// Boots the game and loads the battle scene for the config's mission, as the map does (a lost
+	/// battle goes back to the map).
 	/// </summary>
 	static GameController StartBattle(Action<MissionInfo> prepare = null, string save = null)
 	{
@@ -25,6 +26,7 @@ public class BattleTests
 		Assert.True(PlayerLoop.RunUntil(() => SaveGame.SaveGameService.Instance.IsLoaded));
 		UnityEngine.Random.InitState(7);
 		Host.BattleScene.Register();
+		Host.MapScene.Register();
 		var mission = MissionsStorage.Instance.GetMission(1);
 		if (prepare != null) prepare(mission);
 		GameController.Settings = new GameController.BattleSettings { Mission = mission, Mode = GameController.Mode.Campaign };

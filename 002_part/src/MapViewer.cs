@@ -95,7 +95,7 @@ public class MapViewer : MonoBehaviour
             int id = missionId;
             Button tile = Instantiate(tilePrefab, map.Tiles, false);
             tile.GetComponentInChildren<TextV2>().text = id.ToString();
-            tile.interactable = clickable.Contains(id) && !MissionsStorage.Instance.IsMissionLockedByStars(MissionsStorage.Instance.GetMission(id));
+            tile.interactable = CanStart(MissionsStorage.Instance.GetMission(id), clickable);
             tile.onClick.AddListener(() => OnTileClicked(id));
         }
     }
@@ -106,9 +106,17 @@ public class MapViewer : MonoBehaviour
     private void OnTileClicked(int missionId)
     {
         MissionInfo mission = MissionsStorage.Instance.GetMission(missionId);
-        if (TilesStorage.Instance.FindClickableMissionIds().Contains(missionId) && !MissionsStorage.Instance.IsMissionLockedByStars(mission))
+        if (CanStart(mission, TilesStorage.Instance.FindClickableMissionIds()))
         {
             MapController.Instance.LoadBattle(mission);
         }
+    }
+
+    /// <summary>
+    /// Whether the mission's tile is clickable and the stars earned unlock it.
+    /// </summary>
+    private static bool CanStart(MissionInfo mission, IEnumerable<int> clickable)
+    {
+        return clickable.Contains(mission.Id) && !MissionsStorage.Instance.IsMissionLockedByStars(mission);
     }
 }

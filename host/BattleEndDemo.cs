@@ -70,7 +70,7 @@ namespace Host
 			Tap(menu, "buttonResume");
 			PlayerLoop.RunFrames(30, 1f / 30f);
 			Console.WriteLine("resumed: paused " + controller.IsBattlePaused + ", menu showing " + menu.IsShowing + ", battle time " + Time.time.ToString("0.0") + " s");
-			Console.WriteLine("common sounds played: " + string.Join(", ", UnityEngine.Object.FindObjectOfType<SoundsCommon>().GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name)));
+			Console.WriteLine("common sounds played: " + string.Join(", ", Program.Played(UnityEngine.Object.FindObjectOfType<SoundsCommon>())));
 			menu = Back();
 			// The fuel is short for the retry: its ad's retry, first with no ad ready, then with an ad shown to its end.
 			var placements = UnityAdsSdk.Placements;

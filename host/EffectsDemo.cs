@@ -60,7 +60,7 @@ namespace Host
 			necromancerZone.RaiseEvent(Aoe.Event.Spawn);
 			Console.WriteLine("necromancer zone's Spawn: " + controller.UnitRegister.Units.Count(u => u.CreatureType == CreatureTemplate.CreatureType.z_blackSkeleton) + " z_blackSkeleton");
 
-			Console.WriteLine("battle sounds played: " + string.Join(", ", UnityEngine.Object.FindObjectOfType<SoundsBattle>().GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name).Distinct()));
+			Console.WriteLine("battle sounds played: " + string.Join(", ", Program.Played(UnityEngine.Object.FindObjectOfType<SoundsBattle>()).Distinct()));
 
 			var part = UnityEngine.Object.FindObjectOfType<CarPartSimple>();
 			if (part != null)

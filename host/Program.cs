@@ -184,8 +184,7 @@ namespace Host
 			if (MapShows && MenuManager.Instance.GetComponentsInChildren<CommonMenu>().All(m => !m.IsShowing))
 			{
 				Console.WriteLine("coins bar: " + UnityEngine.Object.FindObjectOfType<CurrencyBar>().GetComponentInChildren<TextV2>().text + ", fuel bar: " + UnityEngine.Object.FindObjectOfType<FuelBar>().GetComponentInChildren<TextV2>().text);
-				var common = UnityEngine.Object.FindObjectOfType<SoundsCommon>();
-				Console.WriteLine("sounds played: " + string.Join(", ", common.GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name)));
+				Console.WriteLine("sounds played: " + string.Join(", ", Played(UnityEngine.Object.FindObjectOfType<SoundsCommon>())));
 				Console.WriteLine("map shown: set " + SetManager.Instance.ActiveSet + ", " + MissionsStorage.Instance.GetEarnedStars(SetManager.Instance.ActiveSet) + " of " + MissionsStorage.Instance.GetMaxStars(SetManager.Instance.ActiveSet) + " stars");
 				return true;
 			}
@@ -275,6 +274,14 @@ namespace Host
 		internal static string Wallet()
 		{
 			return "coins " + MoneyManager.Instance.Coins + ", prem " + MoneyManager.Instance.CurrencyAmount(InGameCurrencies.Prem) + ", items " + string.Join(" ", ItemStorage.Instance.AvailableInventory.Select(i => i.Item.Id));
+		}
+
+		/// <summary>
+		/// The names of the clips that the sources of a sounds object played, in order.
+		/// </summary>
+		internal static IEnumerable<string> Played(Component sounds)
+		{
+			return sounds.GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name);
 		}
 
 		/// <summary>

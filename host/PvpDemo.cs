@@ -117,7 +117,7 @@ namespace Host
 			PlayerLoop.RunUntil(() => { System.Threading.Thread.Sleep(1); return server.Requests.Count > told; }, 60);
 			PlayerLoop.RunFrames(90);
 			Console.WriteLine("EndPVPBattleMenu: " + string.Join(", ", end.GetComponentsInChildren<TextV2>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => t.text)));
-			Console.WriteLine("common sounds played: " + string.Join(", ", UnityEngine.Object.FindObjectOfType<SoundsCommon>().GetComponents<AudioSource>().SelectMany(a => a.PlayedClips).Select(c => c.name)));
+			Console.WriteLine("common sounds played: " + string.Join(", ", Program.Played(UnityEngine.Object.FindObjectOfType<SoundsCommon>())));
 			return end;
 		}
 

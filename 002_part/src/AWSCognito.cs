@@ -890,6 +890,7 @@ public class AWSCognito : System.IDisposable, SaveGame.ISaveable
         // event, so this wait returns at once. From any other thread it blocks the SDK's identity
         // fetch until the main thread has decided whether to show the switching panel.
         autoReset.WaitOne();
+        autoReset.Dispose();
     }
 
     /// <summary>
@@ -962,5 +963,6 @@ public class AWSCognito : System.IDisposable, SaveGame.ISaveable
         // Same blocking rule as in OnIdentityChanging: the SDK thread resumes only after
         // IdentityId is stored and the dataset for the new id is open.
         autoReset.WaitOne();
+        autoReset.Dispose();
     }
 }

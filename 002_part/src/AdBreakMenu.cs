@@ -23,7 +23,8 @@ public class AdBreakMenu : MonoBehaviour {
 
     public void ShowMenu() {
         text.SetAlpha(0f);
-        text.DOFade(1f, 0.5f).OnComplete(ShowAd);
+        // Both fades run on unscaled time, as the ad break pauses the game with Time.timeScale zero.
+        text.DOFade(1f, 0.5f).SetUpdate(true).OnComplete(ShowAd);
     }
 
     private void ShowAd() {
@@ -34,7 +35,7 @@ public class AdBreakMenu : MonoBehaviour {
         // Real-time wait, so the pause still ends when Time.timeScale is zero during the ad break.
         yield return new WaitForSecondsRealtime(0.5f);
         AdBreakManager.Instance.ShowAd();
-        text.DOFade(0f, 0.5f);
+        text.DOFade(0f, 0.5f).SetUpdate(true);
     }
 
     /// <summary>

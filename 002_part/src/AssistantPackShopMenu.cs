@@ -350,8 +350,8 @@ public class AssistantPackShopMenu : WindowMenu
 
     private void OnShopBundleBought(Shop.ShopBundleType bundle, List<CreatureTemplate.CreatureType> unlockedUnits)
     {
-        // Without a promotion there is nothing to collapse.
-        if (this.requireContentType == AssistantPackShopContent.ContentType.none) return;
+        // Without a promotion, or with no content spawned for it, there is nothing to collapse.
+        if (this.requireContentType == AssistantPackShopContent.ContentType.none || this.spawnedContent == null) return;
         StartCoroutine(CoHideContent());
     }
 

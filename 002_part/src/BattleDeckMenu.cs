@@ -37,11 +37,18 @@ public class BattleDeckMenu : CommonMenu
 		}
 
 		// Hide whole menu upon any event state change.
-		WeeklyEventManager.Instance.EventData.EventStateChanged += state =>
-		{
-			if (IsShowing)
-				Hide();
-		};
+		WeeklyEventManager.Instance.EventData.EventStateChanged += OnEventStateChanged;
+	}
+
+	private void OnEventStateChanged(WeeklyEventData.EventStates state)
+	{
+		if (IsShowing)
+			Hide();
+	}
+
+	private void OnDestroy()
+	{
+		WeeklyEventManager.Instance.EventData.EventStateChanged -= OnEventStateChanged;
 	}
 
 	// Its position can vary as it has different arrow directions based on where it appears.

@@ -190,7 +190,8 @@ public class CarLayersEffects
         {
             if (!KillEffectsCalled)
             {
-                Holder.localPosition = OriginHolder;
+                // The jump's Y ends at 0; the corpse's X offset stays.
+                Holder.localPosition = OriginHolder + new Vector3(GetCorpseOffset(true), 0f, 0f);
             }
             SetJumpingToNull(jumping);
         });

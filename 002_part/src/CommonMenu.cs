@@ -102,13 +102,12 @@ public abstract class CommonMenu : MonoBehaviour
 
     public virtual void Show()
     {
-        // AnyMenuShowed fires before the check, so it is raised even when Show then throws.
-        AnyMenuShowed();
-
         if (IsShowing)
         {
             throw new UnityException("Window is already showing: " + name);
         }
+
+        AnyMenuShowed();
 
         IsShowing = true;
 

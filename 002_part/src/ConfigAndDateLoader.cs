@@ -168,8 +168,6 @@ public class ConfigAndDateLoader
 
     public void BeginLoading(Action onNTPDateRequestFinished, Action onNTPRetry)
     {
-        // Also returns early while Finish has left the status at InProgress after user data failed
-        // to load.
         if (AllLoadStatus == LoadOperation.InProgress)
         {
             return;
@@ -250,7 +248,9 @@ public class ConfigAndDateLoader
                 Migration.Instance.ReadData();
                 if (!SaveGame.SaveGameService.Instance.LoadUserData())
                 {
-                    AllLoadStatus = LoadOperation.InProgress;
+                    // A failed load is reported, and the next BeginLoading tries the user data again.
+                    didRaiseLoadedEvent = false;
+                    AllLoadStatus = LoadOperation.Failed;
                     return;
                 }
                 Debug.Log("ConfigAndDateLoader, user data loaded");

@@ -93,6 +93,7 @@ public class ConflictSaveMenu : WindowMenu
             textConfirm.text = stringConfirmSelectedLocal;
 
             // The argument means "selected", so false greys the other view and shows its warning.
+            saveLocal.SetDisableStyle(true);
             saveRemote.SetDisableStyle(false);
 
             Disabler.SetUIElementGrayscale(buttonConfirm.transform, false);
@@ -101,6 +102,7 @@ public class ConflictSaveMenu : WindowMenu
         {
             textConfirm.text = stringConfirmSelectedRemote;
 
+            saveRemote.SetDisableStyle(true);
             saveLocal.SetDisableStyle(false);
 
             Disabler.SetUIElementGrayscale(buttonConfirm.transform, false);

@@ -39,7 +39,8 @@ public class ImageWithoutTexture : MaskableGraphic
 	{
 		get
 		{
-			return this.material;
+			// The base applies the material modifiers (a parent Mask's stencil) to the material.
+			return base.materialForRendering;
 		}
 	}
 

@@ -176,16 +176,17 @@ public class KTPlayDeeplink
             throw new Exception("Failed to start open deeplink process because it's already in progress: " + currentProcess.ToString());
         }
 
-        // This is a new object each time, so handlers on an earlier process see none of this run.
-        currentProcess = new OpeningProcess();
-        currentProcess.SetStage(ProcessingStage.CheckingRequest);
-
         var gameDeeplinkID = options.GetGameDeeplinkID();
 
+        // Checked before the new process starts, so an unknown id leaves no process Processing.
         if (!manager.GameDeepLinkToKTplayID.ContainsKey(gameDeeplinkID))
         {
             throw new Exception("Deeplink not found. Check config: " + gameDeeplinkID);
         }
+
+        // This is a new object each time, so handlers on an earlier process see none of this run.
+        currentProcess = new OpeningProcess();
+        currentProcess.SetStage(ProcessingStage.CheckingRequest);
 
         if (!manager.SupportedEnviroment)
         {
@@ -225,7 +226,8 @@ public class KTPlayDeeplink
 
         var ktplayStarter = manager.InstantiateKTP();
         ktplayStarter.Init();
-        ktplayStarter.Complete += () => { LoginLeaderboard(); };
+        // The stage check ignores a start that completes after ForceQuit.
+        ktplayStarter.Complete += () => { if (currentProcess.IsProcessing(ProcessingStage.Instatiating)) LoginLeaderboard(); };
         ktplayStarter.gameObject.SetActive(true);
     }
 
@@ -235,7 +237,8 @@ public class KTPlayDeeplink
 
         if (!LeaderboardService.Instance.IsAuthenticated && LeaderboardService.Instance.GameCenterHasLoginView)
         {
-            LeaderboardService.Instance.AuthenticateWithUI(() => { WaitAvailableSDK(); });
+            // The stage check ignores a login that closes after ForceQuit.
+            LeaderboardService.Instance.AuthenticateWithUI(() => { if (currentProcess.IsProcessing(ProcessingStage.LoggingIn)) WaitAvailableSDK(); });
         }
         else
         {

@@ -474,6 +474,11 @@ public class MenuManager : MonoBehaviour
                 initializer(m);
             }
         });
+        // A menu already showing is not shown again, so no close will release the busy count.
+        if (menu == null)
+        {
+            DecreaseBusyCounter();
+        }
 
         return menu;
 	}
@@ -849,7 +854,8 @@ public class MenuManager : MonoBehaviour
 		IncreaseBusyCounter();
 
 		var menuToHide = GetCurrentMenu(priority);
-		if (menuToHide == null)
+		// Nothing to hide (no open menu, or none above HideAllAbove's menu) completes at once.
+		if (menuToHide == null || menusToHide.Count == 0)
 		{
 			if (onComplete != null)
 			{

@@ -802,9 +802,9 @@ public class MissionsStorage : CommonReader, ISaveable
     /// </summary>
     public void AddCheatStars(int starsToAdd)
     {
-        var oldTotalEarnedStars = Settings.Instance.LocalSave.CheatStarsDelta;
+        var oldTotalEarnedStars = GetTotalEarnedStars();
         Settings.Instance.LocalSave.CheatStarsDelta += starsToAdd;
-        var newTotalEarnedStars = Settings.Instance.LocalSave.CheatStarsDelta;
+        var newTotalEarnedStars = GetTotalEarnedStars();
         TotalEarnedStarsChanged(oldTotalEarnedStars, newTotalEarnedStars);
     }
 
@@ -925,6 +925,11 @@ public class MissionsStorage : CommonReader, ISaveable
                     var item = ItemStorage.Instance.GetAbstractItem(type);
                     var result = new PossibleRewardItem(item, realChance, configChance);
                     Items.Add(result);
+                }
+                else
+                {
+                    // An unknown item id keeps its place too.
+                    Items.Add(null);
                 }
             }
         }

@@ -61,10 +61,10 @@ public class OfferTimer : MonoBehaviour
 	{
 		if (remainingTime.Ticks == 0L)
 		{
-			// -1 marks that the last-chance text is already shown, so it is written only once.
-			if (this.totalSeconds != -1)
+			// -2 marks that the last-chance text is already shown, so it is written only once.
+			if (this.totalSeconds != -2)
 			{
-				this.totalSeconds = -1;
+				this.totalSeconds = -2;
 				this.timer.text = LocalizationManager.Instance.Get("offers.lastChance");
 			}
 		}

@@ -171,9 +171,9 @@ public class PVPManager : ISaveable
         {
             Debug.Log("From cache.");
 
-            // On the cache path, pending new and promoted lists are only dropped unmarked when the
-            // stored EndFightRoom code is 3.
-            bool canApplyChanges = (onEndFightRoomStatusCode == 3);
+            // On the cache path, pending new and promoted lists are dropped unmarked when the stored
+            // EndFightRoom code is 3, or 1, 2 or 4 as on the server path.
+            bool canApplyChanges = (onEndFightRoomStatusCode >= 1 && onEndFightRoomStatusCode <= 4);
 
             // The Apply and SetDogTags calls each null their pending list after use, so a second
             // call within the window marks nothing new.

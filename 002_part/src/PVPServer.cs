@@ -259,8 +259,9 @@ public class PVPServer
 		Request(body, (obj) =>
 		{
 			// Reset before the callback so the callback can start the same command again without
-			// hitting the duplicate guard.
-			currentCommand = CommandType.None;
+			// hitting the duplicate guard; a command started since keeps the guard.
+			if (currentCommand == cmd)
+				currentCommand = CommandType.None;
 			callback(obj);
 		});
 	}
@@ -283,17 +284,17 @@ public class PVPServer
 		JObject obj = null;
 		try
 		{
-			using (request = new UnityWebRequest(GetServerUrl(), "POST"))
+			using (var sent = request = new UnityWebRequest(GetServerUrl(), "POST"))
 			{
 				// Compact JSON encoded as UTF-8 without a byte order mark, sent as text/plain.
 				request.uploadHandler = new UploadHandlerRaw(new UTF8Encoding(false).GetBytes(body.ToString(Formatting.None)));
 				request.uploadHandler.contentType = "text/plain";
 				request.downloadHandler = new DownloadHandlerBuffer();
 				yield return request.SendWebRequest();
-				// The reply is read before the request is disposed; a failed or aborted request (the field
-				// cleared by OnAuthenticationChanged) gives null.
-				if (request != null && !request.isNetworkError && !request.isHttpError)
-					obj = JObject.Parse(request.downloadHandler.text);
+				// The reply is read from this command's own request, as another command may have taken the
+				// field meanwhile, before it is disposed; a failed or aborted request gives null.
+				if (!sent.isNetworkError && !sent.isHttpError)
+					obj = JObject.Parse(sent.downloadHandler.text);
 			}
 		}
 		finally

@@ -51,9 +51,10 @@ public class SaveData
             Missions++;
         }        
 
-        var unitsProperty = jobject["UnitsManager.ClaimedUnits"];
+        // A save without the entry has no units, as UnitsManager reads it.
+        var unitsProperty = loader.LoadItem( "UnitsManager.ClaimedUnits", string.Empty );
         // Units counts space-separated entries with runs of spaces skipped, so "a  b " gives 2.
-        var units = unitsProperty.Value<string>().Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+        var units = unitsProperty.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
         Units = units.Count();
 
         var playerXp = loader.LoadItem( "RankStorage.xp", 0 );

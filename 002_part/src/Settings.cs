@@ -235,7 +235,8 @@ public class Settings : ISaveable
             saverLocal.SaveItem("Settings.IsNotificationsEnabled", IsNotificationsEnabled);
             saverLocal.SaveItem("Settings.IsSyncOn", IsSyncOn);
 
-            // Written only when true; a false value leaves any stored entry unchanged.
+            // Written only when true; the save is written whole, so a false value leaves no entry and
+            // loads as false.
             if (IgnoreRequiredUpdate)
                 saverLocal.SaveItem("Settings.IgnoreRequiredUpdate", IgnoreRequiredUpdate);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 
 public class SkeletonSpawner : MonoBehaviour
@@ -41,9 +42,8 @@ public class SkeletonSpawner : MonoBehaviour
             throw new InvalidOperationException(message);
         }
 
-        // float.TryParse without a culture argument follows the current culture's decimal
-        // separator.
-        if (!float.TryParse(token1, out delayBetweenSpawn))
+        // The config writes the delay with a dot, whatever the device's culture.
+        if (!float.TryParse(token1, NumberStyles.Float, CultureInfo.InvariantCulture, out delayBetweenSpawn))
         {
             var message = string.Format("Failed to parse {0} as spawner delay time. Info: {1}", token1, info);
             throw new InvalidOperationException(message);

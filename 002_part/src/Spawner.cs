@@ -67,11 +67,12 @@ public abstract class Spawner : MonoBehaviour
                 return int.MaxValue;
             }
 
-            int result = missionTimeSeconds;
+            long result = missionTimeSeconds;
 
 			result += FinalWavePrepareTime;
 
-            return result;
+            // A barricade event's endless mission time stays int.MaxValue.
+            return (int)Math.Min(result, int.MaxValue);
         }
     }
 
@@ -287,9 +288,9 @@ public abstract class Spawner : MonoBehaviour
                 }
             }
 
-			// Barricade events skip Stop. If the state is still not Stopped, the outer loop starts
-			// the wave again at once.
-			if (!GameController.Settings.Mission.IsEvent || !GameController.Settings.Mission.WithBarricade)
+			// Barricade events skip Stop, and so does a Restart that ended the loop. If the state is
+			// still not Stopped, the outer loop starts the wave again at once.
+			if (state != SpawnerState.Starting && (!GameController.Settings.Mission.IsEvent || !GameController.Settings.Mission.WithBarricade))
 			{
 				Stop();
 			}

@@ -125,7 +125,7 @@ public class SaveTests
 	}
 
 	[Fact]
-	public void SaveDataSummarisesASaveAndNeedsItsUnits()
+	public void SaveDataSummarisesASaveWithOrWithoutItsUnits()
 	{
 		NewStart.Run();
 		var save = JObject.Parse("{\"MoneyManager.coins_acc\":120,\"Missions.Stars.1\":3,\"Missions.Stars.2\":2,\"Missions.Stars.3\":0,\"UnitsManager.ClaimedUnits\":\"a  b \",\"RankStorage.xp\":0}");
@@ -136,8 +136,9 @@ public class SaveTests
 		Assert.Equal(2, data.Units);
 		Assert.Equal(1, data.PlayerLevel);
 
+		// A save from a player who never claimed a unit has no entry: no units.
 		save.Remove("UnitsManager.ClaimedUnits");
-		Assert.ThrowsAny<Exception>(() => new SaveData(save));
+		Assert.Equal(0, new SaveData(save).Units);
 	}
 }
 

@@ -168,6 +168,7 @@ namespace Plugins
 		public void Dispose()
 		{
 			UserNotificationSettingsChanged = null;
+			ApplicationDidReceiveLocalNotification = null;
 			ApplicationDidEnterBackground = null;
 			ApplicationDidBecomeActive = null;
 			ApplicationWillTerminate = null;

@@ -222,6 +222,23 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ARestartedWaveStartsAgainFromItsFirstCard()
+	{
+		var controller = StartBattle(mission =>
+		{
+			mission.ZombieStartWave = string.Empty;
+			mission.ZombieMainWave = "z_naked 5 z_nakedRun 5";
+			mission.MissionTimeSeconds = 100;
+		});
+		PlayerLoop.RunFrames(30 * 7);
+		Assert.Equal(2, Units(controller, UnitTeam.Right).Count);
+		controller.ZombieSpawner.Restart();
+		PlayerLoop.RunFrames(15);
+		Assert.False(controller.ZombieSpawner.IsStopped);
+		Assert.Equal(2, Units(controller, UnitTeam.Right).Count(u => u.CreatureType == CreatureTemplate.CreatureType.z_naked));
+	}
+
+	[Fact]
 	public void BillShootsOnTapsOnlyWithRageAndNotAfterTheEnd()
 	{
 		var controller = StartBattle();
@@ -267,6 +284,21 @@ public class BattleTests
 		Assert.Throws<InvalidOperationException>(() => spawner.Init("z_nakedRun"));
 		Assert.Throws<InvalidOperationException>(() => spawner.Init("nobody 4"));
 		Assert.Throws<InvalidOperationException>(() => spawner.Init("z_nakedRun soon"));
+
+		// The config's delay has a dot under a culture with a decimal comma too: 0.5 s.
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("de-DE");
+		try
+		{
+			spawner.Init("z_nakedRun 0.5");
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+		var count = Units(controller, UnitTeam.Right).Count;
+		PlayerLoop.RunFrames(20);
+		Assert.Equal(count + 1, Units(controller, UnitTeam.Right).Count);
 	}
 
 	[Fact]

@@ -68,6 +68,22 @@ public class BootTests
 	}
 
 	[Fact]
+	public void AnUnreadableSaveFailsTheBootAndTheNextLoadingReadsItAgain()
+	{
+		var folder = NewStart.Run();
+		var save = Path.Combine(folder, "SaveServer.json");
+		File.WriteAllText(save, "{\"MoneyManager.coins_acc\": 5");
+		Boot();
+		Assert.False(loaded);
+		Assert.Equal(ConfigAndDateLoader.LoadOperation.Failed, ConfigAndDateLoader.Instance.AllLoadStatus);
+
+		File.AppendAllText(save, "}");
+		ConfigAndDateLoader.Instance.BeginLoading(null, null);
+		Assert.True(PlayerLoop.RunUntil(() => loaded));
+		Assert.Equal(5, MoneyManager.Instance.Coins);
+	}
+
+	[Fact]
 	public void WithTheServerDownTheBackupThenTheBundledConfigIsUsedAfterOneAlert()
 	{
 		var folder = NewStart.Run();

@@ -117,6 +117,21 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void NothingToHideAboveTheTopMenuOrAMenuPresentedTwiceLeavesTheManagerBusy()
+	{
+		Build(100);
+		var menu = menus.Present<QuitConfirmMenu>();
+		var hidden = false;
+		menus.HideAllAbove<QuitConfirmMenu>(() => hidden = true);
+		Assert.True(hidden);
+		Assert.Null(menus.Present<QuitConfirmMenu>());
+
+		menu.RaiseMenuClosed();
+		Assert.True(menus.AllMenusAreClosedAndNotBusy);
+		Assert.Equal(1, allClosed);
+	}
+
+	[Fact]
 	public void J1_TheCurrencyBarsShowTheSavedCoinsAndFollowThem()
 	{
 		Build(1234567);

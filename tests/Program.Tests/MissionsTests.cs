@@ -179,5 +179,10 @@ public class MissionsTests
 		Assert.Equal(new[] { 0 }, missions.ItemIndicesToGiveAfterMission);
 		Assert.Equal(new MissionsStorage.PossibleMissionReward.PossibleRewardItem[] { null }, missions.CalcPossibleMissionReward(missions.GetMission(3)).Items);
 		Assert.Empty(missions.CalcActualMissionReward(missions.GetMission(3)).Reward.Items);
+
+		// An unknown item keeps its place, so fuel stays at its config index.
+		missions.GetMission(3).RewardItems = "medkit 100;nothing 50;fuel 100";
+		var items = missions.CalcPossibleMissionReward(missions.GetMission(3)).Items;
+		Assert.Equal(2, items.FindIndex(i => i != null && i.Item.Id == "fuel"));
 	}
 }

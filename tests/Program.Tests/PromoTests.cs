@@ -89,6 +89,15 @@ public class PromoTests
 		public override void GenerateIdentityVerificationSignature() { }
 	}
 
+	/// <summary>
+	/// A Game Center whose login view is still open until the test closes it.
+	/// </summary>
+	class PendingGameCenter : DecliningGameCenter
+	{
+		public Action<bool> Close;
+		public override void Authenticate(Action<bool> callback) { Close = callback; }
+	}
+
 	[Fact]
 	public void ADeclinedLoginFailsTheDeeplinkWhereALoginViewExists()
 	{
@@ -115,5 +124,15 @@ public class PromoTests
 		var process = KTPlayManager.Instance.Deeplink.Open(new KTPlayDeeplink.SetDiscussionOptions(1));
 		Assert.Equal(KTPlayDeeplink.OpeningStatus.Failed, process.Status);
 		Assert.Equal(KTPlayDeeplink.FailedReason.InvalidEnviroment, process.Failure);
+
+		// A login view that closes after ForceQuit leaves the quit process as it is.
+		var gameCenter = new PendingGameCenter();
+		typeof(LeaderboardService).GetProperty("Leaderboard").SetValue(LeaderboardService.Instance, gameCenter);
+		var deeplink = new KTPlayDeeplink(new KTPlayFakeManager());
+		process = deeplink.Open(new KTPlayDeeplink.SetDiscussionOptions(1));
+		Assert.True(process.IsProcessing(KTPlayDeeplink.ProcessingStage.LoggingIn));
+		deeplink.ForceQuit();
+		gameCenter.Close(false);
+		Assert.Equal(KTPlayDeeplink.FailedReason.ForceQuit, process.Failure);
 	}
 }

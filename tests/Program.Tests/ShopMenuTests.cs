@@ -80,6 +80,22 @@ public class ShopMenuTests
 	}
 
 	[Fact]
+	public void ABundleWithoutItsPromoContentIsBoughtWithTheShopOpen()
+	{
+		ShowMap(new DateTime(2025, 6, 2));
+		var menu = MenuManager.Instance.GetMenu<AssistantPackShopMenu>();
+		typeof(AssistantPackShopMenu).GetField("contentList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(menu, new List<AssistantPackShopContent.ShopContent_relation>());
+		var shop = OpenShop();
+		Assert.Null(shop.GetComponentInChildren<AssistantPackShopContent>());
+
+		Billing.StoreService.Instance.RequestPayment(ProductId.ShopBundle_Starter);
+		Assert.True(IOSDevice.CompletePurchase("ShopBundle_Starter", "t4", Receipt));
+		PlayerLoop.RunFrames(60);
+		Assert.Equal(Shop.ShopBundleType.None, Shop.Instance.ActiveShopBundle);
+		Assert.Empty(PlayerLoop.LoggedExceptions);
+	}
+
+	[Fact]
 	public void J7_TheMapsShopShowsStorePricesAndGivesOnlyWhatTheStorePaid()
 	{
 		var folder = ShowMap();

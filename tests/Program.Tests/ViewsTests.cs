@@ -144,6 +144,13 @@ public class ViewsTests
 		Assert.Equal("25:01:00", timer.text);
 		PlayerLoop.RunFrame(90060f);
 		Assert.Equal("Last chance!", timer.text);
+
+		// A timer enabled with no time left shows the last chance at once.
+		var late = AddInactive<OfferTimer>("LateOffer");
+		var lateTimer = Text(late, "timer");
+		late.gameObject.SetActive(true);
+		PlayerLoop.RunFrame(1f);
+		Assert.Equal("Last chance!", lateTimer.text);
 	}
 
 	[Fact]

@@ -20,6 +20,11 @@ public class BootTests
 		loaded = false;
 		ConfigAndDateLoader.Instance.Loaded += () => loaded = true;
 		new GameObject("Game").AddComponent<Game>();
+		WaitForTheLoad();
+	}
+
+	void WaitForTheLoad()
+	{
 		for (var i = 0; i < 2000 && !loaded && ConfigAndDateLoader.Instance.AllLoadStatus != ConfigAndDateLoader.LoadOperation.Failed; i++)
 		{
 			PlayerLoop.RunFrame(0f);
@@ -79,7 +84,8 @@ public class BootTests
 
 		File.AppendAllText(save, "}");
 		ConfigAndDateLoader.Instance.BeginLoading(null, null);
-		Assert.True(PlayerLoop.RunUntil(() => loaded));
+		WaitForTheLoad();
+		Assert.True(loaded);
 		Assert.Equal(5, MoneyManager.Instance.Coins);
 	}
 

@@ -20,6 +20,11 @@ public class BootTests
 		loaded = false;
 		ConfigAndDateLoader.Instance.Loaded += () => loaded = true;
 		new GameObject("Game").AddComponent<Game>();
+		WaitForTheLoad();
+	}
+
+	void WaitForTheLoad()
+	{
 		for (var i = 0; i < 2000 && !loaded && ConfigAndDateLoader.Instance.AllLoadStatus != ConfigAndDateLoader.LoadOperation.Failed; i++)
 		{
 			PlayerLoop.RunFrame(0f);
@@ -65,6 +70,23 @@ public class BootTests
 		Assert.True(SaveGame.SaveGameService.Instance.IsLoaded);
 		Assert.True(File.Exists(Path.Combine(folder, "primarydata.1.0.json")));
 		Assert.True(File.Exists(Path.Combine(folder, "1.0.cfg")));
+	}
+
+	[Fact]
+	public void AnUnreadableSaveFailsTheBootAndTheNextLoadingReadsItAgain()
+	{
+		var folder = NewStart.Run();
+		var save = Path.Combine(folder, "SaveServer.json");
+		File.WriteAllText(save, "{\"MoneyManager.coins_acc\": 5");
+		Boot();
+		Assert.False(loaded);
+		Assert.Equal(ConfigAndDateLoader.LoadOperation.Failed, ConfigAndDateLoader.Instance.AllLoadStatus);
+
+		File.AppendAllText(save, "}");
+		ConfigAndDateLoader.Instance.BeginLoading(null, null);
+		WaitForTheLoad();
+		Assert.True(loaded);
+		Assert.Equal(5, MoneyManager.Instance.Coins);
 	}
 
 	[Fact]

@@ -36,10 +36,10 @@ public class Analytics : ISaveable
     /// Calls made while the privacy state was Undefined, run in order by OnPrivacyAccepted.
     /// </summary>
     private List<Action> actionsAfterPrivacyAccepted = new List<Action>();
-    private bool needLogOnSaveLoadSourceAppDA;
     /// <summary>
     /// Set when a DA open is seen before the save has loaded.
     /// </summary>
+    private bool needLogOnSaveLoadSourceAppDA;
     private int launchCount;
 
     private AWSKinesisFirehose kinesisFirehose;
@@ -101,9 +101,9 @@ public class Analytics : ISaveable
 
         if (PlatformConstants.HaveValue(PlatformConstants.Keys.SourceAppDA))
         {
-            using (var androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using (AndroidJavaObject currentActivity = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+                using (AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
                 {
                     if (PlatformConstants.SourceAppDA.Equals(currentActivity.Call<string>("GetCrossPromoSource")))
                     {

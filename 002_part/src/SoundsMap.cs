@@ -25,8 +25,7 @@ public class SoundsMap : MonoBehaviour
 
     public void XmasBells()
     {
-        // The only PlaySound call in these files with a third argument, and StopXmasBells is its
-        // counterpart.
+        // Loops the bells until StopXmasBells stops them.
         Manager.TryPlayOn<SoundsCommon>(m => Manager.PlaySound(m.SourceGuiAddit, soundBells, true));
     }
     public void StopXmasBells()

@@ -5,10 +5,6 @@ public static class TimeUtils
     private static readonly string[] UnitKeys = { "time.days", "time.hours", "time.minutes", "time.seconds" };
 
     /// <summary>
-    /// Hours, minutes and seconds as "hh:mm:ss", the hours counting whole days too: 1 day 2:03:04
-    /// gives "26:03:04".
-    /// </summary>
-    /// <summary>
     /// Unix seconds as a UTC date.
     /// </summary>
     public static DateTime ConvertToDateTime(long unixSeconds)
@@ -16,6 +12,10 @@ public static class TimeUtils
         return DateTimeOffset.FromUnixTimeSeconds(unixSeconds).UtcDateTime;
     }
 
+    /// <summary>
+    /// Hours, minutes and seconds as "hh:mm:ss", the hours counting whole days too: 1 day 2:03:04
+    /// gives "26:03:04".
+    /// </summary>
     public static string GetFormatTimerTextHMS(TimeSpan time)
     {
         return string.Format("{0:00}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds);

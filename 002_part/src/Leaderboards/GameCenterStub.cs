@@ -37,14 +37,14 @@ namespace Leaderboards
             callback(true);
         }
 
-        /// <summary>
-        /// A signature of the player id and time, which only a signed-in player gets.
-        /// </summary>
         public override void Logout()
         {
             isAuthenticated = false;
         }
 
+        /// <summary>
+        /// A signature of the player id and time, which only a signed-in player gets.
+        /// </summary>
         public override void GenerateIdentityVerificationSignature()
         {
             if (!isAuthenticated)

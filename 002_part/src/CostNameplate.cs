@@ -65,13 +65,13 @@ public class CostNameplate : MonoBehaviour
 		// With None, the previous currency and cost are kept and no new subscription is made.
 		if (newCurrency == InGameCurrencies.None)
 		{
-			Debug.LogWarningFormat("CostNameplate.SetCost: Currency == None", new object[0]);
+			Debug.LogWarningFormat("CostNameplate.SetCost: Currency == None");
 			return;
 		}
 		// A negative cost is only logged and is still applied.
 		if (newValue < 0)
 		{
-			Debug.LogWarningFormat("CostNameplate.SetCost: Value < 0", new object[0]);
+			Debug.LogWarningFormat("CostNameplate.SetCost: Value < 0");
 		}
 		this.currentCurrency = newCurrency;
 		this.cost = newValue;
@@ -102,7 +102,7 @@ public class CostNameplate : MonoBehaviour
 			return;
 		}
 		SortedList<InGameCurrencies, MoneyManager.ChangedDelegate> currencyVisualChanged = MoneyManager.Instance.CurrencyVisualChanged;
-		currencyVisualChanged[this.currentCurrency] = (MoneyManager.ChangedDelegate)Delegate.Combine(currencyVisualChanged[this.currentCurrency], new MoneyManager.ChangedDelegate(this.OnCurrencyChanged));
+		currencyVisualChanged[this.currentCurrency] += this.OnCurrencyChanged;
 		this.subscribed = true;
 		// Refreshes at once so the color is right before the first currency change arrives.
 		this.UpdateState();
@@ -115,7 +115,7 @@ public class CostNameplate : MonoBehaviour
 			return;
 		}
 		SortedList<InGameCurrencies, MoneyManager.ChangedDelegate> currencyVisualChanged = MoneyManager.Instance.CurrencyVisualChanged;
-		currencyVisualChanged[this.currentCurrency] = (MoneyManager.ChangedDelegate)Delegate.Remove(currencyVisualChanged[this.currentCurrency], new MoneyManager.ChangedDelegate(this.OnCurrencyChanged));
+		currencyVisualChanged[this.currentCurrency] -= this.OnCurrencyChanged;
 		this.subscribed = false;
 	}
 
@@ -147,12 +147,12 @@ public class CostNameplate : MonoBehaviour
 
 	private void UpdateState()
 	{
-		bool flag = this.cost <= MoneyManager.Instance.CurrencyVisualAmount(this.currentCurrency);
+		bool hasEnough = this.cost <= MoneyManager.Instance.CurrencyVisualAmount(this.currentCurrency);
 		// Example: a cost of 500 with a visual amount of 499 uses the insufficient color; with 500
 		// it uses the currency's own color.
-		Color color = (!flag) ? Colors.MoneyTextInsufficient : Colors.InGameCurrenciesColors[this.currentCurrency];
+		Color color = (!hasEnough) ? Colors.MoneyTextInsufficient : Colors.InGameCurrenciesColors[this.currentCurrency];
 		this.GetText().color = color;
-		this.HasEnoughCurrency = flag;
+		this.HasEnoughCurrency = hasEnough;
 	}
 
 	[SerializeField]

@@ -1,7 +1,6 @@
 using System;
 using Facebook.Unity;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
@@ -13,7 +12,7 @@ public class FbInvitePanel : MonoBehaviour
 	{
 		this.textInvite.text = LocalizationManager.Instance.Get("btn.invite");
 		this.textDescription.text = LocalizationManager.Instance.Get("fb.inviteDescription");
-		this.buttonInvite.onClick.AddListener(new UnityAction(this.OnButtonInviteClicked));
+		this.buttonInvite.onClick.AddListener(this.OnButtonInviteClicked);
 	}
 
 	private void OnButtonInviteClicked()

@@ -8,42 +8,41 @@ public class UnitLevelIcon : MonoBehaviour
 	/// </summary>
 	public void Init(CreatureTemplate.CreatureType unitId)
 	{
-		int num = 0;
+		int level = 0;
 		if (UnitsManager.IsHumanPerson(unitId))
 		{
 			UnitUpgradeManager.UnitUpgradeRecord record = UnitUpgradeManager.Instance.GetRecord(unitId);
 			if (record != null)
 			{
-				num = record.CurrentRank;
+				level = record.CurrentRank;
 			}
 		}
 		else if (UnitsManager.IsHumanItem(unitId))
 		{
-			num = BattleItemUpgradeManager.Instance.GetCurrentLevel(unitId);
+			level = BattleItemUpgradeManager.Instance.GetCurrentLevel(unitId);
 		}
-		bool flag = UnitsManager.Instance.CanUpgradeHumanUnit(unitId);
+		bool canUpgrade = UnitsManager.Instance.CanUpgradeHumanUnit(unitId);
 		// Hidden only when there is no level and no upgrade is available.
-		if (!flag && num == 0)
+		if (!canUpgrade && level == 0)
 		{
 			base.gameObject.SetActive(false);
 			return;
 		}
 		base.gameObject.SetActive(true);
-		bool flag2 = flag;
 		// Section 1 marks an upgradable unit, and the move tween runs only in that case.
-		this.selectorLevelIcon.ActiveSectionIndex = ((!flag2) ? 0 : 1);
-		this.tweenMoveLevelGroup.enabled = flag2;
+		this.selectorLevelIcon.ActiveSectionIndex = ((!canUpgrade) ? 0 : 1);
+		this.tweenMoveLevelGroup.enabled = canUpgrade;
 		// An upgradable unit with level 0 shows the icon without a number.
-		if (num == 0)
+		if (level == 0)
 		{
 			this.lvlText.gameObject.SetActive(false);
 		}
 		else
 		{
 			this.lvlText.gameObject.SetActive(true);
-			this.lvlText.text = num.ToString();
-			OutlineV2 component = this.lvlText.GetComponent<OutlineV2>();
-			component.EffectColor = ((!flag2) ? new Color32(0, 136, 189, 128) : (Color32)Colors.DarkOutlineText);
+			this.lvlText.text = level.ToString();
+			OutlineV2 outline = this.lvlText.GetComponent<OutlineV2>();
+			outline.EffectColor = ((!canUpgrade) ? new Color32(0, 136, 189, 128) : (Color32)Colors.DarkOutlineText);
 		}
 	}
 

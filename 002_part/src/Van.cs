@@ -51,8 +51,6 @@ public class Van : MonoBehaviour
 
     private int touches;
 
-    private static Action<SoundsBattle> ann;
-
     /// <summary>
     /// A van opened before is shown with open doors and no animator, click handler or shaking.
     /// Otherwise it listens for clicks and starts shaking.

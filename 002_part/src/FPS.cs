@@ -27,7 +27,7 @@ public class FPS : MonoBehaviour
 		// Unscaled time, so pausing or slowing the game time scale does not skew the numbers.
 		float unscaledDeltaTime = Time.unscaledDeltaTime;
 		// The first 10 frames only fill the window, so both labels stay empty until then.
-		if (this.samples.Count < 10)
+		if (this.samples.Count < SampleCount)
 		{
 			this.samples.Enqueue(unscaledDeltaTime);
 			return;
@@ -35,18 +35,18 @@ public class FPS : MonoBehaviour
 		this.samples.Dequeue();
 		this.samples.Enqueue(unscaledDeltaTime);
 		// Example: ten frames summing to 0.2 s give 50.
-		int num = (int)(10f / this.samples.Sum());
-		if (this.lastFps != num)
+		int fps = (int)(SampleCount / this.samples.Sum());
+		if (this.lastFps != fps)
 		{
-			this.lastFps = num;
-			this.textFps.text = num.ToString();
+			this.lastFps = fps;
+			this.textFps.text = fps.ToString();
 		}
 		// Example: a worst frame of 0.0335 s shows 33.
-		int num2 = (int)(this.samples.Max() * 1000f);
-		if (this.lastMaxFrameTime != num2)
+		int maxFrameTimeMs = (int)(this.samples.Max() * 1000f);
+		if (this.lastMaxFrameTime != maxFrameTimeMs)
 		{
-			this.lastMaxFrameTime = num2;
-			this.textFrameTime.text = num2.ToString();
+			this.lastMaxFrameTime = maxFrameTimeMs;
+			this.textFrameTime.text = maxFrameTimeMs.ToString();
 		}
 	}
 

@@ -70,11 +70,11 @@ public class MapLoader : MonoBehaviour
 		AudioPlayer.Instance.PlayMusic(AudioPlayer.MusicTrack.Menu, null);
 		SoundManager.Instance.TryPlayOn<SoundsMap>(m => m.EnterTheMap());
 		// questPanels must be filled before ApplySafeAreaInset, which indexes into it.
-		RectTransform instance = questPanelsInstance.GetInstance<RectTransform>();
+		RectTransform questPanelsRoot = questPanelsInstance.GetInstance<RectTransform>();
 		questPanels = new List<QuestsPanel>();
-		for (int i = 0; i < instance.childCount; i++)
+		for (int i = 0; i < questPanelsRoot.childCount; i++)
 		{
-			questPanels.Add(instance.GetChild(i).GetComponent<QuestsPanel>());
+			questPanels.Add(questPanelsRoot.GetChild(i).GetComponent<QuestsPanel>());
 		}
 		ApplySafeAreaInset();
 	}
@@ -219,7 +219,7 @@ public class MapLoader : MonoBehaviour
 		// for a later pass.
 		if (!HandleLaunchNotification())
 		{
-			if (staticRequestedMenu != 0)
+			if (staticRequestedMenu != RequestedMenu.None)
 			{
 				switch (staticRequestedMenu)
 				{
@@ -301,12 +301,12 @@ public class MapLoader : MonoBehaviour
 	}
 
 	/// <summary>
-	/// With a leaderboard id or a non-zero Facebook login state, the token check is retried until a
+	/// With a leaderboard id or a Facebook login, the token check is retried until a
 	/// sync can start. The method then waits for a full sync before processing the promo purchases.
 	/// </summary>
 	private IEnumerator CoAwaitSyncAndConsumePromoIAPs()
 	{
-		if (!string.IsNullOrEmpty(Leaderboards.LeaderboardService.Instance.PlayerId) || FacebookManager.FbLogin.State != 0)
+		if (!string.IsNullOrEmpty(Leaderboards.LeaderboardService.Instance.PlayerId) || FacebookManager.FbLogin.State != FacebookManager.FbLogin.LoginState.Uninitialized)
 		{
 			bool syncStarted = false;
 			do
@@ -514,13 +514,13 @@ public class MapLoader : MonoBehaviour
 		// the child order matters. For example, an inset of 44 moves x from 10 to 54.
 		if (questPanels.Count >= 1)
 		{
-			int safeAreaInsetForHUD = ScreenUtils.GetSafeAreaInsetForHUD(ScreenUtils.Edge.Left);
-			questPanels[0].transform.SetLocalX(questPanels[0].transform.localPosition.x + (float)safeAreaInsetForHUD);
+			int leftInset = ScreenUtils.GetSafeAreaInsetForHUD(ScreenUtils.Edge.Left);
+			questPanels[0].transform.SetLocalX(questPanels[0].transform.localPosition.x + (float)leftInset);
 		}
 		if (questPanels.Count >= 2)
 		{
-			int safeAreaInsetForHUD2 = ScreenUtils.GetSafeAreaInsetForHUD(ScreenUtils.Edge.Right);
-			questPanels[1].transform.SetLocalX(questPanels[1].transform.localPosition.x - (float)safeAreaInsetForHUD2);
+			int rightInset = ScreenUtils.GetSafeAreaInsetForHUD(ScreenUtils.Edge.Right);
+			questPanels[1].transform.SetLocalX(questPanels[1].transform.localPosition.x - (float)rightInset);
 		}
 	}
 }

@@ -673,7 +673,7 @@ public class MissionsStorage : CommonReader, ISaveable
 
         MissionWon(missionId, stars, starsBeforeUpdate, starsAfterUpdate);
 
-        if (stars >= 3)
+        if (stars >= MaxStars)
             AchievementService.Instance.Post(Achievement.Win3Stars, 1);
 
         // Saving happens last so that every counter and id changed above is persisted together.
@@ -828,7 +828,7 @@ public class MissionsStorage : CommonReader, ISaveable
     public int GetMaxStars(int set)
     {
         // Each mission in the set can earn at most 3 stars.
-        return TilesStorage.Instance.GetMissions(set).Count()*3;
+        return TilesStorage.Instance.GetMissions(set).Count()*MaxStars;
     }
 
     /// <summary>
@@ -866,12 +866,12 @@ public class MissionsStorage : CommonReader, ISaveable
                 continue;
             }
 
-            int chance = mission.GetReward(false).Currencies[currency];
+            int amount = mission.GetReward(false).Currencies[currency];
             // Strictly greater keeps the first mission on ties, and an amount of 0 is never
             // chosen, so the result can be null.
-            if (chance > resultAmount)
+            if (amount > resultAmount)
             {
-                resultAmount = chance;
+                resultAmount = amount;
                 result = mission;
             }
         }

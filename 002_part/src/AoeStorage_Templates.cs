@@ -54,7 +54,7 @@ public class AoeStorage_Templates : MonoBehaviour
     {
         foreach (IHardcodedTemplateLoader templateHardcodeProvider in hardcodedLoaders)
         {
-            AoeTemplate randomCubeTemplate = new AoeTemplate();
+            AoeTemplate template = new AoeTemplate();
             AoeOptions<Aoe.TemplateOption> options = new AoeOptions<Aoe.TemplateOption>();
             // Each loader supplies lifetime, half-size and unit tracking. AddEffects may then add
             // further options, such as the freeze's visual timings.
@@ -63,10 +63,10 @@ public class AoeStorage_Templates : MonoBehaviour
             options[Aoe.TemplateOption.TrackingUnits] = templateHardcodeProvider.IsTrakingUnits();
             List<Aoe.Effect> effectsList = new List<Aoe.Effect>();
             templateHardcodeProvider.AddEffects(effectsList, options);
-            randomCubeTemplate.CreateTemplate(GetSubscribers(effectsList), options);
+            template.CreateTemplate(GetSubscribers(effectsList), options);
             // Each loader must return a distinct template key, since Dictionary.Add throws on a
             // duplicate.
-            templates.Add(templateHardcodeProvider.GetTemplate(), randomCubeTemplate);
+            templates.Add(templateHardcodeProvider.GetTemplate(), template);
         }
     }
 

@@ -93,7 +93,7 @@ public class AskFuelMenu : WindowMenu {
             Destroy(gridLayoutGroup.transform.GetChild(childNumber).gameObject);
         }
         panels.Clear();
-        bool hasNothing = false;
+        bool hasPanels = false;
         if (hasList) {
             IEnumerable<FbFriend> friendList = FacebookManager.FbRequests.GetPermittedFriends(mode);
             foreach (FbFriend friend in friendList) {
@@ -102,11 +102,11 @@ public class AskFuelMenu : WindowMenu {
                 panels.Add(panel);
                 panel.Clicked += OnPanelClicked;
                 panel.gameObject.SetActive(true);
-                hasNothing = true;
+                hasPanels = true;
             }
         }
         // The limit text shows only when no panel was added: no list yet or no permitted friend.
-        textTomorrow.gameObject.SetActive(!hasNothing);
+        textTomorrow.gameObject.SetActive(!hasPanels);
         UpdateButton();
     }
 

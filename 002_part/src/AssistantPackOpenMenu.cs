@@ -149,8 +149,8 @@ public class AssistantPackOpenMenu : CommonMenu {
             // chestCount sets both how many rewards are generated and how many chest positions are
             // used.
             int chestCount = Shop.Instance.GetChestCountInBoxPack(boxType);
-            List<PossibleRewards.ConfigData> list = rewards.GenerateList(chestCount, seed);
-            List<QuestReward> finalRewards = rewards.Resolve(list, seed);
+            List<PossibleRewards.ConfigData> rewardConfigs = rewards.GenerateList(chestCount, seed);
+            List<QuestReward> finalRewards = rewards.Resolve(rewardConfigs, seed);
             chestPlace.Prepare();
             chestPlace.AnimateChestsMove = true;
             chestPlace.GiveRewardAndSpawnChests(finalRewards, ChestPlace.GetChestPositions(chestCount), seed);

@@ -485,12 +485,12 @@ public class AssistantPackShopMenu : WindowMenu
     /// </summary>
     private void ScrollToPosition(float targetY, float duration, Action callbackAfterAnimation = null, float delay = 0)
     {
-        var contentRect = (RectTransform)this.scrollRect.transform;
-        var contentHeight = contentRect.rect.height;
-        var targetPosY = targetY - contentHeight / 2;
+        var viewportRect = (RectTransform)this.scrollRect.transform;
+        var viewportHeight = viewportRect.rect.height;
+        var targetPosY = targetY - viewportHeight / 2;
 
         var scrollerTopBorder = 0f;
-        var scrollerBottomBorder = this.scrollRect.content.rect.height - contentHeight;
+        var scrollerBottomBorder = this.scrollRect.content.rect.height - viewportHeight;
 
         if (targetPosY > scrollerBottomBorder)
             targetPosY = scrollerBottomBorder;

@@ -350,10 +350,10 @@ public class BillBehaviour : HumanRangeBehaviour
             {
                 // The coroutine is stepped by hand so a minigun request or the battle ending stops
                 // it midway.
-                IEnumerator aoe = this.CoBeforeMeleeAttack(ClipIdle);
-                while (!this.isMinigunRequested && !this.isBattleEnded && aoe.MoveNext())
+                IEnumerator beforeAttack = this.CoBeforeMeleeAttack(ClipIdle);
+                while (!this.isMinigunRequested && !this.isBattleEnded && beforeAttack.MoveNext())
                 {
-                    yield return aoe.Current;
+                    yield return beforeAttack.Current;
                 }
 
                 // The loop top then breaks out for minigun or battle end, or picks a new target if
@@ -675,10 +675,10 @@ public class BillBehaviour : HumanRangeBehaviour
 
         SpawnBulletHit(XYZ, Target.XYZ);
 
-        bool wasAlive = AttackManager.DoAttack(this, Target, weaponDamage, DamageType.Range, moveDirectionX);
+        bool killed = AttackManager.DoAttack(this, Target, weaponDamage, DamageType.Range, moveDirectionX);
         // The achievement is posted for each hit on a zombie where AttackManager.DoAttack returns
         // true.
-        if (wasAlive && UnitsManager.IsZombie(Target.CreatureType))
+        if (killed && UnitsManager.IsZombie(Target.CreatureType))
         {
             AchievementService.Instance.Post(Achievement.UseXRay, 1);
         }

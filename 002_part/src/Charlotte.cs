@@ -98,10 +98,10 @@ public class Charlotte : HumanRangeBehaviour
 
     protected IEnumerator CoShootAtCloseRange()
     {
-        IEnumerator aoe = this.CoBeforeMeleeAttack(this.ClipIdle);
-        while (aoe.MoveNext())
+        IEnumerator beforeAttack = this.CoBeforeMeleeAttack(this.ClipIdle);
+        while (beforeAttack.MoveNext())
         {
-            yield return aoe.Current;
+            yield return beforeAttack.Current;
         }
 
         // The pre-attack step yields, so she or the target may have died meanwhile.

@@ -236,8 +236,8 @@ public class ConfigAndDateLoader
     {
         AllLoadStatus = newStatus;
 
-        var andLoaded = newStatus == LoadOperation.Success;
-        if (andLoaded)
+        var succeeded = newStatus == LoadOperation.Success;
+        if (succeeded)
         {
             // Migration, loading user data, the subscriptions and Loaded run once only. Later
             // successful loads only unpause the date.

@@ -80,7 +80,7 @@ public class ConflictSaveMenu : WindowMenu
         Refresh(true);
     }
 
-    private void Refresh(bool obj)
+    private void Refresh(bool isOn)
     {
         // Neither or both selected counts as no choice, and the confirm button stays greyed.
         if ((!saveLocal.IsOn && !saveRemote.IsOn) || (saveLocal.IsOn && saveRemote.IsOn))

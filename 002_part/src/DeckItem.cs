@@ -38,13 +38,13 @@ public class DeckItem
             Debug.Log(string.Format("Can not parse {0} as creature", s));
             return null;
         }
-        var deck = new DeckItem
+        var item = new DeckItem
         {
             Type = ItemType.Creature,
             CreatureType = ct,
             DelaySec = -1
         };
 
-        return deck;
+        return item;
     }
 }

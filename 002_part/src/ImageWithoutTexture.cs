@@ -61,12 +61,12 @@ public class ImageWithoutTexture : MaskableGraphic
 		Rect pixelAdjustedRect = base.GetPixelAdjustedRect();
 		// Corners as (xMin, yMin, xMax, yMax). Example: x -50, y -20, width 100, height 40 gives
 		// (-50, -20, 50, 20).
-		Vector4 vector = new Vector4(pixelAdjustedRect.x, pixelAdjustedRect.y, pixelAdjustedRect.x + pixelAdjustedRect.width, pixelAdjustedRect.y + pixelAdjustedRect.height);
+		Vector4 corners = new Vector4(pixelAdjustedRect.x, pixelAdjustedRect.y, pixelAdjustedRect.x + pixelAdjustedRect.width, pixelAdjustedRect.y + pixelAdjustedRect.height);
 		Color color = this.color;
-		vh.AddVert(new Vector3(vector.x, vector.y), color, default(Vector2));
-		vh.AddVert(new Vector3(vector.x, vector.w), color, default(Vector2));
-		vh.AddVert(new Vector3(vector.z, vector.w), color, default(Vector2));
-		vh.AddVert(new Vector3(vector.z, vector.y), color, default(Vector2));
+		vh.AddVert(new Vector3(corners.x, corners.y), color, default(Vector2));
+		vh.AddVert(new Vector3(corners.x, corners.w), color, default(Vector2));
+		vh.AddVert(new Vector3(corners.z, corners.w), color, default(Vector2));
+		vh.AddVert(new Vector3(corners.z, corners.y), color, default(Vector2));
 		// Two triangles sharing the 0–2 diagonal cover the quad; UVs stay zero because nothing is
 		// sampled.
 		vh.AddTriangle(0, 1, 2);

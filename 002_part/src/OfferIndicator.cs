@@ -49,15 +49,15 @@ public class OfferIndicator : MonoBehaviour
 			// discount.
 			discountCoinsUnit = (DiscountsManager.Instance.CurrentDiscount.Element as DiscountCoinsUnit);
 		}
-		bool flag = discountCoinsUnit != null && discountCoinsUnit.Target == this.creature;
-		bool flag2 = this.checkNewUntits && UnitsManager.Instance.IsNewHumanUnit(this.creature);
-		bool flag3 = flag || flag2;
-		bool flag4 = this.instance != null;
+		bool discountActive = discountCoinsUnit != null && discountCoinsUnit.Target == this.creature;
+		bool appearByNewUnit = this.checkNewUntits && UnitsManager.Instance.IsNewHumanUnit(this.creature);
+		bool needBadge = discountActive || appearByNewUnit;
+		bool hasBadge = this.instance != null;
 		// Create or destroy the badge only when the needed state differs from whether one exists;
 		// otherwise only the text is refreshed.
-		if (flag3 != flag4)
+		if (needBadge != hasBadge)
 		{
-			if (flag3)
+			if (needBadge)
 			{
 				this.instance = UnityEngine.Object.Instantiate<GameObject>(this.prefab);
 				// false keeps the prefab's local layout rather than its world position.
@@ -68,7 +68,7 @@ public class OfferIndicator : MonoBehaviour
 					// prefab's own text.
 					this.discount = this.instance.GetComponentInChildren<TextV2>();
 				}
-				this.CheckText(flag, flag2);
+				this.CheckText(discountActive, appearByNewUnit);
 			}
 			else
 			{
@@ -77,7 +77,7 @@ public class OfferIndicator : MonoBehaviour
 		}
 		else
 		{
-			this.CheckText(flag, flag2);
+			this.CheckText(discountActive, appearByNewUnit);
 		}
 	}
 

@@ -70,11 +70,11 @@ public class OfferTimer : MonoBehaviour
 		}
 		else
 		{
-			int num = (int)remainingTime.TotalSeconds;
+			int seconds = (int)remainingTime.TotalSeconds;
 			// The label is rebuilt only when the whole second changes, not every frame.
-			if (num != this.totalSeconds)
+			if (seconds != this.totalSeconds)
 			{
-				this.totalSeconds = num;
+				this.totalSeconds = seconds;
 				this.timer.text = TimeUtils.GetFormatTimerTextHMS(remainingTime);
 			}
 		}

@@ -311,7 +311,7 @@ public class SellerManager : CommonReader, ISaveable
         if (countItemsForBuy <= 0)
             return true;
 
-        int totalBuyItemsCount = buyCounts.Sum(prefab => prefab.Value);
+        int totalBuyItemsCount = buyCounts.Sum(pair => pair.Value);
         if (totalBuyItemsCount >= countItemsForBuy)
             return true;
 

@@ -33,19 +33,19 @@ public class SkeletonSpawner : MonoBehaviour
             throw new InvalidOperationException("Incorrect length of spawner info from config: " + info);
         }
 
-        var token0 = split[0];
-        var token1 = split[1];
+        var creatureName = split[0];
+        var delayText = split[1];
 
-        if (!CreatureTemplate.ParseUnit(token0, out creature))
+        if (!CreatureTemplate.ParseUnit(creatureName, out creature))
         {
-            var message = string.Format("Can not parse {0} as creature", token0);
+            var message = string.Format("Can not parse {0} as creature", creatureName);
             throw new InvalidOperationException(message);
         }
 
         // The config writes the delay with a dot, whatever the device's culture.
-        if (!float.TryParse(token1, NumberStyles.Float, CultureInfo.InvariantCulture, out delayBetweenSpawn))
+        if (!float.TryParse(delayText, NumberStyles.Float, CultureInfo.InvariantCulture, out delayBetweenSpawn))
         {
-            var message = string.Format("Failed to parse {0} as spawner delay time. Info: {1}", token1, info);
+            var message = string.Format("Failed to parse {0} as spawner delay time. Info: {1}", delayText, info);
             throw new InvalidOperationException(message);
         }
 

@@ -156,15 +156,15 @@ public abstract class Spawner : MonoBehaviour
 				throw new Exception(string.Format("Invalid config value: {0}", deckString));
 			}
 
-			var delaySec = DeckItem.FromString(split[0]);
+			var card = DeckItem.FromString(split[0]);
 
-			if (delaySec == null)
+			if (card == null)
 			{
 				throw new Exception(string.Format("Invalid token element: {0}", split[0]));
 			}
 
 			var count = (split.Count() < 2) ? 1 : int.Parse(split[1]);
-			AddSomeItemsInList(result, delaySec, count);
+			AddSomeItemsInList(result, card, count);
 		}
 
 		return result;

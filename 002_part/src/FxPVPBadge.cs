@@ -26,8 +26,6 @@ public class FxPVPBadge : MonoBehaviour {
         }
         else
         {
-            int playerBattleIndex = GameController.Settings.PVPSettings.CurrentBattleNumber;
-
             var deck = GameController.Settings.PVPSettings.CurrentEnemy.Deck;
 
             // First throws if the enemy deck has no entry for this creature type.

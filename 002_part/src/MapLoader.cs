@@ -515,12 +515,12 @@ public class MapLoader : MonoBehaviour
 		if (questPanels.Count >= 1)
 		{
 			int leftInset = ScreenUtils.GetSafeAreaInsetForHUD(ScreenUtils.Edge.Left);
-			questPanels[0].transform.SetLocalX(questPanels[0].transform.localPosition.x + (float)leftInset);
+			questPanels[0].transform.SetLocalX(questPanels[0].transform.localPosition.x + leftInset);
 		}
 		if (questPanels.Count >= 2)
 		{
 			int rightInset = ScreenUtils.GetSafeAreaInsetForHUD(ScreenUtils.Edge.Right);
-			questPanels[1].transform.SetLocalX(questPanels[1].transform.localPosition.x - (float)rightInset);
+			questPanels[1].transform.SetLocalX(questPanels[1].transform.localPosition.x - rightInset);
 		}
 	}
 }

@@ -1207,14 +1207,11 @@ public class MissionsStorage : CommonReader, ISaveable
             if (isGiven) throw new InvalidOperationException();
             isGiven = true;
 
-            var itemsGiven = new List<int>();
-
             for (int i = 0; i < items.Count; i++)
             {
                 if (items[i] != null)
                 {
                     missionData.SetGivenRewardItem(i);
-                    itemsGiven.Add(i);
                 }
             }
         }

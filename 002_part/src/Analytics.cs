@@ -1065,10 +1065,10 @@ public class Analytics : ISaveable
         // Swap in a fresh list before replaying. A replayed call that finds the privacy state
         // still Undefined re-queues into the new list, and adding to the list being enumerated would
         // throw InvalidOperationException.
-        List<Action> tmpArr = actionsAfterPrivacyAccepted;
+        List<Action> queuedActions = actionsAfterPrivacyAccepted;
         actionsAfterPrivacyAccepted = new List<Action>();
 
-        foreach (var action in tmpArr)
+        foreach (var action in queuedActions)
         {
             action();
         }

@@ -589,12 +589,12 @@ public class BillBehaviour : HumanRangeBehaviour
             this.billSprite.enabled = true;
         }
 
-        var clipType =
+        var clip =
             isAppear
             ? (this.animState == AnimState.AppearingMinigun ? this.clipAppearMinigun : this.clipAppearDefault)
             : (this.animState == AnimState.HidingMinigun ? this.clipDisappearMinigun : this.clipDisappearDefault);
 
-        yield return this.CoPlayClipOnce(clipType);
+        yield return this.CoPlayClipOnce(clip);
 
         if (!isAppear)
         {

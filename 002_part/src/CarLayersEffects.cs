@@ -220,10 +220,10 @@ public class CarLayersEffects
         float deltaCalcX = deltaX - GetCorpseOffset(true);
         float deltaCalcY = deltaY - GetCorpseOffset(false);
 
-        var newPos = new Vector3(deltaCalcX, deltaCalcY, 0f);
-        Holder.localPosition += newPos;
+        var delta = new Vector3(deltaCalcX, deltaCalcY, 0f);
+        Holder.localPosition += delta;
         // NoJumpTransform is shifted by the opposite amount to Holder.
-        NoJumpTransform.localPosition -= newPos;
+        NoJumpTransform.localPosition -= delta;
         
         OffsetDeltaWheels += new Vector2(deltaCalcX, deltaCalcY);
     }

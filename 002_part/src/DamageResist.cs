@@ -25,14 +25,14 @@ public class DamageResist
         }
         
         // amount of absorbed damage
-        var val = Mathf.RoundToInt(damage*resist);
-        if (val == 0)
+        var absorbed = Mathf.RoundToInt(damage*resist);
+        if (absorbed == 0)
         {
-            val = 1; // the least possible damage
+            absorbed = 1; // the least possible damage
         }
 
         // damage to the unit
-        damage -= val;
+        damage -= absorbed;
         if (damage < 0)
         {
             damage = 0;

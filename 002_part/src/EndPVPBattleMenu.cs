@@ -182,9 +182,9 @@ public class EndPVPBattleMenu : CommonMenu
             var reward = new QuestReward();
             for(var i = 0; i < dogtagCount; i++)
             {
-                var es = PVPRewards.Instance.GetReward(PVPRewards.RewardType.EndBattleReward, league);
+                var battleReward = PVPRewards.Instance.GetReward(PVPRewards.RewardType.EndBattleReward, league);
 
-                reward += es;
+                reward += battleReward;
             }
             
             reward.Give(true);

@@ -564,7 +564,7 @@ public class MenuManager : MonoBehaviour
 
 			foreach (var state in states)
 			{
-				var m = Present(state.MenuType, state.Initializer, PresentMenuOptions.None);
+				Present(state.MenuType, state.Initializer, PresentMenuOptions.None);
 
 				// The menu is looked up again because Present can return null while the menu is
 				// still on screen.
@@ -909,9 +909,9 @@ public class MenuManager : MonoBehaviour
 		// Menus are closed from the top of the stack down.
 		for (int i = menusToHide.Count - 1; i >= 0; i--)
 		{
-			var menuToHide2 = menusToHide[i];
-			menuToHide2.HideFinished += onHideFinished;
-			menuToHide2.RaiseMenuClosedWithOptions(CommonMenu.CloseOptions.BlockRestoringMenus);
+			var menu = menusToHide[i];
+			menu.HideFinished += onHideFinished;
+			menu.RaiseMenuClosedWithOptions(CommonMenu.CloseOptions.BlockRestoringMenus);
 		}
 	}
 

@@ -281,7 +281,7 @@ public class PVPServer
 
 	private IEnumerator CoRequest(JObject body, Action<JObject> callback)
 	{
-		JObject obj = null;
+		JObject reply = null;
 		try
 		{
 			using (var sent = request = new UnityWebRequest(GetServerUrl(), "POST"))
@@ -294,7 +294,7 @@ public class PVPServer
 				// The reply is read from this command's own request, as another command may have taken the
 				// field meanwhile, before it is disposed; a failed or aborted request gives null.
 				if (!sent.isNetworkError && !sent.isHttpError)
-					obj = JObject.Parse(sent.downloadHandler.text);
+					reply = JObject.Parse(sent.downloadHandler.text);
 			}
 		}
 		finally
@@ -304,6 +304,6 @@ public class PVPServer
 			request = null;
 		}
 
-		callback(obj);
+		callback(reply);
 	}
 }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 public class PVPUnitsPanelsController : MonoBehaviour {
 	private const float SwitchTime = 0.3f;
-	private const int PanelsOffsetY = 400;
+	private const int PanelsOffsetX = 400;
 
 	[SerializeField]
 	private Button rightButton;
@@ -43,10 +43,10 @@ public class PVPUnitsPanelsController : MonoBehaviour {
 		rightContent = middleContent;
 		middleContent = tempPanel;
 
-		content.localPosition = new Vector3(-PanelsOffsetY, -13, 0f);
-		leftContent.localPosition = new Vector3(-PanelsOffsetY, 0, 0f);
+		content.localPosition = new Vector3(-PanelsOffsetX, -13, 0f);
+		leftContent.localPosition = new Vector3(-PanelsOffsetX, 0, 0f);
 		middleContent.localPosition = Vector3.zero;
-		rightContent.localPosition = new Vector3(PanelsOffsetY, 0f, 0f);
+		rightContent.localPosition = new Vector3(PanelsOffsetX, 0f, 0f);
 
 		// There is no bounds check here; OnPageChanged hides the left button on page 0.
 		currentPage--;
@@ -73,10 +73,10 @@ public class PVPUnitsPanelsController : MonoBehaviour {
 		leftContent = middleContent;
 		middleContent = tempPanel;
 
-		content.localPosition = new Vector3(PanelsOffsetY, -13, 0f);
-		leftContent.localPosition = new Vector3(-PanelsOffsetY, 0, 0f);
+		content.localPosition = new Vector3(PanelsOffsetX, -13, 0f);
+		leftContent.localPosition = new Vector3(-PanelsOffsetX, 0, 0f);
 		middleContent.localPosition = Vector3.zero;
-		rightContent.localPosition = new Vector3(PanelsOffsetY, 0f, 0f);
+		rightContent.localPosition = new Vector3(PanelsOffsetX, 0f, 0f);
 
 		currentPage++;
 		OnPageChanged();

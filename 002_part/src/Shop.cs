@@ -295,12 +295,12 @@ public class Shop : CommonReader, ISaveable {
     var unopenedAssistantPacksSavesArray = unopenedAssistantPacksSaves.Split(new[] { ";" },
         StringSplitOptions.RemoveEmptyEntries);
     foreach (var unopenedAssistantPacksSave in unopenedAssistantPacksSavesArray) {
-      var reward = unopenedAssistantPacksSave.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
-      if (reward.Length == 2) {
+      var tokens = unopenedAssistantPacksSave.Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+      if (tokens.Length == 2) {
         // Box names are saved lowercase, so parsing ignores case. An unknown name or a box listed
         // twice throws; entries without exactly two tokens are skipped.
-        var type = (Box)Enum.Parse(typeof(Box), reward[0], true);
-        unopenedAssistantPacks.Add(type, Convert.ToInt32(reward[1]));
+        var type = (Box)Enum.Parse(typeof(Box), tokens[0], true);
+        unopenedAssistantPacks.Add(type, Convert.ToInt32(tokens[1]));
       }
     }
 

@@ -80,12 +80,12 @@ public class VictoryMenu : CommonMenu
     {
         starCount = MissionsStorage.Instance.GetStarCountForBusHP(GameController.Instance.HumanBase.HealthPoints, GameController.Settings.Mission);
 
-        var hintType = TipsManager.Instance.GetNextLinkHint(LinkHint.HintCategory.victory);
+        var hint = TipsManager.Instance.GetNextLinkHint(LinkHint.HintCategory.victory);
 
-        if(hintType != null)
+        if(hint != null)
         {
             var link = Instantiate(linkMenuPrefab, linkHintHolder, false);
-            link.Init(hintType.HintDataType);
+            link.Init(hint.HintDataType);
         }
     }
 

@@ -719,11 +719,11 @@ public class WeeklyEventManager : CommonReader, ISaveable
 
 			// A body that is not a JSON object goes to the failure callback with the HTTP code,
 			// even when that code is 200.
-			JObject obj = new JObject();
+			JObject response = new JObject();
 			try
 			{
-				obj = JObject.Parse(request.downloadHandler.text);
-				Debug.LogFormat("<color=purple>WeeklyEventManager.{0}</color>\n<color=purple>Response text:\n{1}</color>", cmdTmpl.Cmd, HideSecrets(obj));
+				response = JObject.Parse(request.downloadHandler.text);
+				Debug.LogFormat("<color=purple>WeeklyEventManager.{0}</color>\n<color=purple>Response text:\n{1}</color>", cmdTmpl.Cmd, HideSecrets(response));
 			}
 			catch (JsonReaderException)
 			{
@@ -735,7 +735,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 			// Only status 200 counts as success; any other code goes to the failure callback.
 			if (request.responseCode == 200)
 			{
-				successfullyExecutedCallback?.Invoke(obj);
+				successfullyExecutedCallback?.Invoke(response);
 			}
 			else
 			{

@@ -87,11 +87,11 @@ public class SaveView : MonoBehaviour
 	/// The argument is whether the view is selected: false greys every child except the warning and
 	/// shows it, true restores them. A repeated value does nothing.
 	/// </summary>
-	public void SetDisableStyle(bool toggle)
+	public void SetDisableStyle(bool isOn)
     {
-        if (isStyleEnabled != !toggle)
+        if (isStyleEnabled != !isOn)
         {
-            isStyleEnabled = !toggle;
+            isStyleEnabled = !isOn;
 
             foreach(Transform t in transform)
             {

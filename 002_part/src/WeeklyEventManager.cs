@@ -838,7 +838,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 
 		if (LeaderboardService.Instance.IsGooglePlayGames)
 		{
-			(LeaderboardService.Instance.Leaderboard as GooglePlayGames).GetIdToken(token =>
+			(LeaderboardService.Instance.Leaderboard as Leaderboards.GooglePlayGames).GetIdToken(token =>
 			{
 				// The Google path has no signature data. Its token is read from IdToken when the
 				// request is built.
@@ -885,7 +885,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 				Ts = Utils.Platform.IsAndroid ? (ulong?)null : timestamp,
 				Bid = Utils.Platform.IsAndroid ? null : Bid,
 				FbAccessToken = string.IsNullOrEmpty(FacebookManager.FbLogin.AccessToken) ? null : FacebookManager.FbLogin.AccessToken,
-				GoogleIdToken = Utils.Platform.IsAndroid ? (leaderboard as GooglePlayGames).IdToken : null
+				GoogleIdToken = Utils.Platform.IsAndroid ? (leaderboard as Leaderboards.GooglePlayGames).IdToken : null
 			},
 			Data = new Data
 			{
@@ -903,7 +903,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 		RememberedTotal = Me.Total ?? 0;
 		if (LeaderboardService.Instance.IsGooglePlayGames)
 		{
-			startLocalPlayerGoogleIdToken = (leaderboard as GooglePlayGames).IdToken;
+			startLocalPlayerGoogleIdToken = (leaderboard as Leaderboards.GooglePlayGames).IdToken;
 		}
 
 		Action<JObject> successCallback = jObject =>
@@ -960,7 +960,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 		{
 			if (LeaderboardService.Instance.IsGooglePlayGames)
 			{
-				(LeaderboardService.Instance.Leaderboard as GooglePlayGames).GetIdToken(token =>
+				(LeaderboardService.Instance.Leaderboard as Leaderboards.GooglePlayGames).GetIdToken(token =>
 				{
 					// Same Google-path handling as the battle start.
 					OnRewardVerificationSignatureGenerated(!string.IsNullOrEmpty(token), null, null, null, 0);
@@ -1002,7 +1002,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 				Slt = Utils.Platform.IsAndroid ? null : saltBase64,
 				Ts = Utils.Platform.IsAndroid ? (ulong?)null : timestamp,
 				Bid = Utils.Platform.IsAndroid ? null : Bid,
-				GoogleIdToken = Utils.Platform.IsAndroid ? (leaderboard as GooglePlayGames).IdToken : null
+				GoogleIdToken = Utils.Platform.IsAndroid ? (leaderboard as Leaderboards.GooglePlayGames).IdToken : null
 			},
 			Data = new Data
 			{
@@ -1055,7 +1055,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 			Data = new Data
 			{
 				Id = Utils.Platform.IsAndroid ? null : LeaderboardService.Instance.Leaderboard.LocalPlayerId,
-				GoogleIdToken = Utils.Platform.IsAndroid && LeaderboardService.Instance.IsAuthenticated ? (LeaderboardService.Instance.Leaderboard as GooglePlayGames).IdToken : null,
+				GoogleIdToken = Utils.Platform.IsAndroid && LeaderboardService.Instance.IsAuthenticated ? (LeaderboardService.Instance.Leaderboard as Leaderboards.GooglePlayGames).IdToken : null,
 			}
 		};
 
@@ -1165,7 +1165,7 @@ public class WeeklyEventManager : CommonReader, ISaveable
 			Data = new Data
 			{
 				Id = Utils.Platform.IsAndroid ? null : LeaderboardService.Instance.Leaderboard.LocalPlayerId,
-				GoogleIdToken = Utils.Platform.IsAndroid && LeaderboardService.Instance.IsAuthenticated ? (LeaderboardService.Instance.Leaderboard as GooglePlayGames).IdToken : null,
+				GoogleIdToken = Utils.Platform.IsAndroid && LeaderboardService.Instance.IsAuthenticated ? (LeaderboardService.Instance.Leaderboard as Leaderboards.GooglePlayGames).IdToken : null,
 			}
 		};
 

@@ -1,10 +1,9 @@
 // Stand-in for the Google Play Games SDK for Unity: no Google sign-in here. A player is signed in
 // only after a test or the host calls SignInPlayer; then Authenticate succeeds and GetIdToken
-// answers a token for that player. Its namespace is PlayGames, so the game's own class
-// Leaderboards.GooglePlayGames keeps its plain name in the files that use it.
+// answers a token for that player.
 using System;
 
-namespace PlayGames
+namespace GooglePlayGames
 {
 	public class PlayGamesPlatform
 	{

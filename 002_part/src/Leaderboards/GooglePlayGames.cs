@@ -1,5 +1,5 @@
 using System;
-using PlayGamesPlatform = PlayGames.PlayGamesPlatform;
+using GooglePlayGames;
 
 namespace Leaderboards
 {

@@ -1,5 +1,5 @@
 // The battle's end from the host: the victory menu of a won campaign battle (Continue back to the
-// map), the pause menu opened by the back key (resume, the retry's cost, its ad's retry, exit to the map), and an ad
+// map), the pause menu opened by the back key (resume, the retry's cost, its fuel's or ad's retry, exit to the map), and an ad
 // break, then one with no ad ready. The host taps as the player; on an Android device the back key pauses the battle.
 using System;
 using System.Linq;
@@ -51,8 +51,8 @@ namespace Host
 
 		/// <summary>
 		/// The battle paused by the back key a few seconds in: resumed, paused again, the retry's
-		/// cost read, the ad's retry tapped with no ad ready, then with an ad (the battle starts
-		/// again), then exit to the map.
+		/// cost read, the fuel's retry tapped when the fuel pays it, else the ad's retry with no ad
+		/// ready, then with an ad (the battle starts again), then exit to the map.
 		/// </summary>
 		public static void Pause()
 		{
@@ -72,15 +72,26 @@ namespace Host
 			Console.WriteLine("resumed: paused " + controller.IsBattlePaused + ", menu showing " + menu.IsShowing + ", battle time " + Time.time.ToString("0.0") + " s");
 			Console.WriteLine("common sounds played: " + string.Join(", ", Program.Played(UnityEngine.Object.FindObjectOfType<SoundsCommon>())));
 			menu = Back();
-			// The fuel is short for the retry: its ad's retry, first with no ad ready, then with an ad shown to its end.
-			var placements = UnityAdsSdk.Placements;
-			foreach (var adReady in new[] { false, true })
+			if (retry.Button.interactable)
 			{
-				UnityAdsSdk.Placements = adReady ? placements : new string[0];
-				Console.WriteLine("ad's retry tapped");
-				menu.GetComponentInChildren<RetryVideoButton>().Button.onClick.Invoke();
+				// The fuel pays the retry: the player taps it.
+				Console.WriteLine("fuel's retry tapped");
+				retry.Button.onClick.Invoke();
 				PlayerLoop.RunUntil(() => GameController.Instance != null && GameController.Instance != controller, 30 * 5);
-				Console.WriteLine((adReady ? "ad shown to its end" : "no ad ready") + ": battle started again " + (GameController.Instance != controller) + ", pause menu showing " + (menu != null && menu.IsShowing) + ", fuel " + StaminaManager.Instance.Stamina);
+				Console.WriteLine("battle started again " + (GameController.Instance != controller) + ", fuel " + StaminaManager.Instance.Stamina);
+			}
+			else
+			{
+				// The fuel is short for the retry: its ad's retry, first with no ad ready, then with an ad shown to its end.
+				var placements = UnityAdsSdk.Placements;
+				foreach (var adReady in new[] { false, true })
+				{
+					UnityAdsSdk.Placements = adReady ? placements : new string[0];
+					Console.WriteLine("ad's retry tapped");
+					menu.GetComponentInChildren<RetryVideoButton>().Button.onClick.Invoke();
+					PlayerLoop.RunUntil(() => GameController.Instance != null && GameController.Instance != controller, 30 * 5);
+					Console.WriteLine((adReady ? "ad shown to its end" : "no ad ready") + ": battle started again " + (GameController.Instance != controller) + ", pause menu showing " + (menu != null && menu.IsShowing) + ", fuel " + StaminaManager.Instance.Stamina);
+				}
 			}
 			PlayerLoop.RunFrames(30, 1f / 30f);
 			menu = Back();
